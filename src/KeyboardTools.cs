@@ -1,0 +1,10 @@
+/// <summary>
+/// Commits any open edit through the shared keyboard manager.
+/// </summary>
+public static class KeyboardTools
+{
+	public static void StopEditText()
+	{
+		Singleton.InputHandler.KeyboardManager.ForceEndEditText();
+	}
+}

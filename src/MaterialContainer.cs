@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class MaterialContainer : MonoBehaviour
+{
+	public Material[] greyscaleMaterials;
+
+	private void Start()
+	{
+	}
+
+	private void Update()
+	{
+	}
+
+	public Material GetGreyscaleMaterialForAtlas(string spriteName)
+	{
+		for (int i = 0; i < this.greyscaleMaterials.Length; i++)
+		{
+			// First material whose main texture name equals the argument exactly wins.
+			if (this.greyscaleMaterials[i].mainTexture.name == spriteName)
+			{
+				return this.greyscaleMaterials[i];
+			}
+		}
+		// Null means no greyscale material matches.
+		return null;
+	}
+}
