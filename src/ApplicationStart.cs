@@ -1,8 +1,8 @@
 using UnityEngine;
-using DataManager;
-using Usefull;
+using static DataManager;
+using static Usefull;
 using UnityEngine.SceneManagement;
-using DataManager.BalconomyDataManager;
+using static DataManager.BalconomyDataManager;
 using System.IO;
 
 public class ApplicationStart : MonoBehaviour

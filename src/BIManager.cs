@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DeltaDNA;
-using DataManager;
+using static DataManager;
 
 public class BIManager
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
-using Gestures.Zoom;
-using Gestures.Slide;
+using static Gestures.Zoom;
+using static Gestures.Slide;
 
 /// <summary>
 /// Connects the pinch and slide gestures to the game camera and adds slide inertia that fades after

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using com.telriren.util;
 
 /// <summary>
 /// Passes activate, enable, show, hide and grey-out on to its registered child controls, and can

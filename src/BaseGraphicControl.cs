@@ -110,7 +110,7 @@ public class BaseGraphicControl : BaseControl
 		SetColor(newColor, true, true, false);
 	}
 	
-	public void SetColor(Color newColor, bool save, bool applyColor, bool applyAlpha)
+	public void SetColor(Color newColor, bool save = true, bool applyColor = true, bool applyAlpha = false)
 	{
 		// When colour changes are disallowed, nothing happens, including the save.
 		if(!allowChangeColor) return;
@@ -149,7 +149,7 @@ public class BaseGraphicControl : BaseControl
 			
 			// While visible, alpha is reset to the base alpha. So a requested alpha holds only if
 			// it was also saved.
-			if (_visibilityState == VisibilityState.visible)
+			if (_visibilityState == VisibilityState.SHOW)
 			{
 				SetRelativeAlpha(1f);
 			}

@@ -1,6 +1,5 @@
 using UnityEngine;
-using Usefull;
-using I2.Loc;
+using static Usefull;
 
 //! Basic, mandatory popup class. Contains methods needed by any popup class to use PopupManager properly.
 public class BasePopup : BaseControlContainer

@@ -1,5 +1,5 @@
 using UnityEngine;
-using DataManager.CastleDataManager;
+using static DataManager.CastleDataManager;
 
 public class BaseRoom : MonoBehaviour   
 {

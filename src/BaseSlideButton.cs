@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.telriren.util;
 
 public class BaseSlideButton : BaseButton
 {

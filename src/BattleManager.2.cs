@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using DataManager.CastleDataManager.CastleData;
+using static DataManager.CastleDataManager.CastleData;
 
 /// <summary>
 /// - Main in-battle class

@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-using DataManager;
+using static DataManager;
 using RoomData = DataManager.CastleDataManager.CastleData.RoomData;
 using ProductionRoomData = DataManager.CastleDataManager.CastleData.ProductionRoomData;
 using RoomType = DataManager.CastleDataManager.CastleData.RoomType;

@@ -1,4 +1,3 @@
-using Metronome.CreateRia;
 using System;
 using System.IO;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
-using Usefull;
 using ECryptoKey = Usefull.Crypto.ECryptoKey;
 
 public partial class DataManager

@@ -1,14 +1,12 @@
 using UnityEngine;
 using System.Timers;
 using System.Collections.Generic;
-using Usefull;
+using static Usefull;
 using System.Linq;
 using System;
 using ICSharpCode.SharpZipLib.Zip;
 using SimpleJSON;
 using System.Xml.Serialization;
-using ErrorHandling;
-using Helpers;
 
 
 public partial class DataManager
@@ -970,7 +968,7 @@ public partial class DataManager
         #endregion
     }
 
-    public class BundlesDataManager
+    public partial class BundlesDataManager
     {
         private BundlesChecksumData _data;
 

@@ -1,4 +1,3 @@
-using Createria.Core;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -264,7 +263,7 @@ public partial class DataManager
             return (GameObject)GameObject.Instantiate(itemResource);
         }
 
-        public GameObject InstiantiateRoomPrefabInCurrentThemeForMode(string roomUID, bool guiMode)
+        public GameObject InstiantiateRoomPrefabInCurrentThemeForMode(string roomUID, bool guiMode = false)
         {
             UnityEngine.Object roomResource = LoadRoomResourceInCurrentThemeForMode(roomUID, guiMode);
             return (GameObject)GameObject.Instantiate(roomResource);
@@ -276,7 +275,7 @@ public partial class DataManager
         }
     }
 
-    public class SocialMessagesManager
+    public partial class SocialMessagesManager
     {
         private InviteMessageTemplatesData _templateData;
 

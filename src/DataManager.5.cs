@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using Usefull;
+using static Usefull;
 
 public partial class DataManager
 {

@@ -396,6 +396,13 @@ public partial class DataManager
             {
                 public List<RoomPosition> RoomPositions = new List<RoomPosition>();
 
+                public bool TryGetRoomPosition(int roomID, out Vector2 position)
+                {
+                    RoomPosition roomPosition = RoomPositions.Find(x => x.RoomID == roomID);
+                    position = roomPosition != null ? roomPosition.Position : Vector2.zero;
+                    return roomPosition != null;
+                }
+
                 public class RoomPosition
                 {
                     public int RoomID;

@@ -292,10 +292,20 @@ public partial class DataManager
 
 			public void IncrementBonusCurrency(PriceBonusData bonuseData)
 			{
+				// Bonus rubies are spendable like bought ones and also counted apart.
+				if (bonuseData.ResourceTypeOfValue == PriceBonusData.ResourceType.RUBY)
+				{
+					ChangeMoney(bonuseData.Value);
+					IncrementBonusCurrencyHard(bonuseData.Value);
+				}
 			}
 
 			public void IncrementInAppCurrency(PriceBonusData bonuseData)
 			{
+				if (bonuseData.ResourceTypeOfValue == PriceBonusData.ResourceType.RUBY)
+				{
+					ChangeMoney(bonuseData.Value);
+				}
 			}
 
 			public void SetProjectileUpgradeLevel(string projectileId, int level)

@@ -1,9 +1,9 @@
 using UnityEngine;
-using Usefull;
-using Usefull.Crypto;
+using static Usefull;
+using static Usefull.Crypto;
 using System.Collections.Generic;
 using System.IO;
-using Usefull.Network;
+using static Usefull.Network;
 
 public partial class DataManager
 {

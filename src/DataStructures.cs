@@ -339,7 +339,7 @@ public class PriceBonusData : PriceBonusDataBase
     }
 
 
-    public PriceBonusData(DataManager.CastleDataManager.CastleData.RoomType roomType, PBDType priceType, int roomLevel)
+    public PriceBonusData(DataManager.CastleDataManager.CastleData.RoomType roomType, PBDType priceType, int roomLevel = 1)
     {
         var roomId = DataManager.CastleDataManager.GetRoomId(roomType);
 

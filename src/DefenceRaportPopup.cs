@@ -1,7 +1,8 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Usefull;
+using static Usefull;
+using Color = UnityEngine.Color;
 
 public class DefenceRaportPopup : BasePopup
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 
 using DeltaDNA;
-using DataManager;
+using static DataManager;
 
 public class DeltaDNABIWrapper : BIWrapper
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using MathUtils;
+using static MathUtils;
 
 /// <summary>
 /// Scales the object along dropScaleCurve during dropTime while showing or hiding it

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Usefull;
+using static Usefull;
 
 public class FindUserPopup : BasePopup
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using DataManager.BalconomyDataManager;
-using DataManager.CastleDataManager.CastleData;
+using static DataManager.BalconomyDataManager;
+using static DataManager.CastleDataManager.CastleData;
 using UnityEngine;
 
 	/// <summary>

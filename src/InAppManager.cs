@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using DataManager;
+using static DataManager;
 
 
 //In_App purchase manager

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using Prime31;
 
-using DataManager;
+using static DataManager;
 
-using Usefull;
+using static Usefull;
 
 
 /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Usefull;
+using static Usefull;
 
 // Ingame lab manager
 public class LaboratoryPopup : BasePopup

@@ -1,5 +1,5 @@
 using UnityEngine;
-using MathUtils;
+using static MathUtils;
 
 public class LoadingCurtain : BaseCurtain
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using MathUtils;
+using static MathUtils;
 
 /// <summary>
 /// Overrides only forward to the base class.

@@ -3,6 +3,10 @@ using UnityEngine;
 
 public class LootCartNotificationControl : BaseButton
 {
+	public class OnRoomDeselectedEvent
+	{
+	}
+
 	private bool _bEnabled;
 
 	public GameObject selected;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DataManager.BalconomyDataManager;
+using static DataManager.BalconomyDataManager;
 
 /// <summary>
 /// Applies the profile's map data to the map slots, shows enemy castles above clouds, and sets up

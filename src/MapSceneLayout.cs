@@ -1,6 +1,7 @@
 using SimpleJSON;
 using UnityEngine;
-using Usefull;
+using static Usefull;
+using Color = UnityEngine.Color;
 
 /// <summary>
 /// Top bar of the world map scene: profile, trophies, resources, notifications and the way back to

@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
-using Battlehub.ControlScriptsMenu;
 
-using MathUtils;
-using Utils;
+using static MathUtils;
 
 /// <summary>
 /// One opponent slot on the world map: shows the opponent's castle or a beaten tower, and lets the

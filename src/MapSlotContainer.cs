@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utils;
 
 /// <summary>
 /// Gathers every MapSlot below it, inactive ones included.

@@ -3,6 +3,8 @@ using System;
 
 public class MapSlotContextPopup : BasePopup
 {
+	private const float POPUP_FADE_TIME = 0.2f;
+
 	public class MapSlotParams : PopupParams
 	{
 		public GameObject 		MapObject;

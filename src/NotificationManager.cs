@@ -2,7 +2,7 @@
 /// Notification manager.
 /// </summary>
 using UnityEngine;
-using DataManager;
+using static DataManager;
 
 public class NotificationManager
 {

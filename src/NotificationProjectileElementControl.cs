@@ -1,8 +1,6 @@
 using UnityEngine;
 
-using Battlehub.ControlScriptsMenu;
 
-using Utils;
 
 public class NotificationProjectileElementControl : MonoBehaviour {
 	

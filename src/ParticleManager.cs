@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using DataManager;
+using static DataManager;
 
 public class ParticleManager {
 	
@@ -29,6 +29,7 @@ public class ParticleManager {
 	public void Initialize()
 	{
 		Singleton.ScenesManager.OnSceneLoad += OnSceneLoad;
+		Singleton.ScenesManager.OnSceneClose += OnSceneClose;
 	}
 
 	private void OnSceneLoad(ScenesManager.ESceneType sceneType, ScenesManager.LevelStatePhase phase)

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Usefull;
+using static Usefull;
+using Color = UnityEngine.Color;
 using UnityEngine;
-using Res;
 
 public class PopupManager : BaseControlContainer
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
-using Utils;
-using MathUtils;
+using static MathUtils;
 
 public class PriceControl : BaseControlContainer
 {

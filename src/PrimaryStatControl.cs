@@ -1,8 +1,6 @@
 using UnityEngine;
 
-using Battlehub.ControlScriptsMenu;
 
-using Data;
 
 /// <summary>
 /// One stat row: a description label and a progress bar under StatBarProgressBarControl.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Gestures;
+using static Gestures;
 
 public class ProfilePopup : BasePopup
 {

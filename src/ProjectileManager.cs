@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using DataManager;
+using static DataManager;
 
 public class ProjectileManager
 {

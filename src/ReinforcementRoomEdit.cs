@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using DataManager.CastleDataManager.CastleData;
+using static DataManager.CastleDataManager.CastleData;
 
 public class ReinforcementRoomEdit : BaseRoomEdit
 	{

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Usefull;
+using static Usefull;
 
 /// <summary>
 /// Battle replay screen: running loot, stars, damage percentage, remaining time and playback speed.

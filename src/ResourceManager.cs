@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DataManager;
+using static DataManager;
 using System.Linq;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Usefull;
+using static Usefull;
 
 /// <summary>
 /// Base for scene HUDs: wires click handlers for myButtons and pins optional anchors to the screen

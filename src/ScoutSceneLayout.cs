@@ -1,7 +1,7 @@
 using System;
 using SimpleJSON;
 using UnityEngine;
-using Usefull;
+using static Usefull;
 
 /// <summary>
 /// Scout screen for an enemy castle before attacking: the player's resources, the enemy's lootable

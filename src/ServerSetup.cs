@@ -50,6 +50,12 @@ public static class ServerSetup
 	}
 	private static string GetServerHostname()
 	{
+		// A server named in the application settings stands before the game's own hosts.
+		if (!IsThisAProductionServer())
+		{
+			return GetSettingsHostname();
+		}
+
 		if (IsThisAProductionServer())
 		{
 			return "https://production.castle-api.example";
@@ -60,9 +66,18 @@ public static class ServerSetup
 		}
 	}
 
+	/// <summary>
+	/// False when the application settings name a server (a local or test one, reached over plain
+	/// http); ServerRequest takes its scheme from this.
+	/// </summary>
 	public static bool IsThisAProductionServer()
 	{
-		return true;
+		return string.IsNullOrEmpty(GetSettingsHostname());
+	}
+
+	private static string GetSettingsHostname()
+	{
+		return Singleton.ApplicationSettings != null ? Singleton.ApplicationSettings.GetString(ApplicationSettingsManager.Settings.m_serverHost, null) : null;
 	}
 	
 }

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Gestures;
+using static Gestures;
 
 public class ShopPopup : BasePopup
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using MathUtils;
+using static MathUtils;
 
 public class SplashCurtain : BaseCurtain
 {

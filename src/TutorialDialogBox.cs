@@ -1,5 +1,4 @@
 using UnityEngine;
-using SoundDefinitions;
 
 /// <summary>
 /// Tutorial dialog popup. Each tutorial dialog state picks a character portrait and a localisation

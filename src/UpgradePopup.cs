@@ -1,11 +1,10 @@
 using UnityEngine;
-using P31RestKit;
 using System;
-using DataManager.BalconomyDataManager;
-using DataManager.CastleDataManager;
+using static DataManager.BalconomyDataManager;
+using static DataManager.CastleDataManager;
 using System.Collections.Generic;
 using System.Linq;
-using DataManager;
+using static DataManager;
 
 /// <summary>
 /// Handles upgrades of projectiles, castle rooms or the throne room.

@@ -1,0 +1,4 @@
+/// <summary>
+/// Called once a lazily loaded popup has replaced its proxy (see PopupManager.RegisterLoadedCallback).
+/// </summary>
+public delegate void PopupLoaded();

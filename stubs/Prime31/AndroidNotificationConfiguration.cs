@@ -1,0 +1,22 @@
+// Stand-in for the Prime31 Etcetera plugin: the settings of one local notification.
+// Plain: it holds the values it is given.
+namespace Prime31
+{
+	public class AndroidNotificationConfiguration
+	{
+		public long secondsFromNow;
+		public string title;
+		public string subtitle;
+		public string tickerText;
+		// The notification's id; EtceteraAndroid.scheduleNotification sets it when it is 0.
+		public int requestCode;
+
+		public AndroidNotificationConfiguration(long secondsFromNow, string title, string subtitle, string tickerText)
+		{
+			this.secondsFromNow = secondsFromNow;
+			this.title = title;
+			this.subtitle = subtitle;
+			this.tickerText = tickerText;
+		}
+	}
+}

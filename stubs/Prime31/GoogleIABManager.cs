@@ -1,0 +1,60 @@
+// Stand-in for the Prime31 Google In-App Billing plugin: the events the store raises.
+// GoogleIAB (the stand-in store) raises them; callers subscribe to them.
+using System;
+using System.Collections.Generic;
+
+namespace Prime31
+{
+	public class GoogleIABManager
+	{
+		public static event Action billingSupportedEvent;
+		public static event Action<string> billingNotSupportedEvent;
+		public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
+		public static event Action<string> queryInventoryFailedEvent;
+		public static event Action<string, string> purchaseCompleteAwaitingVerificationEvent;
+		public static event Action<GooglePurchase> purchaseSucceededEvent;
+		public static event Action<string, int> purchaseFailedEvent;
+		public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
+		public static event Action<string> consumePurchaseFailedEvent;
+
+		internal static void RaiseBillingSupported()
+		{
+			if (billingSupportedEvent != null) billingSupportedEvent();
+		}
+
+		internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
+		{
+			if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(purchases, skus);
+		}
+
+		internal static void RaiseQueryInventoryFailed(string error)
+		{
+			if (queryInventoryFailedEvent != null) queryInventoryFailedEvent(error);
+		}
+
+		internal static void RaisePurchaseCompleteAwaitingVerification(string purchaseData, string signature)
+		{
+			if (purchaseCompleteAwaitingVerificationEvent != null) purchaseCompleteAwaitingVerificationEvent(purchaseData, signature);
+		}
+
+		internal static void RaisePurchaseSucceeded(GooglePurchase purchase)
+		{
+			if (purchaseSucceededEvent != null) purchaseSucceededEvent(purchase);
+		}
+
+		internal static void RaisePurchaseFailed(string error, int response)
+		{
+			if (purchaseFailedEvent != null) purchaseFailedEvent(error, response);
+		}
+
+		internal static void RaiseConsumePurchaseSucceeded(GooglePurchase purchase)
+		{
+			if (consumePurchaseSucceededEvent != null) consumePurchaseSucceededEvent(purchase);
+		}
+
+		internal static void RaiseConsumePurchaseFailed(string error)
+		{
+			if (consumePurchaseFailedEvent != null) consumePurchaseFailedEvent(error);
+		}
+	}
+}

@@ -1,0 +1,11 @@
+// Stand-in for the Prime31 StoreKit plugin: a transaction record. Plain: it holds its values.
+namespace Prime31
+{
+	public class StoreKitTransaction
+	{
+		public string productIdentifier { get; set; }
+		public string transactionIdentifier { get; set; }
+		public string base64EncodedTransactionReceipt { get; set; }
+		public int quantity { get; set; }
+	}
+}

@@ -1,0 +1,25 @@
+// Stand-in for the Unity engine: UnityEngine.Touch, TouchPhase and Gyroscope, as Input reports them.
+using System;
+
+namespace UnityEngine
+{
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public sealed class Gyroscope
+	{
+		internal Gyroscope() { }
+
+		public bool enabled { get; set; }
+		public Vector3 rotationRate { get; internal set; }
+	}
+}
