@@ -4,6 +4,7 @@ using static Usefull;
 using UnityEngine.SceneManagement;
 using static DataManager.BalconomyDataManager;
 using System.IO;
+using File = System.IO.File;
 
 public class ApplicationStart : MonoBehaviour
 {

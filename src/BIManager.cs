@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DeltaDNA;
 using static DataManager;
 
 public class BIManager
@@ -74,6 +73,19 @@ public class BIManager
 		                   {
 			biWrapper.LogEvent (eventToLog.ToString (), parametersDict);
 		});
+	}
+
+	/// <summary>
+	/// Logs the event with an optional parameter (skipped when its name is null) and a value.
+	/// </summary>
+	public void LogEvent<T>(T eventToLog, string parameterName, string parameterValue, int value) where T : struct
+	{
+		var parametersDict = new Dictionary<string, string>();
+		if (parameterName != null)
+			parametersDict.Add(parameterName, parameterValue);
+		parametersDict.Add("value", value.ToString());
+
+		biWrappers.ForEach(biWrapper => biWrapper.LogEvent(eventToLog.ToString(), parametersDict));
 	}
 
 	/// <summary>

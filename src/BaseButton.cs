@@ -14,6 +14,7 @@ public class BaseButton : BaseControlContainer
 	/// </summary>
 	public event ButtonActionHandler OnClickAction = delegate { };
 	public event ButtonActionHandler OnGreyedOutClickAction = delegate { };
+	public event GUIWidgetInput.OnPressDelegate OnPressAction = delegate { };
 
 	/// <summary>
 	/// Subclasses declare their own onButtonClickAction(GameObject), private or re-declared in each
@@ -26,11 +27,12 @@ public class BaseButton : BaseControlContainer
 	#region MonoBehaviour
 
 	/// <summary>
-	/// Wired in Start, when every component of the object has woken.
+	/// Wired on waking, so a click sent before the first Start (as the tutorial's skip does) still
+	/// arrives. The GUIWidgetInput need not have woken yet.
 	/// </summary>
-	protected override void Start()
+	protected override void Awake()
 	{
-		base.Start();
+		base.Awake();
 
 		_widgetInput = GetComponent<GUIWidgetInput>();
 		if (_widgetInput != null)
@@ -100,5 +102,6 @@ public class BaseButton : BaseControlContainer
 
 	protected virtual void PressActionInternal(GUIWidgetInput.PressDesc pressDesc)
 	{
+		OnPressAction(pressDesc);
 	}
 }

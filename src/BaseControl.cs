@@ -16,6 +16,13 @@ public class BaseControl : MonoBehaviour
 		HIDE_IN_PROGRESS
 	}
 
+	public delegate void HideCompleteHandler();
+
+	/// <summary>
+	/// Raised after OnHideCompleted, each time a hide finishes.
+	/// </summary>
+	public event HideCompleteHandler OnHideCompleteEvent = delegate { };
+
 	/// <summary>
 	/// Fade used by Show() and Hide() without an argument, the same as the popups use.
 	/// </summary>
@@ -40,11 +47,11 @@ public class BaseControl : MonoBehaviour
 	/// <summary>
 	/// 0 is hidden, 1 is shown. Moves at 1 / _fFadeTime per second while a show or hide runs.
 	/// </summary>
-	protected float _fShowProgress = 1f;
-	protected float _fFadeTime = 0f;
+	private float _fShowProgress = 1f;
+	private float _fFadeTime = 0f;
 
-	protected bool _bEnabled = true;
-	protected bool _bGrayedOut = false;
+	private bool _bEnabled = true;
+	private bool _bGrayedOut = false;
 
 	#region MonoBehaviour
 
@@ -76,6 +83,7 @@ public class BaseControl : MonoBehaviour
 			{
 				_visibilityState = VisibilityState.HIDE;
 				OnHideCompleted();
+				OnHideCompleteEvent();
 			}
 		}
 	}
@@ -105,9 +113,10 @@ public class BaseControl : MonoBehaviour
 		{
 			return;
 		}
-		_visibilityState = owner.GetVisibilityState();
-		_fShowProgress = owner._fShowProgress;
-		_fFadeTime = owner._fFadeTime;
+		BaseControl ownerControl = owner;
+		_visibilityState = ownerControl._visibilityState;
+		_fShowProgress = ownerControl._fShowProgress;
+		_fFadeTime = ownerControl._fFadeTime;
 		ShowProgress(_fShowProgress);
 	}
 
@@ -248,6 +257,7 @@ public class BaseControl : MonoBehaviour
 			ShowProgress(_fShowProgress);
 			_visibilityState = VisibilityState.HIDE;
 			OnHideCompleted();
+			OnHideCompleteEvent();
 		}
 	}
 

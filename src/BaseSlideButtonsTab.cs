@@ -283,7 +283,7 @@ public class BaseSlideButtonsTab : BaseControlContainer
 			return;
 		}
 		
-		if( slideDescription.slidePhase == Gestures.Slide.SlidePhase.SLIDE_STARTED )
+		if( slideDescription.slidePhase == Gestures.Slide.SlidePhase.SLIDE_BEGAN )
 		{
 			_bAutoSlide = false;
 			_fSlideDistance = 0.0f;

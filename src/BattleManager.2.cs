@@ -316,7 +316,7 @@ public class BattleManager
 	private void OnGameManagerChangeState( GameManager.EGameState state, StateMachine.StateMachinePhase phase )
 	{
 		// Only the entry phase of a game state matters here.
-		if(phase !=	StateMachine.StateMachinePhase.PHASE_BEGIN)
+		if(phase !=	StateMachine.StateMachinePhase.INIT)
 			return;
 
 		switch(state)
@@ -441,7 +441,7 @@ public class BattleManager
 	/// </summary>
 	private void OnRoomBattleEvent( BaseRoomBattle.RoomBatlleEvent battleRoomEvent )
 	{
-		if(battleRoomEvent.roomEventType == BaseRoomBattle.RoomEventType.SNIPED ) {	
+		if(battleRoomEvent.roomEventType == BaseRoomBattle.RoomBatlleEvent.RoomEventType.SNIPED ) {	
 			//Throne room??
 			if(battleRoomEvent.roomType == RoomType.THRONE) {
 				bThroneRoomAlive = false;

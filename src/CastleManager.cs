@@ -29,7 +29,8 @@ public class CastleManager{
 		ROOM_CONSTRUCTION_FINISHED,
 		ROOM_UPGRADED,
 		ROOM_BOOSTED,
-		ROOM_REMOVED
+		ROOM_REMOVED,
+		ROOM_PUT_DOWN
 	}
 	
 	public enum CastleLoaded{
@@ -368,6 +369,11 @@ public class CastleManager{
 			}
 			
 			((Component)myCastle).GetComponent<Castle>().SetFlagInProperPosition();
+		}
+
+		// A new room is put down wherever it lands, valid or not; the tutorial listens for this.
+		if (_NewRoomSituationOccured) {
+			OnCastleRoomEvent(RoomEventType.ROOM_PUT_DOWN,roomDragged);
 		}
 	}
 

@@ -82,7 +82,7 @@ public class CatapultManager
 	{
 		if(sceneType == ScenesManager.ESceneType.SCENE_BATTLE)
 		{
-			if(phase == ScenesManager.LevelStatePhase.State_Begin)
+			if(phase == ScenesManager.LevelStatePhase.BEGIN)
 			{
 				// The object is found by the exact name "catapult"; renaming it in a scene leaves
 				// Catapult null and skips all setup.
@@ -108,7 +108,7 @@ public class CatapultManager
 		}
 		else if(sceneType == ScenesManager.ESceneType.SCENE_MAIN)
 		{
-			if(phase == ScenesManager.LevelStatePhase.State_Begin)
+			if(phase == ScenesManager.LevelStatePhase.BEGIN)
 			{
 				Catapult = GameObject.Find("catapult");
 				if(Catapult != null)
@@ -129,7 +129,7 @@ public class CatapultManager
 	{
 		if(sceneType == ScenesManager.ESceneType.SCENE_BATTLE)
 		{
-			if(phase == ScenesManager.LevelStatePhase.State_Begin)
+			if(phase == ScenesManager.LevelStatePhase.BEGIN)
 			{
 				// Looked up again by name so the handler is removed from the same component it was
 				// added to in OnSceneLoad.
@@ -159,7 +159,7 @@ public class CatapultManager
 	private void OnGameStateChange(GameManager.EGameState state, StateMachine.StateMachinePhase phase)
 	{
 		// Only the begin phase counts, so a state change loads ammo once, not once per phase.
-		if (phase != StateMachine.StateMachinePhase.PhaseBegin) return;
+		if (phase != StateMachine.StateMachinePhase.INIT) return;
 		switch (state)
 		{
 		case GameManager.EGameState.GAME_IN_PROGRESS:

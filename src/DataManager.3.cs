@@ -5,7 +5,6 @@ using static Usefull;
 using System.Linq;
 using System;
 using ICSharpCode.SharpZipLib.Zip;
-using SimpleJSON;
 using System.Xml.Serialization;
 
 

@@ -127,7 +127,7 @@ public partial class DataManager {
                     binaryFormatter.Binder = new AllowAllAssemblyVersionsDeserializationBinder();
                     try
                     {
-                        result = (ReplayData)binaryFormatter.DeserializeAnyVersion(gZipStream);
+                        result = (ReplayData)binaryFormatter.Deserialize(gZipStream);
                     }
                     catch (SerializationException ex)
                     {
@@ -155,7 +155,7 @@ public partial class DataManager {
                     binaryFormatter.Binder = new AllowAllAssemblyVersionsDeserializationBinder();
                     try
                     {
-                        result = (ReplayData)binaryFormatter.DeserializeAnyVersion(gZipStream);
+                        result = (ReplayData)binaryFormatter.Deserialize(gZipStream);
                     }
                     catch (SerializationException ex)
                     {

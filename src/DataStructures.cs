@@ -657,19 +657,12 @@ public class MessageTemplateDesc
     }
 
 
-    /// <summary>
-    /// The setters are private, but XmlSerializer only fills properties with public setters. These
-    /// values therefore come only from the constructors and are written out but not read back.
-    /// </summary>
     [XmlText]
-    public String Message { get; private set; }
+    public String Message { get; set; }
 
 
-    /// <summary>
-    /// As with Message, this private setter is not filled on deserialization.
-    /// </summary>
     [XmlAttribute("isHtml")]
-    public bool IsHtml { get; private set; }
+    public bool IsHtml { get; set; }
 }
 
 

@@ -5,6 +5,6 @@ public static class KeyboardTools
 {
 	public static void StopEditText()
 	{
-		Singleton.InputHandler.KeyboardManager.ForceEndEditText();
+		Singleton.InputHandler.Keyboard.ForceEndEditText();
 	}
 }

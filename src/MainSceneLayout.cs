@@ -202,7 +202,7 @@ public class MainSceneLayout : SceneGuiLayoutBase {
                 // is running, a castle exists and at least one builder is idle.
                 if (!Singleton.DataManager.ProfileManager.Viewer.IsTutorialInProgress() && 
                     Singleton.CastleManager.myCastle != null &&
-                    Singleton.CastleManager.IsAnyBuilderFree()) 
+                    Singleton.CastleManager.IsAnyBuilderFree(false)) 
                 {
                     _fTimestampUpgradeIco = Time.time;
                     _upgradeIcoState = eUpgradeIcoState.WAIT_FOR_SHOW;
@@ -501,7 +501,7 @@ public class MainSceneLayout : SceneGuiLayoutBase {
         // The colour is reset to white first, because the label keeps the colour from the previous
         // room.
         buttonPriceLabelGO.GetComponent<BaseGraphicControl>().SetColor(new Color(1f, 1f, 1f));
-		DataManager.BalconomyDataManager.RoomValuesPerLevels maxThroneLevel = Singleton.DataManager.BalconomyManager.Viewer.GetRoomMaxLevelData(DataManager.CastleDataManager.GetRoomId(DataManager.CastleDataManager.CastleData.RoomType.THRONE));
+		DataManager.BalconomyDataManager.RoomLevel maxThroneLevel = Singleton.DataManager.BalconomyManager.Viewer.GetRoomMaxLevelData(DataManager.CastleDataManager.GetRoomId(DataManager.CastleDataManager.CastleData.RoomType.THRONE));
         // Example: if a top-level throne allows this room up to level 5, a level 5 room gets no
         // upgrade button. The check uses the throne's maximum level, not the current throne level.
         if (Singleton.DataManager.BalconomyManager.Viewer.GetRoomMaxLevelForThroneAtLevel(roomSelected.BalconomyId, maxThroneLevel.level) < (roomSelected.Level + 1)) {
@@ -868,7 +868,7 @@ public class MainSceneLayout : SceneGuiLayoutBase {
                     // With a builder free, the click shows the upgrade hint at once, and a hint
                     // already in progress is not restarted. With none free, the click opens the
                     // shop on the resources page.
-                    if (Singleton.CastleManager.IsAnyBuilderFree()) {
+                    if (Singleton.CastleManager.IsAnyBuilderFree(false)) {
                         if (_upgradeIcoState == eUpgradeIcoState.NOTHING) {
                             _fTimestampUpgradeIco = Time.time;
                             _upgradeIcoState = eUpgradeIcoState.SHOW_WITHOUT_WAITING;

@@ -16,7 +16,7 @@ public class MainSceneRoomInfoLabel : BaseControlContainer
 		DataManager.CastleDataManager.CastleData.RoomData roomData = null;
 		
 		// Picks the player's or the enemy castle viewer depending on which castle is shown.
-		if(Singleton.CastleManager.GetCastleSource() == CastleManager.CASTLE_DATA_SOURCE.ACTUAL)
+		if(Singleton.CastleManager.GetCastleSource() == CastleManager.CastleSource.CASTLE_FROM_PROFILE)
 			roomData = Singleton.DataManager.CastleManager.Viewer.GetRoomByName(go.GetComponent<BaseRoom>().GetRoomName());
 		else
 			roomData = Singleton.DataManager.CastleManager.EnemyCastleViewer.GetRoomByName(go.GetComponent<BaseRoom>().GetRoomName());

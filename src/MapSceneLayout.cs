@@ -1,4 +1,3 @@
-using SimpleJSON;
 using UnityEngine;
 using static Usefull;
 using Color = UnityEngine.Color;

@@ -210,7 +210,7 @@ public class MapSlot : BaseButton
 	
 	protected virtual void OnBonusControlPress(GUIWidgetInput.PressDesc pressDesc)
 	{
-		if (pressDesc.pressState == GUIWidgetInput.PressState.RELEASED)
+		if (pressDesc.pressState == GUIWidgetInput.PressDesc.PressState.RELEASE)
 		{
 			CollectBonus();
 		}

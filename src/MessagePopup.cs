@@ -154,7 +154,10 @@ public class MessagePopup : BasePopup
 			return;
 		}
 		_bAnswered = true;
-		Hide(0.2f);
+		if (IsShowOrShowInProgress())
+		{
+			Hide(0.2f);
+		}
 		OnYesNoChoosen(bResult);
 	}
 }

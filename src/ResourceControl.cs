@@ -62,7 +62,7 @@ public class ResourceControl : MonoBehaviour
     /// With the spinner on, only the target is stored and Update counts from the last shown amount;
     /// with it off, the value is shown at once.
     /// </summary>
-    public void SetResourceButton(int currentResourceAmount, int maxResourceAmount, bool textSpinnerEnabled = false)
+    public void SetResourceButton(int currentResourceAmount, int maxResourceAmount = 0, bool textSpinnerEnabled = false)
     {
         // set max amount label
         if (MaxAmountLabel != null)

@@ -546,7 +546,7 @@ public class ResourceManager
     /// </summary>
     void OnCastleDataRefresh(CastleDataManager.CastleRefreshDataType refreshedDataType)
     {
-        if (refreshedDataType == CastleDataManager.CastleRefreshDataType.PLAYER_CASTLE)
+        if (refreshedDataType == CastleDataManager.CastleRefreshDataType.ALL)
         { 
             //Redistribute Gold and Mana
             DistributeValueEvenlyAcrossStorages(ResourceType.GOLD, GetQuantityOfResourceOfType(ResourceType.GOLD));

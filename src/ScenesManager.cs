@@ -108,18 +108,22 @@ public class ScenesManager
 		ChangeScene(ESceneType.SCENE_MAIN);
 	}
 
+	/// <summary>
+	/// Each step moves on before its events are raised, so a handler that fails cannot hold the
+	/// change on one step.
+	/// </summary>
 	public void Update()
 	{
 		switch (_changeStep)
 		{
 		case EChangeStep.CLOSE:
+			_changeStep = EChangeStep.LOAD;
+			_loadOperation = SceneManager.LoadSceneAsync(GetSceneName(_targetSceneType));
+
 			OnSceneClose(_sceneType, LevelStatePhase.START);
 			OnSceneClose(_sceneType, LevelStatePhase.BEGIN);
 			OnLevelStaticManagers(_sceneType, LevelStatePhase.END);
 			OnSceneClose(_sceneType, LevelStatePhase.END);
-
-			_loadOperation = SceneManager.LoadSceneAsync(GetSceneName(_targetSceneType));
-			_changeStep = EChangeStep.LOAD;
 			break;
 
 		case EChangeStep.LOAD:
@@ -133,19 +137,19 @@ public class ScenesManager
 			break;
 
 		case EChangeStep.OPEN_BEGIN:
+			_changeStep = EChangeStep.OPEN_PROGRESS;
 			OnLevelStaticManagers(_sceneType, LevelStatePhase.START);
 			OnLevelStaticManagers(_sceneType, LevelStatePhase.BEGIN);
 			OnSceneLoad(_sceneType, LevelStatePhase.BEGIN);
-			_changeStep = EChangeStep.OPEN_PROGRESS;
 			break;
 
 		case EChangeStep.OPEN_PROGRESS:
-			OnSceneLoad(_sceneType, LevelStatePhase.PROGRESS);
 			_changeStep = EChangeStep.OPEN_END;
+			OnSceneLoad(_sceneType, LevelStatePhase.PROGRESS);
 			break;
 
 		case EChangeStep.OPEN_END:
-			// Done before the handlers run, so a handler may start the next change at once.
+			// The change is over before the last events, so a handler may start the next one.
 			_changeStep = EChangeStep.NONE;
 			OnLevelStaticManagers(_sceneType, LevelStatePhase.ON_ALL_LEVEL_MANAGERS_INIT);
 			OnSceneClose(_previousSceneType, LevelStatePhase.SHOW_ON_NEW_LEVEL);

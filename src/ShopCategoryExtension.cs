@@ -5,8 +5,8 @@ using UnityEngine;
 public class ShopCategoryExtension : MonoBehaviour
 {
     /// <summary>
-    /// Category this tab stands for; GOLD unless set in the inspector.
+    /// Category this tab stands for; treasures (the gold packs) unless set in the inspector.
     /// </summary>
-    public ShopPopup.EShopCategory shopCategory = ShopPopup.EShopCategory.GOLD;
+    public ShopPopup.EShopCategory shopCategory = ShopPopup.EShopCategory.SHOP_TREASURES;
 
 }

@@ -129,7 +129,7 @@ public class ShoppingMall
             LogPurchase(parameter.priceBonusData);
             CallOnBuyOperationComplete(true,parameter);
         }
-        else if(inAppPurchaseDesc.InAppPurchaseState == InAppPurchaseInterface.InAppPurchaseStateEnum.BAD_REQUEST)
+        else if(inAppPurchaseDesc.InAppPurchaseState == InAppPurchaseInterface.InAppPurchaseStateEnum.FAILED)
         {
             
             if(Singleton.GuiManager.Popups != null)

@@ -81,7 +81,7 @@ public class StoryManager
 		
 		// All hints are suppressed while a tutorial is running; counters still accumulate from
 		// BattleEnded only in normal state.
-		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.NORMAL)
+		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.TUTORIAL_END)
 		{
 			if (scene == ScenesManager.ESceneType.SCENE_MAIN && phase == ScenesManager.LevelStatePhase.END)
 			{
@@ -177,7 +177,7 @@ public class StoryManager
 	{
 		// Reacts only to finished construction of a room carrying HearthRoomEdit, whose build is
 		// assumed to raise the throne room level.
-		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.NORMAL &&
+		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.TUTORIAL_END &&
 		    roomRef != null &&
 		    roomRef.GetComponent<HearthRoomEdit>()!= null && 
 		    roomEventState == CastleManager.RoomEventType.ROOM_CONSTRUCTION_FINISHED)
@@ -204,7 +204,7 @@ public class StoryManager
 	/// </summary>
 	void ProjectileManager_OnAmmoResearchEvent()
 	{
-		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.NORMAL &&
+		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.TUTORIAL_END &&
 		    !Singleton.DataManager.ProfileManager.Viewer.HasStoryEventOccured(StoryManager.StoryEvent.FIRST_PROJECTILE_UPGRADE) )
 		{
 
@@ -240,7 +240,7 @@ public class StoryManager
 	/// </summary>
 	public void InitialCloudsBoughtCheck()
 	{
-		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.NORMAL &&
+		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.TUTORIAL_END &&
 		    !Singleton.DataManager.ProfileManager.Viewer.HasStoryEventOccured(StoryManager.StoryEvent.ALL_INITIAL_CLOUDS_BOUGHT))
 		{
 			bool allCloudsBought = true;
@@ -271,7 +271,7 @@ public class StoryManager
 	/// </summary>
 	public void UncoverBossCloud()
 	{
-		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.NORMAL)
+		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.TUTORIAL_END)
 		{
 			Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.STORY_CHARACTER_TEXT_POPUP, 
 			                             new StoryCharacterTextPopup.StoryCharacterTextPopupParams(StoryCharacterTextPopup.StoryCharacter.ZLY_KROL, StoryCharacterTextPopup.CharacterSide.RIGHT, "HINT_BOSS_TEXT1", 0.2f),
@@ -281,7 +281,7 @@ public class StoryManager
 
 	public void ClickBossHiddenCastle()
 	{
-		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.NORMAL)
+		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.TUTORIAL_END)
 		{
 			Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.STORY_CHARACTER_TEXT_POPUP, 
 			                             new StoryCharacterTextPopup.StoryCharacterTextPopupParams(StoryCharacterTextPopup.StoryCharacter.SHIELDMAIDEN_GRAZYNKA, StoryCharacterTextPopup.CharacterSide.LEFT, "HINT_TEXT3", 0.2f),
@@ -297,7 +297,7 @@ public class StoryManager
 	{			
 		//Ok, at least one battle was fought.
 		
-		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.NORMAL)
+		if (Singleton.DataManager.ProfileManager.JSONData.currentTutorialState == (int)TutorialManager.ETutorialState.TUTORIAL_END)
 		{
 			if(enemyData.profileType.Contains("BOSS"))
 			{

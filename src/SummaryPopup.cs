@@ -194,7 +194,7 @@ public class SummaryPopup : BasePopup
 		case "buttonOK": 
 			// Set before the scene change so the next scene loads the player's own castle.
 			Singleton.CastleManager.SetCastleSource(CastleManager.CastleSource.CASTLE_FROM_PROFILE);
-			if (Singleton.BattleManager.BattleType == BattleManager.BattleTypeEnum.NORMAL_BATTLE)
+			if (Singleton.BattleManager.BattleType == BattleManager.BattleTypeEnum.NORMAL)
 			{
 				Singleton.ScenesManager.ChangeScene(ScenesManager.ESceneType.SCENE_MAP);
 			}

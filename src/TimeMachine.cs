@@ -37,11 +37,11 @@ public class TimeMachine
 	}
 
 	/// <summary>
-	/// Real seconds since the application started, read from the clock at every call.
+	/// Real seconds since the application started, as of the current frame.
 	/// </summary>
 	public float timeSinceStartup
 	{
-		get { return Time.realtimeSinceStartup; }
+		get { return Time.unscaledTime; }
 	}
 
 	public void Initialize()

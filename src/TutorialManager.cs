@@ -415,7 +415,7 @@ public class TutorialManager : BaseControlContainer {
 	/// </summary>
 	public void StartTutorialStateMachine() {
 		_stateMachine = new StateMachine( (int)ETutorialState.__TUTORIAL_STATE_COUNT, StateMachine.StateMachinePhase.PROGRESS );
-		_stateMachine.SetTimeMode( TimeMachine.TimeMode.TIME_GAME );
+		_stateMachine.SetTimeMode( TimeMachine.TimeMode.GAME_TIME );
 
 		_stateMachine.OnProcessStateAndPhase += OnProcessStateAndPhase;
 

@@ -50,8 +50,12 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>Every request that reached the server: method, path and body.</summary>
+		public readonly System.Collections.Generic.List<string> Requests = new System.Collections.Generic.List<string>();
+
 		public Reply Handle(string method, string path, NameValueCollection query, string authorization, string body)
 		{
+			lock (Requests) Requests.Add(method + " " + path + " " + body);
 			if (path.StartsWith(HealthPrefix))
 			{
 				return Reply.Ok();

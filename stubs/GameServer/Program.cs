@@ -24,6 +24,18 @@ namespace GameServer
 				return 2;
 			}
 
+			Start(port);
+			Console.WriteLine("Game server stand-in listening on http://127.0.0.1:" + port + "/");
+			System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+			return 0;
+		}
+
+		/// <summary>
+		/// Starts serving on 127.0.0.1:port on a background thread and returns the game it serves
+		/// (the tests start it in their own process and read what reached it).
+		/// </summary>
+		public static Game Start(int port)
+		{
 			string dir = AppContext.BaseDirectory;
 			Game game = new Game(
 				JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "balconomy.json"))).AsObject(),
@@ -32,13 +44,18 @@ namespace GameServer
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
-			Console.WriteLine("Game server stand-in listening on http://127.0.0.1:" + port + "/");
 
 			// One request at a time: the client sends its requests one after another anyway.
-			while (true)
+			System.Threading.Thread thread = new System.Threading.Thread(() =>
 			{
-				Serve(game, listener.GetContext());
-			}
+				while (listener.IsListening)
+				{
+					Serve(game, listener.GetContext());
+				}
+			});
+			thread.IsBackground = true;
+			thread.Start();
+			return game;
 		}
 
 		private static void Serve(Game game, HttpListenerContext context)

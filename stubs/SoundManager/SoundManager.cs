@@ -2,8 +2,8 @@
 // level music. Plays nothing: every call is kept in Calls (method, clip name, other arguments in
 // order). PlaySFX and PlayCappedSFX hand back an AudioSource that holds the clip and settings, on
 // a "SoundManager" GameObject kept across scene loads; the oldest ones that do not loop are
-// destroyed beyond MaxSources. Clips are placeholders named after the asked name, one per name;
-// groups and level connections are whatever was set in Groups and Connections.
+// destroyed beyond MaxSources. Clips are placeholders named after the asked name, one per name,
+// unless set in Clips; groups and level connections are whatever was set in Groups and Connections.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -53,16 +53,14 @@ public static class SoundManager
 		return clip;
 	}
 
-	/// A random clip of the group, or null (with an error logged) when there is no such group.
+	/// A random clip of the group set in Groups; for a group not set there, the placeholder clip
+	/// named after the group (as Load gives for a clip name).
 	public static AudioClip LoadFromGroup(string groupName)
 	{
 		List<AudioClip> group;
-		if (!Groups.TryGetValue(groupName, out group) || group.Count == 0)
-		{
-			Debug.LogError("SoundManager: no SFX group named " + groupName);
-			return null;
-		}
-		return group[Random.Range(0, group.Count)];
+		if (groupName != null && Groups.TryGetValue(groupName, out group) && group.Count > 0)
+			return group[Random.Range(0, group.Count)];
+		return Load(groupName);
 	}
 
 	public static AudioSource PlaySFX(string clipName, bool looping = false, bool secondFlag = false, float delay = 0f, float volume = float.MaxValue, float pitch = float.MaxValue, Vector3 location = default(Vector3), SongCallBack runOnEndFunction = null, SoundDuckingSetting duckingSetting = SoundDuckingSetting.DoNotDuck, float duckVolume = 0f, float duckPitch = 1f)

@@ -13,7 +13,7 @@ namespace UnityEngine
 				if (m_Enabled == value) return;
 				m_Enabled = value;
 				MonoBehaviour mb = this as MonoBehaviour;
-				if ((object)mb != null && m_GameObject != null) EngineLoop.Sync(mb);
+				if ((object)mb != null && (object)m_GameObject != null) EngineLoop.Sync(mb);
 			}
 		}
 
@@ -23,7 +23,7 @@ namespace UnityEngine
 			{
 				MonoBehaviour mb = this as MonoBehaviour;
 				if ((object)mb != null) return mb.m_On;
-				return m_Enabled && m_GameObject != null && m_GameObject.IsLive && m_GameObject.activeInHierarchy;
+				return m_Enabled && (object)m_GameObject != null && m_GameObject.IsLive && m_GameObject.activeInHierarchy;
 			}
 		}
 	}

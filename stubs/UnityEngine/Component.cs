@@ -10,7 +10,7 @@ namespace UnityEngine
 		internal GameObject m_GameObject;
 
 		public GameObject gameObject { get { return m_GameObject; } }
-		public Transform transform { get { return m_GameObject != null ? m_GameObject.m_Transform : null; } }
+		public Transform transform { get { return (object)m_GameObject != null ? m_GameObject.m_Transform : null; } }
 
 		public string tag
 		{

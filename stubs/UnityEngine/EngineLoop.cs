@@ -308,7 +308,7 @@ namespace UnityEngine
 
 		static void SyncNow(MonoBehaviour mb)
 		{
-			if (mb.m_Destroyed || mb.m_Dying || mb.m_GameObject == null) return;
+			if (mb.m_Destroyed || mb.m_Dying || (object)mb.m_GameObject == null) return;
 			GameObject go = mb.m_GameObject;
 			bool active = go.IsLive && go.activeInHierarchy;
 			if (active && !mb.m_Awakened)
@@ -460,7 +460,7 @@ namespace UnityEngine
 				StopCoroutines(mb, x => true);
 				CancelInvokes(mb, null);
 			}
-			if (comp.m_GameObject != null) comp.m_GameObject.m_Components.Remove(comp);
+			if ((object)comp.m_GameObject != null) comp.m_GameObject.m_Components.Remove(comp);
 			comp.m_Destroyed = true;
 		}
 

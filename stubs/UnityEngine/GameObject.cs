@@ -85,8 +85,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isStatic { get; set; }
-
 		public void SetActive(bool value)
 		{
 			if (m_Destroyed || m_ActiveSelf == value) return;

@@ -31,13 +31,13 @@ namespace UnityEngine
 			{
 				Component c = this as Component;
 				if (c == null) return m_Name;
-				return c.m_GameObject != null ? c.m_GameObject.name : string.Empty;
+				return (object)c.m_GameObject != null ? c.m_GameObject.name : string.Empty;
 			}
 			set
 			{
 				Component c = this as Component;
 				if (c == null) m_Name = value;
-				else if (c.m_GameObject != null) c.m_GameObject.name = value;
+				else if ((object)c.m_GameObject != null) c.m_GameObject.name = value;
 			}
 		}
 

@@ -105,6 +105,10 @@ namespace UnityEngine
 		}
 		public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
+		// The engine's old form of eulerAngles, in radians.
+		[Obsolete("Use eulerAngles")]
+		public Vector3 ToEuler() { return eulerAngles * Mathf.Deg2Rad; }
+
 		public Vector3 eulerAngles
 		{
 			get
