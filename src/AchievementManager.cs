@@ -60,6 +60,7 @@ public class AchievementManager
 	{
 		Provider = new Valvatix.SocialEngine.Social_Android();
 		Provider.RegisterCallbacks();
+		Provider.onSignInResult += OnSignInResult;
 		
 		Singleton.ScenesManager.OnLevelStaticManagers += OnLevelStaticManagers;
 	}
@@ -78,6 +79,19 @@ public class AchievementManager
 		{
 			SignIn();
 			Singleton.ScenesManager.OnLevelStaticManagers -= OnLevelStaticManagers;
+		}
+	}
+	
+	/// <summary>
+	/// Passes the sign-in result on; once signed in, the rank achievements reached so far are sent
+	/// again.
+	/// </summary>
+	private void OnSignInResult(bool result)
+	{
+		onUserSignIn(result);
+		if (result)
+		{
+			RestorePreviousLevelAchievements(Singleton.DataViewer.EconomyData.GetPlayerRankByTrophies(Singleton.DataManager.ProfileManager.JSONData.trophies));
 		}
 	}
 	

@@ -8,12 +8,14 @@ public class ApplicationSettingsManager
 	/// <summary>
 	/// The prefix tells where a setting is kept: b_ a flag in the int list (0 or 1), m_ a string.
 	/// m_serverHost names the game server to use instead of the production one.
+	/// m_bundlesHost names the host to download bundles from instead of the game's own.
 	/// </summary>
 	public enum Settings
 	{
 		b_showMemInfo,
 		m_qualitySettings,
-		m_serverHost
+		m_serverHost,
+		m_bundlesHost
 	}
 
 	private DataStructures.ApplicationSettingsData _settingsData;

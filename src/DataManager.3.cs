@@ -666,7 +666,7 @@ public partial class DataManager
 					{
 						// Every room with this name gets the new timestamp, whether or not it is
 						// under construction.
-						_castleRawData.RoomsList[i].BuildingStartTimestamp = Singleton.TimeMachine.GetRealUtcTime().AddYears(2);
+						_castleRawData.RoomsList[i].BuildingStartTimestamp = Singleton.TimeMachine.GetRealUtcTime().AddYears(-2);
 					}
 				}
 			
@@ -683,7 +683,7 @@ public partial class DataManager
 					if(_castleRawData.RoomsList[i].IsUnderConstruction == true)
 					{
 						// Only rooms that are flagged as under construction are changed.
-						_castleRawData.RoomsList[i].BuildingStartTimestamp = Singleton.TimeMachine.GetRealUtcTime().AddYears(2);
+						_castleRawData.RoomsList[i].BuildingStartTimestamp = Singleton.TimeMachine.GetRealUtcTime().AddYears(-2);
 					}
 				}
 

@@ -86,7 +86,13 @@ public class BundlesDownloader : IBaseDownloader
 	private string GetDownloadURL()
 	{
 		string url;
-		if (ServerManager.IsThisAProductionServer())
+		// A bundles host named in the application settings stands before the game's own hosts.
+		string settingsHost = Singleton.ApplicationSettings.GetString(ApplicationSettingsManager.Settings.m_bundlesHost, null);
+		if (!string.IsNullOrEmpty(settingsHost))
+		{
+			url = settingsHost + "/" + 666f + "/" + GetBuildTargetInRuntime() + "/" + BUNDLE_VERSION;
+		}
+		else if (ServerManager.IsThisAProductionServer())
 		{
 			url = "http://bundles.example/" + 666f + "/" + GetBuildTargetInRuntime() + "/" + BUNDLE_VERSION;
 		}
@@ -208,7 +214,7 @@ public class RequiredDownloadsManager
 {
 	private bool prevIsDownloading = false;
 	
-	private List<IBaseDownloader> _downloaders = new List<IBaseDownloader>();
+	private List<IBaseDownloader> _downloaders = new List<IBaseDownloader>() { new BundlesDownloader() };
 	public System.Action OnAllDownloadsCompleted = () =>
 			    {
 			    };

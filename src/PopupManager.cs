@@ -266,6 +266,15 @@ public class PopupManager : BaseControlContainer
 		base.Update();
 	}
 	
+	protected override void OnDestroy()
+	{
+		if (Singleton.IsValid)
+		{
+			Singleton.ScenesManager.OnSceneClose -= OnSceneClose;
+		}
+		base.OnDestroy();
+	}
+	
 	#endregion
 	
 	#region LiveCycle

@@ -82,7 +82,9 @@ public class ProfilePopup : BasePopup
 	{
 		base.ShowWindowInternal(fFadeTime);
 		
-		InitWindow(profileData);
+		// From the map only the user ID is given; the view is filled once the server replies.
+		if(profileData != null)
+			InitWindow(profileData);
 	}
 	
 	

@@ -22,8 +22,8 @@ public class QualityManager
 
 	public void Initalize()
 	{
-		// A missing or unknown saved value falls back to SD here, although the field starts at HD.
-		QualitySettings = GetAtlasQuality(Singleton.ApplicationSettings.GetString(ApplicationSettingsManager.Settings.m_qualitySettings, null), EQualitySettings.SD);
+		// A missing or unknown saved value falls back to the quality this device's memory allows.
+		QualitySettings = GetAtlasQuality(Singleton.ApplicationSettings.GetString(ApplicationSettingsManager.Settings.m_qualitySettings, null), GetQualitySettingsForThisDevice());
         DebugUtils.Log("Atlas Quality : " + QualitySettings);
 	}
 	

@@ -4,9 +4,10 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// Changes scenes and tells the services and scene objects how far a change has got. A change runs
 /// one step a frame from Update:
-/// 1. the current scene closes: OnSceneClose START and BEGIN, OnLevelStaticManagers END (the level's
-///    static data is reset), OnSceneClose END; then the new scene starts loading, in place of the
-///    level scene (the shared scene's objects are kept by SharedSceneManager);
+/// 1. the new scene is asked of the engine, which puts it in place of the level scene from the next
+///    frame (the shared scene's objects are kept by SharedSceneManager), and the current scene
+///    closes: OnSceneClose START and BEGIN, OnLevelStaticManagers END (the level's static data is
+///    reset), OnSceneClose END;
 /// 2. the load finishes and the new scene type is current;
 /// 3. a frame later, once the new objects have started: OnLevelStaticManagers START and BEGIN,
 ///    OnSceneLoad BEGIN (scene objects are looked up);

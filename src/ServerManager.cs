@@ -57,9 +57,10 @@ public class ServerManager
 		}
 
 		string hostname = ServerSetup.Hostname;
-		// Dns.GetHostEntry takes a bare host name, so the scheme is removed first.
+		// Dns.GetHostEntry takes a bare host name, so the scheme and a port are removed first.
 		hostname = hostname.Replace("https://", string.Empty);
 		hostname = hostname.Replace("http://", string.Empty);
+		hostname = hostname.Split(':')[0];
 		try
 		{
 			IPHostEntry host = Dns.GetHostEntry(hostname);

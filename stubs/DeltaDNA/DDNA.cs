@@ -30,17 +30,6 @@ namespace DeltaDNA
 			get { return _events.AsReadOnly(); }
 		}
 
-		public static void StandInReset()
-		{
-			_events.Clear();
-			if (_instance != null)
-			{
-				_instance.Settings = new Settings();
-				_instance.HasStarted = false;
-				_instance.UserID = null;
-			}
-		}
-
 		Settings _settings = new Settings();
 
 		public Settings Settings

@@ -31,12 +31,6 @@ namespace Prime31
 		// The API key of the last startSession call, null before it.
 		public static string StandInApiKey { get; private set; }
 
-		public static void StandInReset()
-		{
-			_events.Clear();
-			StandInApiKey = null;
-		}
-
 		public static void startSession(string apiKey, bool enableCrashReporting)
 		{
 			StandInApiKey = apiKey;

@@ -53,9 +53,39 @@ namespace GameServer
 		/// <summary>Every request that reached the server: method, path and body.</summary>
 		public readonly System.Collections.Generic.List<string> Requests = new System.Collections.Generic.List<string>();
 
+		/// <summary>While set, the server is lost: it stops listening, so connections are refused.</summary>
+		public bool Down
+		{
+			get { return !Listener.IsListening; }
+			set { if (value) Listener.Stop(); else Listener.Start(); }
+		}
+
+		internal System.Net.HttpListener Listener;
+
+		/// <summary>The profile the server holds for a user named by id, sign-in or display name.</summary>
+		public JsonObject Profile(string name)
+		{
+			return FindUser(name)?.Profile;
+		}
+
+		/// <summary>
+		/// The request is recorded once handled, so whoever sees it in Requests also sees what it
+		/// changed.
+		/// </summary>
 		public Reply Handle(string method, string path, NameValueCollection query, string authorization, string body)
 		{
-			lock (Requests) Requests.Add(method + " " + path + " " + body);
+			try
+			{
+				return Route(method, path, query, authorization, body);
+			}
+			finally
+			{
+				lock (Requests) Requests.Add(method + " " + path + " " + body);
+			}
+		}
+
+		private Reply Route(string method, string path, NameValueCollection query, string authorization, string body)
+		{
 			if (path.StartsWith(HealthPrefix))
 			{
 				return Reply.Ok();

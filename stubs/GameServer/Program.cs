@@ -44,13 +44,27 @@ namespace GameServer
 			HttpListener listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
+			game.Listener = listener;
 
 			// One request at a time: the client sends its requests one after another anyway.
+			// While the server is down (Game.Down) the listener is stopped and the loop waits.
 			System.Threading.Thread thread = new System.Threading.Thread(() =>
 			{
-				while (listener.IsListening)
+				while (true)
 				{
-					Serve(game, listener.GetContext());
+					try
+					{
+						Serve(game, listener.GetContext());
+					}
+					catch (Exception e)
+					{
+						// A connection dropped while answering (or the listener stopped under it)
+						// ends that request only.
+						if (listener.IsListening)
+							Console.Error.WriteLine("GameServer: " + e.Message);
+						else
+							System.Threading.Thread.Sleep(10);
+					}
 				}
 			});
 			thread.IsBackground = true;

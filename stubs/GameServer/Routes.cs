@@ -89,20 +89,19 @@ namespace GameServer
 				#region Map
 				case "refreshMap":
 					FillMap(user);
+					// The opponents already on the map are shown as they are now.
+					foreach (JsonNode slot in profile["map"].AsArray().Where(s => s["user"] != null && FindUser(Str(s["user"], "_id")) != null))
+					{
+						slot["user"] = EnemyData(FindUser(Str(slot["user"], "_id")));
+					}
 					return Reply.Json(MapData(user));
 				case "findNewPlayer":
 				{
 					JsonObject slot = MapSlot(profile, Int(data, "locationId"));
 					AddResource(profile, "RUBY", -Int(_balconomy["economy"], "playerSearchCost"));
-					JsonNode old = slot["user"];
-					slot["occupied"] = false;
-					slot.Remove("user");
+					// The slot's own opponent counts as on the map, so another one is put in its
+					// place; with nobody else free the slot keeps it.
 					PutOpponent(user, slot);
-					if (!Bool(slot, "occupied") && old != null)
-					{
-						slot["user"] = old;
-						slot["occupied"] = true;
-					}
 					return Reply.Json(MapData(user));
 				}
 				case "uncoverCloud":
@@ -176,7 +175,8 @@ namespace GameServer
 						return Reply.Error(404, "RESOURCE_NOT_FOUND", "No fight " + id, path);
 					}
 					_replays[id] = Str(data, "replay");
-					record["replay"] = id;
+					// The history carries the replay itself (base64), as the client's reports read it.
+					record["replay"] = _replays[id];
 					return Reply.Ok();
 				}
 				case "getFightHistory":
@@ -530,6 +530,11 @@ namespace GameServer
 			{
 				foreach (JsonNode slot in attacker["map"].AsArray().Where(s => s["user"] != null && Str(s["user"], "_id") == fight.Defender.Id))
 				{
+					// A beaten castle leaves gems on its slot for the winner to collect (MapSlot).
+					if (!Bool(slot, "defeated"))
+					{
+						slot["rubies"] = 5;
+					}
 					slot["defeated"] = true;
 				}
 			}

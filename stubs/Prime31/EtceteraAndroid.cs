@@ -16,12 +16,6 @@ namespace Prime31
 			get { return _scheduled.AsReadOnly(); }
 		}
 
-		public static void StandInReset()
-		{
-			_scheduled.Clear();
-			_lastId = 0;
-		}
-
 		// Returns the notification's id, which cancelNotification takes.
 		public static int scheduleNotification(AndroidNotificationConfiguration config)
 		{

@@ -108,15 +108,6 @@ namespace Prime31
 			get { return _ownedPurchases.AsReadOnly(); }
 		}
 
-		public static void StandInReset()
-		{
-			_logging = false;
-			_initialized = false;
-			_knownSkus.Clear();
-			_ownedPurchases.Clear();
-			_nextPurchase = null;
-		}
-
 		static void Log(string message)
 		{
 			if (_logging)

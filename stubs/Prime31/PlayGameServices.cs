@@ -32,11 +32,6 @@ namespace Prime31
 			get { return _calls.AsReadOnly(); }
 		}
 
-		public static void StandInReset()
-		{
-			_calls.Clear();
-		}
-
 		public static bool isSignedIn()
 		{
 			return false;

@@ -1,0 +1,43 @@
+using Xunit;
+
+/// <summary>Job 18: gift box bonuses credited to the profile; consumables counted per id.</summary>
+public class BonusTests
+{
+	class Gift : BonusManager.BaseGift
+	{
+		public Gift(PriceBonusData data) : base(data) { }
+	}
+
+	[Fact]
+	public void GiftBoxBonusIsCreditedOnceAndConsumablesAreCountedPerId()
+	{
+		GameRun.Start();
+		PlayerJSONProfile.CurrencyData currency = Singleton.DataManager.ProfileManager.JSONData.currency;
+		int hard = currency.hard, hardBonus = currency.hardBonus, hardSpent = currency.hardSpent;
+		Gift gift = new Gift(new PriceBonusData { UID = "giftGems", ResourceTypeOfValue = PriceBonusData.ResourceType.RUBY, Value = 7 });
+		Singleton.BonusManager.AddNewGift(gift);
+		Singleton.BonusManager.AddNewGift(new Gift(null));
+		Assert.Same(gift, Singleton.BonusManager.GiftBoxList[Singleton.BonusManager.GiftBoxList.Count - 1]);
+		Singleton.BonusManager.CollectBaseGift(gift);
+		Singleton.BonusManager.CollectBaseGift(gift);
+		Assert.Equal(new[] { hard + 7, hardBonus + 7, hardSpent }, new[] { currency.hard, currency.hardBonus, currency.hardSpent });
+		currency.hard = hard;
+		currency.hardBonus = hardBonus;
+
+		ConsumableManager consumables = Singleton.ConsumableManager;
+		consumables.AddConsumable("conShieldX3");
+		consumables.AddConsumable("conShieldX3");
+		consumables.AddConsumable("conScoreBoost");
+		consumables.AddConsumable("conReviveX5");
+		Assert.Equal(2, consumables.GetConsumableQuantity("conShieldX3"));
+		Assert.Equal(1, consumables.GetConsumableQuantity("conScoreBoost"));
+		// A revive pack is used as soon as it is added.
+		Assert.Null(consumables.GetConsumable("conReviveX5"));
+		consumables.UseConsumable("conShieldX3");
+		consumables.UseConsumable("conScoreBoost");
+		Assert.Equal(1, consumables.GetConsumableQuantity("conShieldX3"));
+		Assert.Null(consumables.GetConsumable("conScoreBoost"));
+		consumables.UseConsumable("conShieldX3");
+		Assert.Null(consumables.GetConsumable("conShieldX3"));
+	}
+}

@@ -1,0 +1,324 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
+
+/// <summary>
+/// Jobs 3 and 4: the castle of the profile in the MAIN scene, and building, moving, upgrading,
+/// finishing and cancelling its rooms.
+/// </summary>
+public class CastleTests
+{
+	static bool s_Prefabs, s_Loaded;
+
+	/// <summary>
+	/// The MAIN scene with the profile's castle loaded. Room prefabs are engine assets: each type
+	/// gets one of 2 x 2 tiles with the room script its type is handled by, and the scene a game
+	/// camera looking at the free part of the grid, where new rooms are put down.
+	/// </summary>
+	internal static Castle Home()
+	{
+		GameRun.Start();
+		Castle old = Singleton.CastleManager.myCastle;
+		if (!s_Prefabs)
+		{
+			s_Prefabs = true;
+			foreach (RoomType type in Enum.GetValues(typeof(RoomType)))
+			{
+				GameObject prefab = EngineLoop.CreatePrefab(type.ToString());
+				Type script = type == RoomType.TAX_COLLECTOR || type == RoomType.ALCHEMICAL_WORKSHOP ? typeof(BaseResourceProductionRoomEdit)
+					: type.ToString().StartsWith("FORTIFICATIONS") ? typeof(ReinforcementRoomEdit) : typeof(BaseRoomEdit);
+				BaseRoom room = (BaseRoom)prefab.AddComponent(script);
+				room.RoomWidth = room.RoomHeight = 2;
+				room.RoomDecor = new GameObject[0];
+				room.RoomGrid = new GameObject[4];
+				for (int i = 0; i < 4; i++)
+				{
+					room.RoomGrid[i] = Child(prefab, "tile" + i);
+					room.RoomGrid[i].transform.localPosition = new Vector3(i % 2 * 2 - 1, i / 2 * 2 - 1, 0);
+				}
+				prefab.AddComponent<BaseRoomHelper>();
+				prefab.AddComponent<ComponentRenderPriorityOffset>();
+				EngineLoop.RegisterResource(Singleton.DataViewer.PrefabData.UidToPrefabPathForCurrentMode(type.ToString(), true), prefab);
+			}
+			GameObject board = EngineLoop.CreatePrefab("ConstructionDecor");
+			board.AddComponent<tk2dSprite>();
+			board.AddComponent<ConstructionBoard>();
+			EngineLoop.RegisterResource(Singleton.DataViewer.PrefabData.GetPathForCurrentTheme() + "/" + Singleton.DataViewer.PrefabData.GetRelativePrefabPath("ConstructionDecor"), board);
+		}
+		if (!s_Loaded || old == null || Singleton.ScenesManager.GetSceneType() != ScenesManager.ESceneType.SCENE_MAIN
+			|| Singleton.CastleManager.GetCastleSource() != CastleManager.CastleSource.CASTLE_FROM_PROFILE)
+		{
+			s_Loaded = true;
+			Singleton.CastleManager.SetCastleSource(CastleManager.CastleSource.CASTLE_FROM_PROFILE);
+			Singleton.ScenesManager.ChangeScene(ScenesManager.ESceneType.SCENE_MAIN);
+			Assert.True(GameRun.RunUntil(() => (object)Singleton.CastleManager.myCastle != old && Singleton.CastleManager.IsFullyInitialized()
+				&& Singleton.ScenesManager.GetSceneType() == ScenesManager.ESceneType.SCENE_MAIN), "no castle in MAIN");
+		}
+		Singleton.CastleManager.AbortInsertingNewRoom();
+		if (Singleton.CameraManager.GameCamera == null)
+		{
+			GameObject camera = new GameObject("GameCamera");
+			camera.tag = "MainCamera";
+			camera.transform.position = new Vector3(30f, 4f, -10f);
+			camera.AddComponent<Camera>().orthographic = true;
+			camera.AddComponent<BaseCamera>();
+			GameRun.Frames(1);
+			Singleton.CameraManager.RefreshCameraReferences();
+		}
+		return Singleton.CastleManager.myCastle;
+	}
+
+	internal static GameObject Room(string name)
+	{
+		return Singleton.CastleManager.myCastle.Rooms.First(r => r.GetComponent<BaseRoom>().GetRoomName() == name);
+	}
+
+	internal static DataManager.CastleDataManager.CastleDataViewer Viewer
+	{
+		get { return Singleton.DataManager.CastleManager.Viewer; }
+	}
+
+	internal static int Have(ResourceManager.ResourceType type)
+	{
+		return Singleton.ResourceManager.GetQuantityOfResourceOfType(type);
+	}
+
+	internal static bool Posted(int mark, string route)
+	{
+		return GameRun.RunUntil(() => GameRun.Reached(mark, "/" + route + " "), 300);
+	}
+
+	/// <summary>Selects the room and drags it to the place, as a tap and a drag on it do.</summary>
+	internal static void Drag(GameObject room, Vector3 to)
+	{
+		if (!Singleton.CastleManager.IsThisGOisSelectedRoom(room))
+			Singleton.CastleManager.RoomSelectHandler(room);
+		Singleton.CastleManager.RoomDragStartHandler(room);
+		Singleton.CastleManager.RoomDragHandler(room, to);
+		Singleton.CastleManager.RoomDropHandler(room, to);
+	}
+
+	/// <summary>A room bought with the shop's room button, dragged to the first free place of the grid.</summary>
+	internal static GameObject Put(RoomType type)
+	{
+		Singleton.CastleManager.RoomSelectHandler(null);
+		GameObject shop = new GameObject("ShopRoomButton", typeof(GUIWidgetInput));
+		ShopRoomButton button = shop.AddComponent<ShopRoomButton>();
+		button.roomType = type;
+		button.infoButton = Child(shop, "info", typeof(BaseButton));
+		GameRun.Frames(1);
+		shop.GetComponent<GUIWidgetInput>().OnClick();
+		UnityEngine.Object.Destroy(shop);
+		Assert.True(Singleton.CastleManager.IsNewRoomOnScene(), "the shop put no room on the scene");
+		GameObject room = Singleton.CastleManager.myCastle.Rooms.Last();
+		for (int y = 2; y < 24; y += 4)
+			for (int x = 2; x < 40; x += 4)
+				if (!Singleton.CastleManager.myCastle.Rooms.Any(r => r != room && Math.Abs(r.transform.position.x - x) < 4f && Math.Abs(r.transform.position.y - y) < 4f))
+				{
+					Drag(room, new Vector3(x, y, 0f));
+					return room;
+				}
+		throw new InvalidOperationException("no free place left on the grid");
+	}
+
+	/// <summary>
+	/// The shared scene's popup manager with the cantor popup (the other popups are not needed
+	/// here), in the plainest form the popup scripts read.
+	/// </summary>
+	internal static CantorPopup Cantor()
+	{
+		if (Singleton.GuiManager.Popups == null)
+		{
+			GameObject prefab = EngineLoop.CreatePrefab("PopupManager");
+			PopupManager manager = prefab.AddComponent<PopupManager>();
+			manager.alignedControls = new GameObject[0];
+			manager.backgroundMask = Child(prefab, "mask", typeof(MeshRenderer), typeof(tk2dSlicedSprite), typeof(BaseGraphicControl));
+			BlockCurtain curtain = Popup<BlockCurtain>(prefab, PopupManager.EPopupType.BLOCK_CURTAIN);
+			curtain.RotateCircle = Child(curtain.gameObject, "circle", typeof(RotateBehaviour));
+			curtain.infoLabel = Label(curtain.gameObject, "info");
+			CantorPopup cantor = Popup<CantorPopup>(prefab, PopupManager.EPopupType.CANTOR_POPUP);
+			cantor.myButtons = new[] { Child(cantor.gameObject, "BuyResources", typeof(GUIWidgetInput), typeof(BaseButton)) };
+			cantor.TitleLabel = Label(cantor.gameObject, "title");
+			cantor.MessageLabel = Label(cantor.gameObject, "message");
+			cantor.CostIco = Child(cantor.gameObject, "ico", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+			cantor.CostLabel = Label(Child(cantor.gameObject, "cost", typeof(BaseControlContainer)), "price").GetComponent<TextFieldExtension>();
+			UnityEngine.Object.Instantiate(prefab);
+			GameRun.Frames(2);
+		}
+		return Singleton.GuiManager.Popups.CantorPopup;
+	}
+
+	/// <summary>The cantor's buy button, tapped once the popup is up.</summary>
+	internal static void Pay(CantorPopup cantor)
+	{
+		Assert.True(GameRun.RunUntil(() => cantor.IsShow(), 60), "the cantor popup is not shown");
+		cantor.myButtons[0].GetComponent<GUIWidgetInput>().OnClick();
+	}
+
+	internal static T Popup<T>(GameObject manager, PopupManager.EPopupType type) where T : BasePopup
+	{
+		T popup = Child(manager, type.ToString(), typeof(T)).GetComponent<T>();
+		popup.popupType = type;
+		popup.alignedControls = popup.myButtons = new GameObject[0];
+		popup.popupBaseControls = Child(popup.gameObject, "base", typeof(PopupBaseControl));
+		return popup;
+	}
+
+	internal static GameObject Label(GameObject parent, string name)
+	{
+		GameObject label = Child(parent, name, typeof(MeshRenderer), typeof(TextMesh));
+		label.GetComponent<TextMesh>().font = new Font();
+		label.AddComponent<TextFieldExtension>();
+		label.AddComponent<BaseGraphicControl>();
+		return label;
+	}
+
+	internal static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		foreach (Type component in components)
+			child.AddComponent(component);
+		return child;
+	}
+
+	[Fact]
+	public void CastleOfTheProfileIsLaidOutOnTheGrid()
+	{
+		Castle castle = Home();
+		PlayerJSONProfile.CastleData profile = Singleton.DataManager.ProfileManager.JSONData.castle;
+		Assert.Equal(profile.roomsList.Count, castle.Rooms.Count);
+		foreach (PlayerJSONProfile.CastleData.RoomData data in profile.roomsList)
+		{
+			GameObject room = Room(data.name);
+			Vector2 position = profile.layout[0].rooms.First(p => p.roomID == data.layoutID).position;
+			Assert.Equal(position, (Vector2)room.transform.localPosition);
+			Assert.Equal(data.roomLevel, Singleton.DataManager.CastleManager.Viewer.GetRoomByName(data.name).Level);
+		}
+		Assert.Equal(profile.resourcesList.First(r => r.resourceType == "GOLD").quantity, Singleton.ResourceManager.GetQuantityOfResourceOfType(ResourceManager.ResourceType.GOLD));
+	}
+
+	[Fact]
+	public void RoomsAreMovedBuiltFinishedUpgradedAndCancelled()
+	{
+		Home();
+		CantorPopup cantor = Cantor();
+		CastleManager castle = Singleton.CastleManager;
+		int mark = GameRun.Mark();
+
+		// A room dropped on a free place keeps it: posted, written and pushed to the profile.
+		GameObject builder = Room("builder1");
+		Drag(builder, new Vector3(30.6f, 20.3f, 0f));
+		Assert.Equal(new Vector2(30f, 20f), (Vector2)builder.transform.localPosition);
+		int layoutId = Viewer.GetRoomByName("builder1").RoomLayoutID;
+		Assert.Equal(new Vector2(30f, 20f), Singleton.DataManager.ProfileManager.JSONData.castle.layout[0].rooms.First(p => p.roomID == layoutId).position);
+		Assert.True(Posted(mark, "SetRoomPosition"));
+
+		// A new room costs its price and waits at level 0 for its builder.
+		int mana = Have(ResourceManager.ResourceType.MANA);
+		PriceBonusData price = new PriceBonusData(RoomType.TREASURY_VAULT, PriceBonusData.PBDType.PBD_ROOM);
+		GameObject vaultRoom = Put(RoomType.TREASURY_VAULT);
+		castle.ConfirmNewRoomPlacement();
+		DataManager.CastleDataManager.CastleData.RoomData vault = Viewer.GetRoomByName(vaultRoom.GetComponent<BaseRoom>().GetRoomName());
+		Assert.True(vault.Level == 0 && vault.IsUnderConstruction);
+		Assert.Equal(mana - price.Price, Have(ResourceManager.ResourceType.MANA));
+		Assert.True(Posted(mark, "BuyRoom"));
+
+		// With no builder free, the cantor finishes the newest construction for gems.
+		int gems = Have(ResourceManager.ResourceType.RUBY);
+		Assert.False(castle.IsAnyBuilderFree(true));
+		Pay(cantor);
+		Assert.True(vault.Level == 1 && !vault.IsUnderConstruction);
+		Assert.True(gems > Have(ResourceManager.ResourceType.RUBY));
+		Assert.True(Posted(mark, "FinishBuildingImmediately") && Posted(mark, "FinishBuilding"));
+
+		// An upgrade, bought as the upgrade popup buys it, is cancelled with its price given back.
+		GameObject throneRoom = Room("throneHall0");
+		DataManager.CastleDataManager.CastleData.RoomData throne = Viewer.GetRoomByName("throneHall0");
+		int gold = Have(ResourceManager.ResourceType.GOLD), level = throne.Level;
+		PriceBonusData upgrade = new PriceBonusData(throne.Type, PriceBonusData.PBDType.PBD_ROOM_UPGRADE, level + 1);
+		Assert.True(castle.IsAnyBuilderFree(true) && castle.CanRoomBeUpdated(throne));
+		Assert.True(Singleton.ShoppingMall.IDecideToBuyThisPreciousPriceBonusData(upgrade));
+		castle.UpgradeRoom(throneRoom);
+		Assert.Equal(gold - upgrade.Price, Have(ResourceManager.ResourceType.GOLD));
+		Assert.True(throne.IsUnderConstruction);
+		Assert.True(Posted(mark, "UpgradeRoom"));
+		Singleton.ShoppingMall.IDecideToReturnThisPreciousPriceBonusData(upgrade, 1.0f);
+		castle.CancelRoomConstruction(throne);
+		Assert.True(throne.Level == level && !throne.IsUnderConstruction);
+		Assert.Equal(gold, Have(ResourceManager.ResourceType.GOLD));
+		Assert.True(Posted(mark, "CancelBuildingRoom"));
+	}
+
+	[Fact]
+	public void NoRoomIsPutOnAnotherNorBoughtWithoutItsPrice()
+	{
+		Home();
+		CantorPopup cantor = Cantor();
+		CastleManager castle = Singleton.CastleManager;
+		int mark = GameRun.Mark();
+
+		GameObject tax = Room("taxCollector2");
+		Vector3 before = tax.transform.position;
+		Drag(tax, Room("throneHall0").transform.position);
+		Assert.Equal((Vector2)before, (Vector2)tax.transform.position);
+
+		// Short of mana, the room is refused and the cantor offers the missing mana for gems.
+		int mana = Have(ResourceManager.ResourceType.MANA), gems = Have(ResourceManager.ResourceType.RUBY);
+		int price = new PriceBonusData(RoomType.TAX_COLLECTOR, PriceBonusData.PBDType.PBD_ROOM).Price;
+		Singleton.ResourceManager.RemoveResourceQuantity(ResourceManager.ResourceType.MANA, mana - 50);
+		Put(RoomType.TAX_COLLECTOR);
+		castle.ConfirmNewRoomPlacement();
+		Assert.True(castle.IsNewRoomOnScene());
+		Assert.Equal(50, Have(ResourceManager.ResourceType.MANA));
+		Assert.False(GameRun.Reached(mark, "/BuyRoom "));
+
+		// Paid for, the exchange brings the mana at the economy's gem price and the room is bought.
+		Pay(cantor);
+		Assert.Equal(gems - Singleton.DataViewer.EconomyData.GetExchangeRescourcesGemsCost(price - 50), Have(ResourceManager.ResourceType.RUBY));
+		Assert.Equal(0, Have(ResourceManager.ResourceType.MANA));
+		Assert.False(castle.IsNewRoomOnScene());
+		Assert.True(Posted(mark, "ExchangeResources") && Posted(mark, "BuyRoom"));
+
+		// Its construction cancelled, as the layout's cancel button does, the new room goes and its
+		// price comes back.
+		DataManager.CastleDataManager.CastleData.RoomData room = castle.GetSelectedRoomData();
+		Singleton.ShoppingMall.IDecideToReturnThisPreciousPriceBonusData(new PriceBonusData(room.Type, PriceBonusData.PBDType.PBD_ROOM_UPGRADE, room.Level + 1), 1.0f);
+		castle.CancelRoomConstruction(room);
+		Assert.Null(Viewer.GetRoomByName(room.Name));
+		Assert.Equal(price, Have(ResourceManager.ResourceType.MANA));
+		Assert.True(Posted(mark, "CancelBuildingRoom"));
+		Singleton.ResourceManager.AddResourceToStorage(ResourceManager.ResourceType.MANA, mana - price);
+	}
+
+	[Fact]
+	public void FortificationIsFinishedFlippedAndDestroyed()
+	{
+		Home();
+		CastleManager castle = Singleton.CastleManager;
+		int mark = GameRun.Mark();
+		GameObject wall = Put(RoomType.FORTIFICATIONS_WALL_LEFT);
+		castle.ConfirmNewRoomPlacement();
+		int layoutId = castle.GetSelectedRoomData().RoomLayoutID;
+
+		// The debug tool's finish-all ends every construction on the next castle update.
+		castle.DebugFinishAllConstructions();
+		Assert.True(GameRun.RunUntil(() => castle.GetSelectedRoomData().Level == 1, 30));
+		Assert.True(Posted(mark, "FinishBuilding"));
+
+		wall.GetComponent<ReinforcementRoomEdit>().Flip();
+		Assert.Equal(RoomType.FORTIFICATIONS_WALL_RIGHT, castle.GetSelectedRoomData().Type);
+		Assert.Equal(layoutId, castle.GetSelectedRoomData().RoomLayoutID);
+		Assert.True(Posted(mark, "FlipFortification"));
+
+		// Destroyed, a tenth of its price comes back.
+		int gold = Have(ResourceManager.ResourceType.GOLD);
+		string name = castle.GetSelectedRoomData().Name;
+		castle.GetSelectedRoomInEdit().GetComponent<ReinforcementRoomEdit>().DestroyFortification();
+		Assert.Null(Viewer.GetRoomByName(name));
+		Assert.Equal(gold + new PriceBonusData(RoomType.FORTIFICATIONS_WALL_RIGHT, PriceBonusData.PBDType.PBD_ROOM).Price / 10, Have(ResourceManager.ResourceType.GOLD));
+		Assert.True(Posted(mark, "DestroyFortification"));
+	}
+}

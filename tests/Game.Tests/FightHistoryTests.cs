@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class FightHistoryTests
+{
+	/// <summary>
+	/// A raider attacks the player's castle and the player attacks someone; the history is fetched
+	/// and split into the player's attacks and defences, the defence's report is opened from the
+	/// history, and opening the history posts the last seen time, so the fights raise no new flag
+	/// when fetched again.
+	/// </summary>
+	[Fact]
+	public void HistoryIsSplitReportShownAndLastSeenPosted()
+	{
+		GameRun.Start();
+		string me = Singleton.DataManager.Credentials.Name;
+		string raider = Raid(me, 2, 60, 300, 120);
+		bool attacked = false;
+		Usefull.Request.PostStartBattle(GameRun.Server.Profile("Baron Grim")["userId"].GetValue<string>(), string.Empty,
+			r => Usefull.Request.PostEndBattle(new List<DataManager.CastleDataManager.CastleData.StorageResorcesData>(), new List<DataManager.CastleDataManager.CastleData.StorageResorcesData>(), 0, 15, new List<BattleManager.BattleProductionRoomData>(), done => attacked = true), null);
+		Assert.True(GameRun.RunUntil(() => attacked), "the player's attack did not end");
+
+		// The new-notification badge of the castle's top bar.
+		GameObject badge = UiKit.Live("newNotificationIndicator");
+		badge.AddComponent<NewNotificationIndicatorControl>();
+		GameRun.Frames(1);
+		NewNotificationIndicatorControl.bNewNotification = false;
+		Singleton.DataManager.TemporaryManager.Writer.SetDefenceNotificationAlert(false);
+		FetchHistory();
+		NotificationCategoryHelper.SingleNotification defence = FightNotificationLogic.GetList(NotificationPopup.ENotificationCategory.NOTIFICATION_DEFENCE)[0];
+		NotificationCategoryHelper.SingleNotification attack = FightNotificationLogic.GetList(NotificationPopup.ENotificationCategory.NOTIFICATION_ATTACK)[0];
+		Assert.Equal(new object[] { raider, NotificationPopup.EResult.LOSS, 300, 120, -12, 2, true }, new object[] { defence.PlayerName, defence.ResultType, defence.Gold, defence.Mana, defence.TrophiesGet, defence.StarCount, defence.CanRevenge() });
+		Assert.Equal(new object[] { "Baron Grim", NotificationPopup.EResult.LOSS, 15, false }, new object[] { attack.PlayerName, attack.ResultType, attack.Percentage, attack.CanRevenge() });
+		Assert.True(badge.activeSelf);
+		Assert.True(Singleton.DataManager.TemporaryManager.Viewer.IsThereDefenceNotificationToPopup());
+
+		PopupManager popups = HistoryPopups();
+		try
+		{
+			int mark = GameRun.Mark();
+			Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.NOTIFICATION_POPUP, new NotificationPopup.NotificationPopupParams(NotificationPopup.ENotificationCategory.NOTIFICATION_DEFENCE, 0f));
+			Assert.True(GameRun.RunUntil(() => popups.NotificationPopup != null && popups.NotificationPopup.IsShow()), "the history was not shown");
+			Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/v4/LastNotificationVisible")), "the last seen time was not posted");
+			Assert.False(badge.activeSelf);
+			GameObject entry = popups.NotificationPopup.entriesContainer.transform.GetChild(0).gameObject;
+			Assert.Equal(raider, entry.transform.Find("PlayerNameLabel").GetComponent<TextFieldExtension>().realText);
+			Assert.Equal(Singleton.TextManager.GetText("NOTIFDEFENCE_LOSS"), entry.transform.Find("ResultLabel").GetComponent<TextFieldExtension>().realText);
+			Assert.False(entry.transform.Find("buttonReplay").gameObject.activeSelf);
+
+			entry.transform.Find("buttonReport").GetComponent<GUIWidgetInput>().OnClick();
+			Assert.True(GameRun.RunUntil(() => popups.DefenceRaportPopup != null && popups.DefenceRaportPopup.IsShow()), "the report was not shown");
+			DefenceRaportPopup report = popups.DefenceRaportPopup;
+			Assert.Equal(Singleton.TextManager.GetText("DEFENCELOSE"), report.ResultMainLabel.realText);
+			Assert.Equal(new[] { raider, "300", "120", "-12", "60%" }, new[] { report.PlayerNameLabel.realText, report.LootedGoldLabel.realText, report.LootedManaLabel.realText, report.ResultTrophiesLabel.realText, report.ResultPrcentageLabel.realText });
+			Assert.Equal(new[] { "star01", "star01", "star02" }, report.ResultStars.ConvertAll(UiKit.SpriteName).ToArray());
+			Assert.Equal(report.backgroundLoseColor, report.BackgroundSprite.GetComponent<tk2dSlicedSprite>().color);
+			Assert.False(Singleton.DataManager.TemporaryManager.Viewer.IsThereDefenceNotificationToPopup());
+
+			FetchHistory();
+			Assert.False(badge.activeSelf);
+		}
+		finally
+		{
+			Object.Destroy(badge);
+			UiKit.RemovePopups(popups);
+		}
+	}
+
+	/// <summary>Another player, named Raider, attacks the castle and takes gold and mana.</summary>
+	static string Raid(string defenderId, int stars, int percent, int gold, int mana)
+	{
+		JsonNode signIn = JsonNode.Parse(GameRun.Server.Handle("POST", "/v4/init", new NameValueCollection(), null, "{\"userId\":\"\",\"email\":\"\",\"password\":\"\"}").Body);
+		string auth = "Bearer " + signIn["access_token"].GetValue<string>();
+		string name = "Raider" + signIn["user"]["userId"].GetValue<string>();
+		Server("postDisplayName", auth, new JsonObject { ["username"] = name });
+		Server("postStartBattle", auth, new JsonObject { ["enemyId"] = defenderId, ["revengeFightId"] = "" });
+		JsonArray loot = new JsonArray(new JsonObject { ["resourceType"] = "GOLD", ["quantity"] = gold }, new JsonObject { ["resourceType"] = "MANA", ["quantity"] = mana });
+		Server("postEndBattle", auth, new JsonObject { ["stars"] = stars, ["percent"] = percent, ["lootList"] = loot });
+		return name;
+	}
+
+	static void Server(string route, string auth, JsonObject body)
+	{
+		Assert.Equal(200, GameRun.Server.Handle("POST", "/v4/" + route, new NameValueCollection(), auth, body.ToJsonString()).Status);
+	}
+
+	static void FetchHistory()
+	{
+		bool fetched = false;
+		Usefull.Request.GetFightHistory(r => { FightNotificationLogic.OnGetFightHistoryComplete(r); fetched = true; });
+		Assert.True(GameRun.RunUntil(() => fetched), "the fight history was not fetched");
+	}
+
+	/// <summary>The popup manager with the history's and the report's prefabs.</summary>
+	static PopupManager HistoryPopups()
+	{
+		UiKit.PopupPrefab<NotificationPopup>(PopupManager.EPopupType.NOTIFICATION_POPUP, (go, popup) =>
+		{
+			popup.entriesContainer = UiKit.Node("entries", go, typeof(BaseControlContainer)).GetComponent<BaseControlContainer>();
+			popup.emptyListLabel = UiKit.Label("emptyListLabel", go).gameObject;
+			GameObject templates = UiKit.Node("templates", go);
+			templates.SetActive(false);
+			popup.entryTemplate = UiKit.Node("entry", templates, typeof(BaseControlContainer));
+			foreach (string label in new[] { "PlayerNameLabel", "ResultLabel", "TrophiesLabel", "GoldLabel", "ManaLabel", "TimeLabel" })
+			{
+				UiKit.Label(label, popup.entryTemplate);
+			}
+			foreach (string button in new[] { "buttonRevenge", "buttonReplay", "buttonReport" })
+			{
+				UiKit.Node(button, popup.entryTemplate, typeof(GUIWidgetInput), typeof(BaseButton));
+			}
+		});
+		UiKit.PopupPrefab<DefenceRaportPopup>(PopupManager.EPopupType.DEFENCE_RAPORT_POPUP, (go, popup) =>
+		{
+			popup.ResultMainLabel = UiKit.Label("ResultMainLabel", go);
+			popup.PlayerNameLabel = UiKit.Label("PlayerNameLabel", go);
+			popup.PlayerClanLabel = UiKit.Label("PlayerClanLabel", go);
+			popup.LootedGoldLabel = UiKit.Label("LootedGoldLabel", UiKit.Node("gold", go, typeof(BaseControlContainer)));
+			popup.LootedManaLabel = UiKit.Label("LootedManaLabel", UiKit.Node("mana", go, typeof(BaseControlContainer)));
+			popup.PlayerTrophiesLabel = UiKit.Label("PlayerTrophiesLabel", go);
+			popup.ResultTrophiesLabel = UiKit.Label("ResultTrophiesLabel", go);
+			popup.ResultPrcentageLabel = UiKit.Label("ResultPrcentageLabel", go);
+			popup.TimeSinceLabel = UiKit.Label("TimeSinceLabel", go);
+			popup.BackgroundSprite = UiKit.Node("background", go, typeof(tk2dSlicedSprite));
+			popup.backgroundWinColor = Color.green;
+			popup.backgroundLoseColor = Color.red;
+			popup.ResultStars = new List<GameObject>();
+			for (int i = 0; i < 3; i++)
+			{
+				popup.ResultStars.Add(UiKit.Sprite("star" + i, go, "star01", "star02").gameObject);
+			}
+			popup.PagonControl = UiKit.Pagon(go).gameObject;
+		});
+		return UiKit.Popups();
+	}
+}

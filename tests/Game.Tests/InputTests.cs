@@ -1,0 +1,341 @@
+using System;
+using System.Collections.Generic;
+using Object = UnityEngine.Object;
+using UnityEngine;
+using Xunit;
+
+public class InputTests
+{
+	[Fact]
+	public void TouchesAndWheelBecomeTapSlideSwipeAndZoomEvents()
+	{
+		GameRun.Start();
+		InputHandler input = Singleton.InputHandler;
+		List<string> events = new List<string>();
+		Gestures.Tap.TapGestureHandler onTap = (ref Gestures.Tap.TapDescription d) => events.Add(d.tapState + " " + d.tapId);
+		Gestures.Slide.GestureSlideHandler onSlide = (ref Gestures.Slide.GestureSlideDesc d) => events.Add(d.slidePhase + " " + d.screenPositionDelta.x);
+		Gestures.Swipe.GestureSwipeHandler onSwipe = (ref Gestures.Swipe.GestureSwipeDesc d) => events.Add(d.swipeDirection.ToString());
+		Gestures.Zoom.GestureZoomHandler onZoom = (ref Gestures.Zoom.GestureZoomDesc d) => events.Add(d.phase + " " + Mathf.Round(d.deltaMagnitudeDiff * 100f) / 100f);
+		input.TapGesture.OnTapGesture += onTap;
+		input.SlideGesture.OnGestureSlide += onSlide;
+		input.SwipeGesture.OnGestureSwipe += onSwipe;
+		input.ZoomGesture.OnGestureZoom += onZoom;
+		try
+		{
+			// Fingers another test may have left down are lifted first.
+			Feed(Finger(0, 0, 0, TouchPhase.Canceled), Finger(1, 0, 0, TouchPhase.Canceled));
+			Feed();
+			events.Clear();
+			Feed(Finger(0, 100, 100, TouchPhase.Began));
+			Feed(Finger(0, 400, 120, TouchPhase.Moved));
+			Feed(Finger(0, 400, 120, TouchPhase.Ended));
+			Feed();
+			Assert.Equal(new[] { "TAP_DOWN 0", "SLIDE_BEGAN 0", "SLIDE_MOVED 300", "TAP_UP 0", "SWIPE_RIGHT", "SLIDE_ENDED 0" }, events);
+
+			// A short drag is no swipe.
+			events.Clear();
+			Feed(Finger(0, 100, 100, TouchPhase.Began));
+			Feed(Finger(0, 150, 150, TouchPhase.Moved));
+			Feed(Finger(0, 150, 150, TouchPhase.Ended));
+			Feed();
+			Assert.DoesNotContain(events, e => e.StartsWith("SWIPE"));
+
+			events.Clear();
+			Feed(Finger(0, 540, 360, TouchPhase.Began), Finger(1, 740, 360, TouchPhase.Began));
+			Feed(Finger(0, 590, 360, TouchPhase.Moved), Finger(1, 690, 360, TouchPhase.Moved));
+			Feed(Finger(0, 590, 360, TouchPhase.Ended), Finger(1, 690, 360, TouchPhase.Ended));
+			Feed();
+			Assert.Equal(new[] { "ZOOM_BEGAN 0", "ZOOM_MOVED 100", "ZOOM_ENDED 100" }, events.FindAll(e => e.StartsWith("ZOOM")));
+
+			events.Clear();
+			Input.SetAxis("Mouse ScrollWheel", 0.3f);
+			Feed();
+			Feed();
+			Assert.Equal(new[] { "ZOOM_MOVED -1.58", "ZOOM_ENDED -1.58" }, events);
+		}
+		finally
+		{
+			input.TapGesture.OnTapGesture -= onTap;
+			input.SlideGesture.OnGestureSlide -= onSlide;
+			input.SwipeGesture.OnGestureSwipe -= onSwipe;
+			input.ZoomGesture.OnGestureZoom -= onZoom;
+			Input.SetTouches();
+		}
+	}
+
+	[Fact]
+	public void SlideAndPinchMoveTheCameraWithinItsBounds()
+	{
+		GameRun.Start();
+		// A castle scene of its own, without the cameras other tests left.
+		StoryTests.ReloadCastle();
+		GameObject cameraGO = UiKit.Asleep("GameCamera");
+		cameraGO.tag = "MainCamera";
+		Camera camera = cameraGO.AddComponent<Camera>();
+		camera.orthographic = true;
+		BaseCamera baseCamera = cameraGO.AddComponent<BaseCamera>();
+		baseCamera.linearCurve = baseCamera.accelerateCurve = baseCamera.slowdownCurve = baseCamera.acceleratedSlowdownCurve = baseCamera.shakeCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		GameObject operatorGO = UiKit.Asleep("CameraOperator");
+		MainMenuCameraOperator cameraOperator = operatorGO.AddComponent<MainMenuCameraOperator>();
+		cameraOperator.zoomMin = 5f;
+		cameraOperator.zoomMax = 20f;
+		cameraOperator.cameraBoundsMinXY = new Vector2(-50f, -20f);
+		cameraOperator.cameraBoundsMaxXY = new Vector2(50f, 20f);
+		cameraGO.SetActive(true);
+		operatorGO.SetActive(true);
+		try
+		{
+			GameRun.Frames(1);
+			// What CameraManager does at the beginning of every scene.
+			Singleton.CameraManager.RefreshCameraReferences();
+			Assert.Same(baseCamera, Singleton.CameraManager.GameCamera);
+			Singleton.CameraManager.MainMenuCameraOperator.Initialize(Singleton.CameraManager.GameCamera, Singleton.CameraManager.GUICamera);
+			Assert.Equal(5f, camera.orthographicSize);
+			float aspect = 1280f / 720f;
+
+			// 100 pixels at 10 world units per 720 pixels; the world follows the finger.
+			float x = camera.transform.position.x;
+			Feed(Finger(0, 100, 360, TouchPhase.Began));
+			Feed(Finger(0, 200, 360, TouchPhase.Moved));
+			Assert.Equal(x - 100f * 10f / 720f, camera.transform.position.x, 3);
+			Feed(Finger(0, 4000, 360, TouchPhase.Moved));
+			Feed(Finger(0, 4000, 360, TouchPhase.Ended));
+			Feed();
+			GameRun.Frames(60);
+			Assert.Equal(-50f + 5f * aspect, camera.transform.position.x, 3);
+
+			// Fingers moving together zoom out, up to the largest view the bounds allow.
+			Feed(Finger(0, 440, 360, TouchPhase.Began), Finger(1, 840, 360, TouchPhase.Began));
+			Feed(Finger(0, 590, 360, TouchPhase.Moved), Finger(1, 690, 360, TouchPhase.Moved));
+			Feed(Finger(0, 590, 360, TouchPhase.Ended), Finger(1, 690, 360, TouchPhase.Ended));
+			Feed();
+			Assert.Equal(20f, camera.orthographicSize);
+			Assert.Equal(-50f + 20f * aspect, camera.transform.position.x, 3);
+			Feed(Finger(0, 590, 360, TouchPhase.Began), Finger(1, 690, 360, TouchPhase.Began));
+			Feed(Finger(0, 140, 360, TouchPhase.Moved), Finger(1, 1140, 360, TouchPhase.Moved));
+			Feed(Finger(0, 140, 360, TouchPhase.Ended), Finger(1, 1140, 360, TouchPhase.Ended));
+			Assert.Equal(5f, camera.orthographicSize);
+		}
+		finally
+		{
+			Input.SetTouches();
+			Object.Destroy(cameraGO);
+			Object.Destroy(operatorGO);
+			GameRun.Frames(1);
+		}
+	}
+
+	[Fact]
+	public void PinchToZoomKeepsTheWorldPointUnderTheFingers()
+	{
+		GameRun.Start();
+		GameObject go = UiKit.Live("PinchCamera");
+		go.AddComponent<Camera>().orthographicSize = 5f;
+		PinchToZoom pinch = go.AddComponent<PinchToZoom>();
+		try
+		{
+			// Midpoint 72 pixels right of the centre at 5 / 360 units per pixel: the point under it
+			// is at x = 1; when the fingers move back to the centre the camera follows by one unit.
+			Vector3 first = pinch.GetZoomPosition(Finger(0, 612, 360, TouchPhase.Began), Finger(1, 812, 360, TouchPhase.Began));
+			Vector3 moved = pinch.GetZoomPosition(Finger(0, 540, 360, TouchPhase.Moved), Finger(1, 740, 360, TouchPhase.Moved));
+			Assert.Equal(0f, first.x, 4);
+			Assert.Equal(1f, moved.x, 4);
+			pinch.ZoomProgres(false);
+			Assert.Equal(0f, pinch.GetZoomPosition(Finger(0, 540, 360, TouchPhase.Moved), Finger(1, 740, 360, TouchPhase.Moved)).x, 4);
+		}
+		finally
+		{
+			Object.Destroy(go);
+		}
+	}
+
+	/// <summary>
+	/// The selector's click reaches the widget's callback and its button; taps are not picked by
+	/// physics in the stand-in, so the click starts at the widget.
+	/// </summary>
+	[Fact]
+	public void ClickedButtonGetsItsActionUnlessDisabledOrGreyedOut()
+	{
+		GameRun.Start();
+		GameObject go = UiKit.Asleep("buttonTest");
+		GUIWidgetInput widget = go.AddComponent<GUIWidgetInput>();
+		BaseButton button = go.AddComponent<BaseButton>();
+		go.SetActive(true);
+		List<string> actions = new List<string>();
+		button.OnClickAction += b => actions.Add("click " + b.name);
+		button.OnGreyedOutClickAction += b => actions.Add("greyed " + b.name);
+		try
+		{
+			widget.OnClick();
+			button.SetGrayedOut(true);
+			widget.OnClick();
+			button.SetGrayedOut(false);
+			button.Enable(false);
+			widget.OnClick();
+			button.Enable(true);
+			button.Hide(0f);
+			widget.OnClick();
+			Assert.Equal(new[] { "click buttonTest", "greyed buttonTest" }, actions);
+		}
+		finally
+		{
+			Object.Destroy(go);
+		}
+	}
+
+	static Touch Finger(int id, float x, float y, TouchPhase phase)
+	{
+		Touch t = new Touch();
+		t.fingerId = id;
+		t.position = new Vector2(x, y);
+		t.phase = phase;
+		return t;
+	}
+
+	/// <summary>The touches for the next frame, then the frame.</summary>
+	static void Feed(params Touch[] touches)
+	{
+		Input.SetTouches(touches);
+		GameRun.Frames(1);
+	}
+}
+
+/// <summary>
+/// Builds the scene and prefab objects the UI code reads (engine assets are not written), with the
+/// game's own classes.
+/// </summary>
+static class UiKit
+{
+	/// <summary>An active root object in the current scene.</summary>
+	public static GameObject Live(string name)
+	{
+		return new GameObject(name);
+	}
+
+	/// <summary>An inactive root: its components wake when it is activated, after the test set their fields.</summary>
+	public static GameObject Asleep(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		return go;
+	}
+
+	public static GameObject Node(string name, GameObject parent, params Type[] components)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+		{
+			go.transform.parent = parent.transform;
+		}
+		foreach (Type t in components)
+		{
+			go.AddComponent(t);
+		}
+		return go;
+	}
+
+	public static TextFieldExtension Label(string name, GameObject parent, int maxChars = 9999)
+	{
+		GameObject go = Node(name, parent, typeof(TextMesh), typeof(BaseGraphicControl));
+		TextFieldExtension label = go.AddComponent<TextFieldExtension>();
+		label.maxChars = maxChars;
+		return label;
+	}
+
+	/// <summary>A tk2d sprite whose collection holds the given sprite names.</summary>
+	public static tk2dSprite Sprite(string name, GameObject parent, params string[] spriteNames)
+	{
+		tk2dSpriteCollectionData collection = Node(name + "Atlas", parent).AddComponent<tk2dSpriteCollectionData>();
+		collection.spriteDefinitions = new tk2dSpriteDefinition[spriteNames.Length];
+		for (int i = 0; i < spriteNames.Length; i++)
+		{
+			collection.spriteDefinitions[i] = new tk2dSpriteDefinition();
+			collection.spriteDefinitions[i].name = spriteNames[i];
+		}
+		tk2dSprite sprite = Node(name, parent, typeof(BaseControl)).AddComponent<tk2dSprite>();
+		sprite.Collection = collection;
+		return sprite;
+	}
+
+	/// <summary>A rank insignia: a background sprite and three icons, with the slots they go to.</summary>
+	public static PagonControl Pagon(GameObject parent)
+	{
+		string[] sprites = { "pagonBackground01", "pagonBackground02", "pagonIco01", "pagonIco02", "pagonIco03" };
+		PagonControl pagon = Node("Pagon", parent).AddComponent<PagonControl>();
+		pagon.pagonBackground = Sprite("background", pagon.gameObject, sprites).gameObject;
+		pagon.ico1 = Sprite("ico1", pagon.gameObject, sprites).gameObject;
+		pagon.ico2 = Sprite("ico2", pagon.gameObject, sprites).gameObject;
+		pagon.ico3 = Sprite("ico3", pagon.gameObject, sprites).gameObject;
+		pagon.icoSlot1 = pagon.icoSlot2a = pagon.icoSlot2b = pagon.icoSlot3a = pagon.icoSlot3b = pagon.icoSlot3c = Node("slot", pagon.gameObject);
+		return pagon;
+	}
+
+	public static string SpriteName(GameObject go)
+	{
+		return go.GetComponent<tk2dBaseSprite>().CurrentSprite.name;
+	}
+
+	/// <summary>A popup's frame: no buttons and the base controls every shown popup reads.</summary>
+	public static void Frame(BasePopup popup)
+	{
+		popup.myButtons = new GameObject[0];
+		popup.popupBaseControls = Node("PopupBaseControls", popup.gameObject, typeof(PopupBaseControl));
+	}
+
+	/// <summary>
+	/// The GUI's popup manager, kept across scene loads as the game keeps it, with its block
+	/// curtain and background mask; the test destroys it when done.
+	/// </summary>
+	public static PopupManager Popups()
+	{
+		RegisterPrefab("Prefabs/GUI/Controls/ReferLabel", typeof(TextMesh), typeof(BaseGraphicControl), typeof(TextFieldExtension));
+		GameObject root = Asleep("PopupManager");
+		Object.DontDestroyOnLoad(root);
+		PopupManager manager = root.AddComponent<PopupManager>();
+		manager.backgroundMask = Node("backgroundMask", root, typeof(MeshRenderer), typeof(tk2dSlicedSprite), typeof(BaseGraphicControl));
+		GameObject curtainGO = Node("BlockCurtain", root);
+		BlockCurtain curtain = curtainGO.AddComponent<BlockCurtain>();
+		curtain.popupType = PopupManager.EPopupType.BLOCK_CURTAIN;
+		Frame(curtain);
+		curtain.infoLabel = Label("infoLabel", curtainGO).gameObject;
+		curtain.RotateCircle = Node("RotateCircle", curtainGO, typeof(RotateBehaviour));
+		MessagePopup message = Node("MessagePopup", root).AddComponent<MessagePopup>();
+		message.popupType = PopupManager.EPopupType.MESSAGE_POPUP;
+		Frame(message);
+		root.SetActive(true);
+		GameRun.Frames(1);
+		return manager;
+	}
+
+	public static void RemovePopups(PopupManager popups)
+	{
+		Singleton.GuiManager.Popups = null;
+		Object.Destroy(popups.gameObject);
+		GameRun.Frames(1);
+	}
+
+	/// <summary>
+	/// The prefab the popup manager loads for a popup type; build adds its parts and sets its
+	/// fields before it is registered.
+	/// </summary>
+	public static void PopupPrefab<T>(PopupManager.EPopupType type, Action<GameObject, T> build) where T : BasePopup
+	{
+		string windowName = PopupManager.GetPopupDescriptor(type).windowName;
+		GameObject prefab = EngineLoop.CreatePrefab(windowName);
+		T popup = prefab.AddComponent<T>();
+		popup.popupType = type;
+		Frame(popup);
+		build(prefab, popup);
+		EngineLoop.RegisterResource("Prefabs/GUI/Popups/" + windowName, prefab);
+	}
+
+	public static void RegisterPrefab(string path, params Type[] components)
+	{
+		GameObject prefab = EngineLoop.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
+		foreach (Type t in components)
+		{
+			prefab.AddComponent(t);
+		}
+		EngineLoop.RegisterResource(path, prefab);
+	}
+}

@@ -1,0 +1,100 @@
+using UnityEngine;
+using Xunit;
+
+public class KeyboardTests
+{
+	[Fact]
+	public void TouchKeyboardTypesIntoLabelAndCancelKeepsOldText()
+	{
+		GameRun.Start();
+		TextFieldExtension label = UiKit.Label("editLabel", UiKit.Live("keyboardTest"), 8);
+		UiKit.RegisterPrefab("Prefabs/GUI/Popups/_keyboardMask", typeof(BaseControl));
+		KeyboardManager keyboard = Singleton.InputHandler.Keyboard;
+		IKeyboard.EditLabelResult last = default(IKeyboard.EditLabelResult);
+		int results = 0;
+		IKeyboard.OnEditFinished onDone = r => { last = r; results++; };
+		keyboard.GetImplementation().OnEditComplete += onDone;
+		try
+		{
+			keyboard.EditText(label, true);
+			Assert.True(label.isInEditMode);
+			Assert.False(Singleton.InputHandler.SlideGesture.Enable);
+			TouchScreenKeyboard.TypeText("Rob\uD83D\uDE00");
+			GameRun.Frames(1);
+			Assert.Equal("Rob\uFFFD", label.realText);
+			TouchScreenKeyboard.TypeText("Robin of Loxley");
+			GameRun.Frames(1);
+			Assert.Equal("Rob\uFFFD", TouchScreenKeyboard.lastOpened.text);
+			TouchScreenKeyboard.TypeText("Robin");
+			GameRun.Frames(1);
+			TouchScreenKeyboard.Submit();
+			GameRun.Frames(1);
+			Assert.True(last.bChanged);
+			Assert.Equal("Robin", last.sLabelText);
+			Assert.Equal("Robin", label.realText);
+			Assert.False(label.isInEditMode);
+			Assert.True(Singleton.InputHandler.SlideGesture.Enable);
+
+			keyboard.EditText(label, true);
+			Assert.Equal("Robin", TouchScreenKeyboard.lastOpened.text);
+			TouchScreenKeyboard.TypeText("Marian");
+			GameRun.Frames(1);
+			Assert.Equal("Marian", label.realText);
+			TouchScreenKeyboard.Cancel();
+			GameRun.Frames(1);
+			Assert.Equal(2, results);
+			Assert.False(last.bChanged);
+			Assert.Equal("Robin", label.realText);
+		}
+		finally
+		{
+			keyboard.GetImplementation().OnEditComplete -= onDone;
+			keyboard.ForceEndEditText();
+			Object.Destroy(label.transform.parent.gameObject);
+		}
+	}
+
+	[Fact]
+	public void PcKeyboardBuildsTextFromKeysAndEscapeRestores()
+	{
+		GameRun.Start();
+		TextFieldExtension label = UiKit.Label("editLabel", UiKit.Live("keyboardPcTest"));
+		label.SetTextOnLabel("Old", false);
+		KeyboardPC pc = new KeyboardPC();
+		string result = null;
+		pc.OnEditComplete += r => result = r.bChanged ? r.sLabelText : null;
+		try
+		{
+			pc.EditText(label, true);
+			Press(pc, KeyCode.A, "ab");
+			Press(pc, KeyCode.Backspace, "\b");
+			Assert.Equal("Olda", label.realText);
+			Press(pc, KeyCode.Return, "");
+			Assert.Equal("Olda", result);
+
+			pc.EditText(label, true);
+			Press(pc, KeyCode.X, "x");
+			Assert.Equal("Oldax", label.realText);
+			Press(pc, KeyCode.Escape, "");
+			Assert.Null(result);
+			Assert.Equal("Olda", label.realText);
+			Assert.True(Singleton.InputHandler.SlideGesture.Enable);
+		}
+		finally
+		{
+			Object.Destroy(label.transform.parent.gameObject);
+		}
+	}
+
+	/// <summary>A key held for one frame with the text it types; the PC keyboard is read after the frame.</summary>
+	static void Press(KeyboardPC pc, KeyCode key, string typed)
+	{
+		Input.SetKey(key, true);
+		Input.TypeString(typed);
+		GameRun.Frames(1);
+		pc.Update();
+		Input.SetKey(key, false);
+		GameRun.Frames(1);
+		pc.Update();
+	}
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
+
+/// <summary>
+/// Job 12: a battle recorded as a replay, saved and read back, posted to the server and played back
+/// frame by frame. The scenes are those of BattleTests (Scenes).
+/// </summary>
+public class ReplayTests
+{
+	[Fact]
+	public void ABattleIsRecordedPostedAndPlayedBack()
+	{
+		using (Scenes.Start())
+		{
+			PlayerJSONProfile.MapSlot target = Scenes.Opponent();
+			int mark = GameRun.Mark();
+			Scenes.Attack(target.user._id);
+			Singleton.BattleManager.BeginBattle();
+			Assert.True(Singleton.ReplayManager.IsRecording);
+			GameObject shot = Scenes.Shoot();
+			GameRun.Frames(30);
+			shot.SendMessage("OnTriggerEnter2D", Scenes.Tile(Scenes.Room(RoomType.BUILDER)));
+			foreach (GameObject room in Singleton.CastleManager.myCastle.Rooms.Where(r => r.GetComponent<BaseRoom>().RoomType != RoomType.THRONE).Take(3).ToList())
+			{
+				Scenes.Hit(room, 10000f);
+				GameRun.Frames(15);
+			}
+			GameRun.Frames(60);
+			Scenes.End();
+			Assert.False(Singleton.ReplayManager.IsRecording);
+
+			// Saved and read back: the castle, the frames of each tile and of the catapult, the events.
+			DataManager.ReplayDataManager.ReplayData saved = Singleton.DataManager.ReplayData.LoadReplayData();
+			Assert.Equal(target.user.username, saved.EnemyDisplayName);
+			Assert.Equal(Singleton.CastleManager.myCastle.Rooms.Count, saved.Castle.RoomsList.Count);
+			Assert.Equal(1, saved.StarsGained);
+			Assert.True(saved.FramesCount > 10 && saved.catapultReplay.ReplayFramesDataList.Count > 1);
+			Assert.Equal(Singleton.CastleManager.myCastle.Rooms.Count, saved.ReplayFramesDataList.Count);
+			Assert.Equal(new[] { "PROJECTILE_FAST", "SCORE_CHANGE", "STAR_GRANTED" }, saved.EventsLogList.Select(e => e.EventType).Where(t => t != "PARTICLE").Distinct());
+
+			// Posted with its fight, and given back by the fight history.
+			byte[] replay = Singleton.BattleManager.bReplay;
+			Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/postReplay "), 300));
+			Assert.Contains(Convert.ToBase64String(replay), Scenes.Body(mark, "/postReplay "));
+			Assert.True(GameRun.RunUntil(() => FightNotificationLogic.GetList(NotificationPopup.ENotificationCategory.NOTIFICATION_ATTACK).Any(n => n.Replay == Convert.ToBase64String(replay)), 300), "no replay in the history");
+
+			// Played back, as a report's replay button starts it, until it goes back to MAIN.
+			Assert.True(Singleton.ReplayManager.InitializeReplayFromByteArray(replay));
+			Singleton.CastleManager.SetCastleSource(CastleManager.CastleSource.CASTLE_FROM_REPLAY);
+			Singleton.ScenesManager.ChangeScene(ScenesManager.ESceneType.SCENE_REPLAY);
+			Assert.True(Scenes.Loaded(ScenesManager.ESceneType.SCENE_REPLAY), "no replay scene");
+			Assert.True(Singleton.ReplayManager.IsPlaying);
+			Assert.Equal(saved.Castle.RoomsList.Count, Singleton.CastleManager.myCastle.Rooms.Count);
+			int stars = 0, score = 0, seconds = Singleton.ReplayManager.GetReplayRemainingTimeInSeconds();
+			ReplayManager.BattleStarsCountChange onStars = s => stars = s;
+			ReplayManager.BattleDamageCountChange onScore = s => score = s;
+			Singleton.ReplayManager.OnBattleStarsCountChange += onStars;
+			Singleton.ReplayManager.OnBattleDamageCountChange += onScore;
+			try
+			{
+				Assert.True(GameRun.RunUntil(() => Singleton.ReplayManager.GetReplayRemainingTimeInSeconds() < seconds, 120));
+				Assert.True(Scenes.Loaded(ScenesManager.ESceneType.SCENE_MAIN), "the replay did not end");
+			}
+			finally
+			{
+				Singleton.ReplayManager.OnBattleStarsCountChange -= onStars;
+				Singleton.ReplayManager.OnBattleDamageCountChange -= onScore;
+			}
+			Assert.Equal(1, stars);
+			Assert.Equal(50, score);
+		}
+	}
+}

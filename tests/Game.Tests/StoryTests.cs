@@ -1,0 +1,107 @@
+using System;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class StoryTests
+{
+	/// <summary>
+	/// The fifth won battle against a regular enemy allows the "claim this land back" hint: it shows
+	/// when the castle scene loads, and only once.
+	/// </summary>
+	[Fact]
+	public void HintShowsOnceWhenItsCounterAllows()
+	{
+		GameRun.Start();
+		PlayerJSONProfile profile = Singleton.DataManager.ProfileManager.JSONData;
+		int tutorialState = profile.currentTutorialState;
+		string eventId = StoryManager.StoryEvent.WE_CLAIM_THIS_LAND_BACK.ToString();
+		// The profile lists its story events as the server keeps them.
+		PlayerJSONProfile.CastleData.StoryProgressData progress = profile.castle.storyProgressList.Find(p => p.eventId == eventId);
+		if (progress == null)
+		{
+			progress = new PlayerJSONProfile.CastleData.StoryProgressData();
+			progress.eventId = eventId;
+			profile.castle.storyProgressList.Add(progress);
+		}
+		progress.eventCounter = 0;
+		progress.occured = false;
+		profile.currentTutorialState = (int)TutorialManager.ETutorialState.TUTORIAL_END;
+
+		UiKit.PopupPrefab<StoryCharacterTextPopup>(PopupManager.EPopupType.STORY_CHARACTER_TEXT_POPUP, (go, popup) =>
+		{
+			popup.leftDialogBox = DialogBox("left", go);
+			popup.rightDialogBox = DialogBox("right", go);
+		});
+		PopupManager popups = UiKit.Popups();
+		try
+		{
+			BasicEnemyUserData enemy = new BasicEnemyUserData();
+			enemy.profileType = "PLAYER";
+			int mark = GameRun.Mark();
+			for (int i = 0; i < 4; i++)
+			{
+				Singleton.StoryManager.BattleEnded(enemy, 2);
+			}
+			ReloadCastle();
+			Assert.Null(popups.GetPopup(PopupManager.EPopupType.STORY_CHARACTER_TEXT_POPUP));
+
+			Singleton.StoryManager.BattleEnded(enemy, 1);
+			ReloadCastle();
+			Assert.True(GameRun.RunUntil(() => Shown(popups)), "the hint was not shown");
+			StoryCharacterTextPopup hint = popups.StoryCharacterTextPopup;
+			Assert.Equal(Singleton.TextManager.GetText("HINT_TEXT8"), hint.leftDialogBox.transform.Find("dialogTextLabel").GetComponent<TextFieldExtension>().realText);
+			Assert.Equal("magik", UiKit.SpriteName(hint.leftDialogBox.transform.Find("dialogCharacter").gameObject));
+			Assert.False(hint.rightDialogBox.activeSelf);
+			Assert.True(GameRun.RunUntil(() => Posted(mark, eventId) == 5), "the story progress was not posted");
+
+			hint.Hide(0f);
+			ReloadCastle();
+			Assert.False(GameRun.RunUntil(() => Shown(popups), 30), "the hint was shown twice");
+		}
+		finally
+		{
+			profile.currentTutorialState = tutorialState;
+			UiKit.RemovePopups(popups);
+		}
+	}
+
+	static int Posted(int mark, string eventId)
+	{
+		lock (GameRun.Server.Requests)
+		{
+			return GameRun.Server.Requests.GetRange(mark, GameRun.Server.Requests.Count - mark).FindAll(r => r.Contains("/v4/StoryProgress") && r.Contains(eventId)).Count;
+		}
+	}
+
+	/// <summary>Whether the hint is up; a message that came up first (such as the rate-the-app question) is closed, as the player would.</summary>
+	static bool Shown(PopupManager popups)
+	{
+		if (popups.MessagePopup.IsShow())
+		{
+			popups.MessagePopup.Hide(0f);
+		}
+		return popups.StoryCharacterTextPopup != null && popups.StoryCharacterTextPopup.IsShow();
+	}
+
+	static GameObject DialogBox(string name, GameObject parent)
+	{
+		GameObject box = UiKit.Node(name, parent, typeof(BaseControlContainer));
+		UiKit.Label("dialogTextLabel", box);
+		UiKit.Sprite("dialogCharacter", box, "magik", "boss", "babeczka", "budowlaniec", "blacksmith");
+		return box;
+	}
+
+	/// <summary>The castle scene loads again, as when the player comes back from the map.</summary>
+	public static void ReloadCastle()
+	{
+		bool loaded = false;
+		ScenesManager.LevelStateCallback onLoad = (scene, phase) => loaded |= phase == ScenesManager.LevelStatePhase.END;
+		Singleton.ScenesManager.OnSceneLoad += onLoad;
+		Singleton.CastleManager.SetCastleSource(CastleManager.CastleSource.CASTLE_FROM_PROFILE);
+		Singleton.ScenesManager.ChangeScene(ScenesManager.ESceneType.SCENE_MAIN);
+		bool done = GameRun.RunUntil(() => loaded, 600);
+		Singleton.ScenesManager.OnSceneLoad -= onLoad;
+		Assert.True(done, "the castle scene did not load");
+	}
+}

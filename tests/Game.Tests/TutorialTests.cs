@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class TutorialTests
+{
+	/// <summary>
+	/// A tutorial saved at the name step starts again at its first dialog; a tap moves on to the
+	/// name popup, a name breaking a rule is refused there, an accepted one is posted and the
+	/// dialogs go on. Every step is posted.
+	/// </summary>
+	[Fact]
+	public void StepsAdvanceAndPostProgressThroughTheDisplayName()
+	{
+		GameRun.Start();
+		PlayerJSONProfile profile = Singleton.DataManager.ProfileManager.JSONData;
+		int savedState = profile.currentTutorialState;
+		profile.currentTutorialState = (int)TutorialManager.ETutorialState.LOGIN_WINDOW;
+		PopupManager popups = UsernamePopups();
+		GameObject root = UiKit.Asleep("MainScene");
+		MainLayout(root);
+		TutorialManager tutorial = UiKit.Node("TutorialManager", root).AddComponent<TutorialManager>();
+		tutorial.maskButton = UiKit.Node("mask", tutorial.gameObject, typeof(GUIWidgetInput), typeof(BaseButton));
+		tutorial.dialogBox = DialogBox("dialogBox", tutorial.gameObject);
+		tutorial.enemyDialogBox = DialogBox("enemyDialogBox", tutorial.gameObject);
+		tutorial.arrowIco = UiKit.Node("arrow", tutorial.gameObject, typeof(UIScaler), typeof(TutorialArrowControl));
+		tutorial.firstPlanNode = tutorial.secondPlanNode = UiKit.Node("plan", tutorial.gameObject);
+		root.SetActive(true);
+		int mark = GameRun.Mark();
+		try
+		{
+			GameRun.Frames(1);
+			tutorial.StartTutorialStateMachine();
+			GameRun.Frames(2);
+			Assert.Equal(Text("TUTORIALDIALOG_1"), DialogText(tutorial.dialogBox));
+			Assert.Equal("magik", UiKit.SpriteName(tutorial.dialogBox.GetComponent<TutorialDialogBox>().dialogCharacter));
+			tutorial.maskButton.GetComponent<GUIWidgetInput>().OnClick();
+			Assert.True(GameRun.RunUntil(() => popups.UsernamePopup != null && popups.UsernamePopup.IsShow()), "the name popup was not shown");
+			GameRun.Frames(1);
+
+			UsernamePopup namePopup = popups.UsernamePopup;
+			Assert.Equal("MESSAGE_LOGIN_STARTS_WITH_NON_LETTER", TryName(namePopup, "9lives"));
+			Assert.False(GameRun.Reached(mark, "/v4/postDisplayName"));
+			TryName(namePopup, "Robin_1");
+			Assert.True(GameRun.RunUntil(() => DialogText(tutorial.dialogBox) == Text("TUTORIALDIALOG_2")), "the dialogs did not go on after the name");
+			Assert.Equal("Robin_1", profile.username);
+			Assert.Equal("Robin_1", GameRun.Server.Profile(profile.userId)["username"].GetValue<string>());
+
+			tutorial.maskButton.GetComponent<GUIWidgetInput>().OnClick();
+			Assert.Equal(Text("TUTORIALDIALOG_3"), DialogText(tutorial.dialogBox));
+			GameRun.RunUntil(() => PostedStates(mark).Length >= 4);
+			Assert.Equal(new[] { 3, 4, 5, 6 }, PostedStates(mark));
+			Assert.Equal((int)TutorialManager.ETutorialState.DIALOG_BOX_3, profile.currentTutorialState);
+		}
+		finally
+		{
+			Object.Destroy(root);
+			GameRun.Frames(1);
+			UiKit.RemovePopups(popups);
+			profile.currentTutorialState = savedState;
+			Usefull.Request.PostTutorialProgress(savedState);
+			GameRun.Frames(5);
+		}
+	}
+
+	/// <summary>Each local rule refuses its name with its own message, and nothing is posted.</summary>
+	[Fact]
+	public void NameBreakingALocalRuleIsRefused()
+	{
+		GameRun.Start();
+		PopupManager popups = UsernamePopups();
+		int mark = GameRun.Mark();
+		try
+		{
+			Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.USERNAME_POPUP, new UsernamePopup.UsernamePopupParams(0f));
+			Assert.True(GameRun.RunUntil(() => popups.UsernamePopup != null && popups.UsernamePopup.IsShow()));
+			GameRun.Frames(1);
+			UsernamePopup namePopup = popups.UsernamePopup;
+			Assert.Equal("MESSAGE_LOGIN_EMPTY_FIELD", TryName(namePopup, null));
+			Assert.Equal("MESSAGE_LOGIN_TO_SHORT", TryName(namePopup, "Ro"));
+			Assert.Equal("MESSAGE_LOGIN_CONTAINS_SPACES", TryName(namePopup, "Robin Hood"));
+			Assert.Equal("MESSAGE_LOGIN_SECOND_CHARACTER_MUST_BE_DIGIT_CHAR_OR_UNDERSCORE", TryName(namePopup, "R-bin"));
+			Assert.Equal("MESSAGE_LOGIN_TWO_DOTS_NEXT_TO_EACH_OTHER", TryName(namePopup, "Ro..bin"));
+			Assert.Equal("MESSAGE_LOGIN_MAY_CONTAIN_LETTERS_AND_NUMBERS_ONLY", TryName(namePopup, "Rob#n"));
+			Assert.Equal("MESSAGE_USERNAME_TOO_LONG", TryName(namePopup, new string('r', 33)));
+			Assert.False(GameRun.Reached(mark, "/v4/postDisplayName"));
+		}
+		finally
+		{
+			UiKit.RemovePopups(popups);
+		}
+	}
+
+	/// <summary>
+	/// Types the name into the popup's field (none: no edit) and presses start; gives the key of
+	/// the message shown, or null when the name went to the server.
+	/// </summary>
+	static string TryName(UsernamePopup popup, string name)
+	{
+		if (name != null)
+		{
+			popup.enterYourName.GetComponent<GUIWidgetInput>().OnClick();
+			TouchScreenKeyboard.TypeText(name);
+			GameRun.Frames(1);
+			TouchScreenKeyboard.Submit();
+			GameRun.Frames(1);
+		}
+		int mark = GameRun.Mark();
+		popup.buttonStart.GetComponent<GUIWidgetInput>().OnClick();
+		if (GameRun.Reached(mark, "/v4/postDisplayName") || !popup.messageText.activeSelf)
+		{
+			GameRun.Frames(5);
+			return null;
+		}
+		string shown = popup.messageText.GetComponent<TextFieldExtension>().realText;
+		foreach (KeyValuePair<string, string> entry in Singleton.TextManager._lockitDict)
+		{
+			if (entry.Value == shown)
+			{
+				return entry.Key;
+			}
+		}
+		return shown;
+	}
+
+	static int[] PostedStates(int mark)
+	{
+		List<int> states = new List<int>();
+		lock (GameRun.Server.Requests)
+		{
+			foreach (string request in GameRun.Server.Requests.GetRange(mark, GameRun.Server.Requests.Count - mark))
+			{
+				Match m = Regex.Match(request, "/v4/TutorialProgress .*\"tutorialState\":(\\d+)");
+				if (m.Success)
+				{
+					states.Add(int.Parse(m.Groups[1].Value));
+				}
+			}
+		}
+		return states.ToArray();
+	}
+
+	static string Text(string key)
+	{
+		return Singleton.TextManager.GetText(key);
+	}
+
+	static string DialogText(GameObject dialogBox)
+	{
+		return dialogBox.GetComponent<TutorialDialogBox>().dialogLabel.GetComponent<TextFieldExtension>().realText;
+	}
+
+	static GameObject DialogBox(string name, GameObject parent)
+	{
+		GameObject go = UiKit.Node(name, parent);
+		TutorialDialogBox box = go.AddComponent<TutorialDialogBox>();
+		box.dialogLabel = UiKit.Label("dialogLabel", go).gameObject;
+		box.dialogCharacter = UiKit.Sprite("dialogCharacter", go, "magik", "boss", "babeczka", "budowlaniec", "blacksmith").gameObject;
+		return go;
+	}
+
+	/// <summary>The popup manager with the name popup's prefab: its name field, start button and message.</summary>
+	static PopupManager UsernamePopups()
+	{
+		UiKit.RegisterPrefab("Prefabs/GUI/Popups/_keyboardMask", typeof(BaseControl));
+		UiKit.PopupPrefab<UsernamePopup>(PopupManager.EPopupType.USERNAME_POPUP, (go, popup) =>
+		{
+			popup.buttonStart = UiKit.Node("buttonStart", go, typeof(GUIWidgetInput), typeof(BaseButton));
+			popup.enterYourName = UiKit.Node("createUserName", go, typeof(GUIWidgetInput), typeof(BaseButton));
+			UiKit.Label("editLabel", popup.enterYourName, 40);
+			popup.messageText = UiKit.Label("messageText", go).gameObject;
+			popup.myButtons = new[] { popup.buttonStart, popup.enterYourName };
+		});
+		return UiKit.Popups();
+	}
+
+	/// <summary>The castle scene's layout, which the tutorial switches to its own look: every part a button.</summary>
+	static void MainLayout(GameObject parent)
+	{
+		GameObject go = UiKit.Node("MainSceneLayout", parent);
+		MainSceneLayout layout = go.AddComponent<MainSceneLayout>();
+		layout.myButtons = new GameObject[0];
+		foreach (FieldInfo field in typeof(MainSceneLayout).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+		{
+			if (field.FieldType == typeof(GameObject))
+			{
+				field.SetValue(layout, UiKit.Node(field.Name, go, typeof(BaseButton)));
+			}
+		}
+		UiKit.Label("playerNameLabel", layout.ProfileButton);
+		UiKit.Label("playerTitleLabel", layout.ProfileButton);
+		UiKit.Node("notificationControl", layout.ShopButton, typeof(BaseControl));
+		layout.BuildersCountLabel = UiKit.Label("BuildersCountLabel", go).gameObject;
+		layout.TrophiesCountLabel = UiKit.Label("TrophiesCountLabel", go).gameObject;
+		layout.GoldButton = UiKit.Node("GoldButton", go, typeof(ResourceControl));
+		layout.ManaButton = UiKit.Node("ManaButton", go, typeof(ResourceControl));
+		layout.RubyButton = UiKit.Node("RubyButton", go, typeof(ResourceControl));
+		layout.PlayerPagon = UiKit.Pagon(go).gameObject;
+	}
+}
