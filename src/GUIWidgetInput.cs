@@ -93,7 +93,7 @@ public class GUIWidgetInput : MonoBehaviour
 	
 	private void OnDisable()
 	{
-		if(Singleton.IsValid)
+		if(Singleton.IsValid && _pressDesc.pressState != PressDesc.PressState.RELEASE)
 		{		
 			// Sends RELEASE on disable so a listener is not left holding a press that Update would
 			// otherwise keep repeating once re-enabled.

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -207,6 +209,12 @@ public class MainSceneLayout : SceneGuiLayoutBase {
                     _fTimestampUpgradeIco = Time.time;
                     _upgradeIcoState = eUpgradeIcoState.WAIT_FOR_SHOW;
                 }            
+
+                // A defence the player has not seen yet is reported on the way back to the castle.
+                List<NotificationCategoryHelper.SingleNotification> defences = FightNotificationLogic.GetList(NotificationPopup.ENotificationCategory.NOTIFICATION_DEFENCE);
+                if (Singleton.DataManager.TemporaryManager.Viewer.IsThereDefenceNotificationToPopup() && defences.Count > 0) {
+                    Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.DEFENCE_RAPORT_POPUP, new DefenceRaportPopup.DefenceRaportPopupParams(defences.OrderByDescending(x => x.Timestamp).First(), 0.2f), true);
+                }
             }
         }
     }

@@ -137,6 +137,7 @@ public class ShoppingMall
                 Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.MESSAGE_POPUP,new MessagePopup.MessageParams(
                     MessagePopup.EMenuMassage.MESSAGE_IN_APP_PURCHASE_FAILED, MessagePopup.EMessegeType.__MESSAGE_TYPE_COUNT
                     ,string.Empty,string.Empty,0.2f),false);
+                CallOnBuyOperationComplete(false,parameter);
             }
             else 
             {

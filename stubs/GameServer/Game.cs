@@ -232,7 +232,7 @@ namespace GameServer
 		#region Map
 		/// <summary>
 		/// Slots 1 up to the radar's range for the explorer room's level; a free slot gets an
-		/// opponent that is not on the map yet, with a few gems to collect once beaten.
+		/// opponent that is not on the map yet; its gems come once it is beaten.
 		/// </summary>
 		private void FillMap(User user)
 		{
@@ -267,7 +267,7 @@ namespace GameServer
 			slot["user"] = EnemyData(free[_random.Next(free.Count)]);
 			slot["occupied"] = true;
 			slot["defeated"] = false;
-			slot["rubies"] = 5;
+			slot["rubies"] = 0;
 		}
 
 		private static JsonObject MapData(User user)

@@ -530,11 +530,8 @@ namespace GameServer
 			{
 				foreach (JsonNode slot in attacker["map"].AsArray().Where(s => s["user"] != null && Str(s["user"], "_id") == fight.Defender.Id))
 				{
-					// A beaten castle leaves gems on its slot for the winner to collect (MapSlot).
-					if (!Bool(slot, "defeated"))
-					{
-						slot["rubies"] = 5;
-					}
+					// A won battle leaves gems on the slot for the winner to collect (MapSlot).
+					slot["rubies"] = 5;
 					slot["defeated"] = true;
 				}
 			}

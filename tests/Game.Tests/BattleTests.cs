@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
+using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
 
 /// <summary>
 /// Jobs 10 and 11: scouting an enemy castle and fighting a battle against it.
@@ -23,12 +24,14 @@ public class BattleTests
 	{
 		using (Scenes.Start())
 		{
-			PlayerJSONProfile.MapSlot target = Scenes.Opponent();
+			PlayerJSONProfile.MapSlot target = Scenes.Opponent(true);
 			int gold = Gold, trophies = Singleton.DataManager.ProfileManager.Viewer.GetYourTrophies(), mark = GameRun.Mark();
 			Scenes.Attack(target.user._id);
 			Assert.True(GameRun.Reached(mark, "/postStartBattle "));
-			Assert.Equal(target.user.username, Singleton.BattleManager.GetEnemyPlayerName());
-			Singleton.BattleManager.BeginBattle();
+			BattleSceneLayout layout = UnityEngine.Object.FindObjectOfType<BattleSceneLayout>();
+			Assert.Equal(target.user.username, layout.EnemyBanner.GetComponent<BaseControlContainer>().GetChildByName("enemyName").GetComponent<TextFieldExtension>().GetTextFromLabel());
+			layout.myButtons.First(b => b.name == "StartBattleButton").GetComponent<GUIWidgetInput>().OnClick();
+			Assert.True(Singleton.BattleManager.isBattleInProgress());
 
 			string ammo = Singleton.CatapultManager.currentlyUsedAmmo;
 			int stored = Singleton.ProjectileManager.GetAmmoAmount(ammo);
@@ -49,10 +52,10 @@ public class BattleTests
 			Singleton.BattleManager.OnBattleStarsCountChange += onStars;
 			try
 			{
-				shot.SendMessage("OnTriggerEnter2D", Scenes.Tile(Scenes.Room(DataManager.CastleDataManager.CastleData.RoomType.BUILDER)));
+				shot.SendMessage("OnTriggerEnter2D", Scenes.Tile(Scenes.Room(RoomType.BUILDER)));
 				GameRun.Frames(2);
 				Assert.True(shot == null, "the shot did not explode on the castle");
-				List<GameObject> rooms = Singleton.CastleManager.myCastle.Rooms.OrderBy(r => r.GetComponent<BaseRoom>().RoomType == DataManager.CastleDataManager.CastleData.RoomType.THRONE).ToList();
+				List<GameObject> rooms = Singleton.CastleManager.myCastle.Rooms.OrderBy(r => r.GetComponent<BaseRoom>().RoomType == RoomType.THRONE).ToList();
 				for (int i = 0; i < rooms.Count; i++)
 					Scenes.Hit(rooms[i], 10000f);
 			}
@@ -64,6 +67,7 @@ public class BattleTests
 			int count = Singleton.CastleManager.myCastle.Rooms.Count;
 			Assert.Equal(Enumerable.Range(1, count).Select(i => 100 * i / count), damage.Select(d => (int)d));
 			Assert.Equal(new[] { 1, 2, 3 }, stars);
+			Assert.StartsWith("  100%", layout.DamageResult.GetTextFromLabel());
 			Assert.Equal(target.user.gold, Singleton.ResourceManager.GoldLooted);
 			Assert.Equal(target.user.mana, Singleton.ResourceManager.ManaLooted);
 
@@ -88,12 +92,12 @@ public class BattleTests
 	{
 		using (Scenes.Start())
 		{
-			PlayerJSONProfile.MapSlot target = Scenes.Opponent();
+			PlayerJSONProfile.MapSlot target = Scenes.Opponent(true);
 			int gold = Gold, trophies = Singleton.DataManager.ProfileManager.Viewer.GetYourTrophies(), mark = GameRun.Mark();
 			Scenes.Attack(target.user._id);
 			Singleton.BattleManager.BeginBattle();
-			Scenes.Hit(Scenes.Room(DataManager.CastleDataManager.CastleData.RoomType.BUILDER), 10000f);
-			Scenes.Hit(Scenes.Room(DataManager.CastleDataManager.CastleData.RoomType.THRONE), 20f);
+			Scenes.Hit(Scenes.Room(RoomType.BUILDER), 10000f);
+			Scenes.Hit(Scenes.Room(RoomType.THRONE), 20f);
 			Assert.True(Singleton.ResourceManager.GoldLooted > 0);
 			Scenes.End();
 			Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/postEndBattle "), 300));
@@ -107,6 +111,46 @@ public class BattleTests
 	}
 
 	/// <summary>
+	/// The special shots act by their kind: a cluster splits into its shots when released, a sponge
+	/// bounces off the castle once before it explodes, a fire shot leaves a fire that burns out.
+	/// </summary>
+	[Theory]
+	[InlineData("cluster")]
+	[InlineData("sponge")]
+	[InlineData("fire")]
+	public void SpecialShotsActByTheirKind(string ammo)
+	{
+		using (Scenes.Start())
+		{
+			Singleton.ProjectileManager.DebugAddSpecifiedAmmo(ammo, 1);
+			Scenes.Attack(Scenes.Opponent(true).user._id);
+			Singleton.BattleManager.BeginBattle();
+			Singleton.CatapultManager.ChangeCurrentlyUsedAmmoType(ammo);
+			GameObject shot = Scenes.Shoot();
+			Collider2D tile = Scenes.Tile(Scenes.Room(RoomType.BUILDER));
+			if (ammo == "cluster")
+				Assert.Equal(5, UnityEngine.Object.FindObjectsOfType<ClusterProjectile>().Count(c => c.transform.parent == shot.transform.parent));
+			else if (ammo == "sponge")
+			{
+				shot.SendMessage("OnCollisionEnter2D", new Collision2D { collider = tile });
+				GameRun.Frames(10);
+				Assert.True(shot != null, "the sponge did not bounce");
+				shot.SendMessage("OnCollisionEnter2D", new Collision2D { collider = tile });
+				GameRun.Frames(1);
+				Assert.True(shot == null, "the sponge did not explode");
+			}
+			else
+			{
+				shot.SendMessage("OnTriggerEnter2D", tile);
+				GameRun.Frames(1);
+				FireDamageObject fire = UnityEngine.Object.FindObjectOfType<FireDamageObject>();
+				Assert.NotNull(fire);
+				Assert.True(GameRun.RunUntil(() => fire == null, (int)(fire.fDuration * 60) + 30), "the fire did not burn out");
+			}
+		}
+	}
+
+	/// <summary>
 	/// Scouting an opponent of the map: its profile is fetched, its castle shown with the gold and
 	/// mana that can be looted from it, and the scout screen's battle button attacks it.
 	/// </summary>
@@ -115,7 +159,7 @@ public class BattleTests
 	{
 		using (Scenes.Start())
 		{
-			PlayerJSONProfile.MapSlot target = Scenes.Opponent();
+			PlayerJSONProfile.MapSlot target = Scenes.Opponent(true);
 			int mark = GameRun.Mark();
 			Usefull.Request.GetUserData(target.user._id, BattleUserLogic.OnScoutUserDataComplete, BattleUserLogic.OnBattleUserDataError);
 			Assert.True(Scenes.Loaded(ScenesManager.ESceneType.SCENE_SCOUT), "no scout scene");
@@ -134,24 +178,13 @@ public class BattleTests
 }
 
 /// <summary>
-/// The battle, scout, replay and map scenes and the prefabs they load are engine assets: these are
-/// their objects in the plainest form the scripts read, with the real classes.
+/// The battle, scout and replay scenes and the prefabs they load are engine assets: these are
+/// their objects in the plainest form the scripts read, with the real classes (MapTests adds the
+/// map scene).
 /// </summary>
 internal static class Scenes
 {
 	static bool s_Registered;
-	static tk2dSpriteCollectionData s_Atlas;
-
-	static string s_Log = Environment.GetEnvironmentVariable("BJ_PROBE");
-	internal static void Log()
-	{
-		if (s_Log == null || s_Registered) return;
-		File.WriteAllText(s_Log, "");
-		Application.logMessageReceived += (c, st, t) => { if (t != LogType.Log) File.AppendAllText(s_Log, "[" + t + "] " + c + (t == LogType.Exception ? "\n" + st : "") + "\n"); };
-	}
-
-	internal static void Note(string s) { if (s_Log != null) File.AppendAllText(s_Log, "PROBE: " + s + "\n"); }
-	internal static void Note(int mark) { lock (GameRun.Server.Requests) foreach (string r in GameRun.Server.Requests.Skip(mark)) if (!r.Contains("health")) Note(r.Substring(0, Math.Min(150, r.Length))); }
 
 	/// <summary>
 	/// The running game in MAIN with the scenes registered, played by a player past the tutorial;
@@ -160,10 +193,12 @@ internal static class Scenes
 	internal static IDisposable Start()
 	{
 		GameRun.Start();
-		Log();
 		Register();
+		// Projectiles to shoot, as the debug tools add them, whatever other tests have used.
+		if (Singleton.ProjectileManager.GetAmmoAmount("fast") < 2)
+			Singleton.ProjectileManager.DebugAddSpecifiedAmmo("fast", 2);
 		if (Singleton.ScenesManager.GetSceneType() != ScenesManager.ESceneType.SCENE_MAIN)
-			new Game(0).Dispose();
+			new Game(Singleton.DataManager.ProfileManager.JSONData.currentTutorialState).Dispose();
 		Game game = new Game(Singleton.DataManager.ProfileManager.JSONData.currentTutorialState);
 		Singleton.DataManager.ProfileManager.JSONData.currentTutorialState = (int)TutorialManager.ETutorialState.TUTORIAL_END;
 		return game;
@@ -194,36 +229,30 @@ internal static class Scenes
 		if (s_Registered)
 			return;
 		s_Registered = true;
-		AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
-		s_Atlas = EngineLoop.CreatePrefab("Atlas").AddComponent<tk2dSpriteCollectionData>();
-		s_Atlas.spriteDefinitions = new[] { new tk2dSpriteDefinition { name = "image", boundsData = new[] { Vector3.zero, Vector3.one }, untrimmedBoundsData = new[] { Vector3.zero, Vector3.one } } };
-		foreach (string type in Enum.GetNames(typeof(DataManager.CastleDataManager.CastleData.RoomType)))
+		foreach (string type in Enum.GetNames(typeof(RoomType)))
 		{
-			GameObject room = EngineLoop.CreatePrefab(type);
-			BaseRoomBattle script = room.AddComponent<BaseRoomBattle>();
-			room.AddComponent<BaseRoomHelper>();
+			GameObject room = Prefab(type, typeof(BaseRoomBattle), typeof(BaseRoomHelper));
 			GameObject tile = Go(room, "a1", typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(TileJoint), typeof(BaseRoomTile));
 			tile.layer = LayerMask.NameToLayer("ROOM_TILE");
 			tile.GetComponent<BaseRoomTile>().RoomTile = Go(tile, "RoomTile", typeof(MeshFilter), typeof(BaseDestructibleControl));
-			script.RoomGrid = new[] { tile };
-			script.RoomDecor = new GameObject[0];
+			room.GetComponent<BaseRoom>().RoomGrid = new[] { tile };
 			EngineLoop.RegisterResource("Prefabs/Common/Objects/Play/Rooms/" + type, room);
 		}
 		foreach (string name in new[] { "FastHitParticle", "Puff_01", "Puff_03", "Punch_03", "arrowHitCatapultParticle", "cannonballHitCatapultParticle", "particleManaSmoke", "rocketFlyParticle", "tutorialMapParticle" })
 			EngineLoop.RegisterResource("Prefabs/Castle/Particles/" + name, Prefab(name, typeof(ParticleControl)));
 		GameObject explosion = Prefab("Explosion", typeof(ExplosionDamageObject));
 		foreach (string name in new[] { "FastProjectile", "BigProjectile" })
-		{
-			GameObject projectile = Prefab(name, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(AttributeProjectile));
-			projectile.GetComponent<AttributeProjectile>().projectileSprite = Go(projectile, "sprite");
-			projectile.GetComponent<AttributeProjectile>().DamageObject = explosion;
-			EngineLoop.RegisterResource("Prefabs/Castle/Projectiles/" + name, projectile);
-		}
+			EngineLoop.RegisterResource("Prefabs/Castle/Projectiles/" + name, Projectile(typeof(AttributeProjectile), explosion));
+		EngineLoop.RegisterResource("Prefabs/Castle/Projectiles/ClusterProjectile", Projectile(typeof(ClusterProjectile), explosion));
+		EngineLoop.RegisterResource("Prefabs/Castle/Projectiles/SpongeProjectile", Projectile(typeof(SpongeProjectile), explosion));
+		EngineLoop.RegisterResource("Prefabs/Castle/Projectiles/FireProjectile", Projectile(typeof(FireProjectile), Prefab("Fire", typeof(FireDamageObject))));
 		GameObject arrow = Prefab("DefenceArrowProjectile", typeof(ArrowProjectile));
 		arrow.GetComponent<ArrowProjectile>().sprite = Go(arrow, "sprite");
 		EngineLoop.RegisterResource("Prefabs/Castle/Projectiles/Defence/DefenceArrowProjectile", arrow);
 		EngineLoop.RegisterResource("Prefabs/Castle/Tools/ReplayEvent", EngineLoop.CreatePrefab("ReplayEvent"));
 
+		GameObject flying = Prefab("FlyingResourceControl", typeof(FlyingResourceControl), typeof(ComponentRenderPriorityOffset));
+		EngineLoop.RegisterResource("Prefabs/GUI/Controls/FlyingResourceControl", flying);
 		EngineLoop.RegisterScene("BATTLE", () =>
 		{
 			GameObject catapult = new GameObject("catapult");
@@ -240,15 +269,36 @@ internal static class Scenes
 			popup.stars = new[] { Go(popup.gameObject, "star1"), Go(popup.gameObject, "star2"), Go(popup.gameObject, "star3") };
 			popup.playerPagon = Pagon(popup.gameObject);
 			popup.enemyPagon = Pagon(popup.gameObject);
-			popup.damageResult = Label(popup.gameObject, "damage");
-			popup.playerName = Label(popup.gameObject, "player");
-			popup.playerClanName = Label(popup.gameObject, "playerClan");
-			popup.enemyName = Label(popup.gameObject, "enemy");
-			popup.enemyClanName = Label(popup.gameObject, "enemyClan");
-			popup.goldLabel = Label(popup.gameObject, "gold");
-			popup.manaLabel = Label(popup.gameObject, "mana");
-			popup.trophiesLabel = Label(popup.gameObject, "trophies");
-			popup.awardsLabel = Label(popup.gameObject, "awards");
+			Labels(popup, "damageResult", "playerName", "playerClanName", "enemyName", "enemyClanName", "goldLabel", "manaLabel", "trophiesLabel", "awardsLabel");
+
+			Go(null, "cameraOperator", typeof(BattleSceneCameraOperator)).GetComponent<BattleSceneCameraOperator>().zoomMax = 10f;
+			BattleSceneLayout layout = Go(null, "BattleSceneLayout", typeof(BattleSceneLayout)).GetComponent<BattleSceneLayout>();
+			Labels(layout, "EndBattleButtonText", "DamageResult", "CounterToBattleEnd", "CounterToBeginBattle");
+			layout.myButtons = new[] { "StartBattleButton", "buttonEndBattle", "buttonQuit", "buttonReturn" }.Select(b => Button(layout.gameObject, b)).ToArray();
+			layout.QuitButton = layout.myButtons[2];
+			layout.ReturnToCatapultButton = layout.myButtons[3];
+			layout.StartButtonContainer = Go(layout.gameObject, "start", typeof(BaseControlContainer));
+			foreach (string name in new[] { "scorePoints", "CounterToBattleStart", "battleResults" })
+				Go(layout.gameObject, name, typeof(BaseControl));
+			layout.EnemyBanner = Go(layout.gameObject, "enemyBanner", typeof(BaseControlContainer));
+			Go(layout.EnemyBanner, "background", typeof(tk2dSlicedSprite));
+			Label(layout.EnemyBanner, "enemyName");
+			Label(layout.EnemyBanner, "enemyTitle");
+			Pagon(layout.EnemyBanner).name = "enemyPagon";
+			layout.ProjectileSelectorContainer = Go(layout.gameObject, "selector", typeof(BaseControlContainer));
+			Go(layout.ProjectileSelectorContainer, "ProjectileSprite", typeof(tk2dSprite), typeof(BaseControl));
+			Go(layout.ProjectileSelectorContainer, "SelectProjectileLabel", typeof(BaseControl));
+			layout.ProjectileButtonsContainer = Go(layout.gameObject, "projectiles", typeof(BaseControlContainer));
+			layout.BattleProjectilesLayoutDesc = Go(layout.gameObject, "projectilesLayout", typeof(ProjectileControlLayoutDesc));
+			layout.BattleProjectilesLayoutDesc.GetComponent<ProjectileControlLayoutDesc>().controlsCount = 0;
+			layout.PlayerGold = Resource(layout.gameObject, "playerGold");
+			layout.PlayerMana = Resource(layout.gameObject, "playerMana");
+			layout.EnemyGold = Resource(layout.gameObject, "enemyGold");
+			layout.EnemyMana = Resource(layout.gameObject, "enemyMana");
+			Stars(layout.gameObject, out layout.StarsContainer, out layout.FlyingStarControl);
+			layout.FlyingResourcePrefabRef = flying;
+			layout.ProjectileIndicatorPrefabRef = Prefab("ProjectileIndicator", typeof(ProjectileIndicatorControl));
+			layout.ProjectileIndicatorPrefabRef.GetComponent<ProjectileIndicatorControl>().IndicatorSprite = Go(layout.ProjectileIndicatorPrefabRef, "sprite", typeof(BaseControl));
 		});
 		EngineLoop.RegisterScene("SCOUT", () =>
 		{
@@ -263,83 +313,35 @@ internal static class Scenes
 			layout.InfoLabel = Go(layout.gameObject, "InfoLabel", typeof(MainSceneRoomInfoLabel));
 			layout.myButtons = new[] { Button(layout.gameObject, "buttonMap"), Button(layout.gameObject, "buttonBattle") };
 		});
-		GameObject bonus = Prefab("MapBonusConrol", typeof(GUIWidgetInput), typeof(BaseButton));
-		EngineLoop.RegisterResource("Prefabs/GUI/Controls/MapBonusConrol", bonus);
-		EngineLoop.RegisterResource("Prefabs/GUI/Controls/FlyingResourceControl", Prefab("FlyingResourceControl", typeof(FlyingResourceControl), typeof(ComponentRenderPriorityOffset)));
-		TextParticle text = Prefab("TextParticle", typeof(TextParticle), typeof(UIScaler)).GetComponent<TextParticle>();
-		text.GetComponent<UIScaler>().scaleMultiplierCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
-		text.textMesh = Label(text.gameObject, "text").gameObject;
-		text.backgroundBaloon = Go(text.gameObject, "baloon", typeof(tk2dSlicedSprite), typeof(BaseControl)).GetComponent<tk2dSlicedSprite>();
-		EngineLoop.RegisterResource("Prefabs/GUI/Controls/TextParticle", text.gameObject);
-		PriceControl price = Prefab("PriceControlMapCloud", typeof(PriceControl)).GetComponent<PriceControl>();
-		price.alignedControls = new GameObject[0];
-		price.priceLabel = Label(price.gameObject, "price").gameObject;
-		price.priceIco = Go(price.gameObject, "ico");
-		EngineLoop.RegisterResource("Prefabs/GUI/Controls/PriceControlMapCloud", price.gameObject);
-		EngineLoop.RegisterScene("MAP", () =>
-		{
-			Cameras();
-			new GameObject("particleContainer").AddComponent<ParticleContainer>().particles = new GameObject[0];
-			MapSlotContextPopup popup = Popup<MapSlotContextPopup>(Popups(), PopupManager.EPopupType.MAP_SLOT_CONTEXT_POPUP);
-			popup.myButtons = new[] { "buttonAttack", "buttonScout", "buttonFindNew", "buttonProfile" }.Select(b => Button(popup.gameObject, b)).ToArray();
-			popup.conqueredCastleContainer = Go(popup.gameObject, "conquered", typeof(BaseControl));
-			popup.enemyCastleContainer = Go(popup.gameObject, "enemy", typeof(BaseControl));
-			popup.tributeGoldText = Label(popup.gameObject, "tributeGold").gameObject;
-			popup.tributeManaText = Label(popup.gameObject, "tributeMana").gameObject;
-			popup.enemyGoldText = Label(popup.gameObject, "enemyGold").gameObject;
-			popup.enemyManaText = Label(popup.gameObject, "enemyMana").gameObject;
-			popup.userNameLabel = Label(popup.gameObject, "userName").gameObject;
-			popup.playerTitleLabel = Label(popup.gameObject, "playerTitle").gameObject;
-			popup.enemyPagonControl = Pagon(popup.gameObject);
-			popup.PriceContainer = Go(popup.gameObject, "price", typeof(BaseControlContainer));
-			popup.PriceContainer.GetComponent<BaseControlContainer>().alignedControls = new GameObject[0];
-			Label(popup.PriceContainer, "premiumButtonTextLabel");
-
-			MapSceneLayout layout = Go(null, "MapSceneLayout", typeof(MapSceneLayout)).GetComponent<MapSceneLayout>();
-			layout.myButtons = new GameObject[0];
-			layout.ProfileButton = Button(layout.gameObject, "buttonProfile");
-			Label(layout.ProfileButton, "profileNameLabel");
-			Label(layout.ProfileButton, "playerTitleLabel");
-			layout.TrophiesButton = Button(layout.gameObject, "buttonTrophies");
-			Label(layout.TrophiesButton, "buttonTrophiesAmountLabel");
-			layout.PlayerPagon = Pagon(layout.gameObject);
-			layout.GoldButton = Resource(layout.gameObject, "buttonGold").gameObject;
-			layout.ManaButton = Resource(layout.gameObject, "buttonMana").gameObject;
-			layout.RubyButton = Resource(layout.gameObject, "buttonGems").gameObject;
-			layout.NotificationButton = Button(layout.gameObject, "buttonNotification");
-			layout.MyCastleButton = Button(layout.gameObject, "buttonMyCastle");
-
-			GameObject map = Go(null, "map", typeof(MapManager));
-			map.GetComponent<MapManager>().alignedControls = new GameObject[0];
-			for (int i = 0; i < 5; i++)
-			{
-				MapSlot slot = Go(map, "slot" + i, typeof(GUIWidgetInput), typeof(MapSlot)).GetComponent<MapSlot>();
-				slot.iSlotID = i;
-				slot.slotIco = Go(slot.gameObject, "ico", typeof(tk2dSprite), typeof(BaseControl), typeof(DropBehaviour));
-				slot.slotNameControl = Go(slot.gameObject, "name", typeof(BaseControl));
-				slot.slotLabel = Label(slot.gameObject, "label").gameObject;
-				slot.slotLabelBackground = Go(slot.gameObject, "labelBackground", typeof(tk2dSlicedSprite));
-				slot.slotPagon = Pagon(slot.gameObject);
-			}
-			CloudContainer clouds = Go(map, "clouds", typeof(CloudContainer)).GetComponent<CloudContainer>();
-			clouds.alignedControls = new GameObject[0];
-			clouds.clouds = new MapCloud[6];
-			for (int i = 0; i < clouds.clouds.Length; i++)
-			{
-				clouds.clouds[i] = Go(clouds.gameObject, "cloud" + i, typeof(GUIWidgetInput), typeof(MapCloud)).GetComponent<MapCloud>();
-				clouds.clouds[i].iCloudID = i;
-				clouds.clouds[i].alignedControls = new GameObject[0];
-				clouds.clouds[i].cloudLabel = Label(clouds.clouds[i].gameObject, "label").gameObject;
-				Go(clouds.clouds[i].gameObject, "cloudSprite", typeof(MeshRenderer), typeof(BaseGraphicControl));
-			}
-		});
 		EngineLoop.RegisterScene("REPLAY", () =>
 		{
 			GameObject catapult = new GameObject("catapult");
 			catapult.AddComponent<CatapultPlayer>().arm = Go(catapult, "arm");
 			Castle();
 			Popup<NotificationPopup>(Popups(), PopupManager.EPopupType.NOTIFICATION_POPUP);
+			ReplaySceneLayout layout = Go(null, "ReplaySceneLayout", typeof(ReplaySceneLayout)).GetComponent<ReplaySceneLayout>();
+			Labels(layout, "DamageResult", "EnemyNameText", "ReplayTimer", "PlayButtonLabel");
+			layout.PlayerGold = Resource(layout.gameObject, "playerGold");
+			layout.PlayerMana = Resource(layout.gameObject, "playerMana");
+			layout.EnemyGold = Resource(layout.gameObject, "enemyGold");
+			layout.EnemyMana = Resource(layout.gameObject, "enemyMana");
+			layout.PagonControl = Pagon(layout.gameObject);
+			Stars(layout.gameObject, out layout.StarsContainer, out layout.FlyingStarControl);
+			layout.FlyingResourcePrefabRef = flying;
 		});
+	}
+
+	static GameObject Projectile(Type type, GameObject damage)
+	{
+		GameObject projectile = Prefab(type.Name, typeof(Rigidbody2D), typeof(CircleCollider2D), type);
+		AttributeProjectile script = (AttributeProjectile)projectile.GetComponent(type);
+		script.projectileSprite = Go(projectile, "sprite");
+		script.DamageObject = damage;
+		if (script is ClusterProjectile)
+			((ClusterProjectile)script).IsParentProjectile = true;
+		if (script is SpongeProjectile)
+			((SpongeProjectile)script).numBounces = 2;
+		return projectile;
 	}
 
 	/// <summary>The enemy castle, the cache its debris goes to, the particles, the cameras.</summary>
@@ -352,7 +354,7 @@ internal static class Scenes
 		script.FlagPrefab = EngineLoop.CreatePrefab("Flag");
 		castle.AddComponent<CastleHelper>().clickCatcher = Go(castle, "clickCatcher", typeof(GUIWidgetInput));
 		new GameObject("DestroyCache").AddComponent<DestroyCache>();
-		new GameObject("particleContainer").AddComponent<ParticleContainer>().particles = new GameObject[0];
+		Go(null, "particleContainer", typeof(ParticleContainer));
 		Cameras();
 	}
 
@@ -360,12 +362,10 @@ internal static class Scenes
 	{
 		foreach (string name in new[] { "GameCamera", "GUICamera" })
 		{
-			GameObject camera = Go(null, name, typeof(Camera));
+			GameObject camera = Go(null, name, typeof(Camera), typeof(BaseCamera));
 			camera.GetComponent<Camera>().orthographic = true;
-			BaseCamera script = camera.AddComponent<BaseCamera>();
-			script.linearCurve = script.accelerateCurve = script.slowdownCurve = script.acceleratedSlowdownCurve = script.shakeCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			camera.tag = name == "GameCamera" ? "MainCamera" : "Untagged";
 		}
-		GameObject.Find("GameCamera").tag = "MainCamera";
 	}
 
 	/// <summary>The popup manager of the scene, with the block curtain.</summary>
@@ -373,7 +373,6 @@ internal static class Scenes
 	{
 		GameObject go = new GameObject("PopupManager");
 		PopupManager manager = go.AddComponent<PopupManager>();
-		manager.alignedControls = new GameObject[0];
 		manager.backgroundMask = Go(go, "mask", typeof(MeshRenderer), typeof(tk2dSlicedSprite), typeof(BaseGraphicControl));
 		BlockCurtain curtain = Popup<BlockCurtain>(manager, PopupManager.EPopupType.BLOCK_CURTAIN);
 		curtain.RotateCircle = Go(curtain.gameObject, "circle", typeof(RotateBehaviour));
@@ -385,7 +384,6 @@ internal static class Scenes
 	{
 		T popup = Go(manager.gameObject, type.ToString(), typeof(T)).GetComponent<T>();
 		popup.popupType = type;
-		popup.alignedControls = popup.myButtons = new GameObject[0];
 		popup.popupBaseControls = Go(popup.gameObject, "base", typeof(PopupBaseControl));
 		PopupBaseControl controls = popup.popupBaseControls.GetComponent<PopupBaseControl>();
 		controls.popupLabel = Label(popup.popupBaseControls, "label").gameObject;
@@ -398,13 +396,23 @@ internal static class Scenes
 	{
 		ResourceControl control = Go(parent, name, typeof(BaseControlContainer), typeof(ResourceControl)).GetComponent<ResourceControl>();
 		control.CurrentAmountLabel = Label(control.gameObject, "amount");
-		Go(control.gameObject, "resourceIco", typeof(MeshRenderer), typeof(BaseGraphicControl));
+		control.ResourceIconSprite = Go(control.gameObject, "resourceIco", typeof(MeshRenderer), typeof(BaseGraphicControl), typeof(ShakeBehaviour), typeof(PulseBehaviour));
 		return control;
 	}
 
 	internal static GameObject Button(GameObject parent, string name)
 	{
 		return Go(parent, name, typeof(GUIWidgetInput), typeof(BaseButton));
+	}
+
+	/// <summary>The stars a battle's layout fills and the star that flies to each.</summary>
+	static void Stars(GameObject parent, out GameObject stars, out GameObject flying)
+	{
+		stars = Go(parent, "stars", typeof(BaseControlContainer));
+		for (int i = 1; i <= 3; i++)
+			Go(stars, "Star_" + i, typeof(tk2dSprite), typeof(PulseBehaviour));
+		flying = Go(parent, "flyingStar", typeof(FlyingStarControl));
+		flying.GetComponent<FlyingStarControl>().traceStar = Go(flying, "trace", typeof(tk2dSprite), typeof(BaseControl), typeof(PulseBehaviour));
 	}
 
 	internal static GameObject Pagon(GameObject parent)
@@ -426,10 +434,7 @@ internal static class Scenes
 
 	internal static GameObject Prefab(string name, params Type[] components)
 	{
-		GameObject prefab = EngineLoop.CreatePrefab(name);
-		foreach (Type component in components)
-			prefab.AddComponent(component);
-		return prefab;
+		return Add(EngineLoop.CreatePrefab(name), components);
 	}
 
 	internal static GameObject Go(GameObject parent, string name, params Type[] components)
@@ -437,18 +442,49 @@ internal static class Scenes
 		GameObject go = new GameObject(name);
 		if (parent != null)
 			go.transform.SetParent(parent.transform, false);
-		foreach (Type component in components)
-			go.AddComponent(component);
+		return Add(go, components);
+	}
+
+	/// <summary>
+	/// The components, their arrays and curves empty as the engine's serialization gives them.
+	/// </summary>
+	static GameObject Add(GameObject go, Type[] components)
+	{
+		foreach (Type type in components)
+		{
+			Component component = go.AddComponent(type);
+			foreach (FieldInfo field in type.GetFields().Where(f => f.GetValue(component) == null))
+			{
+				if (field.FieldType.IsArray)
+					field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), 0));
+				else if (field.FieldType == typeof(AnimationCurve))
+					field.SetValue(component, new AnimationCurve());
+			}
+		}
 		return go;
 	}
 
-	/// <summary>An opponent on the map refreshed from the server: one not beaten yet, the richest.</summary>
-	internal static PlayerJSONProfile.MapSlot Opponent()
+	/// <summary>A label for each of the named fields of the component.</summary>
+	internal static void Labels(Component component, params string[] fields)
+	{
+		foreach (string name in fields)
+		{
+			FieldInfo field = component.GetType().GetField(name);
+			TextFieldExtension label = Label(component.gameObject, name);
+			field.SetValue(component, field.FieldType == typeof(GameObject) ? (object)label.gameObject : label);
+		}
+	}
+
+	/// <summary>
+	/// An opponent on the map refreshed from the server: the richest, beaten already or not as asked
+	/// where both are there (the tests beat as few slots as they can, so others find unbeaten ones).
+	/// </summary>
+	internal static PlayerJSONProfile.MapSlot Opponent(bool beaten)
 	{
 		bool done = false;
 		Usefull.Request.GetRefreshMap(r => { MapLogic.OnMapRefreshComplete(r); done = true; });
 		Assert.True(GameRun.RunUntil(() => done, 300), "no map");
-		return Singleton.DataManager.ProfileManager.JSONData.map.Where(s => s.occupied).OrderBy(s => s.defeated).ThenByDescending(s => s.user.gold).First();
+		return Singleton.DataManager.ProfileManager.JSONData.map.Where(s => s.occupied).OrderByDescending(s => s.user.gold).ThenBy(s => s.defeated != beaten).First();
 	}
 
 	/// <summary>The body of the last request to the route since the mark.</summary>
@@ -458,7 +494,7 @@ internal static class Scenes
 			return GameRun.Server.Requests.Skip(mark).Last(r => r.Contains(route));
 	}
 
-	internal static GameObject Room(DataManager.CastleDataManager.CastleData.RoomType type)
+	internal static GameObject Room(RoomType type)
 	{
 		return Singleton.CastleManager.myCastle.Rooms.First(r => r.GetComponent<BaseRoom>().RoomType == type);
 	}
@@ -529,7 +565,7 @@ internal static class Scenes
 	{
 		GameObject room = Singleton.DataManager.PrefabLoader.InstiantiateRoomPrefabInCurrentThemeForMode(type);
 		room.transform.parent = Singleton.CastleManager.myCastle.transform;
-		DataManager.CastleDataManager.CastleData.RoomType roomType = (DataManager.CastleDataManager.CastleData.RoomType)Enum.Parse(typeof(DataManager.CastleDataManager.CastleData.RoomType), type);
+		RoomType roomType = (RoomType)Enum.Parse(typeof(RoomType), type);
 		room.GetComponent<BaseRoom>().Initialize(type + "Test", DataManager.CastleDataManager.GetRoomId(roomType), roomType, 1, false);
 		return room;
 	}

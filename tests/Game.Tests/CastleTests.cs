@@ -3,6 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
+using RoomData = DataManager.CastleDataManager.CastleData.RoomData;
+using Res = ResourceManager.ResourceType;
 
 /// <summary>
 /// Jobs 3 and 4: the castle of the profile in the MAIN scene, and building, moving, upgrading,
@@ -80,7 +82,7 @@ public class CastleTests
 		get { return Singleton.DataManager.CastleManager.Viewer; }
 	}
 
-	internal static int Have(ResourceManager.ResourceType type)
+	internal static int Have(Res type)
 	{
 		return Singleton.ResourceManager.GetQuantityOfResourceOfType(type);
 	}
@@ -195,9 +197,9 @@ public class CastleTests
 			GameObject room = Room(data.name);
 			Vector2 position = profile.layout[0].rooms.First(p => p.roomID == data.layoutID).position;
 			Assert.Equal(position, (Vector2)room.transform.localPosition);
-			Assert.Equal(data.roomLevel, Singleton.DataManager.CastleManager.Viewer.GetRoomByName(data.name).Level);
+			Assert.Equal(data.roomLevel, Viewer.GetRoomByName(data.name).Level);
 		}
-		Assert.Equal(profile.resourcesList.First(r => r.resourceType == "GOLD").quantity, Singleton.ResourceManager.GetQuantityOfResourceOfType(ResourceManager.ResourceType.GOLD));
+		Assert.Equal(profile.resourcesList.First(r => r.resourceType == "GOLD").quantity, Have(Res.GOLD));
 	}
 
 	[Fact]
@@ -217,38 +219,38 @@ public class CastleTests
 		Assert.True(Posted(mark, "SetRoomPosition"));
 
 		// A new room costs its price and waits at level 0 for its builder.
-		int mana = Have(ResourceManager.ResourceType.MANA);
+		int mana = Have(Res.MANA);
 		PriceBonusData price = new PriceBonusData(RoomType.TREASURY_VAULT, PriceBonusData.PBDType.PBD_ROOM);
 		GameObject vaultRoom = Put(RoomType.TREASURY_VAULT);
 		castle.ConfirmNewRoomPlacement();
-		DataManager.CastleDataManager.CastleData.RoomData vault = Viewer.GetRoomByName(vaultRoom.GetComponent<BaseRoom>().GetRoomName());
+		RoomData vault = Viewer.GetRoomByName(vaultRoom.GetComponent<BaseRoom>().GetRoomName());
 		Assert.True(vault.Level == 0 && vault.IsUnderConstruction);
-		Assert.Equal(mana - price.Price, Have(ResourceManager.ResourceType.MANA));
+		Assert.Equal(mana - price.Price, Have(Res.MANA));
 		Assert.True(Posted(mark, "BuyRoom"));
 
 		// With no builder free, the cantor finishes the newest construction for gems.
-		int gems = Have(ResourceManager.ResourceType.RUBY);
+		int gems = Have(Res.RUBY);
 		Assert.False(castle.IsAnyBuilderFree(true));
 		Pay(cantor);
 		Assert.True(vault.Level == 1 && !vault.IsUnderConstruction);
-		Assert.True(gems > Have(ResourceManager.ResourceType.RUBY));
+		Assert.True(gems > Have(Res.RUBY));
 		Assert.True(Posted(mark, "FinishBuildingImmediately") && Posted(mark, "FinishBuilding"));
 
 		// An upgrade, bought as the upgrade popup buys it, is cancelled with its price given back.
 		GameObject throneRoom = Room("throneHall0");
-		DataManager.CastleDataManager.CastleData.RoomData throne = Viewer.GetRoomByName("throneHall0");
-		int gold = Have(ResourceManager.ResourceType.GOLD), level = throne.Level;
+		RoomData throne = Viewer.GetRoomByName("throneHall0");
+		int gold = Have(Res.GOLD), level = throne.Level;
 		PriceBonusData upgrade = new PriceBonusData(throne.Type, PriceBonusData.PBDType.PBD_ROOM_UPGRADE, level + 1);
 		Assert.True(castle.IsAnyBuilderFree(true) && castle.CanRoomBeUpdated(throne));
 		Assert.True(Singleton.ShoppingMall.IDecideToBuyThisPreciousPriceBonusData(upgrade));
 		castle.UpgradeRoom(throneRoom);
-		Assert.Equal(gold - upgrade.Price, Have(ResourceManager.ResourceType.GOLD));
+		Assert.Equal(gold - upgrade.Price, Have(Res.GOLD));
 		Assert.True(throne.IsUnderConstruction);
 		Assert.True(Posted(mark, "UpgradeRoom"));
 		Singleton.ShoppingMall.IDecideToReturnThisPreciousPriceBonusData(upgrade, 1.0f);
 		castle.CancelRoomConstruction(throne);
 		Assert.True(throne.Level == level && !throne.IsUnderConstruction);
-		Assert.Equal(gold, Have(ResourceManager.ResourceType.GOLD));
+		Assert.Equal(gold, Have(Res.GOLD));
 		Assert.True(Posted(mark, "CancelBuildingRoom"));
 	}
 
@@ -266,31 +268,31 @@ public class CastleTests
 		Assert.Equal((Vector2)before, (Vector2)tax.transform.position);
 
 		// Short of mana, the room is refused and the cantor offers the missing mana for gems.
-		int mana = Have(ResourceManager.ResourceType.MANA), gems = Have(ResourceManager.ResourceType.RUBY);
+		int mana = Have(Res.MANA), gems = Have(Res.RUBY);
 		int price = new PriceBonusData(RoomType.TAX_COLLECTOR, PriceBonusData.PBDType.PBD_ROOM).Price;
-		Singleton.ResourceManager.RemoveResourceQuantity(ResourceManager.ResourceType.MANA, mana - 50);
+		Singleton.ResourceManager.RemoveResourceQuantity(Res.MANA, mana - 50);
 		Put(RoomType.TAX_COLLECTOR);
 		castle.ConfirmNewRoomPlacement();
 		Assert.True(castle.IsNewRoomOnScene());
-		Assert.Equal(50, Have(ResourceManager.ResourceType.MANA));
+		Assert.Equal(50, Have(Res.MANA));
 		Assert.False(GameRun.Reached(mark, "/BuyRoom "));
 
 		// Paid for, the exchange brings the mana at the economy's gem price and the room is bought.
 		Pay(cantor);
-		Assert.Equal(gems - Singleton.DataViewer.EconomyData.GetExchangeRescourcesGemsCost(price - 50), Have(ResourceManager.ResourceType.RUBY));
-		Assert.Equal(0, Have(ResourceManager.ResourceType.MANA));
+		Assert.Equal(gems - Singleton.DataViewer.EconomyData.GetExchangeRescourcesGemsCost(price - 50), Have(Res.RUBY));
+		Assert.Equal(0, Have(Res.MANA));
 		Assert.False(castle.IsNewRoomOnScene());
 		Assert.True(Posted(mark, "ExchangeResources") && Posted(mark, "BuyRoom"));
 
 		// Its construction cancelled, as the layout's cancel button does, the new room goes and its
 		// price comes back.
-		DataManager.CastleDataManager.CastleData.RoomData room = castle.GetSelectedRoomData();
+		RoomData room = castle.GetSelectedRoomData();
 		Singleton.ShoppingMall.IDecideToReturnThisPreciousPriceBonusData(new PriceBonusData(room.Type, PriceBonusData.PBDType.PBD_ROOM_UPGRADE, room.Level + 1), 1.0f);
 		castle.CancelRoomConstruction(room);
 		Assert.Null(Viewer.GetRoomByName(room.Name));
-		Assert.Equal(price, Have(ResourceManager.ResourceType.MANA));
+		Assert.Equal(price, Have(Res.MANA));
 		Assert.True(Posted(mark, "CancelBuildingRoom"));
-		Singleton.ResourceManager.AddResourceToStorage(ResourceManager.ResourceType.MANA, mana - price);
+		Singleton.ResourceManager.AddResourceToStorage(Res.MANA, mana - price);
 	}
 
 	[Fact]
@@ -314,11 +316,11 @@ public class CastleTests
 		Assert.True(Posted(mark, "FlipFortification"));
 
 		// Destroyed, a tenth of its price comes back.
-		int gold = Have(ResourceManager.ResourceType.GOLD);
+		int gold = Have(Res.GOLD);
 		string name = castle.GetSelectedRoomData().Name;
 		castle.GetSelectedRoomInEdit().GetComponent<ReinforcementRoomEdit>().DestroyFortification();
 		Assert.Null(Viewer.GetRoomByName(name));
-		Assert.Equal(gold + new PriceBonusData(RoomType.FORTIFICATIONS_WALL_RIGHT, PriceBonusData.PBDType.PBD_ROOM).Price / 10, Have(ResourceManager.ResourceType.GOLD));
+		Assert.Equal(gold + new PriceBonusData(RoomType.FORTIFICATIONS_WALL_RIGHT, PriceBonusData.PBDType.PBD_ROOM).Price / 10, Have(Res.GOLD));
 		Assert.True(Posted(mark, "DestroyFortification"));
 	}
 }

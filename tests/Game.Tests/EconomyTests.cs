@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
+using RoomData = DataManager.CastleDataManager.CastleData.RoomData;
 using ProductionRoomData = DataManager.CastleDataManager.CastleData.ProductionRoomData;
 using Res = ResourceManager.ResourceType;
 
@@ -188,7 +189,7 @@ public class EconomyTests
 	/// <summary>As the upgrade popup's buy button, then the construction time passed.</summary>
 	static void Upgrade(GameObject room)
 	{
-		DataManager.CastleDataManager.CastleData.RoomData data = CastleTests.Viewer.GetRoomByName(room.GetComponent<BaseRoom>().GetRoomName());
+		RoomData data = CastleTests.Viewer.GetRoomByName(room.GetComponent<BaseRoom>().GetRoomName());
 		Assert.True(Singleton.CastleManager.IsAnyBuilderFree(false) && Singleton.CastleManager.CanRoomBeUpdated(data));
 		Assert.True(Singleton.ShoppingMall.IDecideToBuyThisPreciousPriceBonusData(new PriceBonusData(data.Type, PriceBonusData.PBDType.PBD_ROOM_UPGRADE, data.Level + 1)));
 		Singleton.CastleManager.UpgradeRoom(room);

@@ -3,13 +3,84 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
 
 /// <summary>
-/// Job 9: the world map. The scenes are those of BattleTests (Scenes).
+/// Job 9: the world map. The other scenes and the helpers are those of BattleTests (Scenes).
 /// </summary>
 public class MapTests
 {
+	static bool s_Registered;
+
+	/// <summary>
+	/// The map scene: its map of slots and clouds, its top bar, the slot popup, and the prefabs
+	/// the map loads.
+	/// </summary>
+	static IDisposable Start()
+	{
+		IDisposable game = Scenes.Start();
+		if (s_Registered)
+			return game;
+		s_Registered = true;
+		GameObject bonus = Scenes.Prefab("MapBonusConrol", typeof(GUIWidgetInput), typeof(BaseButton));
+		EngineLoop.RegisterResource("Prefabs/GUI/Controls/MapBonusConrol", bonus);
+		TextParticle text = Scenes.Prefab("TextParticle", typeof(TextParticle), typeof(UIScaler)).GetComponent<TextParticle>();
+		text.textMesh = Scenes.Label(text.gameObject, "text").gameObject;
+		text.backgroundBaloon = Scenes.Go(text.gameObject, "baloon", typeof(tk2dSlicedSprite), typeof(BaseControl)).GetComponent<tk2dSlicedSprite>();
+		EngineLoop.RegisterResource("Prefabs/GUI/Controls/TextParticle", text.gameObject);
+		PriceControl price = Scenes.Prefab("PriceControlMapCloud", typeof(PriceControl)).GetComponent<PriceControl>();
+		price.priceLabel = Scenes.Label(price.gameObject, "price").gameObject;
+		price.priceIco = Scenes.Go(price.gameObject, "ico");
+		EngineLoop.RegisterResource("Prefabs/GUI/Controls/PriceControlMapCloud", price.gameObject);
+		EngineLoop.RegisterScene("MAP", () =>
+		{
+			Scenes.Cameras();
+			Scenes.Go(null, "particleContainer", typeof(ParticleContainer));
+			MapSlotContextPopup popup = Scenes.Popup<MapSlotContextPopup>(Scenes.Popups(), PopupManager.EPopupType.MAP_SLOT_CONTEXT_POPUP);
+			popup.myButtons = new[] { "buttonAttack", "buttonScout", "buttonFindNew", "buttonProfile" }.Select(b => Scenes.Button(popup.gameObject, b)).ToArray();
+			popup.conqueredCastleContainer = Scenes.Go(popup.gameObject, "conquered", typeof(BaseControl));
+			popup.enemyCastleContainer = Scenes.Go(popup.gameObject, "enemy", typeof(BaseControl));
+			Scenes.Labels(popup, "tributeGoldText", "tributeManaText", "enemyGoldText", "enemyManaText", "userNameLabel", "playerTitleLabel");
+			popup.enemyPagonControl = Scenes.Pagon(popup.gameObject);
+			popup.PriceContainer = Scenes.Go(popup.gameObject, "price", typeof(BaseControlContainer));
+			Scenes.Label(popup.PriceContainer, "premiumButtonTextLabel");
+
+			MapSceneLayout layout = Scenes.Go(null, "MapSceneLayout", typeof(MapSceneLayout)).GetComponent<MapSceneLayout>();
+			layout.ProfileButton = Scenes.Button(layout.gameObject, "buttonProfile");
+			Scenes.Label(layout.ProfileButton, "profileNameLabel");
+			Scenes.Label(layout.ProfileButton, "playerTitleLabel");
+			layout.TrophiesButton = Scenes.Button(layout.gameObject, "buttonTrophies");
+			Scenes.Label(layout.TrophiesButton, "buttonTrophiesAmountLabel");
+			layout.PlayerPagon = Scenes.Pagon(layout.gameObject);
+			layout.GoldButton = Scenes.Resource(layout.gameObject, "buttonGold").gameObject;
+			layout.ManaButton = Scenes.Resource(layout.gameObject, "buttonMana").gameObject;
+			layout.RubyButton = Scenes.Resource(layout.gameObject, "buttonGems").gameObject;
+			layout.NotificationButton = Scenes.Button(layout.gameObject, "buttonNotification");
+			layout.MyCastleButton = Scenes.Button(layout.gameObject, "buttonMyCastle");
+
+			GameObject map = Scenes.Go(null, "map", typeof(MapManager));
+			for (int i = 0; i < 5; i++)
+			{
+				MapSlot slot = Scenes.Go(map, "slot" + i, typeof(GUIWidgetInput), typeof(MapSlot)).GetComponent<MapSlot>();
+				slot.iSlotID = i;
+				slot.slotIco = Scenes.Go(slot.gameObject, "ico", typeof(tk2dSprite), typeof(BaseControl), typeof(DropBehaviour));
+				slot.slotNameControl = Scenes.Go(slot.gameObject, "name", typeof(BaseControl));
+				slot.slotLabel = Scenes.Label(slot.gameObject, "label").gameObject;
+				slot.slotLabelBackground = Scenes.Go(slot.gameObject, "labelBackground", typeof(tk2dSlicedSprite));
+				slot.slotPagon = Scenes.Pagon(slot.gameObject);
+			}
+			CloudContainer clouds = Scenes.Go(map, "clouds", typeof(CloudContainer)).GetComponent<CloudContainer>();
+			clouds.clouds = new MapCloud[6];
+			for (int i = 0; i < clouds.clouds.Length; i++)
+			{
+				clouds.clouds[i] = Scenes.Go(clouds.gameObject, "cloud" + i, typeof(GUIWidgetInput), typeof(MapCloud)).GetComponent<MapCloud>();
+				clouds.clouds[i].iCloudID = i;
+				clouds.clouds[i].cloudLabel = Scenes.Label(clouds.clouds[i].gameObject, "label").gameObject;
+				Scenes.Go(clouds.clouds[i].gameObject, "cloudSprite", typeof(MeshRenderer), typeof(BaseGraphicControl));
+			}
+		});
+		return game;
+	}
+
 	static int Have(ResourceManager.ResourceType type) { return Singleton.ResourceManager.GetQuantityOfResourceOfType(type); }
 
 	static PlayerJSONProfile.MapSlot Slot(int locationId) { return Singleton.DataManager.ProfileManager.JSONData.map.First(s => s.locationId == locationId); }
@@ -38,7 +109,7 @@ public class MapTests
 	[Fact]
 	public void TheMapIsRefreshedACloudUncoveredAndANewOpponentFound()
 	{
-		using (Scenes.Start())
+		using (Start())
 		{
 			int mark = GameRun.Mark();
 			MapManager map = Map();
@@ -58,17 +129,14 @@ public class MapTests
 			Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/uncoverCloud "), 300));
 			Assert.Contains("\"id\":1,", Scenes.Body(mark, "/uncoverCloud "));
 
-			PlayerJSONProfile.MapSlot slot = Scenes.Opponent();
+			PlayerJSONProfile.MapSlot slot = Scenes.Opponent(false);
 			string old = slot.user._id;
 			int gems = Have(ResourceManager.ResourceType.RUBY);
 			Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.MAP_SLOT_CONTEXT_POPUP, new MapSlotContextPopup.MapSlotParams(map.mapSlots[slot.locationId].gameObject, slot), true);
 			MapSlotContextPopup popup = Singleton.GuiManager.Popups.MapSlotContextPopup;
 			Assert.Equal(slot.user.username, popup.userNameLabel.GetComponent<TextFieldExtension>().GetTextFromLabel());
 			popup.myButtons.First(b => b.name == "buttonFindNew").GetComponent<GUIWidgetInput>().OnClick();
-			GameRun.Frames(30);
 			Assert.Equal(gems - Singleton.DataViewer.EconomyData.GetSearchNewPlayerPrice(), Have(ResourceManager.ResourceType.RUBY));
-			GameRun.Frames(30);
-			Scenes.Note("old " + old + " " + slot.locationId + " " + slot.defeated); Scenes.Note(mark);
 			Assert.True(GameRun.RunUntil(() => Slot(slot.locationId).user._id != old, 300), "no new opponent");
 			Assert.True(GameRun.Reached(mark, "/findNewPlayer "));
 			Assert.Equal(Slot(slot.locationId).user.username, map.mapSlots[slot.locationId].slotLabel.GetComponent<TextFieldExtension>().GetTextFromLabel());
@@ -82,9 +150,9 @@ public class MapTests
 	[Fact]
 	public void ABeatenSlotGivesItsGemsAndTheLootCartComesForIt()
 	{
-		using (Scenes.Start())
+		using (Start())
 		{
-			PlayerJSONProfile.MapSlot target = Scenes.Opponent();
+			PlayerJSONProfile.MapSlot target = Scenes.Opponent(true);
 			Scenes.Attack(target.user._id);
 			Singleton.BattleManager.BeginBattle();
 			foreach (GameObject room in Singleton.CastleManager.myCastle.Rooms.ToList())
@@ -129,7 +197,7 @@ public class MapTests
 			finally
 			{
 				foreach (string name in new[] { "lootCart", "MainSceneLayout", "GameCamera", "GUICamera" })
-					UnityEngine.Object.Destroy(GameObject.Find(name));
+				UnityEngine.Object.Destroy(GameObject.Find(name));
 			}
 		}
 	}
@@ -148,10 +216,8 @@ public class MapTests
 		cart.resources = Scenes.Go(cart.gameObject, "resources", typeof(MeshRenderer), typeof(BaseGraphicControl));
 		cart.notificationAnchor = Scenes.Go(cart.gameObject, "anchor");
 		LootCartNotificationControl notification = Scenes.Prefab("LootCartNotification", typeof(GUIWidgetInput), typeof(LootCartNotificationControl)).GetComponent<LootCartNotificationControl>();
-		notification.alignedControls = new GameObject[0];
 		notification.selected = Scenes.Go(notification.gameObject, "selected", typeof(BaseControlContainer));
 		notification.noselected = Scenes.Go(notification.gameObject, "noselected", typeof(BaseControlContainer));
-		notification.selected.GetComponent<BaseControlContainer>().alignedControls = notification.noselected.GetComponent<BaseControlContainer>().alignedControls = new GameObject[0];
 		notification.goldLabel = Scenes.Label(notification.gameObject, "gold").gameObject;
 		notification.manaLabel = Scenes.Label(notification.gameObject, "mana").gameObject;
 		cart.notificationPrefab = notification.gameObject;

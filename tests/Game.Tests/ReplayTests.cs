@@ -15,7 +15,7 @@ public class ReplayTests
 	{
 		using (Scenes.Start())
 		{
-			PlayerJSONProfile.MapSlot target = Scenes.Opponent();
+			PlayerJSONProfile.MapSlot target = Scenes.Opponent(true);
 			int mark = GameRun.Mark();
 			Scenes.Attack(target.user._id);
 			Singleton.BattleManager.BeginBattle();
@@ -59,9 +59,12 @@ public class ReplayTests
 			ReplayManager.BattleDamageCountChange onScore = s => score = s;
 			Singleton.ReplayManager.OnBattleStarsCountChange += onStars;
 			Singleton.ReplayManager.OnBattleDamageCountChange += onScore;
+			ReplaySceneLayout layout = UnityEngine.Object.FindObjectOfType<ReplaySceneLayout>();
+			Assert.Equal(target.user.username, layout.EnemyNameText.GetTextFromLabel());
 			try
 			{
 				Assert.True(GameRun.RunUntil(() => Singleton.ReplayManager.GetReplayRemainingTimeInSeconds() < seconds, 120));
+				Assert.True(GameRun.RunUntil(() => layout.DamageResult.GetTextFromLabel().Contains("50%"), 600), "no damage shown");
 				Assert.True(Scenes.Loaded(ScenesManager.ESceneType.SCENE_MAIN), "the replay did not end");
 			}
 			finally
