@@ -8,9 +8,7 @@ public class AdsManager
 {
 	public enum VideoAdShowResultEnum
 	{
-		VIDEO_AD_REWARD,
-		VIDEO_AD_SKIPPED,
-		VIDEO_AD_FAILED
+		VIDEO_AD_REWARD
 	}
 
 	public delegate void VideoAdPreparedHandler();

@@ -91,7 +91,7 @@ public class AttributeProjectile : BaseProjectile
 	/// <summary>
 	/// Solid contacts go to OnProjectileCollision; only bouncing shots act on them.
 	/// </summary>
-	protected virtual void OnCollisionEnter2D(Collision2D coll)
+	void OnCollisionEnter2D(Collision2D coll)
 	{
 		OnProjectileCollision(coll);
 	}

@@ -1,10 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// The catapult in battle. It holds the loaded projectile in its slot, lets the player pull it back
-/// from PivotPosition and fires it on release with a speed that grows with the pull, up to the
-/// catapult's range stat. After a shot, while the battle runs, it keeps asking CatapultManager for
-/// the next projectile, which loads once that ammo's cooldown is over.
+/// The catapult in battle. It holds the loaded projectile in its slot at PivotPosition, lets the
+/// player pull it back from there and fires it on release with a speed that grows with the pull,
+/// up to the catapult's range stat. After a shot, while the battle runs, it keeps asking
+/// CatapultManager for the next projectile, which loads once that ammo's cooldown is over.
 /// </summary>
 public class BaseCatapultControl : MonoBehaviour
 {
@@ -19,7 +19,6 @@ public class BaseCatapultControl : MonoBehaviour
 	private const string PROJECTILES_PATH = "Prefabs/Castle/Projectiles/";
 
 	public Transform PivotPosition;
-	public Transform ProjectileSlot;
 	public GameObject arm;
 
 	public float MaxPullDistance = 3f;
@@ -93,7 +92,7 @@ public class BaseCatapultControl : MonoBehaviour
 		_loadedProjectile = projectileGO;
 		_loadedProjectileData = projectileData;
 
-		projectileGO.transform.parent = GetSlot();
+		projectileGO.transform.parent = PivotPosition;
 		projectileGO.transform.localPosition = Vector3.zero;
 
 		projectile.SetParams(projectileData);
@@ -110,11 +109,6 @@ public class BaseCatapultControl : MonoBehaviour
 		{
 			Fire(_v2LastShotVelocity);
 		}
-	}
-
-	public GameObject GetLoadedProjectile()
-	{
-		return _loadedProjectile;
 	}
 
 	private void OnDragDrop(GUIWidgetInput.DragDesc dragDesc)
@@ -244,11 +238,6 @@ public class BaseCatapultControl : MonoBehaviour
 		int catapultLevel = Singleton.DataManager.CastleManager.Viewer.GetCatapultWorkshopRoomLevel();
 		if (catapultLevel == 0) catapultLevel = 1;
 		return Singleton.DataManager.BalconomyManager.Viewer.GetCatapultStatAtLevel(catapultLevel, "RANGE");
-	}
-
-	private Transform GetSlot()
-	{
-		return ProjectileSlot != null ? ProjectileSlot : PivotPosition;
 	}
 
 	private bool IsShootingAllowed()

@@ -109,7 +109,7 @@ public class BaseControl : MonoBehaviour
 	/// </summary>
 	public virtual void InitControl(bool bInitState = false)
 	{
-		if (owner == null || owner == this)
+		if (owner == null)
 		{
 			return;
 		}

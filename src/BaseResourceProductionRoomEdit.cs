@@ -4,19 +4,15 @@ using static DataManager.CastleDataManager;
 
 /// <summary>
 /// A room that produces a resource over time (tax collector, alchemical workshop). CastleManager
-/// tells it how much it holds every frame and collects from it; the flying text shows what was
-/// collected.
+/// keeps how much it holds and collects from it; the flying text shows what was collected.
 /// </summary>
 public class BaseResourceProductionRoomEdit : BaseRoomEdit
 {
 	/// <summary>
-	/// What the room holds now, capped at its capacity; set by CastleManager every frame.
+	/// CastleManager passes the room's stock every frame; the room itself shows nothing of it.
 	/// </summary>
-	protected int _producedQuantity;
-
 	public void UpdateProduction(int quantity)
 	{
-		_producedQuantity = quantity;
 	}
 
 	public void CollectButtonHandler()

@@ -290,13 +290,9 @@ public class BaseRoomBattle : BaseFunctionalRoom
 		}
 		else if (shot.GetComponent<CannonballProjectile>() != null)
 		{
+			// Mortar shells are cannonballs too.
 			shot.GetComponent<CannonballProjectile>().Shoot(catapult.transform, _fShotDamage);
 			sprite = shot.GetComponent<CannonballProjectile>().sprite;
-		}
-		else if (shot.GetComponent<MortarProjectile>() != null)
-		{
-			shot.GetComponent<MortarProjectile>().Shoot(catapult.transform, _fShotDamage);
-			sprite = shot.GetComponent<MortarProjectile>().sprite;
 		}
 		else
 		{

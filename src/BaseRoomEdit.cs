@@ -3,9 +3,9 @@ using UnityEngine;
 using static DataManager.CastleDataManager;
 
 /// <summary>
-/// A castle room in the main (edit) scene: it ends its construction, keeps the time left to build,
-/// answers the Info and Options buttons of the options bar and keeps the upgrade hint that floats
-/// over the room. CastleManager drives it; the options bar reads it.
+/// A castle room in the main (edit) scene: it ends its construction, answers the Info and Options
+/// buttons of the options bar and keeps the upgrade hint that floats over the room. CastleManager
+/// drives it; the options bar reads it.
 /// </summary>
 public class BaseRoomEdit : BaseFunctionalRoom
 {
@@ -14,8 +14,6 @@ public class BaseRoomEdit : BaseFunctionalRoom
 	/// lives under the scene layout, not under the room, so it is destroyed with the room by hand.
 	/// </summary>
 	public GameObject upgradeNotificationGO;
-
-	protected TimeSpan _remainingConstructionTime;
 
 	private bool _bUpgradeNotificationRegistered;
 
@@ -47,7 +45,7 @@ public class BaseRoomEdit : BaseFunctionalRoom
 		base.OnDestroy();
 	}
 
-	protected virtual void LateUpdate()
+	void LateUpdate()
 	{
 		// Follows the room after this frame's camera movement, like the loot cart's button.
 		if (upgradeNotificationGO != null)
@@ -57,11 +55,11 @@ public class BaseRoomEdit : BaseFunctionalRoom
 	}
 
 	/// <summary>
-	/// Called by CastleManager every frame while the room is being built.
+	/// Called by CastleManager every frame while the room is being built; the room shows nothing of
+	/// the time left.
 	/// </summary>
 	public void UpdateConstuctionTime(TimeSpan remainingTime)
 	{
-		_remainingConstructionTime = remainingTime;
 	}
 
 	/// <summary>
@@ -85,7 +83,6 @@ public class BaseRoomEdit : BaseFunctionalRoom
 		}
 
 		_isUnderConstruction = false;
-		_remainingConstructionTime = TimeSpan.Zero;
 	}
 
 	public virtual string GetUpgradeDescription()
@@ -130,7 +127,7 @@ public class BaseRoomEdit : BaseFunctionalRoom
 	/// <summary>
 	/// The icon on the Options button carries the room's balconomy id, e.g. "laboratory".
 	/// </summary>
-	public virtual string GetOptionsIconSpriteName()
+	public string GetOptionsIconSpriteName()
 	{
 		return _balconomyRoomId;
 	}

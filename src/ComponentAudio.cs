@@ -62,7 +62,7 @@ public class ComponentAudio : MonoBehaviour
 	/// </summary>
 	protected bool CalculatePriority(GameObject collider)
 	{
-		ComponentAudio other = collider != null ? collider.GetComponent<ComponentAudio>() : null;
+		ComponentAudio other = collider.GetComponent<ComponentAudio>();
 		if (other == null)
 		{
 			return true;
@@ -89,8 +89,7 @@ public class ComponentAudio : MonoBehaviour
 			SoundManager.StopSFXObject(_playingSource);
 		}
 
-		Vector3 location = (positioning == PlaybackPositioning.PARENT_POSITON && parent != null) ? parent.position : Vector3.zero;
-		_playingSource = SoundManager.PlaySFX(sound, false, false, 0f, volume, float.MaxValue, location);
+		_playingSource = SoundManager.PlaySFX(sound, false, false, 0f, volume, float.MaxValue, parent.position);
 		return _playingSource != null;
 	}
 }

@@ -16,6 +16,6 @@ public class LoginPasswordData
 
 	public static string GetLoginPasswordDataJSON(string userId, string email, string password)
 	{
-		return JsonUtility.ToJson(new LoginPasswordData() { userId = userId ?? string.Empty, email = email ?? string.Empty, password = password ?? string.Empty });
+		return JsonUtility.ToJson(new LoginPasswordData() { userId = userId, email = email, password = password });
 	}
 }

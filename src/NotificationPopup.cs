@@ -14,8 +14,7 @@ public class NotificationPopup : BasePopup
 	public enum ENotificationCategory
 	{
 		NOTIFICATION_ATTACK,
-		NOTIFICATION_DEFENCE,
-		NOTIFICATION_INBOX
+		NOTIFICATION_DEFENCE
 	}
 
 	/// <summary>
@@ -24,8 +23,7 @@ public class NotificationPopup : BasePopup
 	public enum EResult
 	{
 		WIN,
-		LOSS,
-		DRAW
+		LOSS
 	}
 
 	public class NotificationPopupParams : PopupParams

@@ -7,8 +7,6 @@ using UnityEngine;
 /// </summary>
 public class Social_Facebook_Android : Social_Facebook_Interface
 {
-	private bool _bSignedIn = false;
-
 	public void Initialize()
 	{
 		Debug.Log("Facebook: not signed in");
@@ -16,13 +14,10 @@ public class Social_Facebook_Android : Social_Facebook_Interface
 
 	public void SendAppRequest(InviteMessageContentSetEnum templateId, Action<bool> onFinished)
 	{
-		if (!_bSignedIn)
-		{
-			Debug.Log("Facebook: app request " + templateId + " not sent, not signed in");
-		}
+		Debug.Log("Facebook: app request " + templateId + " not sent, not signed in");
 		if (onFinished != null)
 		{
-			onFinished(_bSignedIn);
+			onFinished(false);
 		}
 	}
 }

@@ -27,16 +27,8 @@ public static partial class Usefull
 			}
 		}
 
-		/// <summary>
-		/// NO_ENCRYPTION gives the text back unchanged.
-		/// </summary>
-		public static string EncryptToBase64String(string text, ECryptoKey key = ECryptoKey.DEFAULT_KEY)
+		public static string EncryptToBase64String(string text, ECryptoKey key)
 		{
-			if (key == ECryptoKey.NO_ENCRYPTION)
-			{
-				return text;
-			}
-
 			using (Aes aes = Aes.Create())
 			{
 				aes.Key = GetKeyBytes(key);
@@ -58,11 +50,6 @@ public static partial class Usefull
 		/// </summary>
 		public static string DecryptFromBase64String(string base64Text, ECryptoKey key = ECryptoKey.DEFAULT_KEY)
 		{
-			if (key == ECryptoKey.NO_ENCRYPTION)
-			{
-				return base64Text;
-			}
-
 			byte[] data = Convert.FromBase64String(base64Text.Trim());
 
 			using (Aes aes = Aes.Create())
@@ -83,16 +70,11 @@ public static partial class Usefull
 		}
 
 		/// <summary>
-		/// False, with an empty result, for null text or text that does not decrypt.
+		/// False, with an empty result, for text that does not decrypt.
 		/// </summary>
 		public static bool TryDecryptFromBase64String(string base64Text, ECryptoKey key, out string decryptedText)
 		{
 			decryptedText = string.Empty;
-
-			if (base64Text == null)
-			{
-				return false;
-			}
 
 			try
 			{

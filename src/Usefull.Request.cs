@@ -14,10 +14,6 @@ public static partial class Usefull
 	/// </summary>
 	public class Request
 	{
-		protected Request()
-		{
-		}
-
 		private static List<ServerRequest> _stackedRequests = new List<ServerRequest>();
 
 		#region Sending

@@ -22,11 +22,6 @@ public static partial class Usefull
 		transform.localPosition = new Vector3(position.x, position.y, transform.localPosition.z);
 	}
 
-	public static void SetLocalPosition(Transform transform, float x, float y)
-	{
-		SetLocalPosition(transform, new Vector2(x, y));
-	}
-
 	public static void SetLocalPosition(GameObject gameObject, Vector3 position)
 	{
 		SetLocalPosition(gameObject.transform, position);
@@ -101,16 +96,11 @@ public static partial class Usefull
 	public static class File
 	{
 		/// <summary>
-		/// Returns the file's text, decrypted with the default key when encrypted is set. A missing
-		/// file or text that does not decrypt gives null.
+		/// Returns the file's text, decrypted with the default key when encrypted is set. Text that
+		/// does not decrypt gives null.
 		/// </summary>
 		public static string ReadStringFromFile(string fileName, bool encrypted)
 		{
-			if (!System.IO.File.Exists(fileName))
-			{
-				return null;
-			}
-
 			string text = System.IO.File.ReadAllText(fileName);
 
 			if (!encrypted)

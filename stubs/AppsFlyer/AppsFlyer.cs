@@ -2,7 +2,6 @@
 // Keeps every call it is given as an event (StandInEvents: name and parameters) and logs it;
 // nothing is sent and no conversion data or validation callback ever arrives.
 using System.Collections.Generic;
-using UnityEngine;
 
 public class AppsFlyer
 {

@@ -1,6 +1,6 @@
 // Stand-in for the deltaDNA SDK: the SDK object (a MonoBehaviour singleton, DDNA.Instance).
-// Keeps the events it is given (StandInEvents) and logs them; nothing is sent: StartSDK keeps its
-// arguments and contacts no host, and Upload only reports how many events are kept.
+// Keeps the events it is given (StandInEvents) and logs them; nothing is sent: StartSDK contacts no
+// host, and Upload only reports how many events are kept.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -38,13 +38,8 @@ namespace DeltaDNA
 			set { _settings = value; }
 		}
 
-		public bool HasStarted { get; private set; }
-		public string UserID { get; private set; }
-
 		public void StartSDK(string envKey, string collectURL, string engageURL, string userID)
 		{
-			HasStarted = true;
-			UserID = userID;
 			Debug.Log("[DeltaDNA] SDK started for user " + userID + " (events are kept, not sent)");
 		}
 

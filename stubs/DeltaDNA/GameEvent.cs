@@ -15,11 +15,6 @@ namespace DeltaDNA
 
 		public string Name { get; private set; }
 
-		public Dictionary<string, object> Parameters
-		{
-			get { return _params; }
-		}
-
 		public GameEvent AddParam(string key, object value)
 		{
 			Product product = value as Product;

@@ -33,7 +33,7 @@ namespace DeltaDNA
 			return this;
 		}
 
-		public Dictionary<string, object> AsDictionary()
+		internal Dictionary<string, object> AsDictionary()
 		{
 			Dictionary<string, object> result = new Dictionary<string, object>();
 			if (_realCurrency != null)

@@ -1,7 +1,6 @@
 // Stand-in for the Fabric Crashlytics Unity SDK (crash reporting): the static calls.
 // Keeps what it is given (StandInEvents: name and parameters) and logs it; nothing is sent.
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace Fabric.Crashlytics
 {

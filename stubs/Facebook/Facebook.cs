@@ -8,7 +8,7 @@ namespace Prime31
 {
 	public class Facebook
 	{
-		public const string NotSignedInError = "not signed in to Facebook";
+		const string NotSignedInError = "not signed in to Facebook";
 
 		static readonly Facebook _instance = new Facebook();
 

@@ -3,8 +3,6 @@ namespace GameAnalyticsSDK
 {
 	public enum GAResourceFlowType
 	{
-		Undefined = 0,
-		Source = 1,
 		Sink = 2
 	}
 }

@@ -1,7 +1,6 @@
 // Stand-in for the GameAnalytics Unity SDK: the static event calls.
 // Keeps the events it is given (StandInEvents: name and parameters) and logs them; nothing is sent.
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace GameAnalyticsSDK
 {

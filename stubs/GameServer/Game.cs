@@ -270,16 +270,18 @@ namespace GameServer
 			slot["rubies"] = 0;
 		}
 
+		/// The map, and the loot cart with what the profile says was left in it.
 		private static JsonObject MapData(User user)
 		{
 			JsonObject lootCart = user.Profile["lootCart"].AsObject();
+			JsonArray left = lootCart["lootCartResourcesList"] as JsonArray ?? new JsonArray();
 			return new JsonObject
 			{
 				["map"] = user.Profile["map"].DeepClone(),
 				["lootCart"] = new JsonObject
 				{
-					["goldInLootCart"] = 0,
-					["manaInLootCart"] = 0,
+					["goldInLootCart"] = left.Where(r => Str(r, "resourceType") == "GOLD").Sum(r => Int(r, "quantity")),
+					["manaInLootCart"] = left.Where(r => Str(r, "resourceType") == "MANA").Sum(r => Int(r, "quantity")),
 					["lastLootCartCollectedTimestamp"] = (long)Num(lootCart, "lastLootCartCollectedTimestamp")
 				}
 			};

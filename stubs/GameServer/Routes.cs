@@ -405,8 +405,6 @@ namespace GameServer
 					}
 					return Reply.Ok();
 				}
-				case "changeCastle":
-					return ChangeCastle(profile, data, path);
 			}
 
 			return Reply.Error(404, "URI_NOT_FOUND", "No debug route " + path, path);
@@ -531,7 +529,7 @@ namespace GameServer
 				foreach (JsonNode slot in attacker["map"].AsArray().Where(s => s["user"] != null && Str(s["user"], "_id") == fight.Defender.Id))
 				{
 					// A won battle leaves gems on the slot for the winner to collect (MapSlot).
-					slot["rubies"] = 5;
+					slot["rubies"] = Int(_serverData, "rubiesPerWin");
 					slot["defeated"] = true;
 				}
 			}

@@ -18,18 +18,19 @@ namespace HTTP
 		private readonly List<KeyValuePair<string, string>> _headers = new List<KeyValuePair<string, string>>();
 		private volatile bool _isDone;
 
-		public string method;
-		public Uri uri;
-		public byte[] bytes;
 		/// Seconds before the transfer is abandoned with a TimeoutException.
-		public int timeout = 100;
+		private const int Timeout = 100;
+
+		private readonly string _method;
+		private readonly Uri _uri;
+		public byte[] bytes;
 		public Response response;
 		public Exception exception;
 
 		public Request(string method, string uri)
 		{
-			this.method = method;
-			this.uri = new Uri(uri);
+			_method = method;
+			_uri = new Uri(uri);
 		}
 
 		public bool isDone { get { return _isDone; } }
@@ -54,7 +55,7 @@ namespace HTTP
 		{
 			try
 			{
-				using (HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), uri))
+				using (HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(_method), _uri))
 				{
 					if (bytes != null)
 						message.Content = new ByteArrayContent(bytes);
@@ -63,7 +64,7 @@ namespace HTTP
 						if (!message.Headers.TryAddWithoutValidation(h.Key, h.Value) && message.Content != null)
 							message.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
 					}
-					using (System.Threading.CancellationTokenSource cts = new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(timeout)))
+					using (System.Threading.CancellationTokenSource cts = new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(Timeout)))
 					using (HttpResponseMessage reply = await Client.SendAsync(message, cts.Token).ConfigureAwait(false))
 					{
 						byte[] body = await reply.Content.ReadAsByteArrayAsync(cts.Token).ConfigureAwait(false);
@@ -73,7 +74,7 @@ namespace HTTP
 			}
 			catch (OperationCanceledException)
 			{
-				exception = new TimeoutException("Request timed out after " + timeout + " s: " + uri);
+				exception = new TimeoutException("Request timed out after " + Timeout + " s: " + _uri);
 			}
 			catch (Exception e)
 			{

@@ -6,14 +6,14 @@ namespace HTTP
 	public class Response
 	{
 		public int status;
-		public byte[] bytes;
+		private readonly byte[] _bytes;
 
 		public Response(int status, byte[] bytes)
 		{
 			this.status = status;
-			this.bytes = bytes ?? new byte[0];
+			_bytes = bytes ?? new byte[0];
 		}
 
-		public string Text { get { return Encoding.UTF8.GetString(bytes); } }
+		public string Text { get { return Encoding.UTF8.GetString(_bytes); } }
 	}
 }

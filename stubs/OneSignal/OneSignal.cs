@@ -1,8 +1,7 @@
 // Stand-in for the OneSignal Unity SDK (push notifications): init and tags.
-// Keeps every call it is given as an event (StandInEvents: name and parameters) and the tags it
-// was sent (StandInTags), and logs them; nothing is sent and no notification arrives.
+// Keeps every call it is given, tags included, as an event (StandInEvents: name and parameters)
+// and logs it; nothing is sent and no notification arrives.
 using System.Collections.Generic;
-using UnityEngine;
 
 public class OneSignal
 {
@@ -19,16 +18,10 @@ public class OneSignal
 	}
 
 	static readonly StandInEventLog _log = new StandInEventLog("OneSignal");
-	static readonly Dictionary<string, string> _tags = new Dictionary<string, string>();
 
 	public static IList<StandInEvent> StandInEvents
 	{
 		get { return _log.Events; }
-	}
-
-	public static IDictionary<string, string> StandInTags
-	{
-		get { return new Dictionary<string, string>(_tags); }
 	}
 
 	public static UnityBuilder StartInit(string appID, string googleProjectNumber = null)
@@ -41,7 +34,6 @@ public class OneSignal
 
 	public static void SendTag(string tagName, string tagValue)
 	{
-		_tags[tagName] = tagValue;
 		_log.Record("SendTag", new Dictionary<string, object> { { tagName, tagValue } });
 	}
 }

@@ -1,13 +1,11 @@
 // Stand-in for the Prime31 Etcetera plugin: the settings of one local notification.
-// Plain: it holds the values it is given.
+// Plain: it holds its delay, title and id.
 namespace Prime31
 {
 	public class AndroidNotificationConfiguration
 	{
 		public long secondsFromNow;
 		public string title;
-		public string subtitle;
-		public string tickerText;
 		// The notification's id; EtceteraAndroid.scheduleNotification sets it when it is 0.
 		public int requestCode;
 
@@ -15,8 +13,6 @@ namespace Prime31
 		{
 			this.secondsFromNow = secondsFromNow;
 			this.title = title;
-			this.subtitle = subtitle;
-			this.tickerText = tickerText;
 		}
 	}
 }

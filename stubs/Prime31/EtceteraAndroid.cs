@@ -35,11 +35,5 @@ namespace Prime31
 			int removed = _scheduled.RemoveAll(n => n.requestCode == notificationId);
 			Debug.Log("[EtceteraAndroid] cancelled notification " + notificationId + (removed == 0 ? " (none pending)" : string.Empty));
 		}
-
-		public static void cancelAllNotifications()
-		{
-			_scheduled.Clear();
-			Debug.Log("[EtceteraAndroid] cancelled all notifications");
-		}
 	}
 }

@@ -3,8 +3,6 @@ namespace Prime31
 {
 	public enum GPGToastPlacement
 	{
-		TOP_CENTER,
-		CENTER,
-		BOTTOM_CENTER
+		BOTTOM_CENTER = 2
 	}
 }

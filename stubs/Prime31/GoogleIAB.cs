@@ -10,8 +10,8 @@ namespace Prime31
 {
 	public class GoogleIAB
 	{
-		public const int RESPONSE_ERROR = 6;
-		public const int RESPONSE_ITEM_ALREADY_OWNED = 7;
+		const int RESPONSE_ERROR = 6;
+		const int RESPONSE_ITEM_ALREADY_OWNED = 7;
 
 		static bool _logging;
 		static bool _initialized;
@@ -71,8 +71,6 @@ namespace Prime31
 			}
 			if (string.IsNullOrEmpty(purchase.productId))
 				purchase.productId = sku;
-			if (purchase.developerPayload == null)
-				purchase.developerPayload = developerPayload;
 			_ownedPurchases.Add(purchase);
 			GoogleIABManager.RaisePurchaseCompleteAwaitingVerification(purchase.originalJson, purchase.signature);
 			GoogleIABManager.RaisePurchaseSucceeded(purchase);
@@ -101,11 +99,6 @@ namespace Prime31
 		{
 			_knownSkus.RemoveAll(s => s.productId == sku.productId);
 			_knownSkus.Add(sku);
-		}
-
-		public static IList<GooglePurchase> StandInOwnedPurchases
-		{
-			get { return _ownedPurchases.AsReadOnly(); }
 		}
 
 		static void Log(string message)

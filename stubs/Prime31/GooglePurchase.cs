@@ -2,30 +2,17 @@
 // Plain: it holds the values it is given.
 namespace Prime31
 {
-	public enum GooglePurchaseState
-	{
-		Purchased,
-		Canceled,
-		Refunded
-	}
-
 	public class GooglePurchase
 	{
 		public string packageName { get; set; }
 		public string orderId { get; set; }
 		public string productId { get; set; }
-		public string developerPayload { get; set; }
-		public string type { get; set; }
-		public long purchaseTime { get; set; }
-		public GooglePurchaseState purchaseState { get; set; }
-		public string purchaseToken { get; set; }
 		public string signature { get; set; }
 		public string originalJson { get; set; }
 
 		public override string ToString()
 		{
-			return string.Format("<GooglePurchase> packageName: {0}, orderId: {1}, productId: {2}, purchaseState: {3}",
-				packageName, orderId, productId, purchaseState);
+			return string.Format("<GooglePurchase> packageName: {0}, orderId: {1}, productId: {2}", packageName, orderId, productId);
 		}
 	}
 }

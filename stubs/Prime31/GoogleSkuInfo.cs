@@ -6,7 +6,6 @@ namespace Prime31
 	{
 		public string title { get; set; }
 		public string price { get; set; }
-		public string type { get; set; }
 		public string description { get; set; }
 		public string productId { get; set; }
 		public string priceCurrencyCode { get; set; }

@@ -6,9 +6,7 @@ namespace Prime31
 	public class IAPProduct
 	{
 		public string productId;
-		public string title;
 		public string price;
-		public string description;
 		public string currencyCode;
 		// The price as a plain number without currency symbol, e.g. "0.99".
 		public string unformattedPrice;
@@ -16,9 +14,7 @@ namespace Prime31
 		public IAPProduct(GoogleSkuInfo prod)
 		{
 			productId = prod.productId;
-			title = prod.title;
 			price = prod.price;
-			description = prod.description;
 			currencyCode = prod.priceCurrencyCode;
 			unformattedPrice = (prod.priceAmountMicros / 1000000m).ToString(CultureInfo.InvariantCulture);
 		}
@@ -33,7 +29,7 @@ namespace Prime31
 
 		public override string ToString()
 		{
-			return string.Format("<IAPProduct> productId: {0}, title: {1}, price: {2}", productId, title, price);
+			return string.Format("<IAPProduct> productId: {0}, price: {1}", productId, price);
 		}
 	}
 }

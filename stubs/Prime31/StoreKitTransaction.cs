@@ -4,8 +4,5 @@ namespace Prime31
 	public class StoreKitTransaction
 	{
 		public string productIdentifier { get; set; }
-		public string transactionIdentifier { get; set; }
-		public string base64EncodedTransactionReceipt { get; set; }
-		public int quantity { get; set; }
 	}
 }

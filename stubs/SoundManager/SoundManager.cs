@@ -2,8 +2,9 @@
 // level music. Plays nothing: every call is kept in Calls (method, clip name, other arguments in
 // order). PlaySFX and PlayCappedSFX hand back an AudioSource that holds the clip and settings, on
 // a "SoundManager" GameObject kept across scene loads; the oldest ones that do not loop are
-// destroyed beyond MaxSources. Clips are placeholders named after the asked name, one per name,
-// unless set in Clips; groups and level connections are whatever was set in Groups and Connections.
+// destroyed beyond MaxSources. Clips are placeholders named after the asked name, one per name;
+// no clip groups or level music are set up, so a group gives the clip of its name and a level no
+// connection.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,14 +29,11 @@ public static class SoundManager
 		}
 	}
 
-	public const int MaxSources = 32;
+	private const int MaxSources = 32;
 
 	public static readonly List<Call> Calls = new List<Call>();
-	public static readonly Dictionary<string, AudioClip> Clips = new Dictionary<string, AudioClip>();
-	public static readonly Dictionary<string, List<AudioClip>> Groups = new Dictionary<string, List<AudioClip>>();
-	public static readonly List<SoundConnection> Connections = new List<SoundConnection>();
-	public static SoundConnection CurrentConnection { get; private set; }
 
+	private static readonly Dictionary<string, AudioClip> _clips = new Dictionary<string, AudioClip>();
 	private static readonly List<AudioSource> _sources = new List<AudioSource>();
 	private static GameObject _host;
 
@@ -44,22 +42,17 @@ public static class SoundManager
 		AudioClip clip;
 		if (string.IsNullOrEmpty(clipName))
 			return null;
-		if (!Clips.TryGetValue(clipName, out clip) || clip == null)
+		if (!_clips.TryGetValue(clipName, out clip))
 		{
 			clip = new AudioClip();
 			clip.name = clipName;
-			Clips[clipName] = clip;
+			_clips[clipName] = clip;
 		}
 		return clip;
 	}
 
-	/// A random clip of the group set in Groups; for a group not set there, the placeholder clip
-	/// named after the group (as Load gives for a clip name).
 	public static AudioClip LoadFromGroup(string groupName)
 	{
-		List<AudioClip> group;
-		if (groupName != null && Groups.TryGetValue(groupName, out group) && group.Count > 0)
-			return group[Random.Range(0, group.Count)];
 		return Load(groupName);
 	}
 
@@ -72,14 +65,14 @@ public static class SoundManager
 	public static AudioSource PlaySFX(AudioClip clip, bool looping = false, bool secondFlag = false, float delay = 0f, float volume = float.MaxValue, float pitch = float.MaxValue, Vector3 location = default(Vector3), SongCallBack runOnEndFunction = null, SoundDuckingSetting duckingSetting = SoundDuckingSetting.DoNotDuck, float duckVolume = 0f, float duckPitch = 1f)
 	{
 		Record("PlaySFX", clip, looping, secondFlag, delay, volume, pitch, location, duckingSetting, duckVolume, duckPitch);
-		return clip == null ? null : NewSource(clip, looping, volume, pitch);
+		return clip == null ? null : NewSource(clip, looping, volume);
 	}
 
 	public static AudioSource PlayCappedSFX(string clipName, string cappedID)
 	{
 		AudioClip clip = Load(clipName);
 		Record("PlayCappedSFX", clip, cappedID);
-		return clip == null ? null : NewSource(clip, false, float.MaxValue, float.MaxValue);
+		return clip == null ? null : NewSource(clip, false, float.MaxValue);
 	}
 
 	public static void StopSFXObject(AudioSource source)
@@ -87,7 +80,6 @@ public static class SoundManager
 		Record("StopSFXObject", source != null ? source.clip : null);
 		if (source == null)
 			return;
-		source.Stop();
 		_sources.Remove(source);
 		Object.Destroy(source);
 	}
@@ -98,30 +90,19 @@ public static class SoundManager
 		foreach (AudioSource source in _sources)
 		{
 			if (source != null)
-			{
-				source.Stop();
 				Object.Destroy(source);
-			}
 		}
 		_sources.Clear();
 	}
 
-	/// The connection whose level has this name, or null.
 	public static SoundConnection GetSoundConnectionForThisLevel(string levelName)
 	{
-		foreach (SoundConnection connection in Connections)
-		{
-			if (connection != null && connection.level == levelName)
-				return connection;
-		}
 		return null;
 	}
 
 	public static void PlayConnection(SoundConnection sc, bool secondFlag = false, int songIndex = 0)
 	{
-		Calls.Add(new Call("PlayConnection", sc != null ? sc.level : null, new object[] { secondFlag, songIndex }));
-		if (sc != null)
-			CurrentConnection = sc;
+		Calls.Add(new Call("PlayConnection", null, new object[] { secondFlag, songIndex }));
 	}
 
 	private static void Record(string method, AudioClip clip, params object[] args)
@@ -129,7 +110,7 @@ public static class SoundManager
 		Calls.Add(new Call(method, clip != null ? clip.name : null, args));
 	}
 
-	private static AudioSource NewSource(AudioClip clip, bool looping, float volume, float pitch)
+	private static AudioSource NewSource(AudioClip clip, bool looping, float volume)
 	{
 		if (_host == null)
 		{
@@ -146,12 +127,9 @@ public static class SoundManager
 		}
 
 		AudioSource source = _host.AddComponent<AudioSource>();
-		source.playOnAwake = false;
 		source.clip = clip;
 		source.loop = looping;
 		if (volume != float.MaxValue) source.volume = volume;
-		if (pitch != float.MaxValue) source.pitch = pitch;
-		source.Play();
 		_sources.Add(source);
 		return source;
 	}

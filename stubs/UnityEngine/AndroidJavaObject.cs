@@ -7,14 +7,10 @@ namespace UnityEngine
 {
 	public class AndroidJavaObject : IDisposable
 	{
-		public string className { get; private set; }
-
-		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+		public AndroidJavaObject(string className, params object[] args) { }
 
 		public IntPtr GetRawObject() { return IntPtr.Zero; }
-		public void Call(string methodName, params object[] args) { }
 		public T Call<T>(string methodName, params object[] args) { return default(T); }
-		public void CallStatic(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
 		public T GetStatic<T>(string fieldName) { return default(T); }
 		public void Dispose() { }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: UnityEngine.Application, RuntimePlatform and NetworkReachability.
-// The paths, platform and reachability are set by the host or the tests; the paths default to
-// folders under the temp folder (one per process) and the data path to the program's folder.
+// The persistent data path, platform and reachability can be set by the host or the tests; the
+// paths default to folders under the temp folder (one per process) and the data path to the
+// program's folder.
 using System;
 using System.IO;
 
@@ -14,8 +15,6 @@ namespace UnityEngine
 		WindowsEditor = 7,
 		IPhonePlayer = 8,
 		Android = 11,
-		LinuxPlayer = 13,
-		LinuxEditor = 16,
 	}
 
 	public enum NetworkReachability
@@ -31,9 +30,7 @@ namespace UnityEngine
 
 		static readonly string s_TempRoot = Path.Combine(Path.GetTempPath(), "engine-standin-" + Environment.ProcessId);
 		static string s_PersistentDataPath = Path.Combine(s_TempRoot, "persistent");
-		static string s_TemporaryCachePath = Path.Combine(s_TempRoot, "cache");
-		static string s_DataPath = AppContext.BaseDirectory.TrimEnd('/', '\\');
-		static string s_StreamingAssetsPath;
+		static readonly string s_TemporaryCachePath = Path.Combine(s_TempRoot, "cache");
 
 		public static event LogCallback logMessageReceived;
 
@@ -47,33 +44,18 @@ namespace UnityEngine
 		public static string temporaryCachePath
 		{
 			get { Directory.CreateDirectory(s_TemporaryCachePath); return s_TemporaryCachePath; }
-			set { s_TemporaryCachePath = value; }
 		}
 
-		public static string dataPath { get { return s_DataPath; } set { s_DataPath = value; } }
-
-		public static string streamingAssetsPath
-		{
-			get { return s_StreamingAssetsPath ?? Path.Combine(s_DataPath, "StreamingAssets"); }
-			set { s_StreamingAssetsPath = value; }
-		}
+		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
+		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string version { get; set; } = "1.0";
 		public static string identifier { get; set; } = "com.example.app";
 
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-
-		public static void Quit()
-		{
-			Debug.Log("Application.Quit");
-			EngineLoop.Quit();
-		}
 
 		internal static void RaiseLog(string condition, string stackTrace, LogType type)
 		{
@@ -81,13 +63,6 @@ namespace UnityEngine
 			if (cb == null) return;
 			try { cb(condition, stackTrace, type); }
 			catch (Exception) { }
-		}
-
-		internal static void ResetState()
-		{
-			platform = RuntimePlatform.WindowsPlayer;
-			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			targetFrameRate = -1;
 		}
 	}
 }

@@ -31,7 +31,5 @@ namespace UnityEngine
 			if (!s_Cached.TryGetValue(url, out versions)) s_Cached[url] = versions = new HashSet<int>();
 			versions.Add(version);
 		}
-
-		internal static void ResetRecord() { s_Cached.Clear(); }
 	}
 }

@@ -4,23 +4,14 @@ using System;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		public bool orthographic;
 		public float orthographicSize = 5f;
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public float depth;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public int cullingMask = -1;
 		public RenderTexture targetTexture;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
-
-		float _aspect = -1f;
 
 		// The first enabled camera in the scene whose GameObject is tagged "MainCamera".
 		public static Camera main
@@ -49,12 +40,6 @@ namespace UnityEngine
 				float x1 = Mathf.Clamp01(rect.xMax), y1 = Mathf.Clamp01(rect.yMax);
 				return new Rect(x0 * w, y0 * h, (x1 - x0) * w, (y1 - y0) * h);
 			}
-			set
-			{
-				float w = targetTexture != null ? targetTexture.width : Screen.width;
-				float h = targetTexture != null ? targetTexture.height : Screen.height;
-				rect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h);
-			}
 		}
 
 		public int pixelWidth { get { return (int)pixelRect.width; } }
@@ -64,14 +49,10 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (_aspect > 0f) return _aspect;
 				Rect r = pixelRect;
 				return r.height > 0f ? r.width / r.height : 1f;
 			}
-			set { _aspect = value; }
 		}
-
-		public void ResetAspect() { _aspect = -1f; }
 
 		// Half the view's height at distance z in front of the camera.
 		float HalfHeight(float z)
@@ -118,15 +99,9 @@ namespace UnityEngine
 			orthographic = other.orthographic;
 			orthographicSize = other.orthographicSize;
 			fieldOfView = other.fieldOfView;
-			nearClipPlane = other.nearClipPlane;
-			farClipPlane = other.farClipPlane;
-			depth = other.depth;
-			backgroundColor = other.backgroundColor;
-			clearFlags = other.clearFlags;
 			cullingMask = other.cullingMask;
 			targetTexture = other.targetTexture;
 			rect = other.rect;
-			_aspect = other._aspect;
 			transform.position = other.transform.position;
 			transform.rotation = other.transform.rotation;
 			gameObject.layer = other.gameObject.layer;

@@ -1,16 +1,11 @@
 // Stand-in for the Unity engine: the collision reports (Collision, Collision2D and their contact
 // points). Nothing raises them without physics; a test may build one and hand it to a script.
-using System;
-
 namespace UnityEngine
 {
 	public struct ContactPoint
 	{
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
-		public Collider thisCollider { get; set; }
-		public Collider otherCollider { get; set; }
-		public float separation { get; set; }
 	}
 
 	public class Collision
@@ -23,35 +18,21 @@ namespace UnityEngine
 		public Collision() { contacts = new ContactPoint[0]; }
 
 		public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : (collider != null ? collider.gameObject : null); } }
-		public Transform transform { get { GameObject go = gameObject; return go != null ? go.transform : null; } }
 	}
 
 	public struct ContactPoint2D
 	{
-		public Vector2 point { get; set; }
 		public Vector2 normal { get; set; }
-		public Vector2 relativeVelocity { get; set; }
-		public float separation { get; set; }
-		public float normalImpulse { get; set; }
-		public Collider2D collider { get; set; }
-		public Collider2D otherCollider { get; set; }
-		public Rigidbody2D rigidbody { get; set; }
-		public Rigidbody2D otherRigidbody { get; set; }
 	}
 
 	public class Collision2D
 	{
 		public Collider2D collider { get; set; }
-		public Collider2D otherCollider { get; set; }
 		public Rigidbody2D rigidbody { get; set; }
-		public Rigidbody2D otherRigidbody { get; set; }
 		public Vector2 relativeVelocity { get; set; }
 		public ContactPoint2D[] contacts { get; set; }
-		public bool enabled { get; set; }
-
-		public Collision2D() { contacts = new ContactPoint2D[0]; enabled = true; }
+		public Collision2D() { contacts = new ContactPoint2D[0]; }
 
 		public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : (collider != null ? collider.gameObject : null); } }
-		public Transform transform { get { GameObject go = gameObject; return go != null ? go.transform : null; } }
 	}
 }

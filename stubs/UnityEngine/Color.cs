@@ -15,125 +15,20 @@ namespace UnityEngine
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1f; }
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return r;
-					case 1: return g;
-					case 2: return b;
-					case 3: return a;
-					default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: r = value; break;
-					case 1: g = value; break;
-					case 2: b = value; break;
-					case 3: a = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
-				}
-			}
-		}
-
 		public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
 		public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-		public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
 		public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
-		public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
 		public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-
-		public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
-		public float maxColorComponent { get { return Mathf.Max(Mathf.Max(r, g), b); } }
 
 		public static Color Lerp(Color a, Color b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 		public static Color LerpUnclamped(Color a, Color b, float t)
 		{
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
-
-		public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
-		{
-			float r = rgbColor.r, g = rgbColor.g, b = rgbColor.b;
-			float max = Mathf.Max(r, Mathf.Max(g, b));
-			float min = Mathf.Min(r, Mathf.Min(g, b));
-			float delta = max - min;
-			V = max;
-			if (max <= 0f || delta <= 0f)
-			{
-				H = 0f;
-				S = 0f;
-				return;
-			}
-			S = delta / max;
-			float h;
-			if (r >= max) h = (g - b) / delta;
-			else if (g >= max) h = 2f + (b - r) / delta;
-			else h = 4f + (r - g) / delta;
-			h /= 6f;
-			if (h < 0f) h += 1f;
-			H = h;
-		}
-
-		public static Color HSVToRGB(float H, float S, float V) { return HSVToRGB(H, S, V, true); }
-		public static Color HSVToRGB(float H, float S, float V, bool hdr)
-		{
-			Color c = white;
-			if (S == 0f)
-			{
-				c.r = V; c.g = V; c.b = V;
-			}
-			else if (V == 0f)
-			{
-				c.r = 0f; c.g = 0f; c.b = 0f;
-			}
-			else
-			{
-				float h = H * 6f;
-				int i = (int)Math.Floor(h);
-				float f = h - i;
-				float p = V * (1f - S);
-				float q = V * (1f - S * f);
-				float t = V * (1f - S * (1f - f));
-				switch (i)
-				{
-					case -1: c.r = V; c.g = p; c.b = q; break;
-					case 0: c.r = V; c.g = t; c.b = p; break;
-					case 1: c.r = q; c.g = V; c.b = p; break;
-					case 2: c.r = p; c.g = V; c.b = t; break;
-					case 3: c.r = p; c.g = q; c.b = V; break;
-					case 4: c.r = t; c.g = p; c.b = V; break;
-					case 5: c.r = V; c.g = p; c.b = q; break;
-					case 6: c.r = V; c.g = t; c.b = p; break;
-				}
-				if (!hdr)
-				{
-					c.r = Mathf.Clamp01(c.r); c.g = Mathf.Clamp01(c.g); c.b = Mathf.Clamp01(c.b);
-				}
-			}
-			return c;
-		}
-
-		public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
-		public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
-		public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
-		public static Color operator *(Color a, float b) { return new Color(a.r * b, a.g * b, a.b * b, a.a * b); }
-		public static Color operator *(float b, Color a) { return new Color(a.r * b, a.g * b, a.b * b, a.a * b); }
-		public static Color operator /(Color a, float b) { return new Color(a.r / b, a.g / b, a.b / b, a.a / b); }
-		public static bool operator ==(Color lhs, Color rhs) { return (Vector4)lhs == (Vector4)rhs; }
-		public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
 		public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
-		public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
 
 		public override bool Equals(object other) { return other is Color && Equals((Color)other); }
 		public bool Equals(Color other) { return r == other.r && g == other.g && b == other.b && a == other.a; }

@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine.SceneManagement;
@@ -49,9 +48,6 @@ namespace UnityEngine
 
 		// ======== public entry points (host and tests) ========
 
-		// The folder Resources.Load reads text assets from.
-		public static string ResourcesRoot { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
-
 		// Runs one frame: pending scene loads, Start, FixedUpdate (fixed steps), Update, Invoke,
 		// coroutines, LateUpdate, end-of-frame coroutines, then the pending Destroys.
 		public static void Frame(float deltaTime)
@@ -82,32 +78,8 @@ namespace UnityEngine
 		// it is instantiated (the clone is a normal live object in the active scene).
 		public static GameObject CreatePrefab(string name) { return GameObject.CreateDetached(name, true); }
 
-		// Drops every object, scene, coroutine and pending call without sending messages, and resets
-		// Time, the scenes, the resource cache and registered assets, so a test starts clean.
-		public static void Reset()
-		{
-			foreach (WeakReference<Object> w in s_All)
-			{
-				Object o;
-				if (w.TryGetTarget(out o)) o.m_Destroyed = true;
-			}
-			s_All.Clear();
-			s_Behaviours.Clear();
-			s_Coroutines.Clear();
-			s_Invokes.Clear();
-			s_Destroys.Clear();
-			s_Deferred = null;
-			s_InEndOfFrame = false;
-			Time.ResetTime();
-			SceneManager.ResetScenes();
-			Resources.ResetCache();
-			Caching.ResetRecord();
-			PlayerPrefs.Unload();
-			Application.ResetState();
-		}
-
-		// Registers a scene the loader can load by name (and by index, in registration order);
-		// build (may be null) creates that scene's objects when it is loaded.
+		// Registers a scene the loader can load by name; build (may be null) creates that scene's
+		// objects when it is loaded.
 		public static void RegisterScene(string sceneName, Action build) { SceneManager.Register(sceneName, build); }
 
 		// Registers an asset Resources.Load returns for this path (a prefab from CreatePrefab, a TextAsset …).
@@ -269,7 +241,7 @@ namespace UnityEngine
 			MethodInfo m = GetMessages(mb.GetType()).Start;
 			if (m == null) return;
 			IEnumerator routine = Call(mb, m, null) as IEnumerator;
-			if (routine != null && !mb.m_Destroyed) StartCoroutine(mb, routine, "Start");
+			if (routine != null && !mb.m_Destroyed) StartCoroutine(mb, routine);
 		}
 
 		static void RunStarts()
@@ -466,7 +438,7 @@ namespace UnityEngine
 
 		// ======== coroutines ========
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null)
 			{
@@ -478,7 +450,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine co = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+			Coroutine co = new Coroutine { m_Owner = owner, m_Routine = routine };
 			co.m_Stack.Push(routine);
 			s_Coroutines.Add(co);
 			Step(co);
@@ -566,19 +538,13 @@ namespace UnityEngine
 			return true;
 		}
 
-		// Objects written elsewhere (WWW, HTTP requests) are waited on through a public bool
-		// isDone (until true) or keepWaiting (while true).
+		// Objects written elsewhere (WWW, HTTP requests) are waited on through a public bool isDone.
 		static Func<object, bool> GetPoll(Type t)
 		{
 			Func<object, bool> f;
 			if (s_Polls.TryGetValue(t, out f)) return f;
 			PropertyInfo p = t.GetProperty("isDone", BindingFlags.Instance | BindingFlags.Public);
 			if (p != null && p.PropertyType == typeof(bool) && p.CanRead) f = o => (bool)p.GetValue(o);
-			else
-			{
-				p = t.GetProperty("keepWaiting", BindingFlags.Instance | BindingFlags.Public);
-				if (p != null && p.PropertyType == typeof(bool) && p.CanRead) f = o => !(bool)p.GetValue(o);
-			}
 			s_Polls[t] = f;
 			return f;
 		}

@@ -70,8 +70,6 @@ namespace UnityEngine
 		internal bool IsLive { get { return !m_Destroyed && RootObject.m_Scene != null; } }
 		internal bool IsInPrefab { get { return RootObject.m_IsPrefab; } }
 
-		public Scene scene { get { return new Scene(RootObject.m_Scene); } }
-
 		public bool activeSelf { get { return m_ActiveSelf; } }
 
 		public bool activeInHierarchy
@@ -105,10 +103,7 @@ namespace UnityEngine
 			}
 			if (componentType == typeof(Transform)) return m_Transform;
 			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-			{
-				foreach (Type req in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (req != null && GetComponent(req) == null) AddComponent(req);
-			}
+				if (rc.m_Type != null && GetComponent(rc.m_Type) == null) AddComponent(rc.m_Type);
 			Component c = (Component)EngineLoop.CreateObject(componentType);
 			c.m_GameObject = this;
 			m_Components.Add(c);
@@ -125,58 +120,27 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponents<T>() { List<T> l = new List<T>(); GetComponents(l); return l.ToArray(); }
-
-		public void GetComponents<T>(List<T> results)
+		public T[] GetComponents<T>()
 		{
-			results.Clear();
-			foreach (Component c in m_Components) if (c is T) results.Add((T)(object)c);
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> l = new List<Component>();
-			foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) l.Add(c);
+			List<T> l = new List<T>();
+			foreach (Component c in m_Components) if (c is T) l.Add((T)(object)c);
 			return l.ToArray();
 		}
 
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-
-		public Component GetComponentInChildren(Type type, bool includeInactive)
+		public T GetComponentInChildren<T>()
 		{
 			List<Component> l = new List<Component>();
-			CollectInChildren(this, type, includeInactive, l, true);
-			return l.Count > 0 ? l[0] : null;
+			CollectInChildren(this, typeof(T), false, l, true);
+			return l.Count > 0 ? (T)(object)l[0] : default(T);
 		}
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
-			List<T> l = new List<T>();
-			GetComponentsInChildren(includeInactive, l);
-			return l.ToArray();
-		}
-
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
 			List<Component> l = new List<Component>();
 			CollectInChildren(this, typeof(T), includeInactive, l, false);
-			results.Clear();
-			foreach (Component c in l) results.Add((T)(object)c);
-		}
-
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> l = new List<Component>();
-			CollectInChildren(this, type, includeInactive, l, false);
-			return l.ToArray();
+			return l.ConvertAll(c => (T)(object)c).ToArray();
 		}
 
 		static bool CollectInChildren(GameObject go, Type type, bool includeInactive, List<Component> into, bool firstOnly)
@@ -191,32 +155,6 @@ namespace UnityEngine
 			foreach (Transform child in go.m_Transform.m_Children)
 				if (CollectInChildren(child.m_GameObject, type, includeInactive, into, firstOnly)) return true;
 			return false;
-		}
-
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
-			{
-				if (!t.m_GameObject.activeInHierarchy) continue;
-				Component c = t.m_GameObject.GetComponent(type);
-				if ((object)c != null) return c;
-			}
-			return null;
-		}
-
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> l = new List<T>();
-			for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
-			{
-				if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-				foreach (Component c in t.m_GameObject.m_Components) if (c is T) l.Add((T)(object)c);
-			}
-			return l.ToArray();
 		}
 
 		// ---- find ----
@@ -255,67 +193,15 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> l = new List<GameObject>();
-			foreach (GameObject root in SceneManager.AllRoots()) CollectTagged(root, tag, l);
-			return l.ToArray();
-		}
-
-		static void CollectTagged(GameObject go, string tag, List<GameObject> into)
-		{
-			if (!go.activeInHierarchy) return;
-			if (go.m_Tag == tag) into.Add(go);
-			foreach (Transform child in go.m_Transform.m_Children) CollectTagged(child.m_GameObject, tag, into);
-		}
-
 		// ---- messages ----
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = activeInHierarchy && Deliver(this, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			List<GameObject> all = new List<GameObject>();
-			EngineLoop.CollectHierarchy(this, all);
-			bool received = false;
-			foreach (GameObject go in all)
-				if (go.activeInHierarchy && Deliver(go, methodName, parameter)) received = true;
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
-				if (t.m_GameObject.activeInHierarchy && Deliver(t.m_GameObject, methodName, value)) received = true;
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
 
 		static bool Deliver(GameObject go, string methodName, object value)

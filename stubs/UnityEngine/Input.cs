@@ -85,17 +85,6 @@ namespace UnityEngine
 			}
 		}
 
-		// Clears every held key and button and every axis, as the engine's call does.
-		public static void ResetInputAxes()
-		{
-			lock (Gate)
-			{
-				_held.Clear(); _down.Clear(); _up.Clear(); _pendingKeys.Clear();
-				_axes.Clear(); _deltas.Clear(); _pendingDeltas.Clear();
-				_inputString = _pendingString = string.Empty;
-			}
-		}
-
 		static bool IsDeltaAxis(string axisName) { return axisName != null && axisName.StartsWith("Mouse ", StringComparison.Ordinal); }
 
 		// ---- Feed (host and tests) ----

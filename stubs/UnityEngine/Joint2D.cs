@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine: UnityEngine.Joint2D and its kinds. There is no physics: joints hold
 // their settings and never break.
-using System;
-
 namespace UnityEngine
 {
 	[RequireComponent(typeof(Rigidbody2D))]
@@ -10,24 +8,17 @@ namespace UnityEngine
 		public Rigidbody2D connectedBody;
 		public bool enableCollision;
 		public float breakForce = float.PositiveInfinity;
-		public float breakTorque = float.PositiveInfinity;
-
-		public Rigidbody2D attachedRigidbody { get { return GetComponent<Rigidbody2D>(); } }
-		public Vector2 reactionForce { get { return Vector2.zero; } }
-		public float reactionTorque { get { return 0f; } }
 	}
 
 	public class AnchoredJoint2D : Joint2D
 	{
 		public Vector2 anchor;
 		public Vector2 connectedAnchor;
-		public bool autoConfigureConnectedAnchor = true;
 	}
 
 	public sealed class DistanceJoint2D : AnchoredJoint2D
 	{
 		public float distance = 1f;
 		public bool autoConfigureDistance = true;
-		public bool maxDistanceOnly;
 	}
 }

@@ -23,13 +23,6 @@ namespace UnityEngine
 			Names[13] = "PROJECTILE";
 		}
 
-		int m_Mask;
-
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
-
 		// -1 for a name that is not a layer, as in the engine.
 		public static int NameToLayer(string layerName)
 		{
@@ -40,18 +33,6 @@ namespace UnityEngine
 		public static string LayerToName(int layer)
 		{
 			return layer >= 0 && layer < 32 ? (Names[layer] ?? string.Empty) : string.Empty;
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			if (layerNames == null) throw new ArgumentNullException("layerNames");
-			int mask = 0;
-			foreach (string n in layerNames)
-			{
-				int layer = NameToLayer(n);
-				if (layer != -1) mask |= 1 << layer;
-			}
-			return mask;
 		}
 	}
 }

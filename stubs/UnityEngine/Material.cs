@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: UnityEngine.Material and Shader. Nothing is drawn; a material holds
 // its shader and the property values set on it.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -42,21 +41,14 @@ namespace UnityEngine
 			return _props.TryGetValue(propertyName, out value) && value is T ? (T)value : fallback;
 		}
 
-		public bool HasProperty(string propertyName) { return _props.ContainsKey(propertyName); }
-
 		public void SetFloat(string propertyName, float value) { Set(propertyName, value); }
-		public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
-		public void SetInt(string propertyName, int value) { Set(propertyName, (float)value); }
-		public int GetInt(string propertyName) { return (int)Get(propertyName, 0f); }
 		// A colour never set reads as white, the usual default of a shader's colour property.
 		public void SetColor(string propertyName, Color value) { Set(propertyName, value); }
 		public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
 		public void SetVector(string propertyName, Vector4 value) { Set(propertyName, value); }
-		public Vector4 GetVector(string propertyName) { return Get(propertyName, Vector4.zero); }
 		public void SetTexture(string propertyName, Texture value) { Set(propertyName, value); }
 		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
 		public void SetMatrix(string propertyName, Matrix4x4 value) { Set(propertyName, value); }
-		public Matrix4x4 GetMatrix(string propertyName) { return Get(propertyName, Matrix4x4.identity); }
 
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }

@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine: UnityEngine.Mesh and MeshFilter. A mesh holds its arrays and works
 // out its bounds from its vertices; nothing is drawn.
-using System;
-
 namespace UnityEngine
 {
 	public sealed class Mesh : Object
@@ -11,10 +9,6 @@ namespace UnityEngine
 		int[] _triangles = new int[0];
 
 		public Bounds bounds;
-
-		public Mesh() { }
-
-		public int vertexCount { get { return _vertices.Length; } }
 
 		// Setting the vertices recomputes the bounds, as in the engine.
 		public Vector3[] vertices
@@ -41,14 +35,6 @@ namespace UnityEngine
 			Bounds b = new Bounds(_vertices[0], Vector3.zero);
 			for (int i = 1; i < _vertices.Length; i++) b.Encapsulate(_vertices[i]);
 			bounds = b;
-		}
-
-		public void Clear()
-		{
-			_vertices = new Vector3[0];
-			_uv = new Vector2[0];
-			_triangles = new int[0];
-			bounds = new Bounds(Vector3.zero, Vector3.zero);
 		}
 
 		internal Mesh Copy()

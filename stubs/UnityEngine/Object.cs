@@ -71,12 +71,9 @@ namespace UnityEngine
 
 		// ---- Destroy ----
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { EngineLoop.QueueDestroy(obj, t); }
-		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { EngineLoop.DestroyNow(obj, allowDestroyingAssets); }
+		public static void Destroy(Object obj) { EngineLoop.QueueDestroy(obj, 0f); }
+		public static void DestroyObject(Object obj) { EngineLoop.QueueDestroy(obj, 0f); }
+		public static void DestroyImmediate(Object obj) { EngineLoop.DestroyNow(obj, false); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -116,18 +113,14 @@ namespace UnityEngine
 
 		// ---- Instantiate ----
 
-		public static Object Instantiate(Object original) { return Clone(original, null, true, false, Vector3.zero, Quaternion.identity); }
-		public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, true, true, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, true, true, position, rotation); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
+		public static Object Instantiate(Object original) { return Clone(original, null, false, Vector3.zero, Quaternion.identity); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, Vector3.zero, Quaternion.identity); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, Vector3.zero, Quaternion.identity); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, true, position, rotation); }
 
-		static Object Clone(Object original, Transform parent, bool worldStays, bool placed, Vector3 position, Quaternion rotation)
+		// Under a parent the clone keeps the original's local values; as a root it takes the given
+		// position and rotation when placed, else the original's world ones.
+		static Object Clone(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
 		{
 			if (IsNullLike(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject srcGo = original as GameObject;
@@ -152,8 +145,6 @@ namespace UnityEngine
 			if ((object)parent != null && !IsNullLike(parent))
 			{
 				t.AttachTo(parent);
-				if (placed) { t.position = position; t.rotation = rotation; }
-				else if (worldStays) { t.position = st.position; t.rotation = st.rotation; }
 			}
 			else
 			{

@@ -28,12 +28,8 @@ namespace UnityEngine
 							foreach (JsonProperty p in doc.RootElement.EnumerateObject())
 							{
 								JsonElement v = p.Value.GetProperty("v");
-								switch (p.Value.GetProperty("t").GetString())
-								{
-									case "int": s_Values[p.Name] = v.GetInt32(); break;
-									case "float": s_Values[p.Name] = v.GetSingle(); break;
-									default: s_Values[p.Name] = v.GetString(); break;
-								}
+								if (p.Value.GetProperty("t").GetString() == "int") s_Values[p.Name] = v.GetInt32();
+								else s_Values[p.Name] = v.GetString();
 							}
 					}
 					catch (Exception e) { Debug.LogWarning("PlayerPrefs: could not read " + file + ": " + e.Message); }
@@ -54,7 +50,6 @@ namespace UnityEngine
 					{
 						w.WriteStartObject(kv.Key);
 						if (kv.Value is int) { w.WriteString("t", "int"); w.WriteNumber("v", (int)kv.Value); }
-						else if (kv.Value is float) { w.WriteString("t", "float"); w.WriteNumber("v", (float)kv.Value); }
 						else { w.WriteString("t", "string"); w.WriteString("v", (string)kv.Value); }
 						w.WriteEndObject();
 					}
@@ -78,29 +73,16 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? string.Empty); }
 		public static int GetInt(string key) { return Get(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-		public static string GetString(string key) { return Get(key, string.Empty); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
-		public static bool HasKey(string key) { return key != null && Values.ContainsKey(key); }
 
 		public static void DeleteKey(string key)
 		{
 			if (key != null && Values.Remove(key)) Write();
 		}
 
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Write();
-		}
-
 		public static void Save() { Write(); }
-
-		internal static void Unload() { s_Values = null; s_File = null; }
 	}
 }

@@ -43,26 +43,5 @@ namespace UnityEngine
 				return new Vector2((float)(Math.Cos(angle) * r), (float)(Math.Sin(angle) * r));
 			}
 		}
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				double z = value * 2.0 - 1.0;
-				double angle = s_rng.NextDouble() * 2.0 * Math.PI;
-				double r = Math.Sqrt(Math.Max(0.0, 1.0 - z * z));
-				return new Vector3((float)(Math.Cos(angle) * r), (float)(Math.Sin(angle) * r), (float)z);
-			}
-		}
-		public static Vector3 insideUnitSphere { get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); } }
-		public static Quaternion rotation
-		{
-			get
-			{
-				double u1 = s_rng.NextDouble(), u2 = s_rng.NextDouble() * 2.0 * Math.PI, u3 = s_rng.NextDouble() * 2.0 * Math.PI;
-				double a = Math.Sqrt(1.0 - u1), b = Math.Sqrt(u1);
-				return new Quaternion((float)(a * Math.Sin(u2)), (float)(a * Math.Cos(u2)), (float)(b * Math.Sin(u3)), (float)(b * Math.Cos(u3)));
-			}
-		}
-		public static Quaternion rotationUniform { get { return rotation; } }
 	}
 }

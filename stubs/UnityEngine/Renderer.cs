@@ -1,20 +1,11 @@
 // Stand-in for the Unity engine: UnityEngine.Renderer and its kinds (MeshRenderer, SpriteRenderer,
 // LineRenderer). Nothing is drawn; they hold their materials and settings.
-using System;
-
 namespace UnityEngine
 {
 	public class Renderer : Component
 	{
 		Material[] _materials = new Material[0];
 		bool _ownInstance;
-
-		public bool enabled = true;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
-		public int sortingLayerID;
-
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
 		public Material sharedMaterial
 		{
@@ -53,25 +44,6 @@ namespace UnityEngine
 			set { sharedMaterial = value; _ownInstance = true; }
 		}
 
-		public Material[] materials
-		{
-			get
-			{
-				if (!_ownInstance)
-				{
-					Material[] copy = new Material[_materials.Length];
-					for (int i = 0; i < copy.Length; i++)
-					{
-						if (_materials[i] != null) copy[i] = new Material(_materials[i]) { name = _materials[i].name + " (Instance)" };
-					}
-					_materials = copy;
-					_ownInstance = true;
-				}
-				return (Material[])_materials.Clone();
-			}
-			set { sharedMaterials = value; _ownInstance = true; }
-		}
-
 		// World bounds; with nothing drawn they are a point at the transform's position.
 		public virtual Bounds bounds
 		{
@@ -105,25 +77,11 @@ namespace UnityEngine
 	public sealed class SpriteRenderer : Renderer
 	{
 		public Color color = Color.white;
-		public bool flipX;
-		public bool flipY;
 	}
 
 	public sealed class LineRenderer : Renderer
 	{
 		Vector3[] _positions = new Vector3[2];
-
-		public float startWidth = 1f;
-		public float endWidth = 1f;
-		public Color startColor = Color.white;
-		public Color endColor = Color.white;
-		public bool useWorldSpace = true;
-
-		public int positionCount
-		{
-			get { return _positions.Length; }
-			set { Array.Resize(ref _positions, Math.Max(0, value)); }
-		}
 
 		public void SetPosition(int index, Vector3 position)
 		{
@@ -131,6 +89,5 @@ namespace UnityEngine
 			copy[index] = position;
 			_positions = copy;
 		}
-		public Vector3 GetPosition(int index) { return _positions[index]; }
 	}
 }

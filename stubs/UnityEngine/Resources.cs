@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: UnityEngine.Resources. Text assets are read from
-// EngineLoop.ResourcesRoot/<path>.(txt|xml|json|bytes|csv|…); an asset registered by the host or a
+// Stand-in for the Unity engine: UnityEngine.Resources. Text assets are read from the program's
+// Resources folder, <path>.(txt|xml|json|bytes|csv|…); an asset registered by the host or a
 // test (EngineLoop.RegisterResource) is returned as it is; any other asked type is a blank
 // placeholder of that type (a GameObject prefab for GameObject or Object). Loads are cached.
 using System;
@@ -10,14 +10,13 @@ namespace UnityEngine
 {
 	public sealed class Resources
 	{
+		static readonly string s_Root = Path.Combine(AppContext.BaseDirectory, "Resources");
 		static readonly string[] s_TextExtensions = { ".txt", ".xml", ".json", ".bytes", ".csv", ".html", ".htm", ".yaml", ".fnt" };
 		static readonly Dictionary<string, Object> s_Registered = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 		static readonly HashSet<Object> s_Loaded = new HashSet<Object>(ReferenceEqualityComparer.Instance);
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
@@ -49,13 +48,10 @@ namespace UnityEngine
 			return asset;
 		}
 
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-
-		public static ResourceRequest LoadAsync(string path, Type type)
+		public static ResourceRequest LoadAsync(string path)
 		{
 			ResourceRequest r = new ResourceRequest();
-			r.m_Asset = Load(path, type);
+			r.m_Asset = Load(path, typeof(Object));
 			r.Complete();
 			return r;
 		}
@@ -75,8 +71,6 @@ namespace UnityEngine
 			if ((object)o != null) o.name = Path.GetFileNameWithoutExtension(path);
 			return o;
 		}
-
-		public static T GetBuiltinResource<T>(string path) where T : Object { return (T)GetBuiltinResource(typeof(T), path); }
 
 		// Every object of the type, active or not, in a scene or a prefab or loaded.
 		public static Object[] FindObjectsOfTypeAll(Type type)
@@ -110,13 +104,6 @@ namespace UnityEngine
 			List<string> keys = new List<string>();
 			foreach (KeyValuePair<string, Object> kv in s_Cache) if (ReferenceEquals(kv.Value, o)) keys.Add(kv.Key);
 			foreach (string k in keys) s_Cache.Remove(k);
-		}
-
-		internal static void ResetCache()
-		{
-			s_Registered.Clear();
-			s_Cache.Clear();
-			s_Loaded.Clear();
 		}
 
 		static string Normalize(string path) { return path.Replace('\\', '/').Trim('/'); }
@@ -156,8 +143,8 @@ namespace UnityEngine
 		// the engine's packed resources do.
 		static string FindFile(string path)
 		{
-			string root = EngineLoop.ResourcesRoot;
-			if (string.IsNullOrEmpty(root) || !Directory.Exists(root)) return null;
+			string root = s_Root;
+			if (!Directory.Exists(root)) return null;
 			foreach (string ext in s_TextExtensions)
 			{
 				string exact = Path.Combine(root, path + ext);

@@ -6,16 +6,6 @@ namespace UnityEngine
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
 		public static float dpi { get; set; } = 96f;
-		public static bool fullScreen { get; set; } = true;
 		public static int sleepTimeout { get; set; } = -2;
-
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			Screen.width = width;
-			Screen.height = height;
-			fullScreen = fullscreen;
-		}
-
-		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) { SetResolution(width, height, fullscreen); }
 	}
 }

@@ -1,19 +1,14 @@
 // Stand-in for the Unity engine: UnityEngine.TextMesh, Font and the text enums. Nothing is drawn;
 // a text mesh holds its text and settings.
-using System;
-
 namespace UnityEngine
 {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum TextAlignment { Left, Center, Right }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum FontStyle { Bold = 1 }
 
 	public sealed class Font : Object
 	{
 		Material _material;
-
-		public Font() { }
-		public Font(string name) { this.name = name; }
 
 		// Every font has a material; one is made on first use when none was set.
 		public Material material
@@ -25,9 +20,6 @@ namespace UnityEngine
 			}
 			set { _material = value; }
 		}
-
-		public int fontSize;
-		public bool dynamic = true;
 	}
 
 	[RequireComponent(typeof(MeshRenderer))]

@@ -36,34 +36,11 @@ namespace UnityEngine
 			Pixels[y * _width + x] = color;
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			if (_width == 0 || _height == 0) return default(Color);
-			x = Mathf.Clamp(x, 0, _width - 1);
-			y = Mathf.Clamp(y, 0, _height - 1);
-			return Pixels[y * _width + x];
-		}
-
-		public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
-
-		public void SetPixels(Color[] colors)
-		{
-			if (colors == null || colors.Length != _width * _height) throw new ArgumentException("Texture2D.SetPixels: wrong array size");
-			_pixels = (Color[])colors.Clone();
-		}
-
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		// Copies from the active render texture (the screen when none). Nothing is ever drawn, so
 		// the area read is opaque black.
 		public void ReadPixels(Rect source, int destX, int destY)
-		{
-			ReadPixels(source, destX, destY, true);
-		}
-
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
 		{
 			int w = (int)source.width, h = (int)source.height;
 			for (int y = 0; y < h; y++)
@@ -86,9 +63,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool LoadImage(byte[] data, bool markNonReadable) { return LoadImage(data); }
-
-		public byte[] EncodeToJPG() { return EncodeToJPG(75); }
 		public byte[] EncodeToJPG(int quality) { return JpegEncoder.Encode(Pixels, _width, _height, quality); }
 
 		static bool ImageSize(byte[] d, out int w, out int h)
@@ -129,16 +103,10 @@ namespace UnityEngine
 	{
 		public static RenderTexture active;
 
-		public int depth;
-
 		public RenderTexture(int width, int height, int depth)
 		{
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
 		}
-
-		public bool Create() { return true; }
-		public void Release() { }
 	}
 }

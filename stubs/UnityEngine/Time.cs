@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public class Time
 	{
-		internal static double s_Time, s_UnscaledTime, s_FixedTime, s_LevelLoadTime;
+		internal static double s_Time, s_UnscaledTime, s_FixedTime;
 		internal static float s_DeltaTime, s_UnscaledDeltaTime;
 		internal static int s_FrameCount;
 		internal static bool s_InFixedStep;
@@ -17,12 +17,10 @@ namespace UnityEngine
 		public static float deltaTime { get { return s_InFixedStep ? s_FixedDeltaTime : s_DeltaTime; } }
 		public static float unscaledTime { get { return (float)s_UnscaledTime; } }
 		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
-		public static float fixedTime { get { return (float)s_FixedTime; } }
 		public static float fixedDeltaTime { get { return s_FixedDeltaTime; } set { s_FixedDeltaTime = value > 0.0001f ? value : 0.0001f; } }
 		public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value < 0f ? 0f : value; } }
 		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
 		public static int frameCount { get { return s_FrameCount; } }
-		public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelLoadTime); } }
 
 		internal static void BeginFrame(float delta)
 		{
@@ -31,19 +29,6 @@ namespace UnityEngine
 			s_UnscaledTime += delta;
 			s_DeltaTime = delta * s_TimeScale;
 			s_Time += s_DeltaTime;
-		}
-
-		internal static void LevelLoaded() { s_LevelLoadTime = s_Time; }
-
-		internal static void ResetTime()
-		{
-			s_Time = s_UnscaledTime = s_FixedTime = s_LevelLoadTime = 0;
-			s_DeltaTime = s_UnscaledDeltaTime = 0f;
-			s_FrameCount = 0;
-			s_InFixedStep = false;
-			s_TimeScale = 1f;
-			s_FixedDeltaTime = 0.02f;
-			s_Clock = Stopwatch.StartNew();
 		}
 	}
 }

@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: UnityEngine.Touch, TouchPhase and Gyroscope, as Input reports them.
-using System;
-
 namespace UnityEngine
 {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -9,17 +7,12 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
 	public sealed class Gyroscope
 	{
 		internal Gyroscope() { }
-
-		public bool enabled { get; set; }
 		public Vector3 rotationRate { get; internal set; }
 	}
 }

@@ -7,37 +7,29 @@ namespace UnityEngine
 {
 	public enum TouchScreenKeyboardType
 	{
-		Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress, Social, Search
+		Default = 0, EmailAddress = 7
 	}
 
 	public class TouchScreenKeyboard
 	{
 		public static bool hideInput;
-		public static bool isSupported { get { return true; } }
 
 		// The keyboard opened last (null before any); the test calls act on it.
 		public static TouchScreenKeyboard lastOpened { get; private set; }
 
 		public string text;
 		public bool active;
-		public bool done { get; private set; }
 		public bool wasCanceled { get; private set; }
-		public TouchScreenKeyboardType type { get; private set; }
-		public bool secure { get; private set; }
-		public string textPlaceholder { get; private set; }
 
-		TouchScreenKeyboard(string text, TouchScreenKeyboardType type, bool secure, string placeholder)
+		TouchScreenKeyboard(string text)
 		{
 			this.text = text ?? string.Empty;
-			this.type = type;
-			this.secure = secure;
-			textPlaceholder = placeholder ?? string.Empty;
 			active = true;
 		}
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
 		{
-			lastOpened = new TouchScreenKeyboard(text, keyboardType, secure, textPlaceholder);
+			lastOpened = new TouchScreenKeyboard(text);
 			return lastOpened;
 		}
 
@@ -55,7 +47,6 @@ namespace UnityEngine
 		{
 			TouchScreenKeyboard k = Current();
 			k.active = false;
-			k.done = true;
 		}
 
 		// The user cancelled: the keyboard closes and reports wasCanceled.
@@ -63,7 +54,6 @@ namespace UnityEngine
 		{
 			TouchScreenKeyboard k = Current();
 			k.active = false;
-			k.done = true;
 			k.wasCanceled = true;
 		}
 

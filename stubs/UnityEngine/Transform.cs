@@ -22,7 +22,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
 		// ---- world values ----
 
@@ -38,27 +37,10 @@ namespace UnityEngine
 			set { m_LocalRotation = (object)m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-
 		public Vector3 lossyScale
 		{
 			get { return (object)m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
 		}
-
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-
-		public Matrix4x4 localToWorldMatrix
-		{
-			get
-			{
-				Matrix4x4 local = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
-				return (object)m_Parent == null ? local : m_Parent.localToWorldMatrix * local;
-			}
-		}
-
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
 		public Vector3 TransformPoint(Vector3 position)
 		{
@@ -67,33 +49,13 @@ namespace UnityEngine
 			return position;
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			if ((object)m_Parent != null) position = m_Parent.InverseTransformPoint(position);
 			return DivideScale(Quaternion.Inverse(m_LocalRotation) * (position - m_LocalPosition), m_LocalScale);
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			for (Transform t = this; (object)t != null; t = t.m_Parent)
-				vector = t.m_LocalRotation * Vector3.Scale(t.m_LocalScale, vector);
-			return vector;
-		}
-
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			if ((object)m_Parent != null) vector = m_Parent.InverseTransformVector(vector);
-			return DivideScale(Quaternion.Inverse(m_LocalRotation) * vector, m_LocalScale);
-		}
 
 		static Vector3 DivideScale(Vector3 v, Vector3 s)
 		{
@@ -103,32 +65,10 @@ namespace UnityEngine
 		// ---- moving ----
 
 		public void Translate(Vector3 translation) { position += TransformDirection(translation); }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public void Translate(Vector3 translation, Transform relativeTo)
-		{
-			position += (object)relativeTo != null ? relativeTo.TransformDirection(translation) : translation;
-		}
 
 		public void Rotate(Vector3 eulers) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers); }
 		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle)); }
 		public void Rotate(Vector3 axis, float angle) { m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis); }
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 dir = worldPosition - position;
-			if (dir.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(dir, worldUp);
-		}
 
 		// ---- hierarchy ----
 
@@ -136,16 +76,6 @@ namespace UnityEngine
 		{
 			get { return m_Parent; }
 			set { SetParent(value, true); }
-		}
-
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while ((object)t.m_Parent != null) t = t.m_Parent;
-				return t;
-			}
 		}
 
 		public int childCount { get { return m_Children.Count; } }
@@ -210,11 +140,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_Children.ToArray()) child.SetParent(null, true);
-		}
-
 		public bool IsChildOf(Transform parent)
 		{
 			for (Transform t = this; (object)t != null; t = t.m_Parent)
@@ -238,43 +163,6 @@ namespace UnityEngine
 		}
 
 		public Transform FindChild(string n) { return Find(n); }
-
-		List<Transform> Siblings
-		{
-			get
-			{
-				if ((object)m_Parent != null) return m_Parent.m_Children;
-				SceneData s = m_GameObject.m_Scene;
-				if (s == null) return null;
-				List<Transform> l = new List<Transform>();
-				foreach (GameObject g in s.roots) l.Add(g.m_Transform);
-				return l;
-			}
-		}
-
-		public int GetSiblingIndex()
-		{
-			List<Transform> s = Siblings;
-			return s == null ? 0 : s.IndexOf(this);
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if ((object)m_Parent != null)
-			{
-				m_Parent.m_Children.Remove(this);
-				m_Parent.m_Children.Insert(Math.Max(0, Math.Min(index, m_Parent.m_Children.Count)), this);
-			}
-			else if (m_GameObject.m_Scene != null)
-			{
-				List<GameObject> roots = m_GameObject.m_Scene.roots;
-				roots.Remove(m_GameObject);
-				roots.Insert(Math.Max(0, Math.Min(index, roots.Count)), m_GameObject);
-			}
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		public IEnumerator GetEnumerator() { return new ChildEnumerator(this); }
 

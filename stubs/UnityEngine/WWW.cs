@@ -4,7 +4,6 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -82,22 +81,11 @@ namespace UnityEngine
 			if (_error == null) Caching.Store(url, _cacheVersion);
 			_cacheVersion = -1;
 		}
+
 		public float progress { get { return _done ? 1f : 0f; } }
 
 		// Null while the request runs and when it succeeded.
 		public string error { get { return isDone ? _error : null; } }
-
-		public byte[] bytes { get { return isDone && _bytes != null ? _bytes : new byte[0]; } }
-
-		public string text
-		{
-			get
-			{
-				byte[] b = bytes;
-				int start = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
-				return Encoding.UTF8.GetString(b, start, b.Length - start);
-			}
-		}
 
 		// The fetched data as a bundle; null while running, after an error or when there is no data.
 		public AssetBundle assetBundle

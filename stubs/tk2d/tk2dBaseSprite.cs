@@ -5,8 +5,6 @@ using UnityEngine;
 
 public abstract class tk2dBaseSprite : MonoBehaviour
 {
-	public enum Anchor { LowerLeft, LowerCenter, LowerRight, MiddleLeft, MiddleCenter, MiddleRight, UpperLeft, UpperCenter, UpperRight }
-
 	[SerializeField] private tk2dSpriteCollectionData collection;
 	[SerializeField] protected Color _color = Color.white;
 	[SerializeField] protected Vector3 _scale = new Vector3(1f, 1f, 1f);
@@ -90,12 +88,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 		return def == null ? new Bounds(Vector3.zero, Vector3.zero) : ScaleBounds(def.boundsData);
 	}
 
-	public virtual Bounds GetUntrimmedBounds()
-	{
-		tk2dSpriteDefinition def = CurrentSprite;
-		return def == null ? new Bounds(Vector3.zero, Vector3.zero) : ScaleBounds(def.untrimmedBoundsData);
-	}
-
 	private Bounds ScaleBounds(Vector3[] data)
 	{
 		return new Bounds(
@@ -103,18 +95,14 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 			new Vector3(data[1].x * Mathf.Abs(_scale.x), data[1].y * Mathf.Abs(_scale.y), data[1].z * Mathf.Abs(_scale.z)));
 	}
 
-	/// Local bounds of a sprite drawn at dimensions (pixels) from the given anchor, as sliced and
-	/// tiled sprites are; the current definition's texel size turns pixels into units.
-	protected Bounds GetDimensionBounds(Vector2 dimensions, Anchor anchor)
+	/// Local bounds of a sprite drawn at dimensions (pixels) from its lower left corner (the
+	/// library's default anchor), as sliced and tiled sprites are; the current definition's texel
+	/// size turns pixels into units.
+	protected Bounds GetDimensionBounds(Vector2 dimensions)
 	{
 		tk2dSpriteDefinition def = CurrentSprite;
 		Vector2 texel = def != null ? def.texelSize : new Vector2(1f, 1f);
-		int column = (int)anchor % 3;
-		int row = (int)anchor / 3;
-		float left = -dimensions.x * column * 0.5f;
-		float bottom = -dimensions.y * row * 0.5f;
-		Vector3 center = new Vector3((left + dimensions.x * 0.5f) * texel.x * _scale.x, (bottom + dimensions.y * 0.5f) * texel.y * _scale.y, 0f);
-		Vector3 size = new Vector3(Mathf.Abs(dimensions.x * texel.x * _scale.x), Mathf.Abs(dimensions.y * texel.y * _scale.y), 0f);
-		return new Bounds(center, size);
+		Vector3 size = new Vector3(dimensions.x * texel.x * _scale.x, dimensions.y * texel.y * _scale.y, 0f);
+		return new Bounds(size * 0.5f, new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), 0f));
 	}
 }

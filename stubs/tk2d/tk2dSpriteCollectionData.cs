@@ -6,15 +6,8 @@ using UnityEngine;
 public class tk2dSpriteCollectionData : MonoBehaviour
 {
 	public tk2dSpriteDefinition[] spriteDefinitions = new tk2dSpriteDefinition[0];
-	public Texture[] textures = new Texture[0];
-	public string spriteCollectionName;
 
 	public int Count { get { return spriteDefinitions == null ? 0 : spriteDefinitions.Length; } }
-
-	public bool IsValidSpriteId(int id)
-	{
-		return id >= 0 && id < Count && spriteDefinitions[id] != null && spriteDefinitions[id].Valid;
-	}
 
 	public int GetSpriteIdByName(string name)
 	{
@@ -37,8 +30,6 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 	{
 		GameObject go = new GameObject("SpriteCollection");
 		tk2dSpriteCollectionData data = go.AddComponent<tk2dSpriteCollectionData>();
-		data.spriteCollectionName = "SpriteCollection";
-		data.textures = new Texture[] { texture };
 		data.spriteDefinitions = new tk2dSpriteDefinition[names.Length];
 
 		float unit = size.UnitsPerPixel;

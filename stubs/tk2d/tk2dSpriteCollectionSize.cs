@@ -4,12 +4,11 @@
 public class tk2dSpriteCollectionSize
 {
 	public float orthoSize = 1f;
-	public float width = 2f;
 	public float height = 2f;
 
 	public static tk2dSpriteCollectionSize Explicit(float orthoSize, float targetHeight)
 	{
-		return new tk2dSpriteCollectionSize { orthoSize = orthoSize, width = targetHeight, height = targetHeight };
+		return new tk2dSpriteCollectionSize { orthoSize = orthoSize, height = targetHeight };
 	}
 
 	/// Local units per pixel.

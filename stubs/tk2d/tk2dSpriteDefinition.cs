@@ -7,7 +7,7 @@ using UnityEngine;
 [Serializable]
 public class tk2dSpriteDefinition
 {
-	public enum FlipMode { None, Tk2d, TPackerCW }
+	public enum FlipMode { None, Tk2d }
 
 	public string name = string.Empty;
 	public Vector3[] boundsData = new Vector3[2];
@@ -16,13 +16,6 @@ public class tk2dSpriteDefinition
 	public Vector2 texelSize = new Vector2(1f, 1f);
 	public Vector2[] uvs = new Vector2[4];
 	public FlipMode flipped = FlipMode.None;
-
-	public bool Valid { get { return !string.IsNullOrEmpty(name); } }
-
-	public Bounds GetBounds()
-	{
-		return new Bounds(boundsData[0], boundsData[1]);
-	}
 
 	public Bounds GetUntrimmedBounds()
 	{

@@ -1,11 +1,10 @@
 // Stand-in for the 2D Toolkit (tk2d) library: tk2dTiledSprite, a sprite repeated over dimensions
-// (pixels). Plain: it keeps its dimensions and anchor and gives bounds from them.
+// (pixels). Plain: it keeps its dimensions and gives bounds from them.
 using UnityEngine;
 
 public class tk2dTiledSprite : tk2dBaseSprite
 {
 	[SerializeField] private Vector2 _dimensions = new Vector2(50f, 50f);
-	[SerializeField] private Anchor _anchor = Anchor.LowerLeft;
 
 	public Vector2 dimensions
 	{
@@ -13,19 +12,8 @@ public class tk2dTiledSprite : tk2dBaseSprite
 		set { _dimensions = value; }
 	}
 
-	public Anchor anchor
-	{
-		get { return _anchor; }
-		set { _anchor = value; }
-	}
-
 	public override Bounds GetBounds()
 	{
-		return GetDimensionBounds(_dimensions, _anchor);
-	}
-
-	public override Bounds GetUntrimmedBounds()
-	{
-		return GetDimensionBounds(_dimensions, _anchor);
+		return GetDimensionBounds(_dimensions);
 	}
 }

@@ -6,7 +6,7 @@ using Xunit;
 public class AchievementTests
 {
 	[Fact]
-	public void NotSignedInIsReportedAndProgressIsRefused()
+	public void NotSignedInIsReportedAndTheProviderReportsProgressUnderThePlatformIds()
 	{
 		GameRun.Start();
 		int calls = PlayGameServices.StandInCalls.Count;
@@ -24,13 +24,8 @@ public class AchievementTests
 		Singleton.AchievementManager.ShowAchievementUI();
 		Singleton.AchievementManager.ShowLeaderboardsUI();
 		Assert.Equal(calls, PlayGameServices.StandInCalls.Count);
-	}
 
-	[Fact]
-	public void TheProviderReportsProgressUnderThePlatformIds()
-	{
-		GameRun.Start();
-		int calls = PlayGameServices.StandInCalls.Count;
+		// The provider reports progress under the platform's ids.
 		SocialBase provider = new Social_Android();
 		provider.SetAchievementProgressInternal(AchievementManager.EAchievementType.RANK_5, 0.5f);
 		provider.SetLeaderboardScoreInternal(AchievementManager.ELeaderboardType.MOST_FOLLOWED, 42);

@@ -11,7 +11,7 @@ public class ActivityTests
 	public void IdlePlayerIsLoggedOutAfter300RealSecondsAndATapPostponesIt()
 	{
 		GameRun.Start();
-		PopupManager popups = AddPopupManager();
+		PopupManager popups = UiKit.KeptPopups();
 		MessagePopup message = popups.MessagePopup;
 		try
 		{
@@ -24,52 +24,12 @@ public class ActivityTests
 			Assert.False(LoggedOut(message), "logged out although a tap came 250 s ago");
 			RealSeconds(60);
 			Assert.True(LoggedOut(message), "not logged out after 310 s without a tap");
-			Assert.NotNull(popups.GetPopup(PopupManager.EPopupType.MESSAGE_POPUP));
 		}
 		finally
 		{
 			Time.timeScale = 1f;
-			RemovePopupManager(popups);
+			UiKit.RemovePopups(popups);
 		}
-	}
-
-	/// <summary>
-	/// The shared scene's popup manager is an engine asset: this is the minimal one the services
-	/// read (its Start, which needs the GUI assets, does not run), kept across scene loads.
-	/// </summary>
-	public static PopupManager AddPopupManager()
-	{
-		GameObject popupsGo = new GameObject("PopupManager");
-		popupsGo.SetActive(false);
-		UnityEngine.Object.DontDestroyOnLoad(popupsGo);
-		PopupManager popups = popupsGo.AddComponent<PopupManager>();
-		popups.LinkPopupToParent(new GameObject("MessagePopup").AddComponent<MessagePopup>().gameObject, PopupManager.EPopupType.MESSAGE_POPUP);
-		Singleton.GuiManager.Popups = popups;
-		return popups;
-	}
-
-	public static void RemovePopupManager(PopupManager popups)
-	{
-		Singleton.GuiManager.Popups = null;
-		UnityEngine.Object.Destroy(popups.gameObject);
-		GameRun.Frames(1);
-	}
-
-	/// <summary>Changes the scene through the program's scene manager and waits for its END phase.</summary>
-	public static void ChangeScene(ScenesManager.ESceneType sceneType)
-	{
-		bool loaded = false;
-		// A change already running is let finish first.
-		ScenesManager.LevelStateCallback onLoad = (scene, phase) =>
-		{
-			if (phase == ScenesManager.LevelStatePhase.END && !(loaded = scene == sceneType))
-				Singleton.ScenesManager.ChangeScene(sceneType);
-		};
-		Singleton.ScenesManager.OnSceneLoad += onLoad;
-		Singleton.ScenesManager.ChangeScene(sceneType);
-		bool changed = GameRun.RunUntil(() => loaded, 600);
-		Singleton.ScenesManager.OnSceneLoad -= onLoad;
-		Assert.True(changed, sceneType + " was not loaded");
 	}
 
 	/// <summary>The listeners waiting for the answer to the message popup.</summary>

@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static UiKit;
+using Res = ResourceManager.ResourceType;
 using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
 
 /// <summary>
@@ -11,8 +12,6 @@ using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
 /// </summary>
 public class BattleTests
 {
-	static int Gold { get { return Singleton.ResourceManager.GetQuantityOfResourceOfType(ResourceManager.ResourceType.GOLD); } }
-
 	/// <summary>
 	/// A battle against an opponent of the map: started on the server, a shot takes a stored
 	/// projectile, an archer of the castle shoots the catapult, the rooms knocked out give the damage
@@ -25,7 +24,7 @@ public class BattleTests
 		using (Scenes.Start())
 		{
 			PlayerJSONProfile.MapSlot target = Scenes.Opponent(true);
-			int gold = Gold, trophies = Singleton.DataManager.ProfileManager.Viewer.GetYourTrophies(), mark = GameRun.Mark();
+			int gold = CastleTests.Have(Res.GOLD), trophies = Singleton.DataManager.ProfileManager.Viewer.GetYourTrophies(), mark = GameRun.Mark();
 			Scenes.Attack(target.user._id);
 			Assert.True(GameRun.Reached(mark, "/postStartBattle "));
 			BattleSceneLayout layout = UnityEngine.Object.FindObjectOfType<BattleSceneLayout>();
@@ -38,7 +37,7 @@ public class BattleTests
 			GameObject shot = Scenes.Shoot();
 			Assert.NotNull(shot);
 			Assert.Equal(stored - 1, Singleton.ProjectileManager.GetAmmoAmount(ammo));
-			Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/postFightShootProjectile "), 300));
+			Assert.True(GameRun.Posted(mark, "postFightShootProjectile"));
 
 			float hp = Singleton.CatapultManager.GetHpLeft();
 			Scenes.AddRoom("ARCHER");
@@ -73,10 +72,10 @@ public class BattleTests
 
 			// The castle is down: once the shots are gone the battle ends by itself.
 			Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/postEndBattle "), 600), "the battle did not end");
-			Assert.Contains("\"stars\":3", Scenes.Body(mark, "/postEndBattle "));
+			Assert.Contains("\"stars\":3", GameRun.Requests(mark).Last(r => r.Contains("/postEndBattle ")));
 			// The fight's worth (10 on the server) and the stars of the damage; the throne's star wins no trophy.
 			Assert.Equal(trophies + 10 + 2, Singleton.DataManager.ProfileManager.Viewer.GetYourTrophies());
-			Assert.Equal(Math.Min(gold + target.user.gold, Singleton.ResourceManager.GetStorageCapacityOfResourceOfType(ResourceManager.ResourceType.GOLD)), Gold);
+			Assert.Equal(Math.Min(gold + target.user.gold, Singleton.ResourceManager.GetStorageCapacityOfResourceOfType(Res.GOLD)), CastleTests.Have(Res.GOLD));
 			SummaryPopup summary = Scenes.Summary();
 			Assert.Equal("100%", summary.damageResult.GetTextFromLabel());
 			Assert.Equal(target.user.gold.ToString(), summary.goldLabel.GetTextFromLabel());
@@ -93,19 +92,19 @@ public class BattleTests
 		using (Scenes.Start())
 		{
 			PlayerJSONProfile.MapSlot target = Scenes.Opponent(true);
-			int gold = Gold, trophies = Singleton.DataManager.ProfileManager.Viewer.GetYourTrophies(), mark = GameRun.Mark();
+			int gold = CastleTests.Have(Res.GOLD), trophies = Singleton.DataManager.ProfileManager.Viewer.GetYourTrophies(), mark = GameRun.Mark();
 			Scenes.Attack(target.user._id);
 			Singleton.BattleManager.BeginBattle();
 			Scenes.Hit(Scenes.Room(RoomType.BUILDER), 10000f);
 			Scenes.Hit(Scenes.Room(RoomType.THRONE), 20f);
 			Assert.True(Singleton.ResourceManager.GoldLooted > 0);
 			Scenes.End();
-			Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/postEndBattle "), 300));
-			string body = Scenes.Body(mark, "/postEndBattle ");
+			Assert.True(GameRun.Posted(mark, "postEndBattle"));
+			string body = GameRun.Requests(mark).Last(r => r.Contains("/postEndBattle "));
 			Assert.Contains("\"stars\":0", body);
 			Assert.Contains("\"lootList\":[{\"resourceType\":\"GOLD\",\"quantity\":0},{\"resourceType\":\"MANA\",\"quantity\":0}]", body);
 			Assert.Equal(trophies, Singleton.DataManager.ProfileManager.Viewer.GetYourTrophies());
-			Assert.Equal(gold, Gold);
+			Assert.Equal(gold, CastleTests.Have(Res.GOLD));
 			Assert.Equal(target.defeated, Singleton.DataManager.ProfileManager.JSONData.map.Find(s => s.locationId == target.locationId).defeated);
 		}
 	}
@@ -171,7 +170,7 @@ public class BattleTests
 
 			layout.myButtons.First(b => b.name == "buttonBattle").GetComponent<GUIWidgetInput>().OnClick();
 			Assert.True(Scenes.Loaded(ScenesManager.ESceneType.SCENE_BATTLE), "no battle from the scout scene");
-			Assert.Contains(target.user._id, Scenes.Body(mark, "/postStartBattle "));
+			Assert.Contains(target.user._id, GameRun.Requests(mark).Last(r => r.Contains("/postStartBattle ")));
 			Assert.Equal(target.user.username, Singleton.BattleManager.GetEnemyPlayerName());
 		}
 	}
@@ -239,7 +238,7 @@ internal static class Scenes
 			EngineLoop.RegisterResource("Prefabs/Common/Objects/Play/Rooms/" + type, room);
 		}
 		foreach (string name in new[] { "FastHitParticle", "Puff_01", "Puff_03", "Punch_03", "arrowHitCatapultParticle", "cannonballHitCatapultParticle", "particleManaSmoke", "rocketFlyParticle", "tutorialMapParticle" })
-			EngineLoop.RegisterResource("Prefabs/Castle/Particles/" + name, Prefab(name, typeof(ParticleControl)));
+			RegisterPrefab("Prefabs/Castle/Particles/" + name, typeof(ParticleControl));
 		GameObject explosion = Prefab("Explosion", typeof(ExplosionDamageObject));
 		foreach (string name in new[] { "FastProjectile", "BigProjectile" })
 			EngineLoop.RegisterResource("Prefabs/Castle/Projectiles/" + name, Projectile(typeof(AttributeProjectile), explosion));
@@ -249,7 +248,7 @@ internal static class Scenes
 		GameObject arrow = Prefab("DefenceArrowProjectile", typeof(ArrowProjectile));
 		arrow.GetComponent<ArrowProjectile>().sprite = Go(arrow, "sprite");
 		EngineLoop.RegisterResource("Prefabs/Castle/Projectiles/Defence/DefenceArrowProjectile", arrow);
-		EngineLoop.RegisterResource("Prefabs/Castle/Tools/ReplayEvent", EngineLoop.CreatePrefab("ReplayEvent"));
+		RegisterPrefab("Prefabs/Castle/Tools/ReplayEvent");
 
 		GameObject flying = Prefab("FlyingResourceControl", typeof(FlyingResourceControl), typeof(ComponentRenderPriorityOffset));
 		EngineLoop.RegisterResource("Prefabs/GUI/Controls/FlyingResourceControl", flying);
@@ -263,8 +262,7 @@ internal static class Scenes
 			catapult.AddComponent<BaseCatapultHelper>().catapultCollections = new List<tk2dSpriteCollectionData>();
 			catapult.AddComponent<CatapultRecorder>().arm = control.arm = Go(catapult, "arm");
 			Castle();
-			PopupManager summary = Popups();
-			SummaryPopup popup = Popup<SummaryPopup>(summary, PopupManager.EPopupType.SUMMARY_POPUP);
+			SummaryPopup popup = Popup<SummaryPopup>(Popups().gameObject, PopupManager.EPopupType.SUMMARY_POPUP);
 			popup.myButtons = new[] { Button(popup.gameObject, "buttonOK") };
 			popup.stars = new[] { Go(popup.gameObject, "star1"), Go(popup.gameObject, "star2"), Go(popup.gameObject, "star3") };
 			popup.playerPagon = Pagon(popup.gameObject);
@@ -318,7 +316,7 @@ internal static class Scenes
 			GameObject catapult = new GameObject("catapult");
 			catapult.AddComponent<CatapultPlayer>().arm = Go(catapult, "arm");
 			Castle();
-			Popup<NotificationPopup>(Popups(), PopupManager.EPopupType.NOTIFICATION_POPUP);
+			Popup<NotificationPopup>(Popups().gameObject, PopupManager.EPopupType.NOTIFICATION_POPUP);
 			ReplaySceneLayout layout = Go(null, "ReplaySceneLayout", typeof(ReplaySceneLayout)).GetComponent<ReplaySceneLayout>();
 			Labels(layout, "DamageResult", "EnemyNameText", "ReplayTimer", "PlayButtonLabel");
 			layout.PlayerGold = Resource(layout.gameObject, "playerGold");
@@ -358,51 +356,14 @@ internal static class Scenes
 		Cameras();
 	}
 
-	internal static void Cameras()
+	/// <summary>The scene's game and GUI cameras; gives the game camera.</summary>
+	internal static GameObject Cameras()
 	{
-		foreach (string name in new[] { "GameCamera", "GUICamera" })
-		{
-			GameObject camera = Go(null, name, typeof(Camera), typeof(BaseCamera));
-			camera.GetComponent<Camera>().orthographic = true;
-			camera.tag = name == "GameCamera" ? "MainCamera" : "Untagged";
-		}
-	}
-
-	/// <summary>The popup manager of the scene, with the block curtain.</summary>
-	internal static PopupManager Popups()
-	{
-		GameObject go = new GameObject("PopupManager");
-		PopupManager manager = go.AddComponent<PopupManager>();
-		manager.backgroundMask = Go(go, "mask", typeof(MeshRenderer), typeof(tk2dSlicedSprite), typeof(BaseGraphicControl));
-		BlockCurtain curtain = Popup<BlockCurtain>(manager, PopupManager.EPopupType.BLOCK_CURTAIN);
-		curtain.RotateCircle = Go(curtain.gameObject, "circle", typeof(RotateBehaviour));
-		curtain.infoLabel = Label(curtain.gameObject, "info").gameObject;
-		return manager;
-	}
-
-	internal static T Popup<T>(PopupManager manager, PopupManager.EPopupType type) where T : BasePopup
-	{
-		T popup = Go(manager.gameObject, type.ToString(), typeof(T)).GetComponent<T>();
-		popup.popupType = type;
-		popup.popupBaseControls = Go(popup.gameObject, "base", typeof(PopupBaseControl));
-		PopupBaseControl controls = popup.popupBaseControls.GetComponent<PopupBaseControl>();
-		controls.popupLabel = Label(popup.popupBaseControls, "label").gameObject;
-		controls.popupBackground = Go(popup.popupBaseControls, "background", typeof(tk2dSlicedSprite));
-		controls.topWindowBackground = Go(popup.popupBaseControls, "top", typeof(MeshRenderer), typeof(tk2dSlicedSprite), typeof(BaseGraphicControl));
-		return popup;
-	}
-
-	internal static ResourceControl Resource(GameObject parent, string name)
-	{
-		ResourceControl control = Go(parent, name, typeof(BaseControlContainer), typeof(ResourceControl)).GetComponent<ResourceControl>();
-		control.CurrentAmountLabel = Label(control.gameObject, "amount");
-		control.ResourceIconSprite = Go(control.gameObject, "resourceIco", typeof(MeshRenderer), typeof(BaseGraphicControl), typeof(ShakeBehaviour), typeof(PulseBehaviour));
-		return control;
-	}
-
-	internal static GameObject Button(GameObject parent, string name)
-	{
-		return Go(parent, name, typeof(GUIWidgetInput), typeof(BaseButton));
+		GameObject game = Go(null, "GameCamera", typeof(Camera), typeof(BaseCamera));
+		game.GetComponent<Camera>().orthographic = true;
+		game.tag = "MainCamera";
+		Go(null, "GUICamera", typeof(Camera), typeof(BaseCamera)).GetComponent<Camera>().orthographic = true;
+		return game;
 	}
 
 	/// <summary>The stars a battle's layout fills and the star that flies to each.</summary>
@@ -415,83 +376,17 @@ internal static class Scenes
 		flying.GetComponent<FlyingStarControl>().traceStar = Go(flying, "trace", typeof(tk2dSprite), typeof(BaseControl), typeof(PulseBehaviour));
 	}
 
-	internal static GameObject Pagon(GameObject parent)
-	{
-		PagonControl pagon = Go(parent, "pagon", typeof(PagonControl)).GetComponent<PagonControl>();
-		pagon.ico1 = Go(pagon.gameObject, "ico1", typeof(BaseControl));
-		pagon.ico2 = Go(pagon.gameObject, "ico2", typeof(BaseControl));
-		pagon.ico3 = Go(pagon.gameObject, "ico3", typeof(BaseControl));
-		pagon.icoSlot1 = pagon.icoSlot2a = pagon.icoSlot2b = pagon.icoSlot3a = pagon.icoSlot3b = pagon.icoSlot3c = Go(pagon.gameObject, "slot");
-		return pagon.gameObject;
-	}
-
-	internal static TextFieldExtension Label(GameObject parent, string name)
-	{
-		GameObject label = Go(parent, name, typeof(MeshRenderer), typeof(TextMesh), typeof(BaseGraphicControl));
-		label.GetComponent<TextMesh>().font = new Font();
-		return label.AddComponent<TextFieldExtension>();
-	}
-
-	internal static GameObject Prefab(string name, params Type[] components)
-	{
-		return Add(EngineLoop.CreatePrefab(name), components);
-	}
-
-	internal static GameObject Go(GameObject parent, string name, params Type[] components)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-			go.transform.SetParent(parent.transform, false);
-		return Add(go, components);
-	}
-
 	/// <summary>
-	/// The components, their arrays and curves empty as the engine's serialization gives them.
-	/// </summary>
-	static GameObject Add(GameObject go, Type[] components)
-	{
-		foreach (Type type in components)
-		{
-			Component component = go.AddComponent(type);
-			foreach (FieldInfo field in type.GetFields().Where(f => f.GetValue(component) == null))
-			{
-				if (field.FieldType.IsArray)
-					field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), 0));
-				else if (field.FieldType == typeof(AnimationCurve))
-					field.SetValue(component, new AnimationCurve());
-			}
-		}
-		return go;
-	}
-
-	/// <summary>A label for each of the named fields of the component.</summary>
-	internal static void Labels(Component component, params string[] fields)
-	{
-		foreach (string name in fields)
-		{
-			FieldInfo field = component.GetType().GetField(name);
-			TextFieldExtension label = Label(component.gameObject, name);
-			field.SetValue(component, field.FieldType == typeof(GameObject) ? (object)label.gameObject : label);
-		}
-	}
-
-	/// <summary>
-	/// An opponent on the map refreshed from the server: the richest, beaten already or not as asked
-	/// where both are there (the tests beat as few slots as they can, so others find unbeaten ones).
+	/// An opponent on the map refreshed from the server: the richest with a name (players who
+	/// signed in during the run may have none), beaten already or not as asked where both are there
+	/// (the tests beat as few slots as they can, so others find unbeaten ones).
 	/// </summary>
 	internal static PlayerJSONProfile.MapSlot Opponent(bool beaten)
 	{
 		bool done = false;
 		Usefull.Request.GetRefreshMap(r => { MapLogic.OnMapRefreshComplete(r); done = true; });
 		Assert.True(GameRun.RunUntil(() => done, 300), "no map");
-		return Singleton.DataManager.ProfileManager.JSONData.map.Where(s => s.occupied).OrderByDescending(s => s.user.gold).ThenBy(s => s.defeated != beaten).First();
-	}
-
-	/// <summary>The body of the last request to the route since the mark.</summary>
-	internal static string Body(int mark, string route)
-	{
-		lock (GameRun.Server.Requests)
-			return GameRun.Server.Requests.Skip(mark).Last(r => r.Contains(route));
+		return Singleton.DataManager.ProfileManager.JSONData.map.Where(s => s.occupied && s.user.username.Length > 0).OrderByDescending(s => s.user.gold).ThenBy(s => s.defeated != beaten).First();
 	}
 
 	internal static GameObject Room(RoomType type)
@@ -570,11 +465,22 @@ internal static class Scenes
 		return room;
 	}
 
-	/// <summary>Back to the player's own castle in MAIN, as the summary's and the replay's way out do.</summary>
+	/// <summary>
+	/// Back to the player's own castle in MAIN, as the summary's and the replay's way out do; a
+	/// change already running is let finish first.
+	/// </summary>
 	internal static bool Leave()
 	{
 		Singleton.CastleManager.SetCastleSource(CastleManager.CastleSource.CASTLE_FROM_PROFILE);
+		ScenesManager.LevelStateCallback again = (scene, phase) =>
+		{
+			if (phase == ScenesManager.LevelStatePhase.END && scene != ScenesManager.ESceneType.SCENE_MAIN)
+				Singleton.ScenesManager.ChangeScene(ScenesManager.ESceneType.SCENE_MAIN);
+		};
+		Singleton.ScenesManager.OnSceneLoad += again;
 		Singleton.ScenesManager.ChangeScene(ScenesManager.ESceneType.SCENE_MAIN);
-		return Loaded(ScenesManager.ESceneType.SCENE_MAIN);
+		bool loaded = Loaded(ScenesManager.ESceneType.SCENE_MAIN);
+		Singleton.ScenesManager.OnSceneLoad -= again;
+		return loaded;
 	}
 }

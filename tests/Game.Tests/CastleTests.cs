@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static UiKit;
 using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
 using RoomData = DataManager.CastleDataManager.CastleData.RoomData;
 using Res = ResourceManager.ResourceType;
@@ -28,44 +29,33 @@ public class CastleTests
 			s_Prefabs = true;
 			foreach (RoomType type in Enum.GetValues(typeof(RoomType)))
 			{
-				GameObject prefab = EngineLoop.CreatePrefab(type.ToString());
 				Type script = type == RoomType.TAX_COLLECTOR || type == RoomType.ALCHEMICAL_WORKSHOP ? typeof(BaseResourceProductionRoomEdit)
 					: type.ToString().StartsWith("FORTIFICATIONS") ? typeof(ReinforcementRoomEdit) : typeof(BaseRoomEdit);
-				BaseRoom room = (BaseRoom)prefab.AddComponent(script);
+				GameObject prefab = Prefab(type.ToString(), script);
+				BaseRoom room = (BaseRoom)prefab.GetComponent(script);
 				room.RoomWidth = room.RoomHeight = 2;
-				room.RoomDecor = new GameObject[0];
 				room.RoomGrid = new GameObject[4];
 				for (int i = 0; i < 4; i++)
 				{
-					room.RoomGrid[i] = Child(prefab, "tile" + i);
+					room.RoomGrid[i] = Go(prefab, "tile" + i);
 					room.RoomGrid[i].transform.localPosition = new Vector3(i % 2 * 2 - 1, i / 2 * 2 - 1, 0);
 				}
 				prefab.AddComponent<BaseRoomHelper>();
 				prefab.AddComponent<ComponentRenderPriorityOffset>();
 				EngineLoop.RegisterResource(Singleton.DataViewer.PrefabData.UidToPrefabPathForCurrentMode(type.ToString(), true), prefab);
 			}
-			GameObject board = EngineLoop.CreatePrefab("ConstructionDecor");
-			board.AddComponent<tk2dSprite>();
-			board.AddComponent<ConstructionBoard>();
-			EngineLoop.RegisterResource(Singleton.DataViewer.PrefabData.GetPathForCurrentTheme() + "/" + Singleton.DataViewer.PrefabData.GetRelativePrefabPath("ConstructionDecor"), board);
+			RegisterPrefab(Singleton.DataViewer.PrefabData.GetPathForCurrentTheme() + "/" + Singleton.DataViewer.PrefabData.GetRelativePrefabPath("ConstructionDecor"), typeof(tk2dSprite), typeof(ConstructionBoard));
 		}
 		if (!s_Loaded || old == null || Singleton.ScenesManager.GetSceneType() != ScenesManager.ESceneType.SCENE_MAIN
 			|| Singleton.CastleManager.GetCastleSource() != CastleManager.CastleSource.CASTLE_FROM_PROFILE)
 		{
 			s_Loaded = true;
-			Singleton.CastleManager.SetCastleSource(CastleManager.CastleSource.CASTLE_FROM_PROFILE);
-			Singleton.ScenesManager.ChangeScene(ScenesManager.ESceneType.SCENE_MAIN);
-			Assert.True(GameRun.RunUntil(() => (object)Singleton.CastleManager.myCastle != old && Singleton.CastleManager.IsFullyInitialized()
-				&& Singleton.ScenesManager.GetSceneType() == ScenesManager.ESceneType.SCENE_MAIN), "no castle in MAIN");
+			Assert.True(Scenes.Leave(), "no castle in MAIN");
 		}
 		Singleton.CastleManager.AbortInsertingNewRoom();
 		if (Singleton.CameraManager.GameCamera == null)
 		{
-			GameObject camera = new GameObject("GameCamera");
-			camera.tag = "MainCamera";
-			camera.transform.position = new Vector3(30f, 4f, -10f);
-			camera.AddComponent<Camera>().orthographic = true;
-			camera.AddComponent<BaseCamera>();
+			Scenes.Cameras().transform.position = new Vector3(30f, 4f, -10f);
 			GameRun.Frames(1);
 			Singleton.CameraManager.RefreshCameraReferences();
 		}
@@ -87,11 +77,6 @@ public class CastleTests
 		return Singleton.ResourceManager.GetQuantityOfResourceOfType(type);
 	}
 
-	internal static bool Posted(int mark, string route)
-	{
-		return GameRun.RunUntil(() => GameRun.Reached(mark, "/" + route + " "), 300);
-	}
-
 	/// <summary>Selects the room and drags it to the place, as a tap and a drag on it do.</summary>
 	internal static void Drag(GameObject room, Vector3 to)
 	{
@@ -109,7 +94,7 @@ public class CastleTests
 		GameObject shop = new GameObject("ShopRoomButton", typeof(GUIWidgetInput));
 		ShopRoomButton button = shop.AddComponent<ShopRoomButton>();
 		button.roomType = type;
-		button.infoButton = Child(shop, "info", typeof(BaseButton));
+		button.infoButton = Go(shop, "info", typeof(BaseButton));
 		GameRun.Frames(1);
 		shop.GetComponent<GUIWidgetInput>().OnClick();
 		UnityEngine.Object.Destroy(shop);
@@ -125,28 +110,19 @@ public class CastleTests
 		throw new InvalidOperationException("no free place left on the grid");
 	}
 
-	/// <summary>
-	/// The shared scene's popup manager with the cantor popup (the other popups are not needed
-	/// here), in the plainest form the popup scripts read.
-	/// </summary>
+	/// <summary>The shared scene's popup manager with the cantor popup (the other popups are not needed here).</summary>
 	internal static CantorPopup Cantor()
 	{
 		if (Singleton.GuiManager.Popups == null)
 		{
-			GameObject prefab = EngineLoop.CreatePrefab("PopupManager");
-			PopupManager manager = prefab.AddComponent<PopupManager>();
-			manager.alignedControls = new GameObject[0];
-			manager.backgroundMask = Child(prefab, "mask", typeof(MeshRenderer), typeof(tk2dSlicedSprite), typeof(BaseGraphicControl));
-			BlockCurtain curtain = Popup<BlockCurtain>(prefab, PopupManager.EPopupType.BLOCK_CURTAIN);
-			curtain.RotateCircle = Child(curtain.gameObject, "circle", typeof(RotateBehaviour));
-			curtain.infoLabel = Label(curtain.gameObject, "info");
-			CantorPopup cantor = Popup<CantorPopup>(prefab, PopupManager.EPopupType.CANTOR_POPUP);
-			cantor.myButtons = new[] { Child(cantor.gameObject, "BuyResources", typeof(GUIWidgetInput), typeof(BaseButton)) };
-			cantor.TitleLabel = Label(cantor.gameObject, "title");
-			cantor.MessageLabel = Label(cantor.gameObject, "message");
-			cantor.CostIco = Child(cantor.gameObject, "ico", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
-			cantor.CostLabel = Label(Child(cantor.gameObject, "cost", typeof(BaseControlContainer)), "price").GetComponent<TextFieldExtension>();
-			UnityEngine.Object.Instantiate(prefab);
+			Popups(manager =>
+			{
+				CantorPopup cantor = Popup<CantorPopup>(manager, PopupManager.EPopupType.CANTOR_POPUP);
+				cantor.myButtons = new[] { Button(cantor.gameObject, "BuyResources") };
+				Labels(cantor, "TitleLabel", "MessageLabel");
+				cantor.CostIco = Go(cantor.gameObject, "ico", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+				cantor.CostLabel = Label(Go(cantor.gameObject, "cost", typeof(BaseControlContainer)), "price");
+			});
 			GameRun.Frames(2);
 		}
 		return Singleton.GuiManager.Popups.CantorPopup;
@@ -157,33 +133,6 @@ public class CastleTests
 	{
 		Assert.True(GameRun.RunUntil(() => cantor.IsShow(), 60), "the cantor popup is not shown");
 		cantor.myButtons[0].GetComponent<GUIWidgetInput>().OnClick();
-	}
-
-	internal static T Popup<T>(GameObject manager, PopupManager.EPopupType type) where T : BasePopup
-	{
-		T popup = Child(manager, type.ToString(), typeof(T)).GetComponent<T>();
-		popup.popupType = type;
-		popup.alignedControls = popup.myButtons = new GameObject[0];
-		popup.popupBaseControls = Child(popup.gameObject, "base", typeof(PopupBaseControl));
-		return popup;
-	}
-
-	internal static GameObject Label(GameObject parent, string name)
-	{
-		GameObject label = Child(parent, name, typeof(MeshRenderer), typeof(TextMesh));
-		label.GetComponent<TextMesh>().font = new Font();
-		label.AddComponent<TextFieldExtension>();
-		label.AddComponent<BaseGraphicControl>();
-		return label;
-	}
-
-	internal static GameObject Child(GameObject parent, string name, params Type[] components)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		foreach (Type component in components)
-			child.AddComponent(component);
-		return child;
 	}
 
 	[Fact]
@@ -216,7 +165,7 @@ public class CastleTests
 		Assert.Equal(new Vector2(30f, 20f), (Vector2)builder.transform.localPosition);
 		int layoutId = Viewer.GetRoomByName("builder1").RoomLayoutID;
 		Assert.Equal(new Vector2(30f, 20f), Singleton.DataManager.ProfileManager.JSONData.castle.layout[0].rooms.First(p => p.roomID == layoutId).position);
-		Assert.True(Posted(mark, "SetRoomPosition"));
+		Assert.True(GameRun.Posted(mark, "SetRoomPosition"));
 
 		// A new room costs its price and waits at level 0 for its builder.
 		int mana = Have(Res.MANA);
@@ -226,7 +175,7 @@ public class CastleTests
 		RoomData vault = Viewer.GetRoomByName(vaultRoom.GetComponent<BaseRoom>().GetRoomName());
 		Assert.True(vault.Level == 0 && vault.IsUnderConstruction);
 		Assert.Equal(mana - price.Price, Have(Res.MANA));
-		Assert.True(Posted(mark, "BuyRoom"));
+		Assert.True(GameRun.Posted(mark, "BuyRoom"));
 
 		// With no builder free, the cantor finishes the newest construction for gems.
 		int gems = Have(Res.RUBY);
@@ -234,7 +183,7 @@ public class CastleTests
 		Pay(cantor);
 		Assert.True(vault.Level == 1 && !vault.IsUnderConstruction);
 		Assert.True(gems > Have(Res.RUBY));
-		Assert.True(Posted(mark, "FinishBuildingImmediately") && Posted(mark, "FinishBuilding"));
+		Assert.True(GameRun.Posted(mark, "FinishBuildingImmediately") && GameRun.Posted(mark, "FinishBuilding"));
 
 		// An upgrade, bought as the upgrade popup buys it, is cancelled with its price given back.
 		GameObject throneRoom = Room("throneHall0");
@@ -246,12 +195,12 @@ public class CastleTests
 		castle.UpgradeRoom(throneRoom);
 		Assert.Equal(gold - upgrade.Price, Have(Res.GOLD));
 		Assert.True(throne.IsUnderConstruction);
-		Assert.True(Posted(mark, "UpgradeRoom"));
+		Assert.True(GameRun.Posted(mark, "UpgradeRoom"));
 		Singleton.ShoppingMall.IDecideToReturnThisPreciousPriceBonusData(upgrade, 1.0f);
 		castle.CancelRoomConstruction(throne);
 		Assert.True(throne.Level == level && !throne.IsUnderConstruction);
 		Assert.Equal(gold, Have(Res.GOLD));
-		Assert.True(Posted(mark, "CancelBuildingRoom"));
+		Assert.True(GameRun.Posted(mark, "CancelBuildingRoom"));
 	}
 
 	[Fact]
@@ -282,7 +231,7 @@ public class CastleTests
 		Assert.Equal(gems - Singleton.DataViewer.EconomyData.GetExchangeRescourcesGemsCost(price - 50), Have(Res.RUBY));
 		Assert.Equal(0, Have(Res.MANA));
 		Assert.False(castle.IsNewRoomOnScene());
-		Assert.True(Posted(mark, "ExchangeResources") && Posted(mark, "BuyRoom"));
+		Assert.True(GameRun.Posted(mark, "ExchangeResources") && GameRun.Posted(mark, "BuyRoom"));
 
 		// Its construction cancelled, as the layout's cancel button does, the new room goes and its
 		// price comes back.
@@ -291,7 +240,7 @@ public class CastleTests
 		castle.CancelRoomConstruction(room);
 		Assert.Null(Viewer.GetRoomByName(room.Name));
 		Assert.Equal(price, Have(Res.MANA));
-		Assert.True(Posted(mark, "CancelBuildingRoom"));
+		Assert.True(GameRun.Posted(mark, "CancelBuildingRoom"));
 		Singleton.ResourceManager.AddResourceToStorage(Res.MANA, mana - price);
 	}
 
@@ -308,12 +257,12 @@ public class CastleTests
 		// The debug tool's finish-all ends every construction on the next castle update.
 		castle.DebugFinishAllConstructions();
 		Assert.True(GameRun.RunUntil(() => castle.GetSelectedRoomData().Level == 1, 30));
-		Assert.True(Posted(mark, "FinishBuilding"));
+		Assert.True(GameRun.Posted(mark, "FinishBuilding"));
 
 		wall.GetComponent<ReinforcementRoomEdit>().Flip();
 		Assert.Equal(RoomType.FORTIFICATIONS_WALL_RIGHT, castle.GetSelectedRoomData().Type);
 		Assert.Equal(layoutId, castle.GetSelectedRoomData().RoomLayoutID);
-		Assert.True(Posted(mark, "FlipFortification"));
+		Assert.True(GameRun.Posted(mark, "FlipFortification"));
 
 		// Destroyed, a tenth of its price comes back.
 		int gold = Have(Res.GOLD);
@@ -321,6 +270,6 @@ public class CastleTests
 		castle.GetSelectedRoomInEdit().GetComponent<ReinforcementRoomEdit>().DestroyFortification();
 		Assert.Null(Viewer.GetRoomByName(name));
 		Assert.Equal(gold + new PriceBonusData(RoomType.FORTIFICATIONS_WALL_RIGHT, PriceBonusData.PBDType.PBD_ROOM).Price / 10, Have(Res.GOLD));
-		Assert.True(Posted(mark, "DestroyFortification"));
+		Assert.True(GameRun.Posted(mark, "DestroyFortification"));
 	}
 }

@@ -1,34 +1,19 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static UiKit;
 
 /// <summary>Job 30: messages, connection and sound.</summary>
 public class ConnectionTests
 {
-	static T Control<T>(GameObject go) where T : BaseControlContainer
-	{
-		T control = go.AddComponent<T>();
-		control.alignedControls = new GameObject[0];
-		return control;
-	}
-
 	[Fact]
 	public void MessagesStackAndHideThemselves()
 	{
 		GameRun.Start();
 		// The shared scene's message list and its message prefab, as the scene holds them.
-		GameObject go = new GameObject("Messages");
-		Control<BaseControlContainer>(go);
-		MessageManager messages = go.AddComponent<MessageManager>();
-		messages.MessagePrefab = EngineLoop.CreatePrefab("Message");
-		Control<BaseControlContainer>(messages.MessagePrefab);
-		MessageTextControl message = messages.MessagePrefab.AddComponent<MessageTextControl>();
-		GameObject label = new GameObject("Label");
-		label.transform.SetParent(messages.MessagePrefab.transform, false);
-		label.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
-		label.AddComponent<TextMesh>();
-		message.TextLabel = new List<TextFieldExtension> { label.AddComponent<TextFieldExtension>() };
-		label.AddComponent<BaseGraphicControl>();
+		MessageManager messages = Go(null, "Messages", typeof(BaseControlContainer), typeof(MessageManager)).GetComponent<MessageManager>();
+		messages.MessagePrefab = Prefab("Message", typeof(BaseControlContainer), typeof(MessageTextControl));
+		messages.MessagePrefab.GetComponent<MessageTextControl>().TextLabel = new List<TextFieldExtension> { Label(messages.MessagePrefab, "Label") };
 		GameRun.Frames(1);
 
 		MessageTextControl first = Usefull.ShortCalls.ShowSimpleMessageText("first", Color.white);
@@ -43,15 +28,14 @@ public class ConnectionTests
 		Assert.True(GameRun.RunUntil(() => messages.allMessages.Count == 0, 300));
 		GameRun.Frames(1);
 		Assert.True(first == null && second == null);
-		Object.Destroy(go);
+		Object.Destroy(messages.gameObject);
 	}
 
 	[Fact]
 	public void LostServerRaisesLowConnectionAndTheRequestIsRetried()
 	{
 		GameRun.Start();
-		GameObject go = new GameObject("LowConnection");
-		LowConnectionControl control = Control<LowConnectionControl>(go);
+		LowConnectionControl control = Go(null, "LowConnection", typeof(LowConnectionControl)).GetComponent<LowConnectionControl>();
 		int raised = 0;
 		ServerManager.LowConnectionChange onLow = () => raised++;
 		Singleton.ServerManager.OnLowConnectionChange += onLow;
@@ -78,21 +62,19 @@ public class ConnectionTests
 		// With no more signals the warning hides after 5 s.
 		Assert.True(GameRun.RunUntil(control.IsHided, 600));
 		Singleton.ServerManager.OnLowConnectionChange -= onLow;
-		Object.Destroy(go);
+		Object.Destroy(control.gameObject);
 	}
 
 	[Fact]
 	public void AmbientSoundIsPlayedItsVolumeChangedAndStopped()
 	{
 		GameRun.Start();
-		GameObject go = new GameObject("Ambient");
-		go.SetActive(false);
-		AmbientSoundManager ambient = go.AddComponent<AmbientSoundManager>();
+		AmbientSoundManager ambient = Asleep("Ambient", typeof(AmbientSoundManager)).GetComponent<AmbientSoundManager>();
 		ambient.ambientClip = SoundManager.Load("ambientWind");
 		ambient.IsActive = true;
 		ambient.minClipVolume = ambient.maxClipVolume = 0.3f;
 		int calls = SoundManager.Calls.Count;
-		go.SetActive(true);
+		ambient.gameObject.SetActive(true);
 
 		Assert.Equal("PlaySFX", SoundManager.Calls[calls].method);
 		Assert.Equal("ambientWind", SoundManager.Calls[calls].clip);
@@ -100,7 +82,7 @@ public class ConnectionTests
 		// A new volume is picked 5 to 15 s of game time later.
 		Assert.True(GameRun.RunUntil(() => source.volume == 0.3f, 15 * 60 + 5));
 
-		Object.Destroy(go);
+		Object.Destroy(ambient.gameObject);
 		GameRun.Frames(1);
 		SoundManager.Call last = SoundManager.Calls[SoundManager.Calls.Count - 1];
 		Assert.Equal("StopSFXObject(ambientWind)", last.ToString());

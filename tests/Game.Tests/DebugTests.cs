@@ -21,21 +21,11 @@ public class DebugTests
 	{
 		GameRun.Start();
 		// The popup as the debug build's prefab holds it: its buttons, clicked through their input.
-		GameObject go = new GameObject("DebugPopup");
-		go.SetActive(false);
-		DebugPopup popup = go.AddComponent<DebugPopup>();
+		DebugPopup popup = UiKit.Asleep("DebugPopup", typeof(DebugPopup)).GetComponent<DebugPopup>();
 		popup.popupType = PopupManager.EPopupType.DEBUG_POPUP;
-		popup.alignedControls = new GameObject[0];
 		popup.myButtons = new[] { "CheatButton", "AddAllProjectilesButton", "UpgradeProjectilesButton", "DowngradeProjectilesButton", "ClearAllProjectilesButton" }
-			.Select(name =>
-			{
-				GameObject button = new GameObject(name);
-				button.transform.SetParent(go.transform, false);
-				button.AddComponent<GUIWidgetInput>();
-				button.AddComponent<BaseButton>().alignedControls = new GameObject[0];
-				return button;
-			}).ToArray();
-		go.SetActive(true);
+			.Select(name => UiKit.Button(popup.gameObject, name)).ToArray();
+		popup.gameObject.SetActive(true);
 		GameRun.Frames(1);
 
 		JsonObject server = GameRun.Server.Profile(Singleton.DataManager.Credentials.Name);
@@ -47,7 +37,7 @@ public class DebugTests
 		{
 			int mark = GameRun.Mark();
 			popup.myButtons.First(b => b.name == button).GetComponent<GUIWidgetInput>().OnClick();
-			Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/debug/" + route), 300), route + " did not reach the server");
+			Assert.True(GameRun.Posted(mark, "debug/" + route), route + " did not reach the server");
 			return GameRun.Server.Profile(Singleton.DataManager.Credentials.Name);
 		};
 
@@ -67,6 +57,6 @@ public class DebugTests
 		server = click("ClearAllProjectilesButton", "RemoveProjectiles");
 		Assert.Equal(0, Stored(server));
 		Assert.Empty(Singleton.DataManager.CastleManager.Viewer.GetAmmoStoredList());
-		Object.Destroy(go);
+		Object.Destroy(popup.gameObject);
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static UiKit;
 using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
 using RoomData = DataManager.CastleDataManager.CastleData.RoomData;
 using ProductionRoomData = DataManager.CastleDataManager.CastleData.ProductionRoomData;
@@ -56,7 +57,7 @@ public class EconomyTests
 		room.GetComponent<BaseResourceProductionRoomEdit>().CollectButtonHandler();
 		Assert.InRange(CastleTests.Have(Res.GOLD), gold + capacity - 100, gold + capacity);
 		Assert.Equal(0, tax.ResourceToCollect.Quantity);
-		Assert.True(CastleTests.Posted(mark, "CollectResourceFromCollectors"));
+		Assert.True(GameRun.Posted(mark, "CollectResourceFromCollectors"));
 
 		// Boosted for gems, as the premium button offers it, the room produces twice as fast.
 		Singleton.CastleManager.RoomSelectHandler(null);
@@ -69,22 +70,19 @@ public class EconomyTests
 		Assert.True(Singleton.CastleManager.IsProductionRoomAlreadyBoosted(tax));
 		Writer.SetProductionRoomLastCollectTime(tax, Now(-2));
 		Assert.InRange(Singleton.CastleManager.GetProductionRoomResourceQuantity(tax), 4 * rate, 5 * rate);
-		Assert.True(CastleTests.Posted(mark, "BoostProduction"));
+		Assert.True(GameRun.Posted(mark, "BoostProduction"));
 	}
 
 	[Fact]
 	public void ExchangeButtonBuysAShareOfTheStorageForItsGemPrice()
 	{
 		CastleTests.Home();
-		GameObject prefab = EngineLoop.CreatePrefab("exchange");
-		prefab.AddComponent<GUIWidgetInput>();
-		ShopExchangeButton button = prefab.AddComponent<ShopExchangeButton>();
-		button.alignedControls = new GameObject[0];
+		ShopExchangeButton button = Asleep("exchange", typeof(GUIWidgetInput), typeof(ShopExchangeButton)).GetComponent<ShopExchangeButton>();
 		button.resourceType = PriceBonusData.ResourceType.MANA;
 		button.FillRate = 0.1f;
-		button.priceLabel = CastleTests.Label(CastleTests.Child(prefab, "price", typeof(BaseControlContainer)), "label");
-		button.resourceAmountLabel = CastleTests.Label(prefab, "amount").GetComponent<TextFieldExtension>();
-		button = UnityEngine.Object.Instantiate(prefab).GetComponent<ShopExchangeButton>();
+		button.priceLabel = Label(Go(button.gameObject, "price", typeof(BaseControlContainer)), "label").gameObject;
+		button.resourceAmountLabel = Label(button.gameObject, "amount");
+		button.gameObject.SetActive(true);
 		GameRun.Frames(1);
 
 		int mana = CastleTests.Have(Res.MANA), gems = CastleTests.Have(Res.RUBY);
@@ -95,7 +93,7 @@ public class EconomyTests
 		button.GetComponent<GUIWidgetInput>().OnClick();
 		Assert.Equal(amount, CastleTests.Have(Res.MANA));
 		Assert.Equal(gems - Singleton.DataViewer.EconomyData.GetExchangeRescourcesGemsCost(amount), CastleTests.Have(Res.RUBY));
-		Assert.True(CastleTests.Posted(mark, "ExchangeResources"));
+		Assert.True(GameRun.Posted(mark, "ExchangeResources"));
 		Singleton.ResourceManager.AddResourceToStorage(Res.MANA, mana - amount);
 		UnityEngine.Object.Destroy(button.gameObject);
 	}
@@ -124,7 +122,7 @@ public class EconomyTests
 		Assert.Equal(level + 1, CastleTests.Viewer.GetProjectileLevel("big"));
 		Assert.False(projectiles.IsSomethingResearchingNow());
 		Assert.Equal(gems - cost, CastleTests.Have(Res.RUBY));
-		Assert.True(CastleTests.Posted(mark, "ResearchProjectile") && CastleTests.Posted(mark, "FinishResearchProjectileImmediately") && CastleTests.Posted(mark, "FinishResearchProjectile"));
+		Assert.True(GameRun.Posted(mark, "ResearchProjectile") && GameRun.Posted(mark, "FinishResearchProjectileImmediately") && GameRun.Posted(mark, "FinishResearchProjectile"));
 
 		// Two produced for their price; one is cancelled with its price back, the other takes its
 		// production time.
@@ -142,7 +140,7 @@ public class EconomyTests
 		Writer.SetAmmoProductionStartTimestamp(Now(-one.GetProductionTime()));
 		GameRun.Frames(2);
 		Assert.Equal(stored + 1, projectiles.GetAmmoAmount("big"));
-		Assert.True(CastleTests.Posted(mark, "ProduceAmmo") && CastleTests.Posted(mark, "CancelAmmoProduction") && CastleTests.Posted(mark, "FinishProjectile"));
+		Assert.True(GameRun.Posted(mark, "ProduceAmmo") && GameRun.Posted(mark, "CancelAmmoProduction") && GameRun.Posted(mark, "FinishProjectile"));
 
 		// One more, finished at once for gems; then one stored projectile is removed.
 		projectiles.ProduceProjectile(new ProjectileManager.BaseProjectileData(one));
@@ -152,7 +150,7 @@ public class EconomyTests
 		Assert.False(projectiles.IsSomethingProducingNow());
 		projectiles.RemoveProjectileFromStorage("big");
 		Assert.Equal(stored + 1, projectiles.GetAmmoAmount("big"));
-		Assert.True(CastleTests.Posted(mark, "FinishAmmoProduction") && CastleTests.Posted(mark, "RemoveProjectile"));
+		Assert.True(GameRun.Posted(mark, "FinishAmmoProduction") && GameRun.Posted(mark, "RemoveProjectile"));
 	}
 
 	[Fact]
@@ -182,7 +180,7 @@ public class EconomyTests
 		Singleton.CatapultManager.Catapult = catapult;
 		Singleton.CatapultManager.ResetCatapult();
 		Assert.Equal(Singleton.DataManager.BalconomyManager.Viewer.GetCatapultStatAtLevel(2, "HEALTH"), Singleton.CatapultManager.GetHpLeft());
-		Assert.True(CastleTests.Posted(mark, "UpgradeRoom"));
+		Assert.True(GameRun.Posted(mark, "UpgradeRoom"));
 		UnityEngine.Object.Destroy(catapult);
 	}
 

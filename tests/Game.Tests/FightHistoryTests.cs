@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static UiKit;
 using Object = UnityEngine.Object;
 
 public class FightHistoryTests
@@ -26,8 +27,7 @@ public class FightHistoryTests
 		Assert.True(GameRun.RunUntil(() => attacked), "the player's attack did not end");
 
 		// The new-notification badge of the castle's top bar.
-		GameObject badge = UiKit.Live("newNotificationIndicator");
-		badge.AddComponent<NewNotificationIndicatorControl>();
+		GameObject badge = Go(null, "newNotificationIndicator", typeof(NewNotificationIndicatorControl));
 		GameRun.Frames(1);
 		NewNotificationIndicatorControl.bNewNotification = false;
 		Singleton.DataManager.TemporaryManager.Writer.SetDefenceNotificationAlert(false);
@@ -45,7 +45,7 @@ public class FightHistoryTests
 			int mark = GameRun.Mark();
 			Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.NOTIFICATION_POPUP, new NotificationPopup.NotificationPopupParams(NotificationPopup.ENotificationCategory.NOTIFICATION_DEFENCE, 0f));
 			Assert.True(GameRun.RunUntil(() => popups.NotificationPopup != null && popups.NotificationPopup.IsShow()), "the history was not shown");
-			Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/v4/LastNotificationVisible")), "the last seen time was not posted");
+			Assert.True(GameRun.Posted(mark, "LastNotificationVisible"), "the last seen time was not posted");
 			Assert.False(badge.activeSelf);
 			GameObject entry = popups.NotificationPopup.entriesContainer.transform.GetChild(0).gameObject;
 			Assert.Equal(raider, entry.transform.Find("PlayerNameLabel").GetComponent<TextFieldExtension>().realText);
@@ -57,7 +57,7 @@ public class FightHistoryTests
 			DefenceRaportPopup report = popups.DefenceRaportPopup;
 			Assert.Equal(Singleton.TextManager.GetText("DEFENCELOSE"), report.ResultMainLabel.realText);
 			Assert.Equal(new[] { raider, "300", "120", "-12", "60%" }, new[] { report.PlayerNameLabel.realText, report.LootedGoldLabel.realText, report.LootedManaLabel.realText, report.ResultTrophiesLabel.realText, report.ResultPrcentageLabel.realText });
-			Assert.Equal(new[] { "star01", "star01", "star02" }, report.ResultStars.ConvertAll(UiKit.SpriteName).ToArray());
+			Assert.Equal(new[] { "star01", "star01", "star02" }, report.ResultStars.ConvertAll(SpriteName).ToArray());
 			Assert.Equal(report.backgroundLoseColor, report.BackgroundSprite.GetComponent<tk2dSlicedSprite>().color);
 			Assert.False(Singleton.DataManager.TemporaryManager.Viewer.IsThereDefenceNotificationToPopup());
 
@@ -67,7 +67,7 @@ public class FightHistoryTests
 		finally
 		{
 			Object.Destroy(badge);
-			UiKit.RemovePopups(popups);
+			RemovePopups(popups);
 		}
 	}
 
@@ -99,43 +99,37 @@ public class FightHistoryTests
 	/// <summary>The popup manager with the history's and the report's prefabs.</summary>
 	static PopupManager HistoryPopups()
 	{
-		UiKit.PopupPrefab<NotificationPopup>(PopupManager.EPopupType.NOTIFICATION_POPUP, (go, popup) =>
+		PopupPrefab<NotificationPopup>(PopupManager.EPopupType.NOTIFICATION_POPUP, (go, popup) =>
 		{
-			popup.entriesContainer = UiKit.Node("entries", go, typeof(BaseControlContainer)).GetComponent<BaseControlContainer>();
-			popup.emptyListLabel = UiKit.Label("emptyListLabel", go).gameObject;
-			GameObject templates = UiKit.Node("templates", go);
+			popup.entriesContainer = Go(go, "entries", typeof(BaseControlContainer)).GetComponent<BaseControlContainer>();
+			popup.emptyListLabel = Label(go, "emptyListLabel").gameObject;
+			GameObject templates = Go(go, "templates");
 			templates.SetActive(false);
-			popup.entryTemplate = UiKit.Node("entry", templates, typeof(BaseControlContainer));
+			popup.entryTemplate = Go(templates, "entry", typeof(BaseControlContainer));
 			foreach (string label in new[] { "PlayerNameLabel", "ResultLabel", "TrophiesLabel", "GoldLabel", "ManaLabel", "TimeLabel" })
 			{
-				UiKit.Label(label, popup.entryTemplate);
+				Label(popup.entryTemplate, label);
 			}
 			foreach (string button in new[] { "buttonRevenge", "buttonReplay", "buttonReport" })
 			{
-				UiKit.Node(button, popup.entryTemplate, typeof(GUIWidgetInput), typeof(BaseButton));
+				Button(popup.entryTemplate, button);
 			}
 		});
-		UiKit.PopupPrefab<DefenceRaportPopup>(PopupManager.EPopupType.DEFENCE_RAPORT_POPUP, (go, popup) =>
+		PopupPrefab<DefenceRaportPopup>(PopupManager.EPopupType.DEFENCE_RAPORT_POPUP, (go, popup) =>
 		{
-			popup.ResultMainLabel = UiKit.Label("ResultMainLabel", go);
-			popup.PlayerNameLabel = UiKit.Label("PlayerNameLabel", go);
-			popup.PlayerClanLabel = UiKit.Label("PlayerClanLabel", go);
-			popup.LootedGoldLabel = UiKit.Label("LootedGoldLabel", UiKit.Node("gold", go, typeof(BaseControlContainer)));
-			popup.LootedManaLabel = UiKit.Label("LootedManaLabel", UiKit.Node("mana", go, typeof(BaseControlContainer)));
-			popup.PlayerTrophiesLabel = UiKit.Label("PlayerTrophiesLabel", go);
-			popup.ResultTrophiesLabel = UiKit.Label("ResultTrophiesLabel", go);
-			popup.ResultPrcentageLabel = UiKit.Label("ResultPrcentageLabel", go);
-			popup.TimeSinceLabel = UiKit.Label("TimeSinceLabel", go);
-			popup.BackgroundSprite = UiKit.Node("background", go, typeof(tk2dSlicedSprite));
+			Labels(popup, "ResultMainLabel", "PlayerNameLabel", "PlayerClanLabel", "PlayerTrophiesLabel", "ResultTrophiesLabel", "ResultPrcentageLabel", "TimeSinceLabel");
+			popup.LootedGoldLabel = Label(Go(go, "gold", typeof(BaseControlContainer)), "LootedGoldLabel");
+			popup.LootedManaLabel = Label(Go(go, "mana", typeof(BaseControlContainer)), "LootedManaLabel");
+			popup.BackgroundSprite = Go(go, "background", typeof(tk2dSlicedSprite));
 			popup.backgroundWinColor = Color.green;
 			popup.backgroundLoseColor = Color.red;
 			popup.ResultStars = new List<GameObject>();
 			for (int i = 0; i < 3; i++)
 			{
-				popup.ResultStars.Add(UiKit.Sprite("star" + i, go, "star01", "star02").gameObject);
+				popup.ResultStars.Add(Sprite(go, "star" + i, "star01", "star02").gameObject);
 			}
-			popup.PagonControl = UiKit.Pagon(go).gameObject;
+			popup.PagonControl = Pagon(go);
 		});
-		return UiKit.Popups();
+		return KeptPopups();
 	}
 }

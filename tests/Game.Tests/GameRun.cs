@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
@@ -83,5 +85,35 @@ public static class GameRun
 	{
 		lock (Server.Requests)
 			return Server.Requests.Count;
+	}
+
+	/// <summary>The requests ("METHOD /path body") that reached the server since the mark.</summary>
+	public static string[] Requests(int mark)
+	{
+		lock (Server.Requests)
+			return Server.Requests.Skip(mark).ToArray();
+	}
+
+	/// <summary>Runs frames until a request to the route (the last part of its path) reaches the server after the mark.</summary>
+	public static bool Posted(int mark, string route)
+	{
+		return RunUntil(() => Reached(mark, "/" + route + " "), 300);
+	}
+
+	/// <summary>The lines the engine logged while the action ran.</summary>
+	public static List<string> Logged(Action action)
+	{
+		List<string> log = new List<string>();
+		Application.LogCallback onLog = (text, stack, type) => log.Add(text);
+		Application.logMessageReceived += onLog;
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Application.logMessageReceived -= onLog;
+		}
+		return log;
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Object = UnityEngine.Object;
 using UnityEngine;
 using Xunit;
+using static UiKit;
 
 public class InputTests
 {
@@ -68,14 +69,14 @@ public class InputTests
 	{
 		GameRun.Start();
 		// A castle scene of its own, without the cameras other tests left.
-		StoryTests.ReloadCastle();
-		GameObject cameraGO = UiKit.Asleep("GameCamera");
+		Assert.True(Scenes.Leave());
+		GameObject cameraGO = Asleep("GameCamera");
 		cameraGO.tag = "MainCamera";
 		Camera camera = cameraGO.AddComponent<Camera>();
 		camera.orthographic = true;
 		BaseCamera baseCamera = cameraGO.AddComponent<BaseCamera>();
 		baseCamera.linearCurve = baseCamera.accelerateCurve = baseCamera.slowdownCurve = baseCamera.acceleratedSlowdownCurve = baseCamera.shakeCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-		GameObject operatorGO = UiKit.Asleep("CameraOperator");
+		GameObject operatorGO = Asleep("CameraOperator");
 		MainMenuCameraOperator cameraOperator = operatorGO.AddComponent<MainMenuCameraOperator>();
 		cameraOperator.zoomMin = 5f;
 		cameraOperator.zoomMax = 20f;
@@ -129,7 +130,7 @@ public class InputTests
 	public void PinchToZoomKeepsTheWorldPointUnderTheFingers()
 	{
 		GameRun.Start();
-		GameObject go = UiKit.Live("PinchCamera");
+		GameObject go = new GameObject("PinchCamera");
 		go.AddComponent<Camera>().orthographicSize = 5f;
 		PinchToZoom pinch = go.AddComponent<PinchToZoom>();
 		try
@@ -157,10 +158,9 @@ public class InputTests
 	public void ClickedButtonGetsItsActionUnlessDisabledOrGreyedOut()
 	{
 		GameRun.Start();
-		GameObject go = UiKit.Asleep("buttonTest");
-		GUIWidgetInput widget = go.AddComponent<GUIWidgetInput>();
-		BaseButton button = go.AddComponent<BaseButton>();
-		go.SetActive(true);
+		GameObject go = Button(null, "buttonTest");
+		GUIWidgetInput widget = go.GetComponent<GUIWidgetInput>();
+		BaseButton button = go.GetComponent<BaseButton>();
 		List<string> actions = new List<string>();
 		button.OnClickAction += b => actions.Add("click " + b.name);
 		button.OnGreyedOutClickAction += b => actions.Add("greyed " + b.name);
@@ -197,145 +197,5 @@ public class InputTests
 	{
 		Input.SetTouches(touches);
 		GameRun.Frames(1);
-	}
-}
-
-/// <summary>
-/// Builds the scene and prefab objects the UI code reads (engine assets are not written), with the
-/// game's own classes.
-/// </summary>
-static class UiKit
-{
-	/// <summary>An active root object in the current scene.</summary>
-	public static GameObject Live(string name)
-	{
-		return new GameObject(name);
-	}
-
-	/// <summary>An inactive root: its components wake when it is activated, after the test set their fields.</summary>
-	public static GameObject Asleep(string name)
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		return go;
-	}
-
-	public static GameObject Node(string name, GameObject parent, params Type[] components)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-		{
-			go.transform.parent = parent.transform;
-		}
-		foreach (Type t in components)
-		{
-			go.AddComponent(t);
-		}
-		return go;
-	}
-
-	public static TextFieldExtension Label(string name, GameObject parent, int maxChars = 9999)
-	{
-		GameObject go = Node(name, parent, typeof(TextMesh), typeof(BaseGraphicControl));
-		TextFieldExtension label = go.AddComponent<TextFieldExtension>();
-		label.maxChars = maxChars;
-		return label;
-	}
-
-	/// <summary>A tk2d sprite whose collection holds the given sprite names.</summary>
-	public static tk2dSprite Sprite(string name, GameObject parent, params string[] spriteNames)
-	{
-		tk2dSpriteCollectionData collection = Node(name + "Atlas", parent).AddComponent<tk2dSpriteCollectionData>();
-		collection.spriteDefinitions = new tk2dSpriteDefinition[spriteNames.Length];
-		for (int i = 0; i < spriteNames.Length; i++)
-		{
-			collection.spriteDefinitions[i] = new tk2dSpriteDefinition();
-			collection.spriteDefinitions[i].name = spriteNames[i];
-		}
-		tk2dSprite sprite = Node(name, parent, typeof(BaseControl)).AddComponent<tk2dSprite>();
-		sprite.Collection = collection;
-		return sprite;
-	}
-
-	/// <summary>A rank insignia: a background sprite and three icons, with the slots they go to.</summary>
-	public static PagonControl Pagon(GameObject parent)
-	{
-		string[] sprites = { "pagonBackground01", "pagonBackground02", "pagonIco01", "pagonIco02", "pagonIco03" };
-		PagonControl pagon = Node("Pagon", parent).AddComponent<PagonControl>();
-		pagon.pagonBackground = Sprite("background", pagon.gameObject, sprites).gameObject;
-		pagon.ico1 = Sprite("ico1", pagon.gameObject, sprites).gameObject;
-		pagon.ico2 = Sprite("ico2", pagon.gameObject, sprites).gameObject;
-		pagon.ico3 = Sprite("ico3", pagon.gameObject, sprites).gameObject;
-		pagon.icoSlot1 = pagon.icoSlot2a = pagon.icoSlot2b = pagon.icoSlot3a = pagon.icoSlot3b = pagon.icoSlot3c = Node("slot", pagon.gameObject);
-		return pagon;
-	}
-
-	public static string SpriteName(GameObject go)
-	{
-		return go.GetComponent<tk2dBaseSprite>().CurrentSprite.name;
-	}
-
-	/// <summary>A popup's frame: no buttons and the base controls every shown popup reads.</summary>
-	public static void Frame(BasePopup popup)
-	{
-		popup.myButtons = new GameObject[0];
-		popup.popupBaseControls = Node("PopupBaseControls", popup.gameObject, typeof(PopupBaseControl));
-	}
-
-	/// <summary>
-	/// The GUI's popup manager, kept across scene loads as the game keeps it, with its block
-	/// curtain and background mask; the test destroys it when done.
-	/// </summary>
-	public static PopupManager Popups()
-	{
-		RegisterPrefab("Prefabs/GUI/Controls/ReferLabel", typeof(TextMesh), typeof(BaseGraphicControl), typeof(TextFieldExtension));
-		GameObject root = Asleep("PopupManager");
-		Object.DontDestroyOnLoad(root);
-		PopupManager manager = root.AddComponent<PopupManager>();
-		manager.backgroundMask = Node("backgroundMask", root, typeof(MeshRenderer), typeof(tk2dSlicedSprite), typeof(BaseGraphicControl));
-		GameObject curtainGO = Node("BlockCurtain", root);
-		BlockCurtain curtain = curtainGO.AddComponent<BlockCurtain>();
-		curtain.popupType = PopupManager.EPopupType.BLOCK_CURTAIN;
-		Frame(curtain);
-		curtain.infoLabel = Label("infoLabel", curtainGO).gameObject;
-		curtain.RotateCircle = Node("RotateCircle", curtainGO, typeof(RotateBehaviour));
-		MessagePopup message = Node("MessagePopup", root).AddComponent<MessagePopup>();
-		message.popupType = PopupManager.EPopupType.MESSAGE_POPUP;
-		Frame(message);
-		root.SetActive(true);
-		GameRun.Frames(1);
-		return manager;
-	}
-
-	public static void RemovePopups(PopupManager popups)
-	{
-		Singleton.GuiManager.Popups = null;
-		Object.Destroy(popups.gameObject);
-		GameRun.Frames(1);
-	}
-
-	/// <summary>
-	/// The prefab the popup manager loads for a popup type; build adds its parts and sets its
-	/// fields before it is registered.
-	/// </summary>
-	public static void PopupPrefab<T>(PopupManager.EPopupType type, Action<GameObject, T> build) where T : BasePopup
-	{
-		string windowName = PopupManager.GetPopupDescriptor(type).windowName;
-		GameObject prefab = EngineLoop.CreatePrefab(windowName);
-		T popup = prefab.AddComponent<T>();
-		popup.popupType = type;
-		Frame(popup);
-		build(prefab, popup);
-		EngineLoop.RegisterResource("Prefabs/GUI/Popups/" + windowName, prefab);
-	}
-
-	public static void RegisterPrefab(string path, params Type[] components)
-	{
-		GameObject prefab = EngineLoop.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
-		foreach (Type t in components)
-		{
-			prefab.AddComponent(t);
-		}
-		EngineLoop.RegisterResource(path, prefab);
 	}
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static UiKit;
 
 public class KeyboardTests
 {
@@ -7,8 +8,8 @@ public class KeyboardTests
 	public void TouchKeyboardTypesIntoLabelAndCancelKeepsOldText()
 	{
 		GameRun.Start();
-		TextFieldExtension label = UiKit.Label("editLabel", UiKit.Live("keyboardTest"), 8);
-		UiKit.RegisterPrefab("Prefabs/GUI/Popups/_keyboardMask", typeof(BaseControl));
+		TextFieldExtension label = Label(Go(null, "keyboardTest"), "editLabel", 8);
+		RegisterPrefab("Prefabs/GUI/Popups/_keyboardMask", typeof(BaseControl));
 		KeyboardManager keyboard = Singleton.InputHandler.Keyboard;
 		IKeyboard.EditLabelResult last = default(IKeyboard.EditLabelResult);
 		int results = 0;
@@ -58,7 +59,7 @@ public class KeyboardTests
 	public void PcKeyboardBuildsTextFromKeysAndEscapeRestores()
 	{
 		GameRun.Start();
-		TextFieldExtension label = UiKit.Label("editLabel", UiKit.Live("keyboardPcTest"));
+		TextFieldExtension label = Label(Go(null, "keyboardPcTest"), "editLabel");
 		label.SetTextOnLabel("Old", false);
 		KeyboardPC pc = new KeyboardPC();
 		string result = null;

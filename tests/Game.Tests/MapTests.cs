@@ -3,9 +3,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static UiKit;
+using Res = ResourceManager.ResourceType;
 
 /// <summary>
-/// Job 9: the world map. The other scenes and the helpers are those of BattleTests (Scenes).
+/// Job 9: the world map. The other scenes are those of BattleTests (Scenes).
 /// </summary>
 public class MapTests
 {
@@ -21,67 +23,64 @@ public class MapTests
 		if (s_Registered)
 			return game;
 		s_Registered = true;
-		GameObject bonus = Scenes.Prefab("MapBonusConrol", typeof(GUIWidgetInput), typeof(BaseButton));
-		EngineLoop.RegisterResource("Prefabs/GUI/Controls/MapBonusConrol", bonus);
-		TextParticle text = Scenes.Prefab("TextParticle", typeof(TextParticle), typeof(UIScaler)).GetComponent<TextParticle>();
-		text.textMesh = Scenes.Label(text.gameObject, "text").gameObject;
-		text.backgroundBaloon = Scenes.Go(text.gameObject, "baloon", typeof(tk2dSlicedSprite), typeof(BaseControl)).GetComponent<tk2dSlicedSprite>();
+		RegisterPrefab("Prefabs/GUI/Controls/MapBonusConrol", typeof(GUIWidgetInput), typeof(BaseButton));
+		TextParticle text = Prefab("TextParticle", typeof(TextParticle), typeof(UIScaler)).GetComponent<TextParticle>();
+		text.textMesh = Label(text.gameObject, "text").gameObject;
+		text.backgroundBaloon = Go(text.gameObject, "baloon", typeof(tk2dSlicedSprite), typeof(BaseControl)).GetComponent<tk2dSlicedSprite>();
 		EngineLoop.RegisterResource("Prefabs/GUI/Controls/TextParticle", text.gameObject);
-		PriceControl price = Scenes.Prefab("PriceControlMapCloud", typeof(PriceControl)).GetComponent<PriceControl>();
-		price.priceLabel = Scenes.Label(price.gameObject, "price").gameObject;
-		price.priceIco = Scenes.Go(price.gameObject, "ico");
+		PriceControl price = Prefab("PriceControlMapCloud", typeof(PriceControl)).GetComponent<PriceControl>();
+		price.priceLabel = Label(price.gameObject, "price").gameObject;
+		price.priceIco = Go(price.gameObject, "ico");
 		EngineLoop.RegisterResource("Prefabs/GUI/Controls/PriceControlMapCloud", price.gameObject);
 		EngineLoop.RegisterScene("MAP", () =>
 		{
 			Scenes.Cameras();
-			Scenes.Go(null, "particleContainer", typeof(ParticleContainer));
-			MapSlotContextPopup popup = Scenes.Popup<MapSlotContextPopup>(Scenes.Popups(), PopupManager.EPopupType.MAP_SLOT_CONTEXT_POPUP);
-			popup.myButtons = new[] { "buttonAttack", "buttonScout", "buttonFindNew", "buttonProfile" }.Select(b => Scenes.Button(popup.gameObject, b)).ToArray();
-			popup.conqueredCastleContainer = Scenes.Go(popup.gameObject, "conquered", typeof(BaseControl));
-			popup.enemyCastleContainer = Scenes.Go(popup.gameObject, "enemy", typeof(BaseControl));
-			Scenes.Labels(popup, "tributeGoldText", "tributeManaText", "enemyGoldText", "enemyManaText", "userNameLabel", "playerTitleLabel");
-			popup.enemyPagonControl = Scenes.Pagon(popup.gameObject);
-			popup.PriceContainer = Scenes.Go(popup.gameObject, "price", typeof(BaseControlContainer));
-			Scenes.Label(popup.PriceContainer, "premiumButtonTextLabel");
+			Go(null, "particleContainer", typeof(ParticleContainer));
+			MapSlotContextPopup popup = Popup<MapSlotContextPopup>(Popups().gameObject, PopupManager.EPopupType.MAP_SLOT_CONTEXT_POPUP);
+			popup.myButtons = new[] { "buttonAttack", "buttonScout", "buttonFindNew", "buttonProfile" }.Select(b => Button(popup.gameObject, b)).ToArray();
+			popup.conqueredCastleContainer = Go(popup.gameObject, "conquered", typeof(BaseControl));
+			popup.enemyCastleContainer = Go(popup.gameObject, "enemy", typeof(BaseControl));
+			Labels(popup, "tributeGoldText", "tributeManaText", "enemyGoldText", "enemyManaText", "userNameLabel", "playerTitleLabel");
+			popup.enemyPagonControl = Pagon(popup.gameObject);
+			popup.PriceContainer = Go(popup.gameObject, "price", typeof(BaseControlContainer));
+			Label(popup.PriceContainer, "premiumButtonTextLabel");
 
-			MapSceneLayout layout = Scenes.Go(null, "MapSceneLayout", typeof(MapSceneLayout)).GetComponent<MapSceneLayout>();
-			layout.ProfileButton = Scenes.Button(layout.gameObject, "buttonProfile");
-			Scenes.Label(layout.ProfileButton, "profileNameLabel");
-			Scenes.Label(layout.ProfileButton, "playerTitleLabel");
-			layout.TrophiesButton = Scenes.Button(layout.gameObject, "buttonTrophies");
-			Scenes.Label(layout.TrophiesButton, "buttonTrophiesAmountLabel");
-			layout.PlayerPagon = Scenes.Pagon(layout.gameObject);
-			layout.GoldButton = Scenes.Resource(layout.gameObject, "buttonGold").gameObject;
-			layout.ManaButton = Scenes.Resource(layout.gameObject, "buttonMana").gameObject;
-			layout.RubyButton = Scenes.Resource(layout.gameObject, "buttonGems").gameObject;
-			layout.NotificationButton = Scenes.Button(layout.gameObject, "buttonNotification");
-			layout.MyCastleButton = Scenes.Button(layout.gameObject, "buttonMyCastle");
+			MapSceneLayout layout = Go(null, "MapSceneLayout", typeof(MapSceneLayout)).GetComponent<MapSceneLayout>();
+			layout.ProfileButton = Button(layout.gameObject, "buttonProfile");
+			Label(layout.ProfileButton, "profileNameLabel");
+			Label(layout.ProfileButton, "playerTitleLabel");
+			layout.TrophiesButton = Button(layout.gameObject, "buttonTrophies");
+			Label(layout.TrophiesButton, "buttonTrophiesAmountLabel");
+			layout.PlayerPagon = Pagon(layout.gameObject);
+			layout.GoldButton = Resource(layout.gameObject, "buttonGold").gameObject;
+			layout.ManaButton = Resource(layout.gameObject, "buttonMana").gameObject;
+			layout.RubyButton = Resource(layout.gameObject, "buttonGems").gameObject;
+			layout.NotificationButton = Button(layout.gameObject, "buttonNotification");
+			layout.MyCastleButton = Button(layout.gameObject, "buttonMyCastle");
 
-			GameObject map = Scenes.Go(null, "map", typeof(MapManager));
+			GameObject map = Go(null, "map", typeof(MapManager));
 			for (int i = 0; i < 5; i++)
 			{
-				MapSlot slot = Scenes.Go(map, "slot" + i, typeof(GUIWidgetInput), typeof(MapSlot)).GetComponent<MapSlot>();
+				MapSlot slot = Go(map, "slot" + i, typeof(GUIWidgetInput), typeof(MapSlot)).GetComponent<MapSlot>();
 				slot.iSlotID = i;
-				slot.slotIco = Scenes.Go(slot.gameObject, "ico", typeof(tk2dSprite), typeof(BaseControl), typeof(DropBehaviour));
-				slot.slotNameControl = Scenes.Go(slot.gameObject, "name", typeof(BaseControl));
-				slot.slotLabel = Scenes.Label(slot.gameObject, "label").gameObject;
-				slot.slotLabelBackground = Scenes.Go(slot.gameObject, "labelBackground", typeof(tk2dSlicedSprite));
-				slot.slotPagon = Scenes.Pagon(slot.gameObject);
+				slot.slotIco = Go(slot.gameObject, "ico", typeof(tk2dSprite), typeof(BaseControl), typeof(DropBehaviour));
+				slot.slotNameControl = Go(slot.gameObject, "name", typeof(BaseControl));
+				slot.slotLabel = Label(slot.gameObject, "label").gameObject;
+				slot.slotLabelBackground = Go(slot.gameObject, "labelBackground", typeof(tk2dSlicedSprite));
+				slot.slotPagon = Pagon(slot.gameObject);
 			}
-			CloudContainer clouds = Scenes.Go(map, "clouds", typeof(CloudContainer)).GetComponent<CloudContainer>();
+			CloudContainer clouds = Go(map, "clouds", typeof(CloudContainer)).GetComponent<CloudContainer>();
 			clouds.clouds = new MapCloud[6];
 			for (int i = 0; i < clouds.clouds.Length; i++)
 			{
-				clouds.clouds[i] = Scenes.Go(clouds.gameObject, "cloud" + i, typeof(GUIWidgetInput), typeof(MapCloud)).GetComponent<MapCloud>();
+				clouds.clouds[i] = Go(clouds.gameObject, "cloud" + i, typeof(GUIWidgetInput), typeof(MapCloud)).GetComponent<MapCloud>();
 				clouds.clouds[i].iCloudID = i;
-				clouds.clouds[i].cloudLabel = Scenes.Label(clouds.clouds[i].gameObject, "label").gameObject;
-				Scenes.Go(clouds.clouds[i].gameObject, "cloudSprite", typeof(MeshRenderer), typeof(BaseGraphicControl));
+				clouds.clouds[i].cloudLabel = Label(clouds.clouds[i].gameObject, "label").gameObject;
+				Go(clouds.clouds[i].gameObject, "cloudSprite", typeof(MeshRenderer), typeof(BaseGraphicControl));
 			}
 		});
 		return game;
 	}
-
-	static int Have(ResourceManager.ResourceType type) { return Singleton.ResourceManager.GetQuantityOfResourceOfType(type); }
 
 	static PlayerJSONProfile.MapSlot Slot(int locationId) { return Singleton.DataManager.ProfileManager.JSONData.map.First(s => s.locationId == locationId); }
 
@@ -97,7 +96,7 @@ public class MapTests
 		else
 			button.GetComponent<GUIWidgetInput>().OnClick();
 		Assert.True(Scenes.Loaded(ScenesManager.ESceneType.SCENE_MAP), "no map scene");
-		Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/refreshMap "), 300));
+		Assert.True(GameRun.Posted(mark, "refreshMap"));
 		GameRun.Frames(5);
 		return UnityEngine.Object.FindObjectOfType<MapManager>();
 	}
@@ -120,23 +119,23 @@ public class MapTests
 			}
 			Assert.False(map.mapSlots[4].IsActive());
 
-			int gold = Have(ResourceManager.ResourceType.GOLD), price = Singleton.DataViewer.EconomyData.GetCloudPrice(1);
+			int gold = CastleTests.Have(Res.GOLD), price = Singleton.DataViewer.EconomyData.GetCloudPrice(1);
 			map.clouds[1].GetComponent<GUIWidgetInput>().OnClick();
 			map.clouds[5].GetComponent<GUIWidgetInput>().OnClick();
-			Assert.Equal(gold - price, Have(ResourceManager.ResourceType.GOLD));
+			Assert.Equal(gold - price, CastleTests.Have(Res.GOLD));
 			Assert.True(Singleton.DataManager.ProfileManager.Viewer.IsCloudUncovered(1));
 			Assert.False(Singleton.DataManager.ProfileManager.Viewer.IsCloudUncovered(5));
-			Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/uncoverCloud "), 300));
-			Assert.Contains("\"id\":1,", Scenes.Body(mark, "/uncoverCloud "));
+			Assert.True(GameRun.Posted(mark, "uncoverCloud"));
+			Assert.Contains("\"id\":1,", GameRun.Requests(mark).Last(r => r.Contains("/uncoverCloud ")));
 
 			PlayerJSONProfile.MapSlot slot = Scenes.Opponent(false);
 			string old = slot.user._id;
-			int gems = Have(ResourceManager.ResourceType.RUBY);
+			int gems = CastleTests.Have(Res.RUBY);
 			Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.MAP_SLOT_CONTEXT_POPUP, new MapSlotContextPopup.MapSlotParams(map.mapSlots[slot.locationId].gameObject, slot), true);
 			MapSlotContextPopup popup = Singleton.GuiManager.Popups.MapSlotContextPopup;
 			Assert.Equal(slot.user.username, popup.userNameLabel.GetComponent<TextFieldExtension>().GetTextFromLabel());
 			popup.myButtons.First(b => b.name == "buttonFindNew").GetComponent<GUIWidgetInput>().OnClick();
-			Assert.Equal(gems - Singleton.DataViewer.EconomyData.GetSearchNewPlayerPrice(), Have(ResourceManager.ResourceType.RUBY));
+			Assert.Equal(gems - Singleton.DataViewer.EconomyData.GetSearchNewPlayerPrice(), CastleTests.Have(Res.RUBY));
 			Assert.True(GameRun.RunUntil(() => Slot(slot.locationId).user._id != old, 300), "no new opponent");
 			Assert.True(GameRun.Reached(mark, "/findNewPlayer "));
 			Assert.Equal(Slot(slot.locationId).user.username, map.mapSlots[slot.locationId].slotLabel.GetComponent<TextFieldExtension>().GetTextFromLabel());
@@ -163,13 +162,13 @@ public class MapTests
 			MapManager map = Map(ok);
 			PlayerJSONProfile.MapSlot beaten = Slot(target.locationId);
 			Assert.True(beaten.defeated);
-			int rubies = beaten.rubies, gems = Have(ResourceManager.ResourceType.RUBY);
+			int rubies = beaten.rubies, gems = CastleTests.Have(Res.RUBY);
 			Assert.True(rubies > 0);
 			GameObject bonus = map.mapSlots[target.locationId].GetComponentsInChildren<BaseButton>().First(b => b.name.StartsWith("MapBonusConrol")).gameObject;
 			bonus.GetComponent<GUIWidgetInput>().onPress(new GUIWidgetInput.PressDesc { go = bonus, pressState = GUIWidgetInput.PressDesc.PressState.RELEASE });
-			Assert.Equal(gems + rubies, Have(ResourceManager.ResourceType.RUBY));
+			Assert.Equal(gems + rubies, CastleTests.Have(Res.RUBY));
 			Assert.Equal(0, Slot(target.locationId).rubies);
-			Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/postCollectReward "), 300));
+			Assert.True(GameRun.Posted(mark, "postCollectReward"));
 
 			// The first castle beaten starts the cart's wait; its hours are taken as passed.
 			Singleton.DataManager.ProfileManager.Writer.SetLastLootCartSeenTimestamp(Singleton.TimeMachine.GetRealUtcTime().AddHours(-Singleton.DataManager.BalconomyManager.Viewer.GetTimeToShowLootCart() - 1));
@@ -188,11 +187,11 @@ public class MapTests
 			{
 				Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/ShowLootCart {\"showed\":true"), 300), "the loot cart did not come");
 				Assert.True(GameRun.RunUntil(() => GameObject.Find("resourceNotification") != null, 300), "no loot cart notification");
-				int gold = Have(ResourceManager.ResourceType.GOLD), free = Singleton.ResourceManager.GetFreeSpaceOfResourceOfType(ResourceManager.ResourceType.GOLD);
+				int gold = CastleTests.Have(Res.GOLD), free = Singleton.ResourceManager.GetFreeSpaceOfResourceOfType(Res.GOLD);
 				cart.GetComponent<LootCartBehavior>().CollectResourcesFromLootCart();
-				Assert.Equal(gold + free, Have(ResourceManager.ResourceType.GOLD));
+				Assert.Equal(gold + free, CastleTests.Have(Res.GOLD));
 				Assert.True(Singleton.DataManager.ProfileManager.Viewer.GetQuantityOfResourcesInLootCart(ResourceManager.ResourceType.GOLD) > 0);
-				Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/postLootCartCollect "), 300));
+				Assert.True(GameRun.Posted(mark, "postLootCartCollect"));
 			}
 			finally
 			{
@@ -209,17 +208,17 @@ public class MapTests
 	static void LootCart()
 	{
 		Scenes.Cameras();
-		Scenes.Go(null, "MainSceneLayout", typeof(MainSceneLayout)).GetComponent<MainSceneLayout>().enabled = false;
-		LootCartBehavior cart = Scenes.Go(null, "lootCart", typeof(LootCartBehavior)).GetComponent<LootCartBehavior>();
+		Go(null, "MainSceneLayout", typeof(MainSceneLayout)).GetComponent<MainSceneLayout>().enabled = false;
+		LootCartBehavior cart = Go(null, "lootCart", typeof(LootCartBehavior)).GetComponent<LootCartBehavior>();
 		cart.locationLootCart = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 		cart.fTravelTimeMax = 0.5f;
-		cart.resources = Scenes.Go(cart.gameObject, "resources", typeof(MeshRenderer), typeof(BaseGraphicControl));
-		cart.notificationAnchor = Scenes.Go(cart.gameObject, "anchor");
-		LootCartNotificationControl notification = Scenes.Prefab("LootCartNotification", typeof(GUIWidgetInput), typeof(LootCartNotificationControl)).GetComponent<LootCartNotificationControl>();
-		notification.selected = Scenes.Go(notification.gameObject, "selected", typeof(BaseControlContainer));
-		notification.noselected = Scenes.Go(notification.gameObject, "noselected", typeof(BaseControlContainer));
-		notification.goldLabel = Scenes.Label(notification.gameObject, "gold").gameObject;
-		notification.manaLabel = Scenes.Label(notification.gameObject, "mana").gameObject;
+		cart.resources = Go(cart.gameObject, "resources", typeof(MeshRenderer), typeof(BaseGraphicControl));
+		cart.notificationAnchor = Go(cart.gameObject, "anchor");
+		LootCartNotificationControl notification = Prefab("LootCartNotification", typeof(GUIWidgetInput), typeof(LootCartNotificationControl)).GetComponent<LootCartNotificationControl>();
+		notification.selected = Go(notification.gameObject, "selected", typeof(BaseControlContainer));
+		notification.noselected = Go(notification.gameObject, "noselected", typeof(BaseControlContainer));
+		notification.goldLabel = Label(notification.gameObject, "gold").gameObject;
+		notification.manaLabel = Label(notification.gameObject, "mana").gameObject;
 		cart.notificationPrefab = notification.gameObject;
 	}
 }

@@ -1,4 +1,3 @@
-using System.Linq;
 using Prime31;
 using UnityEngine;
 using Xunit;
@@ -13,15 +12,10 @@ public class NotificationTests
 		Assert.Contains(EtceteraAndroid.StandInScheduledNotifications, n => n.secondsFromNow == 3600 && n.title == Singleton.TextManager.GetText("COME_BACK_TITLE"));
 		EngineLoop.Pause(false);
 		Assert.Empty(EtceteraAndroid.StandInScheduledNotifications);
-	}
 
-	[Fact]
-	public void NotificationsLeftScheduledAreCancelledByTheNextRun()
-	{
-		GameRun.Start();
+		// Left scheduled, they are cancelled by a new run's provider from the ids saved on pause.
 		EngineLoop.Pause(true);
 		Assert.NotEmpty(EtceteraAndroid.StandInScheduledNotifications);
-		// A new run's provider reads the ids saved on pause and cancels those notifications.
 		new NotificationProviderAndroid().CancelAllLocalNotifications();
 		Assert.Empty(EtceteraAndroid.StandInScheduledNotifications);
 		EngineLoop.Pause(false);

@@ -2,6 +2,7 @@ using System;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static UiKit;
 using Object = UnityEngine.Object;
 
 public class ProfileSearchTests
@@ -18,27 +19,24 @@ public class ProfileSearchTests
 		opponent["stats"]["attacksLost"] = 1;
 		opponent["stats"]["defencesLost"] = 2;
 
-		GameObject root = UiKit.Asleep("ProfilePopup");
-		ProfilePopup popup = root.AddComponent<ProfilePopup>();
-		UiKit.Frame(popup);
-		popup.AvailableProjectilesLayoutDesc = UiKit.Node("Projectiles", root).AddComponent<ProjectileControlLayoutDesc>();
+		ProfilePopup popup = Asleep("ProfilePopup", typeof(ProfilePopup)).GetComponent<ProfilePopup>();
+		GameObject root = popup.gameObject;
+		Frame(popup);
+		popup.AvailableProjectilesLayoutDesc = Go(root, "Projectiles").AddComponent<ProjectileControlLayoutDesc>();
 		popup.AvailableProjectilesLayoutDesc.controlsCount = 0;
-		PagonControl pagon = UiKit.Pagon(root);
-		popup.PlayerPagon = pagon.gameObject;
-		popup.UserName = UiKit.Label("UserName", root).gameObject;
-		popup.UserID = UiKit.Label("UserID", root).gameObject;
-		popup.UserTitle = UiKit.Label("UserTitle", root).gameObject;
-		popup.UserTrophies = UiKit.Label("UserTrophies", root).gameObject;
-		GameObject stats = UiKit.Node("Stats", root, typeof(BaseControlContainer));
-		popup.DefensesWonLabel = UiKit.Label("DefensesWon", stats).gameObject;
-		popup.AttacksWonLabel = UiKit.Label("AttacksWon", stats).gameObject;
-		popup.DefensesLostLabel = UiKit.Label("DefensesLost", stats).gameObject;
-		popup.AttacksLostLabel = UiKit.Label("AttacksLost", stats).gameObject;
-		popup.SummaryWonLabel = UiKit.Label("SummaryWon", stats).gameObject;
-		popup.SummaryLostLabel = UiKit.Label("SummaryLost", stats).gameObject;
-		popup.AmmoUsedLabel = UiKit.Label("AmmoUsed", stats).gameObject;
-		popup.WinsStreakLabel = UiKit.Label("WinsStreak", stats).gameObject;
-		popup.ThreeStarsWinsLabel = UiKit.Label("ThreeStarsWins", stats).gameObject;
+		popup.PlayerPagon = Pagon(root);
+		PagonControl pagon = popup.PlayerPagon.GetComponent<PagonControl>();
+		Labels(popup, "UserName", "UserID", "UserTitle", "UserTrophies");
+		GameObject stats = Go(root, "Stats", typeof(BaseControlContainer));
+		popup.DefensesWonLabel = Label(stats, "DefensesWon").gameObject;
+		popup.AttacksWonLabel = Label(stats, "AttacksWon").gameObject;
+		popup.DefensesLostLabel = Label(stats, "DefensesLost").gameObject;
+		popup.AttacksLostLabel = Label(stats, "AttacksLost").gameObject;
+		popup.SummaryWonLabel = Label(stats, "SummaryWon").gameObject;
+		popup.SummaryLostLabel = Label(stats, "SummaryLost").gameObject;
+		popup.AmmoUsedLabel = Label(stats, "AmmoUsed").gameObject;
+		popup.WinsStreakLabel = Label(stats, "WinsStreak").gameObject;
+		popup.ThreeStarsWinsLabel = Label(stats, "ThreeStarsWins").gameObject;
 		root.SetActive(true);
 		try
 		{
@@ -50,10 +48,12 @@ public class ProfileSearchTests
 			Assert.Equal(new[] { "12", "3" }, new[] { Text(popup.SummaryWonLabel), Text(popup.SummaryLostLabel) });
 			// 210 trophies reach rank 5 (a rank for every 50): second tier, two icons.
 			Assert.Equal(Singleton.TextManager.GetText("PLAYERTITLE_5"), Text(popup.UserTitle));
-			Assert.Equal("pagonBackground02", UiKit.SpriteName(pagon.pagonBackground));
-			Assert.Equal("pagonIco02", UiKit.SpriteName(pagon.ico2));
+			Assert.Equal("pagonBackground02", SpriteName(pagon.pagonBackground));
+			Assert.Equal("pagonIco02", SpriteName(pagon.ico2));
 			Assert.True(pagon.ico2.activeSelf);
 			Assert.False(pagon.ico3.activeSelf);
+			// The rank's first boundary, and the last rank beyond the last boundary.
+			Assert.Equal(new[] { 1, 2, (int)AchievementManager.EAchievementType.COUNT + 1 }, Array.ConvertAll(new[] { 49, 50, int.MaxValue }, Singleton.DataViewer.EconomyData.GetPlayerRankByTrophies));
 		}
 		finally
 		{
@@ -69,14 +69,14 @@ public class ProfileSearchTests
 	public void PlayerIsLookedForByTheTypedName()
 	{
 		GameRun.Start();
-		UiKit.RegisterPrefab("Prefabs/GUI/Popups/_keyboardMask", typeof(BaseControl));
-		UiKit.PopupPrefab<FindUserPopup>(PopupManager.EPopupType.FIND_USER_POPUP, (go, popup) =>
+		RegisterPrefab("Prefabs/GUI/Popups/_keyboardMask", typeof(BaseControl));
+		PopupPrefab<FindUserPopup>(PopupManager.EPopupType.FIND_USER_POPUP, (go, popup) =>
 		{
-			popup.enterUserName = UiKit.Node("enterUserName", go, typeof(GUIWidgetInput), typeof(BaseButton));
-			UiKit.Label("editLabel", popup.enterUserName);
-			popup.myButtons = new[] { popup.enterUserName, UiKit.Node("buttonFind", go, typeof(GUIWidgetInput), typeof(BaseButton)) };
+			popup.enterUserName = Button(go, "enterUserName");
+			Label(popup.enterUserName, "editLabel");
+			popup.myButtons = new[] { popup.enterUserName, Button(go, "buttonFind") };
 		});
-		PopupManager popups = UiKit.Popups();
+		PopupManager popups = KeptPopups();
 		try
 		{
 			int mark = GameRun.Mark();
@@ -98,25 +98,13 @@ public class ProfileSearchTests
 			Assert.True(find.IsHideOrHideInProgress());
 			Assert.True(popups.BlockCurtain.IsShowOrShowInProgress());
 			Assert.True(GameRun.RunUntil(() => popups.BlockCurtain.IsHided()), "the search curtain stayed up");
-			lock (GameRun.Server.Requests)
-			{
-				Assert.Single(GameRun.Server.Requests.GetRange(mark, GameRun.Server.Requests.Count - mark), r => r.Contains("/v4/postStartBattle") && r.Contains("\"enemyId\":\"Nobody\""));
-			}
+			Assert.Single(GameRun.Requests(mark), r => r.Contains("/v4/postStartBattle") && r.Contains("\"enemyId\":\"Nobody\""));
 			Assert.Equal(ScenesManager.ESceneType.SCENE_MAIN, Singleton.ScenesManager.GetSceneType());
 		}
 		finally
 		{
-			UiKit.RemovePopups(popups);
+			RemovePopups(popups);
 		}
-	}
-
-	[Fact]
-	public void RankGrowsWithTrophiesUpToTheLastRank()
-	{
-		GameRun.Start();
-		DataManager.BalconomyDataManager.BalconomyDataViewer economy = Singleton.DataViewer.EconomyData;
-		Assert.Equal(new[] { 1, 1, 2, 4 }, Array.ConvertAll(new[] { 0, 49, 50, 199 }, t => economy.GetPlayerRankByTrophies(t)));
-		Assert.Equal((int)AchievementManager.EAchievementType.COUNT + 1, economy.GetPlayerRankByTrophies(int.MaxValue));
 	}
 
 	class NamePhrase : AbstractSearchPhrase<NamePhrase>

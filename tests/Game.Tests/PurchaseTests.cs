@@ -7,8 +7,6 @@ public class PurchaseTests
 {
 	const string Pack = "gems_pack_1";
 
-	static int Gems { get { return Singleton.ResourceManager.GetQuantityOfResourceOfType(ResourceManager.ResourceType.RUBY); } }
-
 	static PriceBonusData PackData { get { return Singleton.DataManager.BalconomyManager.Viewer.GetPriceBonusDataByInAppID(Pack); } }
 
 	// Buys the pack as the shop's in-app button does; the mall's answer, or null if none came. The
@@ -41,11 +39,11 @@ public class PurchaseTests
 		Singleton.InAppManager.RequestProductData(null);
 		Assert.Equal("0.99 EUR", Singleton.InAppManager.GetInAppFormattedPrice(PackData));
 
-		int gems = Gems, mark = GameRun.Mark();
+		int gems = CastleTests.Have(ResourceManager.ResourceType.RUBY), mark = GameRun.Mark();
 		Assert.False(Buy());
 		Assert.True(GameRun.Reached(mark, "/_internal/server/health/"));
 		Assert.False(GameRun.Reached(mark, "iap/verify"));
-		Assert.Equal(gems, Gems);
+		Assert.Equal(gems, CastleTests.Have(ResourceManager.ResourceType.RUBY));
 	}
 
 	// A completed store purchase is credited only after the server accepts its receipt; a receipt of
@@ -56,7 +54,7 @@ public class PurchaseTests
 	public void AReceiptIsVerifiedBeforeAnyCredit(bool ownPackage)
 	{
 		GameRun.Start();
-		int gems = Gems, mark = GameRun.Mark();
+		int gems = CastleTests.Have(ResourceManager.ResourceType.RUBY), mark = GameRun.Mark();
 		State? state = null;
 		InAppPurchaseInterface.InAppPurchaseHandler seen = d => state = d.InAppPurchaseState;
 		Singleton.InAppManager.OnInAppPurchase += seen;
@@ -67,7 +65,7 @@ public class PurchaseTests
 
 		Assert.Equal(ownPackage ? State.NOT_AUTHORIZED_SERWER : State.NOT_AUTHORIZED_LOCAL, state);
 		Assert.Equal(ownPackage, GameRun.Reached(mark, "iap/verify"));
-		Assert.Equal(gems, Gems);
+		Assert.Equal(gems, CastleTests.Have(ResourceManager.ResourceType.RUBY));
 		// A receipt the server refused stays unfinished: buying again checks it again, no new charge.
 		Assert.Equal(ownPackage, Singleton.InAppManager.HasAnUnfinishedTransactionForProduct(PackData));
 		if (ownPackage)

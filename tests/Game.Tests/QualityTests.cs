@@ -28,15 +28,13 @@ public class QualityTests
 			SystemInfo.systemMemorySize = 768;
 			quality.Initalize();
 			Assert.Equal(new object[] { QualityManager.EQualitySettings.SD, "2x" }, new object[] { quality.QualitySettings, tk2dSystem.CurrentPlatform });
-			GameObject lowMemOnly = new GameObject("LowMemOnly");
-			lowMemOnly.AddComponent<DestroyGameObjectOnLowMemDevice>();
+			GameObject lowMemOnly = UiKit.Go(null, "LowMemOnly", typeof(DestroyGameObjectOnLowMemDevice));
 			GameRun.Frames(1);
 			Assert.True(lowMemOnly == null, "kept on a low-memory device");
 			SystemInfo.systemMemorySize = 2048;
 			quality.Initalize();
 			Assert.Equal(new object[] { QualityManager.EQualitySettings.HD, "4x" }, new object[] { quality.QualitySettings, tk2dSystem.CurrentPlatform });
-			GameObject kept = new GameObject("Kept");
-			kept.AddComponent<DestroyGameObjectOnLowMemDevice>();
+			GameObject kept = UiKit.Go(null, "Kept", typeof(DestroyGameObjectOnLowMemDevice));
 			GameRun.Frames(1);
 			Assert.False(kept == null, "destroyed on a device with enough memory");
 			Object.Destroy(kept);
@@ -55,7 +53,7 @@ public class QualityTests
 	public void UnsupportedDeviceGoesToTheRestartScene()
 	{
 		GameRun.Start();
-		ActivityTests.ChangeScene(ScenesManager.ESceneType.SCENE_MAIN);
+		Assert.True(Scenes.Leave());
 		int memory = SystemInfo.systemMemorySize;
 		try
 		{
@@ -71,7 +69,7 @@ public class QualityTests
 		finally
 		{
 			SystemInfo.systemMemorySize = memory;
-			ActivityTests.ChangeScene(ScenesManager.ESceneType.SCENE_MAIN);
+			Assert.True(Scenes.Leave());
 		}
 	}
 }

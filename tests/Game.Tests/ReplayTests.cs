@@ -23,7 +23,9 @@ public class ReplayTests
 			GameObject shot = Scenes.Shoot();
 			GameRun.Frames(30);
 			shot.SendMessage("OnTriggerEnter2D", Scenes.Tile(Scenes.Room(RoomType.BUILDER)));
-			foreach (GameObject room in Singleton.CastleManager.myCastle.Rooms.Where(r => r.GetComponent<BaseRoom>().RoomType != RoomType.THRONE).Take(3).ToList())
+			// Half of the rooms (the castle is the opponent's own) knocked out: one star.
+			int count = Singleton.CastleManager.myCastle.Rooms.Count, hits = (count + 1) / 2, percent = 100 * hits / count;
+			foreach (GameObject room in Singleton.CastleManager.myCastle.Rooms.Where(r => r.GetComponent<BaseRoom>().RoomType != RoomType.THRONE).Take(hits).ToList())
 			{
 				Scenes.Hit(room, 10000f);
 				GameRun.Frames(15);
@@ -43,8 +45,8 @@ public class ReplayTests
 
 			// Posted with its fight, and given back by the fight history.
 			byte[] replay = Singleton.BattleManager.bReplay;
-			Assert.True(GameRun.RunUntil(() => GameRun.Reached(mark, "/postReplay "), 300));
-			Assert.Contains(Convert.ToBase64String(replay), Scenes.Body(mark, "/postReplay "));
+			Assert.True(GameRun.Posted(mark, "postReplay"));
+			Assert.Contains(Convert.ToBase64String(replay), GameRun.Requests(mark).Last(r => r.Contains("/postReplay ")));
 			Assert.True(GameRun.RunUntil(() => FightNotificationLogic.GetList(NotificationPopup.ENotificationCategory.NOTIFICATION_ATTACK).Any(n => n.Replay == Convert.ToBase64String(replay)), 300), "no replay in the history");
 
 			// Played back, as a report's replay button starts it, until it goes back to MAIN.
@@ -64,7 +66,7 @@ public class ReplayTests
 			try
 			{
 				Assert.True(GameRun.RunUntil(() => Singleton.ReplayManager.GetReplayRemainingTimeInSeconds() < seconds, 120));
-				Assert.True(GameRun.RunUntil(() => layout.DamageResult.GetTextFromLabel().Contains("50%"), 600), "no damage shown");
+				Assert.True(GameRun.RunUntil(() => layout.DamageResult.GetTextFromLabel().Contains(percent + "%"), 600), "no damage shown");
 				Assert.True(Scenes.Loaded(ScenesManager.ESceneType.SCENE_MAIN), "the replay did not end");
 			}
 			finally
@@ -73,7 +75,7 @@ public class ReplayTests
 				Singleton.ReplayManager.OnBattleDamageCountChange -= onScore;
 			}
 			Assert.Equal(1, stars);
-			Assert.Equal(50, score);
+			Assert.Equal(percent, score);
 		}
 	}
 }

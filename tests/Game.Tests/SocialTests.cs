@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -11,25 +12,25 @@ public class SocialTests
 	public void InvitationsAndSharesAreComposedFromTemplatesAndNotSignedInIsHandled()
 	{
 		GameRun.Start();
-		List<string> opened = new List<string>();
-		Application.LogCallback onLog = (text, stack, type) => { if (text.StartsWith(OpenUrl)) opened.Add(Uri.UnescapeDataString(text.Substring(OpenUrl.Length))); };
 		RuntimePlatform platform = Application.platform;
 		bool? facebookSent = null;
-		Application.logMessageReceived += onLog;
+		List<string> log;
 		try
 		{
-			Application.platform = RuntimePlatform.Android;
-			Singleton.SocialManager.Invitations.SendSMSInvitation("CODE42");
-			Singleton.SocialManager.Invitations.SendEmailInvitation("CODE42");
-			Singleton.SocialManager.Sharing.SendWhatsAppShare("Come & see");
-			// A device that sends no text messages drops the invitation.
-			Application.platform = RuntimePlatform.WindowsPlayer;
-			Singleton.SocialManager.Invitations.SendSMSInvitation("CODE42");
-			Singleton.SocialManager.Invitations.SendFacebookInvitation(sent => facebookSent = sent);
+			log = GameRun.Logged(() =>
+			{
+				Application.platform = RuntimePlatform.Android;
+				Singleton.SocialManager.Invitations.SendSMSInvitation("CODE42");
+				Singleton.SocialManager.Invitations.SendEmailInvitation("CODE42");
+				Singleton.SocialManager.Sharing.SendWhatsAppShare("Come & see");
+				// A device that sends no text messages drops the invitation.
+				Application.platform = RuntimePlatform.WindowsPlayer;
+				Singleton.SocialManager.Invitations.SendSMSInvitation("CODE42");
+				Singleton.SocialManager.Invitations.SendFacebookInvitation(sent => facebookSent = sent);
+			});
 		}
 		finally
 		{
-			Application.logMessageReceived -= onLog;
 			Application.platform = platform;
 		}
 
@@ -38,7 +39,7 @@ public class SocialTests
 			"sms:?body=Build a castle, load your catapult and attack other castles. Get the game here: http://invite.game.example/sms1 and start building. Use my code for a bonus: CODE42",
 			"mailto:?subject=Come and play with me&body=Join me in the siege!\n\nBuild a castle, load your catapult and attack other castles.\n\nGet the game here: http://invite.game.example/mail1 and start building.\n\nUse my code for a bonus: CODE42",
 			"whatsapp://send?text=Come & see"
-		}, opened);
+		}, log.Where(line => line.StartsWith(OpenUrl)).Select(line => Uri.UnescapeDataString(line.Substring(OpenUrl.Length))));
 		Assert.False(facebookSent);
 	}
 }

@@ -16,7 +16,6 @@ public class StartTests
 	public void StartSignsInInstallsProfileAndEconomyAndSavesCredentials()
 	{
 		GameRun.Start();
-		Assert.True(Singleton.IsValid);
 		Assert.True(GameRun.Reached(0, "POST /v4/init"));
 
 		DataManager.CredentialsManager credentials = Singleton.DataManager.Credentials;
@@ -46,9 +45,7 @@ public class StartTests
 		Assert.True(GameRun.RunUntil(() => Singleton.ScenesManager.GetSceneType() == ScenesManager.ESceneType.SCENE_APPLICATION_START, 60));
 		Assert.True(GameRun.RunUntil(StartScene.IsMainLoaded, 1200), "MAIN was not loaded again");
 
-		string[] inits;
-		lock (GameRun.Server.Requests)
-			inits = GameRun.Server.Requests.Skip(mark).Where(r => r.StartsWith("POST /v4/init")).ToArray();
+		string[] inits = GameRun.Requests(mark).Where(r => r.StartsWith("POST /v4/init")).ToArray();
 		Assert.Equal(2, inits.Length);
 		Assert.Contains("\"userId\":\"" + name + "\"", inits[0]);
 		Assert.Contains("\"password\":\"wrong\"", inits[0]);

@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
+using static UiKit;
 using Object = UnityEngine.Object;
 
 public class StoryTests
@@ -28,12 +30,12 @@ public class StoryTests
 		progress.occured = false;
 		profile.currentTutorialState = (int)TutorialManager.ETutorialState.TUTORIAL_END;
 
-		UiKit.PopupPrefab<StoryCharacterTextPopup>(PopupManager.EPopupType.STORY_CHARACTER_TEXT_POPUP, (go, popup) =>
+		PopupPrefab<StoryCharacterTextPopup>(PopupManager.EPopupType.STORY_CHARACTER_TEXT_POPUP, (go, popup) =>
 		{
 			popup.leftDialogBox = DialogBox("left", go);
 			popup.rightDialogBox = DialogBox("right", go);
 		});
-		PopupManager popups = UiKit.Popups();
+		PopupManager popups = KeptPopups();
 		try
 		{
 			BasicEnemyUserData enemy = new BasicEnemyUserData();
@@ -43,34 +45,26 @@ public class StoryTests
 			{
 				Singleton.StoryManager.BattleEnded(enemy, 2);
 			}
-			ReloadCastle();
+			Assert.True(Scenes.Leave());
 			Assert.Null(popups.GetPopup(PopupManager.EPopupType.STORY_CHARACTER_TEXT_POPUP));
 
 			Singleton.StoryManager.BattleEnded(enemy, 1);
-			ReloadCastle();
+			Assert.True(Scenes.Leave());
 			Assert.True(GameRun.RunUntil(() => Shown(popups)), "the hint was not shown");
 			StoryCharacterTextPopup hint = popups.StoryCharacterTextPopup;
 			Assert.Equal(Singleton.TextManager.GetText("HINT_TEXT8"), hint.leftDialogBox.transform.Find("dialogTextLabel").GetComponent<TextFieldExtension>().realText);
-			Assert.Equal("magik", UiKit.SpriteName(hint.leftDialogBox.transform.Find("dialogCharacter").gameObject));
+			Assert.Equal("magik", SpriteName(hint.leftDialogBox.transform.Find("dialogCharacter").gameObject));
 			Assert.False(hint.rightDialogBox.activeSelf);
-			Assert.True(GameRun.RunUntil(() => Posted(mark, eventId) == 5), "the story progress was not posted");
+			Assert.True(GameRun.RunUntil(() => GameRun.Requests(mark).Count(r => r.Contains("/v4/StoryProgress") && r.Contains(eventId)) == 5), "the story progress was not posted");
 
 			hint.Hide(0f);
-			ReloadCastle();
+			Assert.True(Scenes.Leave());
 			Assert.False(GameRun.RunUntil(() => Shown(popups), 30), "the hint was shown twice");
 		}
 		finally
 		{
 			profile.currentTutorialState = tutorialState;
-			UiKit.RemovePopups(popups);
-		}
-	}
-
-	static int Posted(int mark, string eventId)
-	{
-		lock (GameRun.Server.Requests)
-		{
-			return GameRun.Server.Requests.GetRange(mark, GameRun.Server.Requests.Count - mark).FindAll(r => r.Contains("/v4/StoryProgress") && r.Contains(eventId)).Count;
+			RemovePopups(popups);
 		}
 	}
 
@@ -86,22 +80,9 @@ public class StoryTests
 
 	static GameObject DialogBox(string name, GameObject parent)
 	{
-		GameObject box = UiKit.Node(name, parent, typeof(BaseControlContainer));
-		UiKit.Label("dialogTextLabel", box);
-		UiKit.Sprite("dialogCharacter", box, "magik", "boss", "babeczka", "budowlaniec", "blacksmith");
+		GameObject box = Go(parent, name, typeof(BaseControlContainer));
+		Label(box, "dialogTextLabel");
+		Sprite(box, "dialogCharacter", "magik", "boss", "babeczka", "budowlaniec", "blacksmith");
 		return box;
-	}
-
-	/// <summary>The castle scene loads again, as when the player comes back from the map.</summary>
-	public static void ReloadCastle()
-	{
-		bool loaded = false;
-		ScenesManager.LevelStateCallback onLoad = (scene, phase) => loaded |= phase == ScenesManager.LevelStatePhase.END;
-		Singleton.ScenesManager.OnSceneLoad += onLoad;
-		Singleton.CastleManager.SetCastleSource(CastleManager.CastleSource.CASTLE_FROM_PROFILE);
-		Singleton.ScenesManager.ChangeScene(ScenesManager.ESceneType.SCENE_MAIN);
-		bool done = GameRun.RunUntil(() => loaded, 600);
-		Singleton.ScenesManager.OnSceneLoad -= onLoad;
-		Assert.True(done, "the castle scene did not load");
 	}
 }

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static UiKit;
 using Object = UnityEngine.Object;
 
 public class TutorialTests
@@ -21,14 +23,14 @@ public class TutorialTests
 		int savedState = profile.currentTutorialState;
 		profile.currentTutorialState = (int)TutorialManager.ETutorialState.LOGIN_WINDOW;
 		PopupManager popups = UsernamePopups();
-		GameObject root = UiKit.Asleep("MainScene");
+		GameObject root = Asleep("MainScene");
 		MainLayout(root);
-		TutorialManager tutorial = UiKit.Node("TutorialManager", root).AddComponent<TutorialManager>();
-		tutorial.maskButton = UiKit.Node("mask", tutorial.gameObject, typeof(GUIWidgetInput), typeof(BaseButton));
+		TutorialManager tutorial = Go(root, "TutorialManager").AddComponent<TutorialManager>();
+		tutorial.maskButton = Button(tutorial.gameObject, "mask");
 		tutorial.dialogBox = DialogBox("dialogBox", tutorial.gameObject);
 		tutorial.enemyDialogBox = DialogBox("enemyDialogBox", tutorial.gameObject);
-		tutorial.arrowIco = UiKit.Node("arrow", tutorial.gameObject, typeof(UIScaler), typeof(TutorialArrowControl));
-		tutorial.firstPlanNode = tutorial.secondPlanNode = UiKit.Node("plan", tutorial.gameObject);
+		tutorial.arrowIco = Go(tutorial.gameObject, "arrow", typeof(UIScaler), typeof(TutorialArrowControl));
+		tutorial.firstPlanNode = tutorial.secondPlanNode = Go(tutorial.gameObject, "plan");
 		root.SetActive(true);
 		int mark = GameRun.Mark();
 		try
@@ -37,13 +39,21 @@ public class TutorialTests
 			tutorial.StartTutorialStateMachine();
 			GameRun.Frames(2);
 			Assert.Equal(Text("TUTORIALDIALOG_1"), DialogText(tutorial.dialogBox));
-			Assert.Equal("magik", UiKit.SpriteName(tutorial.dialogBox.GetComponent<TutorialDialogBox>().dialogCharacter));
+			Assert.Equal("magik", SpriteName(tutorial.dialogBox.GetComponent<TutorialDialogBox>().dialogCharacter));
 			tutorial.maskButton.GetComponent<GUIWidgetInput>().OnClick();
 			Assert.True(GameRun.RunUntil(() => popups.UsernamePopup != null && popups.UsernamePopup.IsShow()), "the name popup was not shown");
 			GameRun.Frames(1);
 
 			UsernamePopup namePopup = popups.UsernamePopup;
+			// Each local rule refuses its name with its own message.
+			Assert.Equal("MESSAGE_LOGIN_EMPTY_FIELD", TryName(namePopup, null));
 			Assert.Equal("MESSAGE_LOGIN_STARTS_WITH_NON_LETTER", TryName(namePopup, "9lives"));
+			Assert.Equal("MESSAGE_LOGIN_TO_SHORT", TryName(namePopup, "Ro"));
+			Assert.Equal("MESSAGE_LOGIN_CONTAINS_SPACES", TryName(namePopup, "Robin Hood"));
+			Assert.Equal("MESSAGE_LOGIN_SECOND_CHARACTER_MUST_BE_DIGIT_CHAR_OR_UNDERSCORE", TryName(namePopup, "R-bin"));
+			Assert.Equal("MESSAGE_LOGIN_TWO_DOTS_NEXT_TO_EACH_OTHER", TryName(namePopup, "Ro..bin"));
+			Assert.Equal("MESSAGE_LOGIN_MAY_CONTAIN_LETTERS_AND_NUMBERS_ONLY", TryName(namePopup, "Rob#n"));
+			Assert.Equal("MESSAGE_USERNAME_TOO_LONG", TryName(namePopup, new string('r', 33)));
 			Assert.False(GameRun.Reached(mark, "/v4/postDisplayName"));
 			TryName(namePopup, "Robin_1");
 			Assert.True(GameRun.RunUntil(() => DialogText(tutorial.dialogBox) == Text("TUTORIALDIALOG_2")), "the dialogs did not go on after the name");
@@ -60,38 +70,10 @@ public class TutorialTests
 		{
 			Object.Destroy(root);
 			GameRun.Frames(1);
-			UiKit.RemovePopups(popups);
+			RemovePopups(popups);
 			profile.currentTutorialState = savedState;
 			Usefull.Request.PostTutorialProgress(savedState);
 			GameRun.Frames(5);
-		}
-	}
-
-	/// <summary>Each local rule refuses its name with its own message, and nothing is posted.</summary>
-	[Fact]
-	public void NameBreakingALocalRuleIsRefused()
-	{
-		GameRun.Start();
-		PopupManager popups = UsernamePopups();
-		int mark = GameRun.Mark();
-		try
-		{
-			Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.USERNAME_POPUP, new UsernamePopup.UsernamePopupParams(0f));
-			Assert.True(GameRun.RunUntil(() => popups.UsernamePopup != null && popups.UsernamePopup.IsShow()));
-			GameRun.Frames(1);
-			UsernamePopup namePopup = popups.UsernamePopup;
-			Assert.Equal("MESSAGE_LOGIN_EMPTY_FIELD", TryName(namePopup, null));
-			Assert.Equal("MESSAGE_LOGIN_TO_SHORT", TryName(namePopup, "Ro"));
-			Assert.Equal("MESSAGE_LOGIN_CONTAINS_SPACES", TryName(namePopup, "Robin Hood"));
-			Assert.Equal("MESSAGE_LOGIN_SECOND_CHARACTER_MUST_BE_DIGIT_CHAR_OR_UNDERSCORE", TryName(namePopup, "R-bin"));
-			Assert.Equal("MESSAGE_LOGIN_TWO_DOTS_NEXT_TO_EACH_OTHER", TryName(namePopup, "Ro..bin"));
-			Assert.Equal("MESSAGE_LOGIN_MAY_CONTAIN_LETTERS_AND_NUMBERS_ONLY", TryName(namePopup, "Rob#n"));
-			Assert.Equal("MESSAGE_USERNAME_TOO_LONG", TryName(namePopup, new string('r', 33)));
-			Assert.False(GameRun.Reached(mark, "/v4/postDisplayName"));
-		}
-		finally
-		{
-			UiKit.RemovePopups(popups);
 		}
 	}
 
@@ -129,19 +111,7 @@ public class TutorialTests
 
 	static int[] PostedStates(int mark)
 	{
-		List<int> states = new List<int>();
-		lock (GameRun.Server.Requests)
-		{
-			foreach (string request in GameRun.Server.Requests.GetRange(mark, GameRun.Server.Requests.Count - mark))
-			{
-				Match m = Regex.Match(request, "/v4/TutorialProgress .*\"tutorialState\":(\\d+)");
-				if (m.Success)
-				{
-					states.Add(int.Parse(m.Groups[1].Value));
-				}
-			}
-		}
-		return states.ToArray();
+		return GameRun.Requests(mark).Select(r => Regex.Match(r, "/v4/TutorialProgress .*\"tutorialState\":(\\d+)")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value)).ToArray();
 	}
 
 	static string Text(string key)
@@ -156,49 +126,48 @@ public class TutorialTests
 
 	static GameObject DialogBox(string name, GameObject parent)
 	{
-		GameObject go = UiKit.Node(name, parent);
+		GameObject go = Go(parent, name);
 		TutorialDialogBox box = go.AddComponent<TutorialDialogBox>();
-		box.dialogLabel = UiKit.Label("dialogLabel", go).gameObject;
-		box.dialogCharacter = UiKit.Sprite("dialogCharacter", go, "magik", "boss", "babeczka", "budowlaniec", "blacksmith").gameObject;
+		box.dialogLabel = Label(go, "dialogLabel").gameObject;
+		box.dialogCharacter = Sprite(go, "dialogCharacter", "magik", "boss", "babeczka", "budowlaniec", "blacksmith").gameObject;
 		return go;
 	}
 
 	/// <summary>The popup manager with the name popup's prefab: its name field, start button and message.</summary>
 	static PopupManager UsernamePopups()
 	{
-		UiKit.RegisterPrefab("Prefabs/GUI/Popups/_keyboardMask", typeof(BaseControl));
-		UiKit.PopupPrefab<UsernamePopup>(PopupManager.EPopupType.USERNAME_POPUP, (go, popup) =>
+		RegisterPrefab("Prefabs/GUI/Popups/_keyboardMask", typeof(BaseControl));
+		PopupPrefab<UsernamePopup>(PopupManager.EPopupType.USERNAME_POPUP, (go, popup) =>
 		{
-			popup.buttonStart = UiKit.Node("buttonStart", go, typeof(GUIWidgetInput), typeof(BaseButton));
-			popup.enterYourName = UiKit.Node("createUserName", go, typeof(GUIWidgetInput), typeof(BaseButton));
-			UiKit.Label("editLabel", popup.enterYourName, 40);
-			popup.messageText = UiKit.Label("messageText", go).gameObject;
+			popup.buttonStart = Button(go, "buttonStart");
+			popup.enterYourName = Button(go, "createUserName");
+			Label(popup.enterYourName, "editLabel", 40);
+			popup.messageText = Label(go, "messageText").gameObject;
 			popup.myButtons = new[] { popup.buttonStart, popup.enterYourName };
 		});
-		return UiKit.Popups();
+		return KeptPopups();
 	}
 
 	/// <summary>The castle scene's layout, which the tutorial switches to its own look: every part a button.</summary>
 	static void MainLayout(GameObject parent)
 	{
-		GameObject go = UiKit.Node("MainSceneLayout", parent);
-		MainSceneLayout layout = go.AddComponent<MainSceneLayout>();
-		layout.myButtons = new GameObject[0];
+		MainSceneLayout layout = Go(parent, "MainSceneLayout", typeof(MainSceneLayout)).GetComponent<MainSceneLayout>();
+		GameObject go = layout.gameObject;
 		foreach (FieldInfo field in typeof(MainSceneLayout).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 		{
 			if (field.FieldType == typeof(GameObject))
 			{
-				field.SetValue(layout, UiKit.Node(field.Name, go, typeof(BaseButton)));
+				field.SetValue(layout, Go(go, field.Name, typeof(BaseButton)));
 			}
 		}
-		UiKit.Label("playerNameLabel", layout.ProfileButton);
-		UiKit.Label("playerTitleLabel", layout.ProfileButton);
-		UiKit.Node("notificationControl", layout.ShopButton, typeof(BaseControl));
-		layout.BuildersCountLabel = UiKit.Label("BuildersCountLabel", go).gameObject;
-		layout.TrophiesCountLabel = UiKit.Label("TrophiesCountLabel", go).gameObject;
-		layout.GoldButton = UiKit.Node("GoldButton", go, typeof(ResourceControl));
-		layout.ManaButton = UiKit.Node("ManaButton", go, typeof(ResourceControl));
-		layout.RubyButton = UiKit.Node("RubyButton", go, typeof(ResourceControl));
-		layout.PlayerPagon = UiKit.Pagon(go).gameObject;
+		Label(layout.ProfileButton, "playerNameLabel");
+		Label(layout.ProfileButton, "playerTitleLabel");
+		Go(layout.ShopButton, "notificationControl", typeof(BaseControl));
+		layout.BuildersCountLabel = Label(go, "BuildersCountLabel").gameObject;
+		layout.TrophiesCountLabel = Label(go, "TrophiesCountLabel").gameObject;
+		layout.GoldButton = Go(go, "GoldButton", typeof(ResourceControl));
+		layout.ManaButton = Go(go, "ManaButton", typeof(ResourceControl));
+		layout.RubyButton = Go(go, "RubyButton", typeof(ResourceControl));
+		layout.PlayerPagon = Pagon(go);
 	}
 }

@@ -15,18 +15,11 @@ namespace UnityEngine.SceneManagement
 
 	internal sealed class SceneData
 	{
-		static int s_NextHandle;
 		internal readonly string name;
-		internal readonly int buildIndex;
-		internal readonly int handle = ++s_NextHandle;
 		internal bool isLoaded = true;
 		internal readonly List<GameObject> roots = new List<GameObject>();
 
-		internal SceneData(string name, int buildIndex)
-		{
-			this.name = name;
-			this.buildIndex = buildIndex;
-		}
+		internal SceneData(string name) { this.name = name; }
 	}
 
 	public struct Scene : IEquatable<Scene>
@@ -36,26 +29,14 @@ namespace UnityEngine.SceneManagement
 		internal Scene(SceneData data) { m_Data = data; }
 
 		public string name { get { return m_Data != null ? m_Data.name : null; } }
-		public int buildIndex { get { return m_Data != null ? m_Data.buildIndex : -1; } }
-		public bool isLoaded { get { return m_Data != null && m_Data.isLoaded; } }
-		public int handle { get { return m_Data != null ? m_Data.handle : 0; } }
-		public int rootCount { get { return m_Data != null ? m_Data.roots.Count : 0; } }
 
 		public bool IsValid() { return m_Data != null; }
 
 		public GameObject[] GetRootGameObjects() { return m_Data != null ? m_Data.roots.ToArray() : new GameObject[0]; }
 
-		public void GetRootGameObjects(List<GameObject> rootGameObjects)
-		{
-			rootGameObjects.Clear();
-			if (m_Data != null) rootGameObjects.AddRange(m_Data.roots);
-		}
-
 		public bool Equals(Scene other) { return ReferenceEquals(m_Data, other.m_Data); }
 		public override bool Equals(object other) { return other is Scene && Equals((Scene)other); }
-		public override int GetHashCode() { return handle; }
-		public static bool operator ==(Scene lhs, Scene rhs) { return lhs.Equals(rhs); }
-		public static bool operator !=(Scene lhs, Scene rhs) { return !lhs.Equals(rhs); }
+		public override int GetHashCode() { return m_Data != null ? m_Data.GetHashCode() : 0; }
 	}
 
 	public class SceneManager
@@ -63,39 +44,18 @@ namespace UnityEngine.SceneManagement
 		sealed class Pending
 		{
 			internal string name;
-			internal int buildIndex;
 			internal LoadSceneMode mode;
-			internal SceneData unload;
 			internal AsyncOperation op;
 		}
 
 		static readonly List<KeyValuePair<string, Action>> s_Registered = new List<KeyValuePair<string, Action>>();
 		static readonly List<SceneData> s_Loaded = new List<SceneData>();
 		static readonly List<Pending> s_Pending = new List<Pending>();
-		static SceneData s_Active, s_Loading, s_DontDestroy;
+		static SceneData s_Active = new SceneData(string.Empty), s_Loading, s_DontDestroy = new SceneData("DontDestroyOnLoad");
 
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
-		public static event Action<Scene> sceneUnloaded;
 
-		static SceneManager() { ResetScenes(); }
-
-		public static int sceneCount { get { return s_Loaded.Count; } }
-		public static int sceneCountInBuildSettings { get { return s_Registered.Count; } }
-
-		public static Scene GetActiveScene() { return new Scene(s_Active); }
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (scene.m_Data == null || !s_Loaded.Contains(scene.m_Data)) return false;
-			s_Active = scene.m_Data;
-			return true;
-		}
-
-		public static Scene GetSceneAt(int index)
-		{
-			if (index < 0 || index >= s_Loaded.Count) throw new ArgumentException("Invalid scene index: " + index);
-			return new Scene(s_Loaded[index]);
-		}
+		static SceneManager() { s_Loaded.Add(s_Active); }
 
 		public static Scene GetSceneByName(string name)
 		{
@@ -103,55 +63,14 @@ namespace UnityEngine.SceneManagement
 			return new Scene();
 		}
 
-		public static Scene GetSceneByBuildIndex(int buildIndex)
-		{
-			foreach (SceneData s in s_Loaded) if (s.buildIndex == buildIndex && buildIndex >= 0) return new Scene(s);
-			return new Scene();
-		}
-
-		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, IndexOf(sceneName), mode, null); }
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-		{
-			string name = NameOf(sceneBuildIndex);
-			if (name != null) Queue(name, sceneBuildIndex, mode, null);
-		}
+		public static void LoadScene(string sceneName) { Queue(sceneName, LoadSceneMode.Single, null); }
 
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			AsyncOperation op = new AsyncOperation();
-			Queue(sceneName, IndexOf(sceneName), mode, op);
-			return op;
-		}
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-		{
-			string name = NameOf(sceneBuildIndex);
-			if (name == null) return null;
-			AsyncOperation op = new AsyncOperation();
-			Queue(name, sceneBuildIndex, mode, op);
-			return op;
-		}
-
-		public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-		public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
-
-		public static AsyncOperation UnloadSceneAsync(Scene scene)
-		{
-			if (scene.m_Data == null || !s_Loaded.Contains(scene.m_Data)) return null;
-			if (s_Loaded.Count <= 1)
-			{
-				Debug.LogWarning("Unloading the last loaded scene " + scene.name + " is not supported.");
-				return null;
-			}
-			AsyncOperation op = new AsyncOperation();
-			s_Pending.Add(new Pending { unload = scene.m_Data, op = op });
+			Queue(sceneName, mode, op);
 			return op;
 		}
 
@@ -208,16 +127,9 @@ namespace UnityEngine.SceneManagement
 			return -1;
 		}
 
-		static string NameOf(int index)
+		static void Queue(string name, LoadSceneMode mode, AsyncOperation op)
 		{
-			if (index >= 0 && index < s_Registered.Count) return s_Registered[index].Key;
-			Debug.LogError("Cannot load scene: Invalid scene index (" + index + ").");
-			return null;
-		}
-
-		static void Queue(string name, int index, LoadSceneMode mode, AsyncOperation op)
-		{
-			s_Pending.Add(new Pending { name = name, buildIndex = index, mode = mode, op = op });
+			s_Pending.Add(new Pending { name = name, mode = mode, op = op });
 		}
 
 		// Called by EngineLoop.Frame at the start of a frame.
@@ -226,26 +138,18 @@ namespace UnityEngine.SceneManagement
 			if (s_Pending.Count == 0) return;
 			Pending[] list = s_Pending.ToArray();
 			s_Pending.Clear();
-			for (int i = 0; i < list.Length; i++)
+			foreach (Pending p in list)
 			{
-				Pending p = list[i];
-				if (p.op != null && !p.op.allowSceneActivation)
-				{
-					p.op.m_Progress = 0.9f;
-					for (int j = i; j < list.Length; j++) s_Pending.Add(list[j]);
-					return;
-				}
-				if (p.unload != null) Unload(p.unload);
-				else Load(p.name, p.buildIndex, p.mode);
+				Load(p.name, p.mode);
 				if (p.op != null) p.op.Complete();
 			}
 		}
 
-		static void Load(string name, int buildIndex, LoadSceneMode mode)
+		static void Load(string name, LoadSceneMode mode)
 		{
 			if (mode == LoadSceneMode.Single)
 				foreach (SceneData s in s_Loaded.ToArray()) Unload(s);
-			SceneData scene = new SceneData(name, buildIndex);
+			SceneData scene = new SceneData(name);
 			s_Loaded.Add(scene);
 			if (mode == LoadSceneMode.Single || !s_Loaded.Contains(s_Active)) s_Active = scene;
 			Action build = null;
@@ -261,7 +165,6 @@ namespace UnityEngine.SceneManagement
 				s_Loading = prevLoading;
 				EngineLoop.EndDefer(prev);
 			}
-			if (mode == LoadSceneMode.Single) Time.LevelLoaded();
 			Action<Scene, LoadSceneMode> cb = sceneLoaded;
 			if (cb != null)
 			{
@@ -277,25 +180,6 @@ namespace UnityEngine.SceneManagement
 			scene.isLoaded = false;
 			s_Loaded.Remove(scene);
 			if (s_Active == scene && s_Loaded.Count > 0) s_Active = s_Loaded[0];
-			Action<Scene> cb = sceneUnloaded;
-			if (cb != null)
-			{
-				try { cb(new Scene(scene)); }
-				catch (Exception e) { Debug.LogException(e); }
-			}
-		}
-
-		internal static void ResetScenes()
-		{
-			s_Registered.Clear();
-			s_Loaded.Clear();
-			s_Pending.Clear();
-			sceneLoaded = null;
-			sceneUnloaded = null;
-			s_Loading = null;
-			s_Active = new SceneData(string.Empty, -1);
-			s_Loaded.Add(s_Active);
-			s_DontDestroy = new SceneData("DontDestroyOnLoad", -1);
 		}
 	}
 }
