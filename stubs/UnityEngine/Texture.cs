@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: UnityEngine.Texture, Texture2D and RenderTexture. Nothing is drawn or
-// uploaded; a Texture2D keeps its pixels in memory, reads an image's size in LoadImage and really
-// encodes its pixels in EncodeToJPG.
+// uploaded; a Texture2D keeps its pixels in memory and reads an image's size in LoadImage. Plain:
+// EncodeToJPG makes no image.
 using System;
 
 namespace UnityEngine
@@ -63,7 +63,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		public byte[] EncodeToJPG(int quality) { return JpegEncoder.Encode(Pixels, _width, _height, quality); }
+		public byte[] EncodeToJPG(int quality) { return new byte[0]; }
 
 		static bool ImageSize(byte[] d, out int w, out int h)
 		{
