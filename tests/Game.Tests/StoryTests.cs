@@ -20,12 +20,7 @@ public class StoryTests
 		string eventId = StoryManager.StoryEvent.WE_CLAIM_THIS_LAND_BACK.ToString();
 		// The profile lists its story events as the server keeps them.
 		PlayerJSONProfile.CastleData.StoryProgressData progress = profile.castle.storyProgressList.Find(p => p.eventId == eventId);
-		if (progress == null)
-		{
-			progress = new PlayerJSONProfile.CastleData.StoryProgressData();
-			progress.eventId = eventId;
-			profile.castle.storyProgressList.Add(progress);
-		}
+		Assert.NotNull(progress);
 		progress.eventCounter = 0;
 		progress.occured = false;
 		profile.currentTutorialState = (int)TutorialManager.ETutorialState.TUTORIAL_END;
