@@ -131,7 +131,7 @@ public class AmmoStoragePopup : BasePopup
 					// Opens the armory for the room found by the id "armory", with info buttons
 					// shown.
 					Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.ARMORY_POPUP, 
-						new ArmoryPopup.ArmoryPopupParams(Singleton<DataManager>.Instance.CastleManager.Viewer.GetRoomByID("armory"), true, 0.2f), true);
+						new ArmoryPopup.ArmoryPopupParams(Singleton<DataManager>.Instance.CastleManager.Viewer.GetRoomByID("armory"), true, 0.2f), true, false);
 				break;
 			default:
 				break;

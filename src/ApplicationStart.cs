@@ -147,6 +147,11 @@ public class ApplicationStart : MonoBehaviour
 			if(_loginInProgress == false && _isApplicationRestarted == false)
 			{
 				StartApplication();
+
+				if (_launchNotSupportedScene)
+				{
+					return;
+				}
 			}
 
 			if(_loginInProgress == false)

@@ -426,7 +426,7 @@ public class ArmoryPopup : BasePopup
 				break;
             case "StorageButton":
                     Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.AMMO_STORAGE_POPUP,
-                                                 new AmmoStoragePopup.AmmoStoragePopupParams(0.2f), true);
+                                                 new AmmoStoragePopup.AmmoStoragePopupParams(0.2f), true, false);
                 break;
             case "buttonVideo":
                     // The boost is logged only if an ad actually started; the reward comes later,

@@ -413,6 +413,7 @@ public class CantorPopup : BasePopup
 
         _pdb = pdb;
         _popupMode = mode;
+        _blWindowCloseResult = false;
 
         switch (mode)
         {

@@ -11,14 +11,19 @@ public static partial class Usefull
 	{
 		/// <summary>
 		/// With ignoreQueue a popup that has to wait pushes aside the foremost popup of its level
-		/// or lower (PopupManager.ShowPopup, bForce).
+		/// or lower (PopupManager.ShowPopup, bForce). With hideOtherPopups the popups shown (all but
+		/// the bars) are hidden first; a popup opening another over itself passes false.
 		/// </summary>
-		public static void ShowPopup(PopupManager.EPopupType popupType, BasePopup.PopupParams popupParams = null, bool ignoreQueue = false)
+		public static void ShowPopup(PopupManager.EPopupType popupType, BasePopup.PopupParams popupParams = null, bool ignoreQueue = false, bool hideOtherPopups = false)
 		{
 			if (Singleton.GuiManager.Popups == null)
 			{
 				DebugUtils.LogWarning("ShowPopup - no popup manager in this scene: " + popupType);
 				return;
+			}
+			if (hideOtherPopups)
+			{
+				Singleton.GuiManager.Popups.HideAllPopupsExceptBars(BaseControl.DEFAULT_FADE_TIME);
 			}
 			Singleton.GuiManager.Popups.ShowPopup(popupType, popupParams, ignoreQueue);
 		}

@@ -54,9 +54,9 @@ namespace GameServer
 				case "postDisplayName":
 				{
 					string username = Str(data, "username").Trim();
-					if (username.Length == 0 || username.Length > 20)
+					if (username.Length == 0 || username.Length > 32)
 					{
-						return Reply.Error(400, "VALIDATION_ERROR", "A display name has 1 to 20 characters", path);
+						return Reply.Error(400, "VALIDATION_ERROR", "A display name has 1 to 32 characters", path);
 					}
 					profile["username"] = username;
 					return Reply.Ok();
@@ -244,9 +244,11 @@ namespace GameServer
 				case "CollectResourceFromCollectors":
 				{
 					JsonObject room = Room(profile, Str(data, "roomId"));
+					DateTime collected = DateTimeOffset.FromUnixTimeSeconds((long)Num(data, "collectTimestamp")).UtcDateTime;
 					AddResource(profile, Str(data, "resourceType"), Int(data, "resourceQuantity"));
-					room["resourceProdQuantity"] = 0;
-					room["lastCollectTime"] = DateTimeOffset.FromUnixTimeSeconds((long)Num(data, "collectTimestamp")).UtcDateTime.ToString(TimeFormat, CultureInfo.InvariantCulture);
+					// What did not fit in the storage stays in the room.
+					room["resourceProdQuantity"] = Math.Max(0, RoomStock(room, collected) - Int(data, "resourceQuantity"));
+					room["lastCollectTime"] = collected.ToString(TimeFormat, CultureInfo.InvariantCulture);
 					return Reply.Ok();
 				}
 				case "BoostProduction":
@@ -265,8 +267,18 @@ namespace GameServer
 					AddResource(profile, "RUBY", -Int(data, "hardSpend"));
 					return Reply.Ok();
 				case "DestroyFortification":
-					RemoveRoom(castle, Room(profile, Str(data, "roomId")));
+				{
+					JsonObject room = Room(profile, Str(data, "roomId"));
+					// A tenth of the room's price comes back, as ReinforcementRoomEdit counts it.
+					JsonNode levelData = RoomLevel(RoomId(Str(room, "roomType")), Int(room, "roomLevel"));
+					JsonNode definition = Find("roomsDefinitions", "config", "id", RoomId(Str(room, "roomType")));
+					if (levelData != null && definition != null)
+					{
+						AddResource(profile, CostResource(Str(definition, "buyCostCategoryId")), (int)Math.Round(Int(levelData, "costValue") * 0.1));
+					}
+					RemoveRoom(castle, room);
 					return Reply.Ok();
+				}
 				case "FlipFortification":
 				{
 					JsonObject room = Room(profile, Str(data, "roomId"));
@@ -470,8 +482,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The attacker gets the loot and the trophies (the fight's worth plus the stars, when any
-		/// star was won), the defender loses what was taken from its storage and production rooms;
+		/// The attacker gets the loot and the trophies (the fight's worth plus the damage stars, when
+		/// any was won; the throne star earns none, as in the client's BattleManager.EndBattle), the defender loses what was taken from its storage and production rooms;
 		/// both get the fight in their history and stats.
 		/// </summary>
 		private void EndBattle(User user, JsonObject data)
@@ -482,7 +494,8 @@ namespace GameServer
 			JsonObject defender = fight.Defender.Profile;
 
 			int stars = Int(data, "stars");
-			int earn = stars > 0 ? fight.Trophies + stars : 0;
+			int damageStars = (Int(data, "percent") >= 50 ? 1 : 0) + (Int(data, "percent") == 100 ? 1 : 0);
+			int earn = damageStars > 0 ? fight.Trophies + damageStars : 0;
 			record["stars"] = stars;
 			record["percent"] = Int(data, "percent");
 			record["timestamp"] = UnixNow();
@@ -596,6 +609,27 @@ namespace GameServer
 					positions.Remove(position);
 				}
 			}
+		}
+
+		/// <summary>
+		/// As CastleManager counts it: the room's stock plus what it produced since the last collect
+		/// (twice the rate while boosted), up to the room's capacity.
+		/// </summary>
+		private int RoomStock(JsonObject room, DateTime now)
+		{
+			JsonNode levelData = RoomLevel(RoomId(Str(room, "roomType")), Int(room, "roomLevel"));
+			if (levelData == null)
+			{
+				return Int(room, "resourceProdQuantity");
+			}
+			DateTime last, boostEnd;
+			DateTime.TryParseExact(Str(room, "lastCollectTime"), TimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out last);
+			DateTime.TryParseExact(Str(room, "boostFinishTime"), TimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out boostEnd);
+			DateTime boostedUntil = boostEnd < last ? last : boostEnd > now ? now : boostEnd;
+			double boosted = (boostedUntil - last).TotalSeconds;
+			double normal = (now - boostedUntil).TotalSeconds;
+			double produced = Math.Floor((normal + 2 * boosted) * Num(levelData, "productionRate"));
+			return (int)Math.Min(Int(levelData, "capacity"), Int(room, "resourceProdQuantity") + produced);
 		}
 
 		private static bool IsProduction(JsonObject room)

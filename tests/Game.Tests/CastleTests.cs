@@ -241,7 +241,20 @@ public class CastleTests
 		Assert.Null(Viewer.GetRoomByName(room.Name));
 		Assert.Equal(price, Have(Res.MANA));
 		Assert.True(GameRun.Posted(mark, "CancelBuildingRoom"));
-		Singleton.ResourceManager.AddResourceToStorage(Res.MANA, mana - price);
+
+		// Short again, the offer closed unpaid buys nothing, though the last offer was paid.
+		Singleton.ResourceManager.RemoveResourceQuantity(Res.MANA, price - 50);
+		gems = Have(Res.RUBY);
+		Put(RoomType.TAX_COLLECTOR);
+		castle.ConfirmNewRoomPlacement();
+		Assert.True(GameRun.RunUntil(() => cantor.IsShow(), 60), "the cantor popup is not shown");
+		int unpaid = GameRun.Mark();
+		cantor.Hide(0f);
+		Assert.False(GameRun.RunUntil(() => cantor.IsShow(), 30), "the cantor was offered again");
+		Assert.Equal(new[] { 50, gems }, new[] { Have(Res.MANA), Have(Res.RUBY) });
+		Assert.False(GameRun.Reached(unpaid, "/BuyRoom "));
+		castle.AbortInsertingNewRoom();
+		Singleton.ResourceManager.AddResourceToStorage(Res.MANA, mana - 50);
 	}
 
 	[Fact]

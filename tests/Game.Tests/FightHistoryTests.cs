@@ -20,6 +20,7 @@ public class FightHistoryTests
 	{
 		GameRun.Start();
 		string me = Singleton.DataManager.Credentials.Name;
+		// Two stars at 60%: one for the damage and the throne's, which wins no trophy.
 		string raider = Raid(me, 2, 60, 300, 120);
 		bool attacked = false;
 		Usefull.Request.PostStartBattle(GameRun.Server.Profile("Baron Grim")["userId"].GetValue<string>(), string.Empty,
@@ -34,7 +35,7 @@ public class FightHistoryTests
 		FetchHistory();
 		NotificationCategoryHelper.SingleNotification defence = FightNotificationLogic.GetList(NotificationPopup.ENotificationCategory.NOTIFICATION_DEFENCE)[0];
 		NotificationCategoryHelper.SingleNotification attack = FightNotificationLogic.GetList(NotificationPopup.ENotificationCategory.NOTIFICATION_ATTACK)[0];
-		Assert.Equal(new object[] { raider, NotificationPopup.EResult.LOSS, 300, 120, -12, 2, true }, new object[] { defence.PlayerName, defence.ResultType, defence.Gold, defence.Mana, defence.TrophiesGet, defence.StarCount, defence.CanRevenge() });
+		Assert.Equal(new object[] { raider, NotificationPopup.EResult.LOSS, 300, 120, -11, 2, true }, new object[] { defence.PlayerName, defence.ResultType, defence.Gold, defence.Mana, defence.TrophiesGet, defence.StarCount, defence.CanRevenge() });
 		Assert.Equal(new object[] { "Baron Grim", NotificationPopup.EResult.LOSS, 15, false }, new object[] { attack.PlayerName, attack.ResultType, attack.Percentage, attack.CanRevenge() });
 		Assert.True(badge.activeSelf);
 		Assert.True(Singleton.DataManager.TemporaryManager.Viewer.IsThereDefenceNotificationToPopup());
@@ -56,7 +57,7 @@ public class FightHistoryTests
 			Assert.True(GameRun.RunUntil(() => popups.DefenceRaportPopup != null && popups.DefenceRaportPopup.IsShow()), "the report was not shown");
 			DefenceRaportPopup report = popups.DefenceRaportPopup;
 			Assert.Equal(Singleton.TextManager.GetText("DEFENCELOSE"), report.ResultMainLabel.realText);
-			Assert.Equal(new[] { raider, "300", "120", "-12", "60%" }, new[] { report.PlayerNameLabel.realText, report.LootedGoldLabel.realText, report.LootedManaLabel.realText, report.ResultTrophiesLabel.realText, report.ResultPrcentageLabel.realText });
+			Assert.Equal(new[] { raider, "300", "120", "-11", "60%" }, new[] { report.PlayerNameLabel.realText, report.LootedGoldLabel.realText, report.LootedManaLabel.realText, report.ResultTrophiesLabel.realText, report.ResultPrcentageLabel.realText });
 			Assert.Equal(new[] { "star01", "star01", "star02" }, report.ResultStars.ConvertAll(SpriteName).ToArray());
 			Assert.Equal(report.backgroundLoseColor, report.BackgroundSprite.GetComponent<tk2dSlicedSprite>().color);
 			Assert.False(Singleton.DataManager.TemporaryManager.Viewer.IsThereDefenceNotificationToPopup());

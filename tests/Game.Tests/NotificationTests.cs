@@ -9,7 +9,7 @@ public class NotificationTests
 	{
 		GameRun.Start();
 		EngineLoop.Pause(true);
-		Assert.Contains(EtceteraAndroid.StandInScheduledNotifications, n => n.secondsFromNow == 3600 && n.title == Singleton.TextManager.GetText("COME_BACK_TITLE"));
+		Assert.Contains(EtceteraAndroid.StandInScheduledNotifications, n => n.secondsFromNow == 3600 && n.title == "Your castle misses you");
 		EngineLoop.Pause(false);
 		Assert.Empty(EtceteraAndroid.StandInScheduledNotifications);
 

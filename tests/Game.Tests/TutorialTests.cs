@@ -55,10 +55,12 @@ public class TutorialTests
 			Assert.Equal("MESSAGE_LOGIN_MAY_CONTAIN_LETTERS_AND_NUMBERS_ONLY", TryName(namePopup, "Rob#n"));
 			Assert.Equal("MESSAGE_USERNAME_TOO_LONG", TryName(namePopup, new string('r', 33)));
 			Assert.False(GameRun.Reached(mark, "/v4/postDisplayName"));
-			TryName(namePopup, "Robin_1");
+			// The longest name the rules allow is taken by the server too.
+			string name = "Robin_of_Locksley_and_Sherwood_1";
+			TryName(namePopup, name);
 			Assert.True(GameRun.RunUntil(() => DialogText(tutorial.dialogBox) == Text("TUTORIALDIALOG_2")), "the dialogs did not go on after the name");
-			Assert.Equal("Robin_1", profile.username);
-			Assert.Equal("Robin_1", GameRun.Server.Profile(profile.userId)["username"].GetValue<string>());
+			Assert.Equal(name, profile.username);
+			Assert.Equal(name, GameRun.Server.Profile(profile.userId)["username"].GetValue<string>());
 
 			tutorial.maskButton.GetComponent<GUIWidgetInput>().OnClick();
 			Assert.Equal(Text("TUTORIALDIALOG_3"), DialogText(tutorial.dialogBox));
