@@ -311,11 +311,20 @@ public class NotificationPopup : BasePopup
 		}
 
 		_currentCategory = ENotificationCategory.NOTIFICATION_DEFENCE;
-		Singleton.BattleManager.BattleType = BattleManager.BattleTypeEnum.REVENGE;
 		Hide(0.2f);
 		Usefull.ShortCalls.ShowCurtain(BlockCurtain.ECurtainType.CURTAIN_SEARCH_BATTLE);
-		Usefull.Request.PostStartBattle(notification.PlayerId, notification.FightId, BattleUserLogic.OnBattleUserDataComplete, BattleUserLogic.OnBattleUserDataError);
+		Usefull.Request.PostStartBattle(notification.PlayerId, notification.FightId, OnRevengeUserDataComplete, BattleUserLogic.OnBattleUserDataError);
 		Singleton.BIManager.LogEvent<BIManager.USER_ATTACK_BAEVENT>(BIManager.USER_ATTACK_BAEVENT.ATTACK_FROM_REVENGE);
+	}
+
+	/// <summary>
+	/// The castle pull marks every attack NORMAL, so the revenge is marked after it, before the
+	/// battle scene loads.
+	/// </summary>
+	private static void OnRevengeUserDataComplete(ServerRequest request)
+	{
+		BattleUserLogic.OnBattleUserDataComplete(request);
+		Singleton.BattleManager.BattleType = BattleManager.BattleTypeEnum.REVENGE;
 	}
 
 	/// <summary>
