@@ -7,12 +7,16 @@ using Xunit;
 /// <summary>Job 25: 300 s of real time without a tap logs the player out.</summary>
 public class ActivityTests
 {
+	/// <summary>
+	/// On the host's own popups: a tap postpones the logout; 300 s without one shows "Are you
+	/// there?", and its OK signs in anew and comes back to the castle.
+	/// </summary>
 	[Fact]
-	public void IdlePlayerIsLoggedOutAfter300RealSecondsAndATapPostponesIt()
+	public void IdlePlayerIsLoggedOutAfter300RealSecondsAndSignsInAgain()
 	{
 		GameRun.Start();
-		PopupManager popups = UiKit.KeptPopups();
-		MessagePopup message = popups.MessagePopup;
+		Assert.True(Scenes.Leave());
+		MessagePopup message = Singleton.GuiManager.Popups.MessagePopup;
 		try
 		{
 			Tap();
@@ -21,26 +25,27 @@ public class ActivityTests
 			RealSeconds(250);
 			Tap();
 			RealSeconds(250);
-			Assert.False(LoggedOut(message), "logged out although a tap came 250 s ago");
+			Assert.False(message.IsShowOrShowInProgress(), "logged out although a tap came 250 s ago");
 			RealSeconds(60);
-			Assert.True(LoggedOut(message), "not logged out after 310 s without a tap");
+			Assert.True(message.IsShowOrShowInProgress(), "not logged out after 310 s without a tap");
 		}
 		finally
 		{
 			Time.timeScale = 1f;
-			UiKit.RemovePopups(popups);
 		}
+		Assert.Equal(new[] { "Are you there?", Singleton.TextManager.GetText("INACTIVITY_LOGOUT") }, new[] { message.titleLabel.realText, message.messageLabel.realText });
+
+		int mark = GameRun.Mark();
+		Assert.True(GameRun.RunUntil(message.IsShow, 60));
+		message.myButtons.First(b => b.name == "buttonOK").GetComponent<GUIWidgetInput>().OnClick();
+		Assert.True(Scenes.Loaded(ScenesManager.ESceneType.SCENE_MAIN), "no castle after the new sign-in");
+		Assert.True(GameRun.Reached(mark, "/v4/init "), "no new sign-in");
 	}
 
 	/// <summary>The listeners waiting for the answer to the message popup.</summary>
 	public static Delegate[] MessageListeners(MessagePopup message)
 	{
 		return ((Delegate)typeof(MessagePopup).GetField("OnYesNoChoosen", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(message)).GetInvocationList();
-	}
-
-	static bool LoggedOut(MessagePopup message)
-	{
-		return MessageListeners(message).Any(d => d.Method.Name == "ResetApplication");
 	}
 
 	static void RealSeconds(int seconds)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static SceneKit;
 using static UiKit;
 using Res = ResourceManager.ResourceType;
 using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
@@ -215,11 +216,12 @@ internal static class Scenes
 			if (Singleton.ScenesManager.GetSceneType() == ScenesManager.ESceneType.SCENE_BATTLE)
 			{
 				Singleton.BattleManager.EndBattle();
-				GameRun.RunUntil(() => Singleton.GuiManager.Popups.SummaryPopup.IsShow(), 120);
+				GameRun.RunUntil(() => Singleton.GuiManager.Popups.SummaryPopup != null && Singleton.GuiManager.Popups.SummaryPopup.IsShow(), 120);
 			}
 			Singleton.ReplayManager.PauseReplaying();
 			if (Singleton.ScenesManager.GetSceneType() != ScenesManager.ESceneType.SCENE_MAIN)
 				GameRun.RunUntil(() => Leave(), 60);
+			HidePopups();
 		}
 	}
 
@@ -252,6 +254,14 @@ internal static class Scenes
 
 		GameObject flying = Prefab("FlyingResourceControl", typeof(FlyingResourceControl), typeof(ComponentRenderPriorityOffset));
 		EngineLoop.RegisterResource("Prefabs/GUI/Controls/FlyingResourceControl", flying);
+		PopupPrefab<SummaryPopup>(PopupManager.EPopupType.SUMMARY_POPUP, (go, popup) =>
+		{
+			popup.myButtons = new[] { Button(go, "buttonOK") };
+			popup.stars = new[] { Go(go, "star1"), Go(go, "star2"), Go(go, "star3") };
+			popup.playerPagon = Pagon(go);
+			popup.enemyPagon = Pagon(go);
+			Labels(popup, "damageResult", "playerName", "playerClanName", "enemyName", "enemyClanName", "goldLabel", "manaLabel", "trophiesLabel", "awardsLabel");
+		});
 		EngineLoop.RegisterScene("BATTLE", () =>
 		{
 			GameObject catapult = new GameObject("catapult");
@@ -262,12 +272,6 @@ internal static class Scenes
 			catapult.AddComponent<BaseCatapultHelper>().catapultCollections = new List<tk2dSpriteCollectionData>();
 			catapult.AddComponent<CatapultRecorder>().arm = control.arm = Go(catapult, "arm");
 			Castle();
-			SummaryPopup popup = Popup<SummaryPopup>(Popups().gameObject, PopupManager.EPopupType.SUMMARY_POPUP);
-			popup.myButtons = new[] { Button(popup.gameObject, "buttonOK") };
-			popup.stars = new[] { Go(popup.gameObject, "star1"), Go(popup.gameObject, "star2"), Go(popup.gameObject, "star3") };
-			popup.playerPagon = Pagon(popup.gameObject);
-			popup.enemyPagon = Pagon(popup.gameObject);
-			Labels(popup, "damageResult", "playerName", "playerClanName", "enemyName", "enemyClanName", "goldLabel", "manaLabel", "trophiesLabel", "awardsLabel");
 
 			Go(null, "cameraOperator", typeof(BattleSceneCameraOperator)).GetComponent<BattleSceneCameraOperator>().zoomMax = 10f;
 			BattleSceneLayout layout = Go(null, "BattleSceneLayout", typeof(BattleSceneLayout)).GetComponent<BattleSceneLayout>();
@@ -301,7 +305,6 @@ internal static class Scenes
 		EngineLoop.RegisterScene("SCOUT", () =>
 		{
 			Castle();
-			Popups();
 			ScoutSceneLayout layout = Go(null, "ScoutSceneLayout", typeof(ScoutSceneLayout)).GetComponent<ScoutSceneLayout>();
 			layout.EnemyGold = Resource(layout.gameObject, "enemyGold");
 			layout.EnemyMana = Resource(layout.gameObject, "enemyMana");
@@ -316,7 +319,6 @@ internal static class Scenes
 			GameObject catapult = new GameObject("catapult");
 			catapult.AddComponent<CatapultPlayer>().arm = Go(catapult, "arm");
 			Castle();
-			Popup<NotificationPopup>(Popups().gameObject, PopupManager.EPopupType.NOTIFICATION_POPUP);
 			ReplaySceneLayout layout = Go(null, "ReplaySceneLayout", typeof(ReplaySceneLayout)).GetComponent<ReplaySceneLayout>();
 			Labels(layout, "DamageResult", "EnemyNameText", "ReplayTimer", "PlayButtonLabel");
 			layout.PlayerGold = Resource(layout.gameObject, "playerGold");
@@ -443,9 +445,8 @@ internal static class Scenes
 
 	internal static SummaryPopup Summary()
 	{
-		SummaryPopup summary = Singleton.GuiManager.Popups.SummaryPopup;
-		Assert.True(GameRun.RunUntil(() => summary.IsShow(), 120), "no summary");
-		return summary;
+		Assert.True(GameRun.RunUntil(() => Singleton.GuiManager.Popups.SummaryPopup != null && Singleton.GuiManager.Popups.SummaryPopup.IsShow(), 120), "no summary");
+		return Singleton.GuiManager.Popups.SummaryPopup;
 	}
 
 	/// <summary>Damage to each tile of the room, as a projectile's hit deals it.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static SceneKit;
 using static UiKit;
 using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
 using RoomData = DataManager.CastleDataManager.CastleData.RoomData;
@@ -13,39 +14,13 @@ using Res = ResourceManager.ResourceType;
 /// </summary>
 public class CastleTests
 {
-	static bool s_Prefabs, s_Loaded;
+	static bool s_Loaded;
 
-	/// <summary>
-	/// The MAIN scene with the profile's castle loaded. Room prefabs are engine assets: each type
-	/// gets one of 2 x 2 tiles with the room script its type is handled by, and the scene a game
-	/// camera looking at the free part of the grid, where new rooms are put down.
-	/// </summary>
+	/// <summary>The host's MAIN scene with the profile's castle loaded, no new room being put down.</summary>
 	internal static Castle Home()
 	{
 		GameRun.Start();
 		Castle old = Singleton.CastleManager.myCastle;
-		if (!s_Prefabs)
-		{
-			s_Prefabs = true;
-			foreach (RoomType type in Enum.GetValues(typeof(RoomType)))
-			{
-				Type script = type == RoomType.TAX_COLLECTOR || type == RoomType.ALCHEMICAL_WORKSHOP ? typeof(BaseResourceProductionRoomEdit)
-					: type.ToString().StartsWith("FORTIFICATIONS") ? typeof(ReinforcementRoomEdit) : typeof(BaseRoomEdit);
-				GameObject prefab = Prefab(type.ToString(), script);
-				BaseRoom room = (BaseRoom)prefab.GetComponent(script);
-				room.RoomWidth = room.RoomHeight = 2;
-				room.RoomGrid = new GameObject[4];
-				for (int i = 0; i < 4; i++)
-				{
-					room.RoomGrid[i] = Go(prefab, "tile" + i);
-					room.RoomGrid[i].transform.localPosition = new Vector3(i % 2 * 2 - 1, i / 2 * 2 - 1, 0);
-				}
-				prefab.AddComponent<BaseRoomHelper>();
-				prefab.AddComponent<ComponentRenderPriorityOffset>();
-				EngineLoop.RegisterResource(Singleton.DataViewer.PrefabData.UidToPrefabPathForCurrentMode(type.ToString(), true), prefab);
-			}
-			RegisterPrefab(Singleton.DataViewer.PrefabData.GetPathForCurrentTheme() + "/" + Singleton.DataViewer.PrefabData.GetRelativePrefabPath("ConstructionDecor"), typeof(tk2dSprite), typeof(ConstructionBoard));
-		}
 		if (!s_Loaded || old == null || Singleton.ScenesManager.GetSceneType() != ScenesManager.ESceneType.SCENE_MAIN
 			|| Singleton.CastleManager.GetCastleSource() != CastleManager.CastleSource.CASTLE_FROM_PROFILE)
 		{
@@ -53,12 +28,6 @@ public class CastleTests
 			Assert.True(Scenes.Leave(), "no castle in MAIN");
 		}
 		Singleton.CastleManager.AbortInsertingNewRoom();
-		if (Singleton.CameraManager.GameCamera == null)
-		{
-			Scenes.Cameras().transform.position = new Vector3(30f, 4f, -10f);
-			GameRun.Frames(1);
-			Singleton.CameraManager.RefreshCameraReferences();
-		}
 		return Singleton.CastleManager.myCastle;
 	}
 
@@ -77,14 +46,14 @@ public class CastleTests
 		return Singleton.ResourceManager.GetQuantityOfResourceOfType(type);
 	}
 
-	/// <summary>Selects the room and drags it to the place, as a tap and a drag on it do.</summary>
+	/// <summary>Selects the room and drags it to the place through its input, as a tap and a drag on it do.</summary>
 	internal static void Drag(GameObject room, Vector3 to)
 	{
+		GUIWidgetInput input = room.GetComponent<GUIWidgetInput>();
 		if (!Singleton.CastleManager.IsThisGOisSelectedRoom(room))
-			Singleton.CastleManager.RoomSelectHandler(room);
-		Singleton.CastleManager.RoomDragStartHandler(room);
-		Singleton.CastleManager.RoomDragHandler(room, to);
-		Singleton.CastleManager.RoomDropHandler(room, to);
+			input.OnClick();
+		foreach (GUIWidgetInput.DragDesc.DragState state in new[] { GUIWidgetInput.DragDesc.DragState.DRAG_START, GUIWidgetInput.DragDesc.DragState.DRAG, GUIWidgetInput.DragDesc.DragState.DROP })
+			input.onDragDrop(new GUIWidgetInput.DragDesc { dragState = state, v3ObjectDragPointPositionWithOffset = to });
 	}
 
 	/// <summary>A room bought with the shop's room button, dragged to the first free place of the grid.</summary>
@@ -98,11 +67,13 @@ public class CastleTests
 		GameRun.Frames(1);
 		shop.GetComponent<GUIWidgetInput>().OnClick();
 		UnityEngine.Object.Destroy(shop);
+		GameRun.Frames(1);
 		Assert.True(Singleton.CastleManager.IsNewRoomOnScene(), "the shop put no room on the scene");
 		GameObject room = Singleton.CastleManager.myCastle.Rooms.Last();
-		for (int y = 2; y < 24; y += 4)
-			for (int x = 2; x < 40; x += 4)
-				if (!Singleton.CastleManager.myCastle.Rooms.Any(r => r != room && Math.Abs(r.transform.position.x - x) < 4f && Math.Abs(r.transform.position.y - y) < 4f))
+		// The host's rooms cover 4 x 4 cells of 2 units.
+		for (int y = 4; y <= 20; y += 4)
+			for (int x = 4; x <= 36; x += 4)
+				if (!Singleton.CastleManager.myCastle.Rooms.Any(r => r != room && Math.Abs(r.transform.position.x - x) < 8f && Math.Abs(r.transform.position.y - y) < 8f))
 				{
 					Drag(room, new Vector3(x, y, 0f));
 					return room;
@@ -110,20 +81,19 @@ public class CastleTests
 		throw new InvalidOperationException("no free place left on the grid");
 	}
 
-	/// <summary>The shared scene's popup manager with the cantor popup (the other popups are not needed here).</summary>
+	/// <summary>The cantor popup, loaded into the host's popup manager from its prefab.</summary>
 	internal static CantorPopup Cantor()
 	{
-		if (Singleton.GuiManager.Popups == null)
+		if (Singleton.GuiManager.Popups.CantorPopup == null)
 		{
-			Popups(manager =>
+			PopupPrefab<CantorPopup>(PopupManager.EPopupType.CANTOR_POPUP, (go, cantor) =>
 			{
-				CantorPopup cantor = Popup<CantorPopup>(manager, PopupManager.EPopupType.CANTOR_POPUP);
-				cantor.myButtons = new[] { Button(cantor.gameObject, "BuyResources") };
+				cantor.myButtons = new[] { Button(go, "BuyResources") };
 				Labels(cantor, "TitleLabel", "MessageLabel");
-				cantor.CostIco = Go(cantor.gameObject, "ico", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
-				cantor.CostLabel = Label(Go(cantor.gameObject, "cost", typeof(BaseControlContainer)), "price");
+				cantor.CostIco = Go(go, "ico", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+				cantor.CostLabel = Label(Go(go, "cost", typeof(BaseControlContainer)), "price");
 			});
-			GameRun.Frames(2);
+			UiKit.Preload(PopupManager.EPopupType.CANTOR_POPUP);
 		}
 		return Singleton.GuiManager.Popups.CantorPopup;
 	}

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static SceneKit;
 using static UiKit;
 
 /// <summary>Job 30: messages, connection and sound.</summary>
@@ -10,11 +11,9 @@ public class ConnectionTests
 	public void MessagesStackAndHideThemselves()
 	{
 		GameRun.Start();
-		// The shared scene's message list and its message prefab, as the scene holds them.
-		MessageManager messages = Go(null, "Messages", typeof(BaseControlContainer), typeof(MessageManager)).GetComponent<MessageManager>();
-		messages.MessagePrefab = Prefab("Message", typeof(BaseControlContainer), typeof(MessageTextControl));
-		messages.MessagePrefab.GetComponent<MessageTextControl>().TextLabel = new List<TextFieldExtension> { Label(messages.MessagePrefab, "Label") };
-		GameRun.Frames(1);
+		// The host's shared scene holds the message list.
+		MessageManager messages = Singleton.GuiManager.Messages;
+		Assert.True(GameRun.RunUntil(() => messages.allMessages.Count == 0, 300));
 
 		MessageTextControl first = Usefull.ShortCalls.ShowSimpleMessageText("first", Color.white);
 		MessageTextControl second = Usefull.ShortCalls.ShowSimpleMessageText("second", Color.red);
@@ -28,7 +27,6 @@ public class ConnectionTests
 		Assert.True(GameRun.RunUntil(() => messages.allMessages.Count == 0, 300));
 		GameRun.Frames(1);
 		Assert.True(first == null && second == null);
-		Object.Destroy(messages.gameObject);
 	}
 
 	[Fact]

@@ -21,10 +21,10 @@ public class DebugTests
 	{
 		GameRun.Start();
 		// The popup as the debug build's prefab holds it: its buttons, clicked through their input.
-		DebugPopup popup = UiKit.Asleep("DebugPopup", typeof(DebugPopup)).GetComponent<DebugPopup>();
+		DebugPopup popup = SceneKit.Asleep("DebugPopup", typeof(DebugPopup)).GetComponent<DebugPopup>();
 		popup.popupType = PopupManager.EPopupType.DEBUG_POPUP;
 		popup.myButtons = new[] { "CheatButton", "AddAllProjectilesButton", "UpgradeProjectilesButton", "DowngradeProjectilesButton", "ClearAllProjectilesButton" }
-			.Select(name => UiKit.Button(popup.gameObject, name)).ToArray();
+			.Select(name => SceneKit.Button(popup.gameObject, name)).ToArray();
 		popup.gameObject.SetActive(true);
 		GameRun.Frames(1);
 

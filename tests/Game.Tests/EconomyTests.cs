@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static SceneKit;
 using static UiKit;
 using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
 using RoomData = DataManager.CastleDataManager.CastleData.RoomData;

@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static SceneKit;
 using static UiKit;
 using Object = UnityEngine.Object;
 
@@ -20,6 +21,8 @@ public class FightHistoryTests
 	{
 		GameRun.Start();
 		string me = Singleton.DataManager.Credentials.Name;
+		// The history was last opened a minute ago.
+		Singleton.DataManager.ProfileManager.Writer.SetLastNotificationVisible(Singleton.TimeMachine.GetRealUtcTime().AddMinutes(-1));
 		// Two stars at 60%: one for the damage and the throne's, which wins no trophy.
 		string raider = Raid(me, 2, 60, 300, 120);
 		bool attacked = false;
@@ -40,7 +43,8 @@ public class FightHistoryTests
 		Assert.True(badge.activeSelf);
 		Assert.True(Singleton.DataManager.TemporaryManager.Viewer.IsThereDefenceNotificationToPopup());
 
-		PopupManager popups = HistoryPopups();
+		HistoryPrefabs();
+		PopupManager popups = Singleton.GuiManager.Popups;
 		try
 		{
 			int mark = GameRun.Mark();
@@ -64,11 +68,26 @@ public class FightHistoryTests
 
 			FetchHistory();
 			Assert.False(badge.activeSelf);
+
+			// Answered with a revenge from the history, the fight is a revenge to its end: the
+			// summary's way out goes back to the history.
+			using (Scenes.Start())
+			{
+				Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.NOTIFICATION_POPUP, new NotificationPopup.NotificationPopupParams(NotificationPopup.ENotificationCategory.NOTIFICATION_DEFENCE, 0f));
+				Assert.True(GameRun.RunUntil(() => popups.NotificationPopup.IsShow()), "the history was not shown");
+				GameRun.Frames(1);
+				popups.NotificationPopup.entriesContainer.transform.GetChild(0).Find("buttonRevenge").GetComponent<GUIWidgetInput>().OnClick();
+				Assert.True(Scenes.Loaded(ScenesManager.ESceneType.SCENE_BATTLE), "no battle scene");
+				Assert.Equal(BattleManager.BattleTypeEnum.REVENGE, Singleton.BattleManager.BattleType);
+				Scenes.End().myButtons[0].GetComponent<GUIWidgetInput>().OnClick();
+				Assert.True(Scenes.Loaded(ScenesManager.ESceneType.SCENE_MAIN), "not back at the castle");
+				Assert.True(GameRun.RunUntil(() => ShownAfterOthers(popups.NotificationPopup)), "the history was not shown after the revenge");
+			}
 		}
 		finally
 		{
 			Object.Destroy(badge);
-			RemovePopups(popups);
+			HidePopups();
 		}
 	}
 
@@ -97,8 +116,8 @@ public class FightHistoryTests
 		Assert.True(GameRun.RunUntil(() => fetched), "the fight history was not fetched");
 	}
 
-	/// <summary>The popup manager with the history's and the report's prefabs.</summary>
-	static PopupManager HistoryPopups()
+	/// <summary>The history's and the report's prefabs, which the popup manager loads when they are first shown.</summary>
+	internal static void HistoryPrefabs()
 	{
 		PopupPrefab<NotificationPopup>(PopupManager.EPopupType.NOTIFICATION_POPUP, (go, popup) =>
 		{
@@ -131,6 +150,5 @@ public class FightHistoryTests
 			}
 			popup.PagonControl = Pagon(go);
 		});
-		return KeptPopups();
 	}
 }

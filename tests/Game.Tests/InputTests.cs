@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Object = UnityEngine.Object;
 using UnityEngine;
 using Xunit;
+using static SceneKit;
 using static UiKit;
 
 public class InputTests
@@ -68,13 +69,10 @@ public class InputTests
 	public void SlideAndPinchMoveTheCameraWithinItsBounds()
 	{
 		GameRun.Start();
-		// A castle scene of its own, without the cameras other tests left.
+		// The castle scene's game camera, with the curves its prefab gives it, and a camera operator.
 		Assert.True(Scenes.Leave());
-		GameObject cameraGO = Asleep("GameCamera");
-		cameraGO.tag = "MainCamera";
-		Camera camera = cameraGO.AddComponent<Camera>();
-		camera.orthographic = true;
-		BaseCamera baseCamera = cameraGO.AddComponent<BaseCamera>();
+		BaseCamera baseCamera = Singleton.CameraManager.GameCamera;
+		Camera camera = baseCamera.GetComponent<Camera>();
 		baseCamera.linearCurve = baseCamera.accelerateCurve = baseCamera.slowdownCurve = baseCamera.acceleratedSlowdownCurve = baseCamera.shakeCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 		GameObject operatorGO = Asleep("CameraOperator");
 		MainMenuCameraOperator cameraOperator = operatorGO.AddComponent<MainMenuCameraOperator>();
@@ -82,7 +80,6 @@ public class InputTests
 		cameraOperator.zoomMax = 20f;
 		cameraOperator.cameraBoundsMinXY = new Vector2(-50f, -20f);
 		cameraOperator.cameraBoundsMaxXY = new Vector2(50f, 20f);
-		cameraGO.SetActive(true);
 		operatorGO.SetActive(true);
 		try
 		{
@@ -120,9 +117,8 @@ public class InputTests
 		finally
 		{
 			Input.SetTouches();
-			Object.Destroy(cameraGO);
 			Object.Destroy(operatorGO);
-			GameRun.Frames(1);
+			Assert.True(Scenes.Leave());
 		}
 	}
 

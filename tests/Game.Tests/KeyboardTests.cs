@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static SceneKit;
 using static UiKit;
 
 public class KeyboardTests

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static SceneKit;
 using static UiKit;
 using Res = ResourceManager.ResourceType;
 
@@ -32,18 +33,20 @@ public class MapTests
 		price.priceLabel = Label(price.gameObject, "price").gameObject;
 		price.priceIco = Go(price.gameObject, "ico");
 		EngineLoop.RegisterResource("Prefabs/GUI/Controls/PriceControlMapCloud", price.gameObject);
+		PopupPrefab<MapSlotContextPopup>(PopupManager.EPopupType.MAP_SLOT_CONTEXT_POPUP, (go, popup) =>
+		{
+			popup.myButtons = new[] { "buttonAttack", "buttonScout", "buttonFindNew", "buttonProfile" }.Select(b => Button(go, b)).ToArray();
+			popup.conqueredCastleContainer = Go(go, "conquered", typeof(BaseControl));
+			popup.enemyCastleContainer = Go(go, "enemy", typeof(BaseControl));
+			Labels(popup, "tributeGoldText", "tributeManaText", "enemyGoldText", "enemyManaText", "userNameLabel", "playerTitleLabel");
+			popup.enemyPagonControl = Pagon(go);
+			popup.PriceContainer = Go(go, "price", typeof(BaseControlContainer));
+			Label(popup.PriceContainer, "premiumButtonTextLabel");
+		});
 		EngineLoop.RegisterScene("MAP", () =>
 		{
 			Scenes.Cameras();
 			Go(null, "particleContainer", typeof(ParticleContainer));
-			MapSlotContextPopup popup = Popup<MapSlotContextPopup>(Popups().gameObject, PopupManager.EPopupType.MAP_SLOT_CONTEXT_POPUP);
-			popup.myButtons = new[] { "buttonAttack", "buttonScout", "buttonFindNew", "buttonProfile" }.Select(b => Button(popup.gameObject, b)).ToArray();
-			popup.conqueredCastleContainer = Go(popup.gameObject, "conquered", typeof(BaseControl));
-			popup.enemyCastleContainer = Go(popup.gameObject, "enemy", typeof(BaseControl));
-			Labels(popup, "tributeGoldText", "tributeManaText", "enemyGoldText", "enemyManaText", "userNameLabel", "playerTitleLabel");
-			popup.enemyPagonControl = Pagon(popup.gameObject);
-			popup.PriceContainer = Go(popup.gameObject, "price", typeof(BaseControlContainer));
-			Label(popup.PriceContainer, "premiumButtonTextLabel");
 
 			MapSceneLayout layout = Go(null, "MapSceneLayout", typeof(MapSceneLayout)).GetComponent<MapSceneLayout>();
 			layout.ProfileButton = Button(layout.gameObject, "buttonProfile");
@@ -132,6 +135,7 @@ public class MapTests
 			string old = slot.user._id;
 			int gems = CastleTests.Have(Res.RUBY);
 			Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.MAP_SLOT_CONTEXT_POPUP, new MapSlotContextPopup.MapSlotParams(map.mapSlots[slot.locationId].gameObject, slot), true);
+			Assert.True(GameRun.RunUntil(() => Singleton.GuiManager.Popups.MapSlotContextPopup != null && Singleton.GuiManager.Popups.MapSlotContextPopup.IsShow()), "the slot's popup was not shown");
 			MapSlotContextPopup popup = Singleton.GuiManager.Popups.MapSlotContextPopup;
 			Assert.Equal(slot.user.username, popup.userNameLabel.GetComponent<TextFieldExtension>().GetTextFromLabel());
 			popup.myButtons.First(b => b.name == "buttonFindNew").GetComponent<GUIWidgetInput>().OnClick();
@@ -195,19 +199,18 @@ public class MapTests
 			}
 			finally
 			{
-				foreach (string name in new[] { "lootCart", "MainSceneLayout", "GameCamera", "GUICamera" })
+				foreach (string name in new[] { "lootCart", "MainSceneLayout" })
 				UnityEngine.Object.Destroy(GameObject.Find(name));
 			}
 		}
 	}
 
 	/// <summary>
-	/// The loot cart of the castle scene, the cameras and the castle's HUD it puts its button under
-	/// (the HUD's own widgets are not built, so it stays disabled).
+	/// The loot cart of the castle scene and the castle's HUD it puts its button under (the HUD's
+	/// own widgets are not built, so it stays disabled).
 	/// </summary>
 	static void LootCart()
 	{
-		Scenes.Cameras();
 		Go(null, "MainSceneLayout", typeof(MainSceneLayout)).GetComponent<MainSceneLayout>().enabled = false;
 		LootCartBehavior cart = Go(null, "lootCart", typeof(LootCartBehavior)).GetComponent<LootCartBehavior>();
 		cart.locationLootCart = AnimationCurve.Linear(0f, 0f, 1f, 1f);

@@ -2,6 +2,7 @@ using System;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static SceneKit;
 using static UiKit;
 using Object = UnityEngine.Object;
 
@@ -76,7 +77,7 @@ public class ProfileSearchTests
 			Label(popup.enterUserName, "editLabel");
 			popup.myButtons = new[] { popup.enterUserName, Button(go, "buttonFind") };
 		});
-		PopupManager popups = KeptPopups();
+		PopupManager popups = Singleton.GuiManager.Popups;
 		try
 		{
 			int mark = GameRun.Mark();
@@ -103,7 +104,7 @@ public class ProfileSearchTests
 		}
 		finally
 		{
-			RemovePopups(popups);
+			HidePopups();
 		}
 	}
 

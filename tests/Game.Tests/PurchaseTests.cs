@@ -10,13 +10,11 @@ public class PurchaseTests
 	static PriceBonusData PackData { get { return Singleton.DataManager.BalconomyManager.Viewer.GetPriceBonusDataByInAppID(Pack); } }
 
 	// Buys the pack as the shop's in-app button does; the mall's answer, or null if none came. The
-	// store's messages are left out (their popup prefabs are engine assets, not written).
+	// store's message is closed, as the player would.
 	static bool? Buy()
 	{
 		bool? result = null;
 		ShoppingMall.BuyOperationCompleteDelegate done = (success, uid) => result = success;
-		PopupManager popups = Singleton.GuiManager.Popups;
-		Singleton.GuiManager.Popups = null;
 		Singleton.ShoppingMall.OnBuyOperationComplete += done;
 		try
 		{
@@ -26,7 +24,7 @@ public class PurchaseTests
 		finally
 		{
 			Singleton.ShoppingMall.OnBuyOperationComplete -= done;
-			Singleton.GuiManager.Popups = popups;
+			UiKit.HidePopups();
 		}
 		return result;
 	}

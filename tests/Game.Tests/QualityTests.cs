@@ -28,13 +28,13 @@ public class QualityTests
 			SystemInfo.systemMemorySize = 768;
 			quality.Initalize();
 			Assert.Equal(new object[] { QualityManager.EQualitySettings.SD, "2x" }, new object[] { quality.QualitySettings, tk2dSystem.CurrentPlatform });
-			GameObject lowMemOnly = UiKit.Go(null, "LowMemOnly", typeof(DestroyGameObjectOnLowMemDevice));
+			GameObject lowMemOnly = SceneKit.Go(null, "LowMemOnly", typeof(DestroyGameObjectOnLowMemDevice));
 			GameRun.Frames(1);
 			Assert.True(lowMemOnly == null, "kept on a low-memory device");
 			SystemInfo.systemMemorySize = 2048;
 			quality.Initalize();
 			Assert.Equal(new object[] { QualityManager.EQualitySettings.HD, "4x" }, new object[] { quality.QualitySettings, tk2dSystem.CurrentPlatform });
-			GameObject kept = UiKit.Go(null, "Kept", typeof(DestroyGameObjectOnLowMemDevice));
+			GameObject kept = SceneKit.Go(null, "Kept", typeof(DestroyGameObjectOnLowMemDevice));
 			GameRun.Frames(1);
 			Assert.False(kept == null, "destroyed on a device with enough memory");
 			Object.Destroy(kept);

@@ -10,7 +10,7 @@ public class RateThisAppTests
 	public void AsksOnTheCastleAfterEnoughSessionsAndRemembersTheAnswer()
 	{
 		GameRun.Start();
-		PopupManager popups = UiKit.KeptPopups();
+		PopupManager popups = Singleton.GuiManager.Popups;
 		try
 		{
 			// The stored state of four sessions, the last one counted five hours ago.
@@ -36,7 +36,7 @@ public class RateThisAppTests
 		}
 		finally
 		{
-			UiKit.RemovePopups(popups);
+			UiKit.HidePopups();
 		}
 	}
 

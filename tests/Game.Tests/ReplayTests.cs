@@ -49,7 +49,10 @@ public class ReplayTests
 			Assert.Contains(Convert.ToBase64String(replay), GameRun.Requests(mark).Last(r => r.Contains("/postReplay ")));
 			Assert.True(GameRun.RunUntil(() => FightNotificationLogic.GetList(NotificationPopup.ENotificationCategory.NOTIFICATION_ATTACK).Any(n => n.Replay == Convert.ToBase64String(replay)), 300), "no replay in the history");
 
-			// Played back, as a report's replay button starts it, until it goes back to MAIN.
+			// Played back, as a report's replay button starts it, until it goes back to MAIN: the
+			// history the report is opened from is loaded.
+			FightHistoryTests.HistoryPrefabs();
+			UiKit.Preload(PopupManager.EPopupType.NOTIFICATION_POPUP);
 			Assert.True(Singleton.ReplayManager.InitializeReplayFromByteArray(replay));
 			Singleton.CastleManager.SetCastleSource(CastleManager.CastleSource.CASTLE_FROM_REPLAY);
 			Singleton.ScenesManager.ChangeScene(ScenesManager.ESceneType.SCENE_REPLAY);

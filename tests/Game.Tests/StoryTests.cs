@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static SceneKit;
 using static UiKit;
 using Object = UnityEngine.Object;
 
@@ -30,7 +31,7 @@ public class StoryTests
 			popup.leftDialogBox = DialogBox("left", go);
 			popup.rightDialogBox = DialogBox("right", go);
 		});
-		PopupManager popups = KeptPopups();
+		PopupManager popups = Singleton.GuiManager.Popups;
 		try
 		{
 			BasicEnemyUserData enemy = new BasicEnemyUserData();
@@ -59,18 +60,13 @@ public class StoryTests
 		finally
 		{
 			profile.currentTutorialState = tutorialState;
-			RemovePopups(popups);
+			HidePopups();
 		}
 	}
 
-	/// <summary>Whether the hint is up; a message that came up first (such as the rate-the-app question) is closed, as the player would.</summary>
 	static bool Shown(PopupManager popups)
 	{
-		if (popups.MessagePopup.IsShow())
-		{
-			popups.MessagePopup.Hide(0f);
-		}
-		return popups.StoryCharacterTextPopup != null && popups.StoryCharacterTextPopup.IsShow();
+		return popups.StoryCharacterTextPopup != null && ShownAfterOthers(popups.StoryCharacterTextPopup);
 	}
 
 	static GameObject DialogBox(string name, GameObject parent)

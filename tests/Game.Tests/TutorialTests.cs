@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static SceneKit;
 using static UiKit;
 using Object = UnityEngine.Object;
 
@@ -72,7 +73,7 @@ public class TutorialTests
 		{
 			Object.Destroy(root);
 			GameRun.Frames(1);
-			RemovePopups(popups);
+			HidePopups();
 			profile.currentTutorialState = savedState;
 			Usefull.Request.PostTutorialProgress(savedState);
 			GameRun.Frames(5);
@@ -135,7 +136,7 @@ public class TutorialTests
 		return go;
 	}
 
-	/// <summary>The popup manager with the name popup's prefab: its name field, start button and message.</summary>
+	/// <summary>The host's popup manager, with the name popup's prefab it loads: its name field, start button and message.</summary>
 	static PopupManager UsernamePopups()
 	{
 		RegisterPrefab("Prefabs/GUI/Popups/_keyboardMask", typeof(BaseControl));
@@ -147,7 +148,7 @@ public class TutorialTests
 			popup.messageText = Label(go, "messageText").gameObject;
 			popup.myButtons = new[] { popup.buttonStart, popup.enterYourName };
 		});
-		return KeptPopups();
+		return Singleton.GuiManager.Popups;
 	}
 
 	/// <summary>The castle scene's layout, which the tutorial switches to its own look: every part a button.</summary>

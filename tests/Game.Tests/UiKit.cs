@@ -1,83 +1,14 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
-using Object = UnityEngine.Object;
+using static SceneKit;
 
 /// <summary>
-/// Builds the scene and prefab objects the code reads (engine assets are not written), in the
-/// plainest form the scripts read, with the game's own classes.
+/// Builds the parts of the popups and scenes the jobs open beyond the host's (engine assets are not
+/// written), in the plainest form the scripts read, with the game's own classes.
 /// </summary>
 static class UiKit
 {
-	/// <summary>An inactive root: its scripts wake when it is activated, after the test set their fields.</summary>
-	public static GameObject Asleep(string name, params Type[] components)
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		return Add(go, components);
-	}
-
-	public static GameObject Go(GameObject parent, string name, params Type[] components)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-			go.transform.SetParent(parent.transform, false);
-		return Add(go, components);
-	}
-
-	public static GameObject Prefab(string name, params Type[] components)
-	{
-		return Add(EngineLoop.CreatePrefab(name), components);
-	}
-
-	public static void RegisterPrefab(string path, params Type[] components)
-	{
-		EngineLoop.RegisterResource(path, Prefab(path.Substring(path.LastIndexOf('/') + 1), components));
-	}
-
-	/// <summary>The components, their arrays and curves empty as the engine's serialization gives them.</summary>
-	static GameObject Add(GameObject go, Type[] components)
-	{
-		foreach (Type type in components)
-		{
-			Component component = go.AddComponent(type);
-			foreach (FieldInfo field in type.GetFields().Where(f => f.GetValue(component) == null))
-			{
-				if (field.FieldType.IsArray)
-					field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), 0));
-				else if (field.FieldType == typeof(AnimationCurve))
-					field.SetValue(component, new AnimationCurve());
-			}
-		}
-		return go;
-	}
-
-	public static GameObject Button(GameObject parent, string name)
-	{
-		return Go(parent, name, typeof(GUIWidgetInput), typeof(BaseButton));
-	}
-
-	public static TextFieldExtension Label(GameObject parent, string name, int maxChars = 9999)
-	{
-		GameObject go = Go(parent, name, typeof(MeshRenderer), typeof(TextMesh), typeof(BaseGraphicControl));
-		go.GetComponent<TextMesh>().font = new Font();
-		TextFieldExtension label = go.AddComponent<TextFieldExtension>();
-		label.maxChars = maxChars;
-		return label;
-	}
-
-	/// <summary>A label for each of the named fields of the component.</summary>
-	public static void Labels(Component component, params string[] fields)
-	{
-		foreach (string name in fields)
-		{
-			FieldInfo field = component.GetType().GetField(name);
-			TextFieldExtension label = Label(component.gameObject, name);
-			field.SetValue(component, field.FieldType == typeof(GameObject) ? (object)label.gameObject : label);
-		}
-	}
-
 	/// <summary>A tk2d sprite whose collection holds the given sprite names.</summary>
 	public static tk2dSprite Sprite(GameObject parent, string name, params string[] spriteNames)
 	{
@@ -114,24 +45,6 @@ static class UiKit
 		return control;
 	}
 
-	/// <summary>A popup of the type under the parent, with the base controls every shown popup reads.</summary>
-	public static T Popup<T>(GameObject parent, PopupManager.EPopupType type) where T : BasePopup
-	{
-		T popup = Go(parent, type.ToString(), typeof(T)).GetComponent<T>();
-		popup.popupType = type;
-		Frame(popup);
-		return popup;
-	}
-
-	public static void Frame(BasePopup popup)
-	{
-		popup.popupBaseControls = Go(popup.gameObject, "base", typeof(PopupBaseControl));
-		PopupBaseControl controls = popup.popupBaseControls.GetComponent<PopupBaseControl>();
-		controls.popupLabel = Label(popup.popupBaseControls, "label").gameObject;
-		controls.popupBackground = Go(popup.popupBaseControls, "background", typeof(tk2dSlicedSprite));
-		controls.topWindowBackground = Go(popup.popupBaseControls, "top", typeof(MeshRenderer), typeof(tk2dSlicedSprite), typeof(BaseGraphicControl));
-	}
-
 	/// <summary>
 	/// The prefab the popup manager loads for a popup type; build adds its parts and sets its
 	/// fields before it is registered.
@@ -146,43 +59,27 @@ static class UiKit
 		EngineLoop.RegisterResource("Prefabs/GUI/Popups/" + windowName, popup.gameObject);
 	}
 
-	/// <summary>
-	/// The GUI's popup manager with its background mask, block curtain and message popup, and the
-	/// popups add puts under it before it wakes; it starts on the next frame.
-	/// </summary>
-	public static PopupManager Popups(Action<GameObject> add = null)
+	/// <summary>Hides the popups a test left up in the host's popup manager, as a scene change does.</summary>
+	public static void HidePopups()
 	{
-		RegisterPrefab("Prefabs/GUI/Controls/ReferLabel", typeof(TextMesh), typeof(BaseGraphicControl), typeof(TextFieldExtension));
-		GameObject root = Asleep("PopupManager", typeof(PopupManager));
-		PopupManager manager = root.GetComponent<PopupManager>();
-		manager.backgroundMask = Go(root, "mask", typeof(MeshRenderer), typeof(tk2dSlicedSprite), typeof(BaseGraphicControl));
-		BlockCurtain curtain = Popup<BlockCurtain>(root, PopupManager.EPopupType.BLOCK_CURTAIN);
-		curtain.RotateCircle = Go(curtain.gameObject, "circle", typeof(RotateBehaviour));
-		curtain.infoLabel = Label(curtain.gameObject, "info").gameObject;
-		MessagePopup message = Popup<MessagePopup>(root, PopupManager.EPopupType.MESSAGE_POPUP);
-		Labels(message, "titleLabel", "messageLabel");
-		message.questionButtons = Go(message.gameObject, "questionButtons", typeof(BaseControlContainer));
-		message.infoButtons = Go(message.gameObject, "infoButtons", typeof(BaseControlContainer));
-		message.myButtons = new[] { Button(message.questionButtons, "buttonYes"), Button(message.questionButtons, "buttonNo"), Button(message.infoButtons, "buttonOK") };
-		if (add != null)
-			add(root);
-		root.SetActive(true);
-		return manager;
+		Singleton.GuiManager.Popups.HideAllPopupsExceptBars(0f);
+		GameRun.Frames(1);
 	}
 
-	/// <summary>The popup manager kept across scene loads as the game keeps it, started; RemovePopups ends it.</summary>
-	public static PopupManager KeptPopups()
+	/// <summary>The popup of the type loaded from its prefab, as the popup manager preloads it.</summary>
+	public static BasePopup Preload(PopupManager.EPopupType type)
 	{
-		PopupManager manager = Popups();
-		Object.DontDestroyOnLoad(manager.gameObject);
-		GameRun.Frames(1);
-		return manager;
+		PopupManager.PreloadWindow(type);
+		GameRun.RunUntil(() => Singleton.GuiManager.Popups.GetPopup(type) != null, 30);
+		return Singleton.GuiManager.Popups.GetPopup(type);
 	}
 
-	public static void RemovePopups(PopupManager popups)
+	/// <summary>Whether the popup is up; popups that came up before it (a message, a story hint) are closed, as the player would.</summary>
+	public static bool ShownAfterOthers(BasePopup popup)
 	{
-		Singleton.GuiManager.Popups = null;
-		Object.Destroy(popups.gameObject);
-		GameRun.Frames(1);
+		foreach (BasePopup other in UnityEngine.Object.FindObjectsOfType<BasePopup>())
+			if (other != popup && other.popupType != PopupManager.EPopupType.BLOCK_CURTAIN && other.IsShow())
+				other.Hide(0f);
+		return popup.IsShow();
 	}
 }
