@@ -358,14 +358,13 @@ internal static class Scenes
 		Cameras();
 	}
 
-	/// <summary>The scene's game and GUI cameras; gives the game camera.</summary>
-	internal static GameObject Cameras()
+	/// <summary>The scene's game and GUI cameras.</summary>
+	internal static void Cameras()
 	{
 		GameObject game = Go(null, "GameCamera", typeof(Camera), typeof(BaseCamera));
 		game.GetComponent<Camera>().orthographic = true;
 		game.tag = "MainCamera";
 		Go(null, "GUICamera", typeof(Camera), typeof(BaseCamera)).GetComponent<Camera>().orthographic = true;
-		return game;
 	}
 
 	/// <summary>The stars a battle's layout fills and the star that flies to each.</summary>
