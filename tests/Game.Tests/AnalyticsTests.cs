@@ -13,9 +13,11 @@ public class AnalyticsTests
 		int flurry = FlurryAnalytics.StandInEvents.Count, gameAnalytics = GameAnalytics.StandInEvents.Count;
 
 		// Gems exchanged for gold, as the shop's exchange button buys them.
-		int gold = 10, gems = Singleton.DataViewer.EconomyData.GetExchangeRescourcesGemsCost(gold);
+		int gold = 10, gems = Singleton.DataViewer.EconomyData.GetExchangeRescourcesGemsCost(gold), mark = GameRun.Mark();
 		Assert.True(Singleton.ShoppingMall.IDecideToBuyThisPreciousPriceBonusData(new PriceBonusData(gems, "exchangeGemsForResource", gold, PriceBonusData.ResourceType.GOLD)));
 		Usefull.Request.PostExchangeResources(gems, "GOLD", gold, null, null);
+		// Posted before the test ends, so no later test reads the server's gems before it lands.
+		Assert.True(GameRun.Posted(mark, "ExchangeResources"));
 
 		FlurryAnalytics.StandInEvent logged = Assert.Single(FlurryAnalytics.StandInEvents.Skip(flurry));
 		Assert.Equal("SHOP_ITEM_EXCHANGE", logged.Name);

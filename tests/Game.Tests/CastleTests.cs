@@ -138,8 +138,10 @@ public class CastleTests
 		Assert.True(GameRun.Posted(mark, "SetRoomPosition"));
 
 		// A new room costs its price and waits at level 0 for its builder.
-		int mana = Have(Res.MANA);
 		PriceBonusData price = new PriceBonusData(RoomType.TREASURY_VAULT, PriceBonusData.PBDType.PBD_ROOM);
+		// Its price in hand, whatever earlier tests have spent.
+		Singleton.ResourceManager.AddResourceToStorage(Res.MANA, price.Price);
+		int mana = Have(Res.MANA);
 		GameObject vaultRoom = Put(RoomType.TREASURY_VAULT);
 		castle.ConfirmNewRoomPlacement();
 		RoomData vault = Viewer.GetRoomByName(vaultRoom.GetComponent<BaseRoom>().GetRoomName());
@@ -158,8 +160,10 @@ public class CastleTests
 		// An upgrade, bought as the upgrade popup buys it, is cancelled with its price given back.
 		GameObject throneRoom = Room("throneHall0");
 		RoomData throne = Viewer.GetRoomByName("throneHall0");
-		int gold = Have(Res.GOLD), level = throne.Level;
+		int level = throne.Level;
 		PriceBonusData upgrade = new PriceBonusData(throne.Type, PriceBonusData.PBDType.PBD_ROOM_UPGRADE, level + 1);
+		Singleton.ResourceManager.AddResourceToStorage(Res.GOLD, upgrade.Price);
+		int gold = Have(Res.GOLD);
 		Assert.True(castle.IsAnyBuilderFree(true) && castle.CanRoomBeUpdated(throne));
 		Assert.True(Singleton.ShoppingMall.IDecideToBuyThisPreciousPriceBonusData(upgrade));
 		castle.UpgradeRoom(throneRoom);
@@ -233,6 +237,7 @@ public class CastleTests
 		Home();
 		CastleManager castle = Singleton.CastleManager;
 		int mark = GameRun.Mark();
+		Singleton.ResourceManager.AddResourceToStorage(Res.GOLD, new PriceBonusData(RoomType.FORTIFICATIONS_WALL_LEFT, PriceBonusData.PBDType.PBD_ROOM).Price);
 		GameObject wall = Put(RoomType.FORTIFICATIONS_WALL_LEFT);
 		castle.ConfirmNewRoomPlacement();
 		int layoutId = castle.GetSelectedRoomData().RoomLayoutID;

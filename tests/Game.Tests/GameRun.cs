@@ -12,7 +12,8 @@ using Xunit;
 /// <summary>
 /// The program, started once per test run as the start command starts it: the game server stand-in
 /// (in this process, on a free port that the saved application settings point at) and the host's
-/// start scene, run until the MAIN scene is loaded. Tests then act on that one running game.
+/// start scene, run until the MAIN scene is loaded. Tests then act on that one running game, in
+/// an order xunit shuffles on each run.
 /// </summary>
 public static class GameRun
 {
@@ -25,6 +26,10 @@ public static class GameRun
 		if (s_Started)
 		{
 			Assert.True(s_Ready, "the game did not start");
+			// What a test that failed may have left: its popups, which hold back the next ones in
+			// the popup manager's queue, and a new room being put down.
+			Singleton.CastleManager.AbortInsertingNewRoom();
+			UiKit.HidePopups();
 			return;
 		}
 		s_Started = true;

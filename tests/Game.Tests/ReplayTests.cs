@@ -20,6 +20,9 @@ public class ReplayTests
 			Scenes.Attack(target.user._id);
 			Singleton.BattleManager.BeginBattle();
 			Assert.True(Singleton.ReplayManager.IsRecording);
+			// The fast shot chosen, as its button in the battle does: the catapult keeps the ammo of
+			// the last battle, or the first stored, which earlier tests change.
+			Singleton.CatapultManager.ChangeCurrentlyUsedAmmoType("fast");
 			GameObject shot = Scenes.Shoot();
 			GameRun.Frames(30);
 			shot.SendMessage("OnTriggerEnter2D", Scenes.Tile(Scenes.Room(RoomType.BUILDER)));
