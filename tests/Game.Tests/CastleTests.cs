@@ -16,7 +16,7 @@ public class CastleTests
 {
 	static bool s_Loaded;
 
-	/// <summary>The host's MAIN scene with the profile's castle loaded, no new room being put down.</summary>
+	/// <summary>The host's MAIN scene with the profile's castle loaded (GameRun.Start has dropped a new room left being put down).</summary>
 	internal static Castle Home()
 	{
 		GameRun.Start();
@@ -27,7 +27,6 @@ public class CastleTests
 			s_Loaded = true;
 			Assert.True(Scenes.Leave(), "no castle in MAIN");
 		}
-		Singleton.CastleManager.AbortInsertingNewRoom();
 		return Singleton.CastleManager.myCastle;
 	}
 
