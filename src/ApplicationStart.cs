@@ -263,7 +263,7 @@ public class ApplicationStart : MonoBehaviour
 		case ErrorDataJSON.ErrorType.FORBIDDEN:
 			Timer _timer = new Timer();
 			_timer.OnTimeElapsed += TryLoginAgain;
-			_timer.Start(1000.0f);
+			_timer.Start(1.0f);
 
 			
 			break;
@@ -372,7 +372,7 @@ public class ApplicationStart : MonoBehaviour
 		case ErrorDataJSON.ErrorType.FORBIDDEN:
 			Timer _timer = new Timer();
 			_timer.OnTimeElapsed += TryLoginAgain;
-			_timer.Start(1000.0f);
+			_timer.Start(1.0f);
 
 			break;
 			
