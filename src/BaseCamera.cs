@@ -119,6 +119,7 @@ public class BaseCamera : MonoBehaviour
 
 	private float _fShakeAmplitude = 0.0f;
 	private bool _bShakeInProgress = false;
+	private Vector3 _v3ShakeOffset = Vector3.zero;
 
 	private Vector2 _minXY = Vector2.zero;
 	private Vector2 _maxXY = Vector2.zero;
@@ -224,6 +225,7 @@ public class BaseCamera : MonoBehaviour
 							{
 								_v3CurrentPosition.x = _TargetRigidBody.position.x + _fOffsetMin*Mathf.Sign(_TargetRigidBody.velocity.x);
 								fDestOrtho = _fMinOrtho;
+								_fCurrentCameraOrtho = Mathf.Lerp(_fCurrentCameraOrtho, fDestOrtho, fProgressCurveFollow);
 							}
 							
 							_v3CurrentPosition.y = _v3StartPosition.y + (_TargetRigidBody.transform.position.y - _v3StartPosition.y) * fProgressCurveFollow;
@@ -246,7 +248,7 @@ public class BaseCamera : MonoBehaviour
 						               _fMoveToTime);
 						// Zoom takes a ratio; dividing the minimum by the current size gives the
 						// factor that lands on the minimum.
-						Zoom(_fMinOrtho / _fCurrentCameraOrtho, ECameraCurve.CURVE_ACCELERATE_SLOWDOWN, _fMoveToTime);
+						Zoom(_fMinOrtho / _myCamera.orthographicSize, ECameraCurve.CURVE_ACCELERATE_SLOWDOWN, _fMoveToTime);
 					}
 				}
 				else
@@ -392,10 +394,11 @@ public class BaseCamera : MonoBehaviour
 			// Amplitude scales the curve value, and each frame adds a random offset inside a
 			// circle of that radius.
 			float fProgressCurveShake = _currentShakeCurve.Evaluate(_fLinearProgres) * _fShakeAmplitude;
-			_myCamera.transform.position += new Vector3(
+			_v3ShakeOffset = new Vector3(
 				UnityEngine.Random.insideUnitCircle.x * fProgressCurveShake,
 				UnityEngine.Random.insideUnitCircle.y * fProgressCurveShake,
 				0);
+			_myCamera.transform.position += _v3ShakeOffset;
 		}
 	}
 
@@ -554,10 +557,9 @@ public class BaseCamera : MonoBehaviour
 
 	void Start()
 	{
-		if (Camera.main != null)
+		if (_myCamera == null)
 		{
-			// The camera is read only if some main camera exists; otherwise _myCamera stays null
-			// and the next line throws.
+			// The camera is read from the Camera component on this object.
 			_myCamera = GetComponent<Camera>();
 		}
 
@@ -626,6 +628,9 @@ public class BaseCamera : MonoBehaviour
 		if(staticCamera)
 			return;
 
+		_myCamera.transform.position -= _v3ShakeOffset;
+		_v3ShakeOffset = Vector3.zero;
+
 		MoveUpdate();
 		ZoomUpdate();
 		ShakeUpdate();
@@ -638,7 +643,11 @@ public class BaseCamera : MonoBehaviour
 		}
 		
 		// Clamping runs last so moves, shake and overrides never show space outside the world.
+		// What the clamp takes off a shake is taken off the offset undone next frame.
+		Vector3 v3Unclamped = _myCamera.transform.position;
 		ClampCameraPositionToWorldSize();
+		if (_v3ShakeOffset != Vector3.zero)
+			_v3ShakeOffset += _myCamera.transform.position - v3Unclamped;
 	}
 	
 	public AnimationCurve GetCurve(ECameraCurve curve)
