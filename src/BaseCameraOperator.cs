@@ -162,6 +162,7 @@ public class BaseCameraOperator : MonoBehaviour
 			case SlidePhase.SLIDE_BEGAN:
 			{
 				GameCamera.StopMoveTo();
+				_inertiaSlide = false;
 				break;
 			}
 			case SlidePhase.SLIDE_MOVED:
