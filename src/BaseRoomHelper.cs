@@ -111,8 +111,8 @@ using System.Collections.Generic;
         }
 
         /// <summary>
-        /// Fixed seed makes the random corner cuts below the same on every run. Every RoomGrid slot
-        /// must hold a tile with BaseRoomTile here, because null slots are not skipped.
+        /// Fixed seed makes the random corner cuts below the same on every run. Null RoomGrid slots
+        /// are skipped; every other slot must hold a tile with BaseRoomTile here.
         /// </summary>
         public void PrepareRoomTiles()
         {
@@ -124,6 +124,7 @@ using System.Collections.Generic;
             {
                 for(int i = baseScript.RoomGrid.Length - 1; i >= 0; i--)
                 {
+                    if(baseScript.RoomGrid[i] == null) continue;
                     BaseRoomTile baseRoomTile = baseScript.RoomGrid[i].GetComponent<BaseRoomTile>();
                     if(baseRoomTile.RoomTile != null)
                     {
@@ -470,7 +471,8 @@ using System.Collections.Generic;
             {
                 for(int i = baseScript.RoomGrid.Length - 1; i >= 0; i--)
                 {
-                    // Null grid slots are not skipped here and would throw.
+                    // Null grid slots are skipped.
+                    if(baseScript.RoomGrid[i] == null) continue;
                     foreach(Transform child in baseScript.RoomGrid[i].transform)
                     {
                         if(child.GetComponent<DecorControl>() != null || child.GetComponent<BaseDestructibleControl>() != null)
@@ -493,6 +495,7 @@ using System.Collections.Generic;
             {
                 for(int i = baseScript.RoomGrid.Length - 1; i >= 0; i--)
                 {
+                    if(baseScript.RoomGrid[i] == null) continue;
                     foreach(Transform child in baseScript.RoomGrid[i].transform)
                     {
 						if(child.GetComponent<DecorControl>() != null || child.GetComponent<BaseDestructibleControl>() != null)
