@@ -14,7 +14,7 @@ public class BaseRoomTileEffect : MonoBehaviour {
     public virtual void BeginEffect(BaseRoomTile owner)
     {
 		// Every effect resets its local rotation to identity when it starts.
-		transform.localRotation = new Quaternion();
+		transform.localRotation = Quaternion.identity;
     }
 
     public virtual void EndEffect(BaseRoomTile owner)
