@@ -337,6 +337,7 @@ public class BattleManager
 		_iGoldToSend = 0;
 		_iManaToSend = 0;
 		_fBattleResult = 0f;
+		_previousStarCount = 0;
 		
 		//Reset and start timers...
 		this._fElapsedTimeToCheck = 0f;
