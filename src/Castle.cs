@@ -53,19 +53,19 @@ public class Castle : MonoBehaviour
 		foreach (GameObject roomGo in this.Rooms)
 		{
 			BaseRoom baseRoom = roomGo.GetComponent<BaseRoom>();
-			if (roomGo.transform.position.x < TopLeft.x)
+			if (roomGo.transform.position.x - (baseRoom.RoomWidth * BaseRoom.RoomGridSize * 0.5f) < TopLeft.x)
 			{
 				TopLeft.x = roomGo.transform.position.x - (baseRoom.RoomWidth * BaseRoom.RoomGridSize * 0.5f);
 			}
-			if (roomGo.transform.position.y < TopLeft.y)
+			if (roomGo.transform.position.y - (baseRoom.RoomHeight * BaseRoom.RoomGridSize * 0.5f) < TopLeft.y)
 			{
 				TopLeft.y = roomGo.transform.position.y - (baseRoom.RoomHeight * BaseRoom.RoomGridSize * 0.5f);
 			}
-			if (roomGo.transform.position.x > BotRight.x)
+			if (roomGo.transform.position.x + (baseRoom.RoomWidth * BaseRoom.RoomGridSize * 0.5f) > BotRight.x)
 			{
 				BotRight.x = roomGo.transform.position.x + (baseRoom.RoomWidth * BaseRoom.RoomGridSize * 0.5f);
 			}
-			if (roomGo.transform.position.y > BotRight.y)
+			if (roomGo.transform.position.y + (baseRoom.RoomHeight * BaseRoom.RoomGridSize * 0.5f) > BotRight.y)
 			{
 				BotRight.y = roomGo.transform.position.y + (baseRoom.RoomHeight * BaseRoom.RoomGridSize * 0.5f);
 			}
@@ -273,6 +273,11 @@ public class Castle : MonoBehaviour
 			FlagGO.transform.position = (new Vector3(flagPos.x, flagPos.y, FlagGO.transform.position.z));
 		}
 		
+		if (FlagGO == null)
+		{
+			return;
+		}
+
 		// Recoloured on every call: the allied colour in the main scene or in test battles, the
 		// enemy colour otherwise.
 		if (Singleton.ScenesManager.GetSceneType() == ScenesManager.ESceneType.SCENE_MAIN || Singleton.BattleManager.BattleType == BattleManager.BattleTypeEnum.TEST)
