@@ -2,6 +2,7 @@ using UnityEngine;
 
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 using static DataManager;
 using RoomData = DataManager.CastleDataManager.CastleData.RoomData;
@@ -102,6 +103,7 @@ public class CastleManager{
 
 				for (int i=0; i<roomRef.RoomGrid.Length; i++) {
 					GameObject tile = roomRef.RoomGrid[i];
+					if (tile == null) continue;
 					int gridIndexHorizontal = Singleton.CastleManager.gridLayout.GetGridIndexHorizontal(tile.transform.position.x - castleOffset);
 					int gridIndexVertical = Singleton.CastleManager.gridLayout.GetGridIndexVertical(tile.transform.position.y - castleOffset);
 					// A tile outside the grid is logged and skipped, so the rest of the room is
@@ -124,13 +126,14 @@ public class CastleManager{
 
 			for (int i=0; i<roomRef.RoomGrid.Length; i++) {
 				GameObject tile = roomRef.RoomGrid[i];
+				if (tile == null) continue;
 				int gridIndexHorizontal = Singleton.CastleManager.gridLayout.GetGridIndexHorizontal(tile.transform.position.x - castleOffset);
 				int gridIndexVertical = Singleton.CastleManager.gridLayout.GetGridIndexVertical(tile.transform.position.y - castleOffset);
-				// Unlike CreateRoomTilesGrid, this check only logs and does not skip, so the clear
-				// below still uses the index.
+				// As in CreateRoomTilesGrid, a tile outside the grid is logged and skipped.
 				if (gridIndexHorizontal < 0 || gridIndexHorizontal >= GridWidth ||
 				    gridIndexVertical < 0 || gridIndexVertical >= GridHeight) {
 					DebugUtils.LogError("RoomTile was found out of grid!!");
+					continue;
 				}
 
 				RoomsGrid[gridIndexHorizontal, gridIndexVertical] = null;
@@ -399,6 +402,7 @@ public class CastleManager{
 
 		for (int i=0; i<roomRef.RoomGrid.Length; i++) {
 			GameObject tile = roomRef.RoomGrid[i];
+			if (tile == null) continue;
 
 			int gridIndexHorizontal = gridLayout.GetGridIndexHorizontal(tile.transform.position.x - castleOffset);
 			int gridIndexVertical = gridLayout.GetGridIndexVertical(tile.transform.position.y - castleOffset);
@@ -430,7 +434,7 @@ public class CastleManager{
 				{
 					Usefull.Request.PostBuyRoom(_insertedRoom.GetComponent<BaseRoomEdit>().RoomType.ToString(), 
 					                            pbd.ResourceTypeOfPrice.ToString(), 
-					                            Singleton.TimeMachine.GetRealUtcTime().ToString("dd/MM/yyyy HH:mm:ss"), 
+					                            Singleton.TimeMachine.GetRealUtcTime().ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture), 
 					                            pbd.Price, 
 					                            _insertedRoom.transform.localPosition);
 					SoundManager.PlaySFX("fxGuiShopRoomBuy", false, false, 0f, float.MaxValue, float.MaxValue);
@@ -464,6 +468,7 @@ public class CastleManager{
 				}
 				else if(Singleton.GuiManager.Popups.CantorPopup.IsShowOrShowInProgress())
 				{
+					Singleton.GuiManager.Popups.CantorPopup.OnExchangeComplete -= CantorPopup_OnExchangeComplete;
 					Singleton.GuiManager.Popups.CantorPopup.OnExchangeComplete += CantorPopup_OnExchangeComplete;
 				}
 			}
@@ -474,14 +479,14 @@ public class CastleManager{
 	{
 		// The handler unsubscribes first, so a single exchange triggers at most one retry.
 		Singleton.GuiManager.Popups.CantorPopup.OnExchangeComplete -= CantorPopup_OnExchangeComplete;
-		if(success)
+		if(success && _insertedRoom != null)
 		{
 			PriceBonusData pbd = new PriceBonusData(_insertedRoom.GetComponent<BaseRoomEdit>().RoomType, PriceBonusData.PBDType.PBD_ROOM);
 			if(Singleton.ShoppingMall.IDecideToBuyThisPreciousPriceBonusData(pbd))
 			{
 				Usefull.Request.PostBuyRoom(_insertedRoom.GetComponent<BaseRoomEdit>().RoomType.ToString(), 
 				                            pbd.ResourceTypeOfPrice.ToString(), 
-				                            Singleton.TimeMachine.GetRealUtcTime().ToString("dd/MM/yyyy HH:mm:ss"), 
+				                            Singleton.TimeMachine.GetRealUtcTime().ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture), 
 				                            pbd.Price, 
 				                            _insertedRoom.transform.localPosition);
 				var roomRef = Singleton.DataManager.CastleManager.Writer.AddNewRoom(_insertedRoom.GetComponent<BaseRoom>().RoomType, 0, Singleton.DataManager.CastleManager.Viewer.GetNextLayoutId());
@@ -525,6 +530,8 @@ public class CastleManager{
 			myCastle.Rooms.Remove(_insertedRoom);
 			OnCastleRoomEvent(RoomEventType.ROOM_CANCELED,_insertedRoom);
 			GameObject.DestroyObject(_insertedRoom);
+			if (Singleton.GuiManager.Popups.CantorPopup != null)
+				Singleton.GuiManager.Popups.CantorPopup.OnExchangeComplete -= CantorPopup_OnExchangeComplete;
 			_insertedRoom = null;
 			_NewRoomSituationOccured = false;
 		}
@@ -627,7 +634,7 @@ public class CastleManager{
 				Singleton.DataManager.CastleManager.Writer.SetProductionRoomLastCollectTime((ProductionRoomData)roomRef, Singleton.TimeMachine.GetRealUtcTime().Add(TimeSpan.FromSeconds(prodTime)));
 			}
 
-			Usefull.Request.PostUpgradeRoom(roomRef.Name, Singleton.TimeMachine.GetRealUtcTime().ToString("dd/MM/yyyy HH:mm:ss"));
+			Usefull.Request.PostUpgradeRoom(roomRef.Name, Singleton.TimeMachine.GetRealUtcTime().ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
 
 			Singleton.DataManager.CastleManager.Writer.StartRoomConstruction(roomRef.Name);
 			_inConstructionRoomsList.Add(roomRef);
@@ -849,7 +856,7 @@ public class CastleManager{
 
 		// A full storage stops the collect before anything is posted or written, so the room keeps
 		// everything it holds.
-		if (freeSpaceInStorage == 0)
+		if (freeSpaceInStorage <= 0)
 		{
 			Usefull.ShortCalls.ShowSimpleMessageText(Singleton.TextManager.GetText("STORAGEFULL"), Color.red);
 			SoundManager.PlaySFX("ui_error",false,false,0,float.MaxValue,float.MaxValue,Vector3.zero);
@@ -1089,9 +1096,9 @@ public class CastleManager{
 			return true;
 		}
 		
-		// This is an equality test, so it only matches a count that is exactly the global limit. A
-		// higher count falls through to the level check.
-		if (count == globalLimit)
+		// A count at or above the global limit is reported here, so the level check below only
+		// runs while a higher throne level can still raise the limit.
+		if (count >= globalLimit)
 		{
 			Usefull.ShortCalls.ShowSimpleMessageText(Singleton.TextManager.GetText("MESSAGEPOPUPTITLE_3"), Color.red);
 			return true;
