@@ -174,9 +174,13 @@ public class CatapultUpgradeButton : BaseButton
 	protected override void GreyedOutClickActionInternal()
 	{
 		base.GreyedOutClickActionInternal();
-		// A greyed button shows the reason as three red messages, the last one giving the required
-		// workshop level.
+		// A button greyed for a missing workshop level shows the reason as three red messages, the
+		// last one giving the required workshop level.
 		int num = Singleton.DataManager.ProfileManager.JSONData.castle.catapultResearchList.Find((PlayerJSONProfile.CastleData.CatapultResearchData x) => x.upgradeId == this.UpgradeType.ToString()).upgradeLevel + 1;
+		if (!Singleton.DataManager.BalconomyManager.Viewer.IsLevelUpgradeExist(num, this.UpgradeType.ToString()))
+		{
+			return;
+		}
 		int workshopLevelNeededForThisUpgrade = Singleton.DataManager.BalconomyManager.Viewer.GetWorkshopLevelNeededForThisUpgrade(num, this.UpgradeType.ToString());
 		Usefull.ShortCalls.ShowSimpleMessageText(Singleton.TextManager.GetText("MESSAGEPOPUPTITLE_11"), Color.red);
 		Usefull.ShortCalls.ShowSimpleMessageText(Singleton.TextManager.GetText("MAINUPGRADEINFO_2"), Color.red);
