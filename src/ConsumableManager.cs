@@ -221,11 +221,13 @@ public class ConsumableManager
 	public class ConsumableTimedBase : ConsumableBase {
 		
 		private float _timeToCount;
+		private float _duration;
 		private Timer _timer;
 		private DateTime _endTime;
 		
 		public ConsumableTimedBase(string consumableUID, float timeToCount) : base(consumableUID, EConsumableType.TIMED) {
 			_timeToCount = timeToCount;
+			_duration = timeToCount;
 			// The end time is fixed at creation, so time runs from the moment it is added, not
 			// from when it is activated.
 			_endTime = Singleton.TimeMachine.GetRealUtcTime().AddSeconds(_timeToCount);
@@ -253,6 +255,10 @@ public class ConsumableManager
 		private void OnTimeElapsed() {
 			// When time runs out one unit is used; reaching 0 deactivates and removes the entry.
 			Singleton.ConsumableManager.UseConsumable(UID);
+			if(Quantity > 0) {
+				_endTime = Singleton.TimeMachine.GetRealUtcTime().AddSeconds(_duration);
+				_timer.Start(_duration);
+			}
 		}
 		
 		public override float GetRemainingTime ()
