@@ -75,6 +75,8 @@ public class CurtainBaseElement : MonoBehaviour
 
 
             float delta = _progressDelta * deltaTime;
+            if (float.IsNaN(delta))
+                delta = _progressDelta;
 
             if (_progressDelta < 0)
             {
