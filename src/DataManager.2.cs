@@ -241,10 +241,10 @@ public partial class DataManager
 				if(roomLimitParam == null)
 				{
 					DebugUtils.LogWarning("Room limits for " + roomId + " couldn't be found in balconomy version: " + _balconomyRawData.version);
+					return 0;
 				}
 				
-				// Unlike the limit lookup, a missing room limit entry is not returned early here,
-				// so the Find on this line throws.
+				// As in the limit lookup, a missing room limit entry returns 0 early above.
 				var throneLevelData = roomLimitParam.throneLevelList.Find( x => x.hearthLevel == throneRoomLevel);
 				
 				if(throneLevelData == null)
