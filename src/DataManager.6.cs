@@ -123,6 +123,10 @@ public class BundlesDownloader : IBaseDownloader
 
 			string bundlePath = initialPath + "/" + bundlesChecksum.BundlesList[i].File;
 			
+			if (!Singleton.DataViewer.DeviceData.IsThisDeviceWithHDAssetsEnabled() && bundlesChecksum.BundlesList[i].BundleType == "hd")
+			{
+				continue;
+			}
 			if (Caching.IsVersionCached(bundlePath, BUNDLE_VERSION))
 			{
 				continue;
@@ -142,6 +146,7 @@ public class BundlesDownloader : IBaseDownloader
 		BundlesChecksumData bundlesChecksum 	= Singleton.DataManager.Bundles.Data;
 		string initialPath 						= GetDownloadURL();
 		float totalProgressFull 				= 0.0f;
+		bool downloadFailed 					= false;
 		int count = Singleton.DataViewer.Bundles.GetBundlesOfDownloadableBundles().Count;
 		for (int i = 0; i < bundlesChecksum.BundlesList.Count; i++)
 	    {
@@ -154,7 +159,7 @@ public class BundlesDownloader : IBaseDownloader
 			{
 				continue;
 			}
-			if (Caching.IsVersionCached(bundlePath, BUNDLE_VERSION - 1))
+			if (totalProgressFull == 0 && Caching.IsVersionCached(bundlePath, BUNDLE_VERSION - 1))
 			{
 				DebugUtils.Log(bundlePath + " version " + (BUNDLE_VERSION - 1) + " is cached but version " + BUNDLE_VERSION + " is required" + "\n clearing cache");
 				Caching.CleanCache();
@@ -186,11 +191,12 @@ public class BundlesDownloader : IBaseDownloader
 					else
 					{
 						DebugUtils.Log("Bundle download error: " + bundlePath + " Error:" + www.error);
+						downloadFailed = true;
 					}
 				}
 			}
 	    }
-		Status 				= EStatus.DOWNLOAD_SUCCESS;
+		Status 				= downloadFailed ? EStatus.DOWNLOAD_ERROR : EStatus.DOWNLOAD_SUCCESS;
 		_downloadProgress 	= 1.0f;
 	}
 	
