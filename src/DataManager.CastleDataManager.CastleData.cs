@@ -106,7 +106,7 @@ public partial class DataManager
                     serializedData.name = Name;
                     serializedData.roomType = Type.ToString();
                     serializedData.roomLevel = Level;
-                    serializedData.buildingStartTimestamp = BuildingStartTimestamp.ToString("dd/MM/yyyy HH:mm:ss");
+                    serializedData.buildingStartTimestamp = BuildingStartTimestamp.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 
                     return serializedData;
                 }
@@ -255,8 +255,8 @@ public partial class DataManager
                 {
                     PlayerJSONProfile.CastleData.RoomData rData = base.SerializeInternal(serializedData);
 
-                    rData.boostFinishTime = BoostFinishTime.ToString("dd/MM/yyyy HH:mm:ss");
-                    rData.lastCollectTime = LastCollectTime.ToString("dd/MM/yyyy HH:mm:ss");
+                    rData.boostFinishTime = BoostFinishTime.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                    rData.lastCollectTime = LastCollectTime.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                     // ResourceToCollect is read here without a null check, so it must be set
                     // before save; only TAX_COLLECTOR and ALCHEMICAL_WORKSHOP set it.
                     rData.resourceProdQuantity = ResourceToCollect.Quantity;
@@ -376,7 +376,7 @@ public partial class DataManager
                     serializedResearch.projectileId = projectileId;
                     serializedResearch.projectileLevel = projectileLevel;
                     // Written in the same day-first pattern that Deserialize parses.
-                    serializedResearch.researchStartTimestamp = researchStartTimestamp.ToString("dd/MM/yyyy HH:mm:ss");
+                    serializedResearch.researchStartTimestamp = researchStartTimestamp.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 
                     return serializedResearch;
                 }
