@@ -187,7 +187,7 @@ public partial class DataManager
 
             // Written in the same day-first pattern the load side parses; a MinValue timestamp is
             // written out as well.
-            profileData.castle.ammoProductionStartTimestamp = _castleData.AmmoProductionStartTimestamp.ToString("dd/MM/yyyy HH:mm:ss");
+            profileData.castle.ammoProductionStartTimestamp = _castleData.AmmoProductionStartTimestamp.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             profileData.castle.ammoResearch = _castleData.AmmoResearch.Serialize();
 
             profileData.castle.resourcesList = new List<PlayerJSONProfile.CastleData.StorageResorcesData>();
