@@ -76,7 +76,15 @@ public partial class DataManager {
             {
                 Stopwatch stopwatch = new Stopwatch();
                 stopwatch.Start();
-                replayData = DeserializeFromBinary(path + ".dat");
+                // A damaged file (e.g. a save cut short) may also throw from the gzip stream's close.
+                try
+                {
+                    replayData = DeserializeFromBinary(path + ".dat");
+                }
+                catch (System.Exception ex)
+                {
+                    DebugUtils.LogError("Failed to load replay. Reason: " + ex.Message);
+                }
                 DebugUtils.Log("replay load time: " + stopwatch.ElapsedMilliseconds + " ms");
                 if (replayData == null)
                 {
@@ -132,7 +140,7 @@ public partial class DataManager {
                     catch (SerializationException ex)
                     {
                         DebugUtils.LogError("Failed to deserialize. Reason: " + ex.Message);
-                        throw;
+                        return null;
                     }
                     finally
                     {
