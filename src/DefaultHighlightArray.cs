@@ -31,7 +31,7 @@ public class DefaultHighlightArray : MonoBehaviour {
 	}
 	
 	private void onShowHighlight(){
-		if(_state == State.REQUEST_STOP_FADING)
+		if(_state != State.IDLE)
 		{
 			for(int i=0; i < spritesToHighlight.Length; i++)
 			{
