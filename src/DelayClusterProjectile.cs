@@ -63,10 +63,10 @@ public class DelayClusterProjectile : AttributeProjectile
             RegisterClusterProjectileEvent(_childProjectiles[i]);
         }
 
-        // Angle between the position vector and the velocity, both taken as 2D vectors from the
-        // world origin, not the shot's heading alone.
-        float baseAngle = Vector2.Angle(gameObject.transform.position, this.gameObject.GetComponent<Rigidbody2D>().velocity);
-        float angle = 90 + baseAngle - (coneAngle / 2);
+        // Heading of the velocity, measured clockwise from up to match Circle().
+        Vector2 velocity = this.gameObject.GetComponent<Rigidbody2D>().velocity;
+        float baseAngle = Mathf.Atan2(velocity.x, velocity.y) * Mathf.Rad2Deg;
+        float angle = baseAngle - (coneAngle / 2);
         // Debris is spread evenly over the cone; a 90° cone with 3 pieces gives steps of 30°,
         // starting at angle and ending one step short of the far edge.
         float angleIncrement = coneAngle / DebrisCount;
