@@ -114,6 +114,7 @@ public class DeltaDNABIWrapper : BIWrapper
 		{
 
 			Product product_received = new Product();
+			if(transaction.ProductsReceived.ItemTransaction != null)
 				product_received.AddItem(transaction.ProductsReceived.ItemTransaction.ItemName, 
 		                                 transaction.ProductsReceived.ItemTransaction.ItemType.ToString(), 
 		                                 transaction.ProductsReceived.ItemTransaction.ItemAmount);
