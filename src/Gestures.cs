@@ -108,6 +108,8 @@ public class Gestures
 			}
 			else if(tapDescription.tapState == Tap.TapState.TAP_UP)
 			{
+				if(_gestureSlideDesc.slidePhase == SlidePhase.SLIDE_ENDED) return;
+
 				CallSlideGesture(SlidePhase.SLIDE_ENDED, tapDescription.tapCount, 
 				                 Singleton.InputHandler.CameraSelector.GetSelectetObject());
 			
@@ -688,7 +690,7 @@ public class Gestures
 				previousTouchZeroPos = Vector2.zero;
 				previousTouchOnePos = Vector2.zero;
 				
-				if(_gestureZoomDesc.phase != ZoomPhase.ZOOM_ENDED)
+				if(_gestureZoomDesc.phase != ZoomPhase.ZOOM_ENDED && Input.touches.Length != 0)
 				{
 					_gestureZoomDesc.phase = ZoomPhase.ZOOM_ENDED;
 					OnGestureZoom(ref _gestureZoomDesc);
