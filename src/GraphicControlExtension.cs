@@ -15,6 +15,8 @@ public class GraphicControlExtension : MonoBehaviour
     public delegate void OnSpriteLoaded(bool bResult);
     private tk2dSpriteCollectionData _dynamicSpriteCollectionGO;
     private IEnumerator _loadSpriteCorutineIE;
+    private bool _bLoadSpritePending;
+    private tk2dSpriteCollectionData _sourceCollection;
     private tk2dBaseSprite _sprite;
 
     // store default sprite ICO
@@ -27,6 +29,12 @@ public class GraphicControlExtension : MonoBehaviour
             // store default ICO
             _defaultIcoCollection = _sprite.Collection;
             _iDefaultIcoSpriteID = _sprite.spriteId;
+        }
+    }
+    public void OnEnable() {
+        if(_bLoadSpritePending && _loadSpriteCorutineIE != null) {
+            _bLoadSpritePending = false;
+            StartCoroutine(_loadSpriteCorutineIE);
         }
     }
     public void OnDestroy() {
@@ -53,6 +61,9 @@ public class GraphicControlExtension : MonoBehaviour
             }
 
             // Shows the shared empty sprite while loading so the old icon is not left visible.
+            if(_sprite.Collection != Singleton.ResourceCacheManager.GetSharedCollectionData()) {
+                _sourceCollection = _sprite.Collection;
+            }
             _sprite.SetSprite(Singleton.ResourceCacheManager.GetSharedCollectionData(), "emptySprite");
 
             if(_loadSpriteCorutineIE != null) {
@@ -61,8 +72,11 @@ public class GraphicControlExtension : MonoBehaviour
             _loadSpriteCorutineIE = LoadSprite(sNewSpriteName, defaultSpriteName, sPath);
             // StartCoroutine fails on an inactive object; the enumerator is still stored so it can
             // be stopped later.
+            _bLoadSpritePending = false;
             if(gameObject != null && gameObject.activeInHierarchy) {
                 StartCoroutine(_loadSpriteCorutineIE);
+            } else {
+                _bLoadSpritePending = true;
             }
         } else {
             DebugUtils.LogWarning("ChangeSprite - game object isn't tk2dsprite ?, Object: " + gameObject.name + " Sprite: " + sNewSpriteName);
@@ -111,11 +125,11 @@ public class GraphicControlExtension : MonoBehaviour
                 _sprite.SetSprite(_dynamicSpriteCollectionGO, 0);
                 _dynamicSpriteCollectionGO.spriteDefinitions[0].name = sNewSpriteName;
             } else {
-                // No texture under the path, so the name is looked up in the current sprite
+                // No texture under the path, so the name is looked up in the sprite's previous
                 // collection instead.
-                iSpriteID = _sprite.Collection.GetSpriteIdByName(sNewSpriteName, -1);
+                iSpriteID = _sourceCollection != null ? _sourceCollection.GetSpriteIdByName(sNewSpriteName, -1) : -1;
                 if(iSpriteID != -1) {
-                    _sprite.spriteId = iSpriteID;
+                    _sprite.SetSprite(_sourceCollection, iSpriteID);
                 } else {
                     bLoadDefaultSprite = true;
                 }
@@ -128,9 +142,9 @@ public class GraphicControlExtension : MonoBehaviour
             DebugUtils.LogWarning("ChangeSprite - can't find sprite: wrong sprite name ?, Object: " + gameObject.name + " Sprite: " + sNewSpriteName);
             // The result stays false even if the default icon is then found.
             bResult = false;
-            iSpriteID = _sprite.Collection.GetSpriteIdByName(defaultSpriteName, -1);
+            iSpriteID = _sourceCollection != null ? _sourceCollection.GetSpriteIdByName(defaultSpriteName, -1) : -1;
             if(iSpriteID != -1) {
-                _sprite.spriteId = iSpriteID;
+                _sprite.SetSprite(_sourceCollection, iSpriteID);
             } else if(sNewSpriteName != defaultSpriteName) {
                 // Falls back to loading the default name as a resource; passing it as both names
                 // means a second failure reaches the branch below instead of recursing again.
