@@ -114,9 +114,9 @@ public class LetterBoxWithGradient : MonoBehaviour
 		else
 		{
 			_currentPercent = evt.percent;
-			// The snap path feeds the curve-evaluated value to the sprites but stores the raw
-			// percent, so the next fade starts from the raw value.
-			SetHiddenScreenPercent(animationCurve.Evaluate(_currentPercent));
+			// The snap path feeds the same raw percent to the sprites that it stores, so the
+			// next fade starts from the height shown.
+			SetHiddenScreenPercent(_currentPercent);
 			ChangeState(State.IDLE);
 		}
 	}
