@@ -65,6 +65,11 @@ public class MapCloud : BaseButton
 
 	protected override void OnDestroy()
 	{
+		// The exchange popup is loaded on its first use, and the Singleton may be gone at shutdown.
+		if (Singleton.IsValid && Singleton.GuiManager.Popups.CantorPopup != null)
+		{
+			Singleton.GuiManager.Popups.CantorPopup.OnExchangeComplete -= this.CantorPopup_OnExchangeComplete;
+		}
 		base.OnDestroy();
 	}
 
