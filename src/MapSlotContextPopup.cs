@@ -70,8 +70,9 @@ public class MapSlotContextPopup : BasePopup
 		if(slotIsEmpty)
 		{
 			Debug.LogWarning("Empty Slot -Hide context popup immediate !");
-			// Hide does not return, so the rest of this method still runs after it.
+			// Hide does not stop this method, so return after it.
 			Hide(0f);
+			return;
 		}
 		
 		//Converting from zoomed to nonzoomed coordinates
