@@ -23,7 +23,7 @@ public class MessageTextControl : MonoBehaviour
         TextLabel[0].GetComponent<BaseGraphicControl>().SetColor(mainTextColor, true, true, false);
 
         // Stores the starting position so that MoveUp offsets are built from it.
-        target = transform.localPosition;
+        target = transform.position;
 
         if (timerHiding)
         {
