@@ -43,7 +43,7 @@ public class ParticleControl :  MonoBehaviour {
             Vector3 delta = gameObject.transform.position - v3PrevPosition;
             // Only a move larger than the epsilon re-aims the effect. Otherwise the last rotation
             // is kept, so a resting effect does not snap to a zero-direction look.
-            if (delta.x > fMoveEpsilon || delta.y > fMoveEpsilon) {
+            if (Mathf.Abs(delta.x) > fMoveEpsilon || Mathf.Abs(delta.y) > fMoveEpsilon) {
                 //do rotation
                 gameObject.transform.rotation = Quaternion.LookRotation(delta);
                 // LookRotation's pitch is turned into a 2D roll around Z. fAngleCorrection then
