@@ -230,10 +230,8 @@ public class PopupBaseControl : BaseControlContainer
 			GetComponent<BoxCollider2D>().size = new Vector3(vSceneColliderSize.x, vSceneColliderSize.y);
 		}
 		
-		// The flag is set to true without turning anything on, so the first
-		// ToggleInternalColliders(true) call returns early and never subscribes OnColliderPress;
-		// subscription happens only after a hide has turned the flag off.
-		_bCollidersEnable = true;
+		// The collider flag is left to ToggleInternalColliders, which turns the colliders and
+		// their handlers on when the popup is shown.
 	}
 	
 	public void RefreshCloseButton()
@@ -395,6 +393,7 @@ public class PopupBaseControl : BaseControlContainer
 		if(popupBackground != null)
 		{
 			popupBackground.GetComponent<tk2dSlicedSprite>().dimensions = v2Dimensions;
+			windowSize = v2Dimensions;
 		}
 		
 		InitWindowBaseControls();
