@@ -242,8 +242,8 @@ public class PopupManager : BaseControlContainer
 	
 
 	/// <summary>
-	/// Bars and the curtain go only into allPopups. The level checks and the mask logic use
-	/// allPopupsExceptBars, so those two never block other popups or keep the mask up.
+	/// Bars go only into allPopups. The level checks and the mask logic use
+	/// allPopupsExceptBars, so bars never block other popups or keep the mask up.
 	/// </summary>
 	public void AddPopup(BasePopup popup)
 	{
@@ -255,7 +255,7 @@ public class PopupManager : BaseControlContainer
 		
 		allPopups.Add(popup);
 
-		if (popup.descriptor.ePopupLevel != EPopupLevel.LEVEL_BARS && popup.descriptor.ePopupLevel != EPopupLevel.LEVEL_CURTAIN)
+		if (popup.descriptor.ePopupLevel != EPopupLevel.LEVEL_BARS)
 		{
 			allPopupsExceptBars.Add(popup);
 		}
