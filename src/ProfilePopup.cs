@@ -44,6 +44,11 @@ public class ProfilePopup : BasePopup
 	/// </summary>
 	private GameObject[]		availableProjectilesControlTab;
 
+	/// <summary>
+	/// Counts profile requests; only the reply to the latest one fills the view.
+	/// </summary>
+	private int					profileRequestCounter;
+
 	protected override void Awake()
 	{
 		base.Awake();
@@ -69,11 +74,18 @@ public class ProfilePopup : BasePopup
 		// The casts require ProfilePopupParams; any other params type throws InvalidCastException.
 		ShowWindowInternal(((ProfilePopupParams)showParams).ProfileDataRef, ((ProfilePopupParams)showParams).fFadingTime);
 		
+		int requestId = ++profileRequestCounter;
+		
 		if(!string.IsNullOrEmpty(((ProfilePopupParams)showParams).sUserID))
 		{
-			// OnProfileLoaded may arrive after the popup is hidden or shown for another player,
-			// and it then overwrites the view with this response.
-			ServerApi.GetUserData(((ProfilePopupParams)showParams).sUserID, OnProfileLoaded);	
+			// A reply that arrives after the popup is shown again is ignored.
+			ServerApi.GetUserData(((ProfilePopupParams)showParams).sUserID, requestResult =>
+			{
+				if(requestId == profileRequestCounter)
+				{
+					OnProfileLoaded(requestResult);
+				}
+			});	
 		}
 	}
 	
