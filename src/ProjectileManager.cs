@@ -382,7 +382,7 @@ public class ProjectileManager
 		{
 			for (int i = 0; i < projectileToProduce.Amount; ++i)
 			{
-				Usefull.Request.PostProduceAmmo(projectileToProduce.ID,Singleton.TimeMachine.GetRealUtcTime().ToString("dd/MM/yyyy HH:mm:ss"));
+				Usefull.Request.PostProduceAmmo(projectileToProduce.ID,Singleton.TimeMachine.GetRealUtcTime().ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 			}
 			AddProjectilesToProductionQueue(projectileToProduce);
 		}
@@ -658,7 +658,7 @@ public class ProjectileManager
     public TimeSpan GetResearchRemainingTime()
     {
         CastleDataManager.CastleData.AmmoResearchData data = Singleton.DataManager.CastleManager.Viewer.GetResearchData();   
-        float researchTime = Singleton.DataManager.BalconomyManager.Viewer.GetProjectileResearchTime(data.projectileId, data.projectileLevel);
+        float researchTime = Singleton.DataManager.BalconomyManager.Viewer.GetProjectileResearchTime(GetRawProjectileID(data.projectileId), data.projectileLevel);
         // A negative result means the research is already past due; UpdateResearch finishes it on
         // the next tick.
         return (data.researchStartTimestamp.AddSeconds(researchTime)).Subtract(Singleton.TimeMachine.GetRealUtcTime());
