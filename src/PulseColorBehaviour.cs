@@ -28,6 +28,9 @@ public class PulseColorBehaviour : MonoBehaviour
 	/// </summary>
 	void Start()
 	{
+		if( _currentState != PulseState.IDLE )
+			return;
+
 		_fProgress = 0f;
 
 		_currentState = PulseState.IDLE;
