@@ -389,8 +389,8 @@ public class RenderPriorityManager
 		bool byHand = false;
 		string message;
 
-		if (gameObject.transform.localScale.z < 1.0f + Mathf.Epsilon &&
-			gameObject.transform.localScale.z > 1.0f - Mathf.Epsilon)
+		if (gameObject.transform.localScale.z > 1.0f + Mathf.Epsilon ||
+			gameObject.transform.localScale.z < 1.0f - Mathf.Epsilon)
 		{
 			message = "GameObject " + gameObject.name + " has Z-scale different than 1.0 which is bad for your health. Warning, only first occurrence is logged.";
 			if (!troubleMessageChecker.Contains(message))
