@@ -479,8 +479,8 @@ public class ReplayManager
 			this._eventsList.Add(singleEvt);
 		}
 
-		// The catapult track is appended to, not reset, here. Only StopRecording, StartRecording
-		// and the enemy sync clear it.
+		// The catapult track is reset here and then filled from the loaded replay.
+		this._catapultRecords.Clear();
 		this.DeserializeCatapultReplay(replayData.catapultReplay);
 
 		this._iObjectsTraced = 0;
@@ -597,6 +597,7 @@ public class ReplayManager
 			this._eventsList.Add(singleEvt);
 		}
 
+		this._catapultRecords.Clear();
 		this.DeserializeCatapultReplay(replayData.catapultReplay);
 
 		this._iObjectsTraced = 0;
