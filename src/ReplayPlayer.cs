@@ -74,7 +74,7 @@ public class ReplayPlayer : MonoBehaviour
 
 			// Motion is applied only on the tick just before the next recorded frame. Frames were
 			// recorded only on change, so several ticks can lie between them.
-			if( _iCurrentFrame == _replayFrames[ _iCurrentReplayFrame ].frame - 1 )
+			if( _iCurrentReplayFrame < _replayFrames.Count && _iCurrentFrame == _replayFrames[ _iCurrentReplayFrame ].frame - 1 )
 			{
 				ApplyFrame();
 			}
@@ -83,7 +83,7 @@ public class ReplayPlayer : MonoBehaviour
 			{
 				_iCurrentFrame++;
 
-				if( _iCurrentFrame == _replayFrames[ _iCurrentReplayFrame ].frame )
+				if( _iCurrentReplayFrame < _replayFrames.Count && _iCurrentFrame == _replayFrames[ _iCurrentReplayFrame ].frame )
 				{
 					_iCurrentReplayFrame++;
 				}
