@@ -374,7 +374,7 @@ public class ResourceManager
     /// </summary>
     public void AddResourceToStorage(ResourceType resType, int quantity)
     {
-        int iSpace = GetFreeSpaceOfResourceOfType(resType);
+        int iSpace = Mathf.Max(0, GetFreeSpaceOfResourceOfType(resType));
 
         if (iSpace >= quantity)
             Singleton.DataManager.CastleManager.Writer.AddResourceQuantity(resType.ToString(), quantity);
