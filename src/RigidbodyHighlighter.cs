@@ -16,7 +16,7 @@ public class RigidbodyHighlighter : MonoBehaviour
 			sleepingColor.a = 0.75F;
 			Gizmos.color = sleepingColor;
 			// Reads the 3D Collider; an object with only a 2D collider gets null here.
-			if (GetComponent<Collider>().GetType() == typeof(SphereCollider))
+			if (GetComponent<Collider>() is SphereCollider)
 			{
 				Gizmos.DrawSphere(transform.position, 1.0f);
 			}
