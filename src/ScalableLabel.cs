@@ -109,7 +109,11 @@ public class ScalableLabel : BaseControlContainer {
 			return Vector2.zero;
 		}
 		Vector2 item = textExtension.GetMeshBoundsForString(sText);
-		item += slicedBackgrounds[0].GetComponent<ScalableBackgroundMargin>().marginSize;
+		ScalableBackgroundMargin margin = slicedBackgrounds[0].GetComponent<ScalableBackgroundMargin>();
+		if (margin != null)
+		{
+			item += margin.marginSize;
+		}
 		if (item.x < minSize.x)
 		{
 			item.x = minSize.x;
