@@ -20,7 +20,8 @@ public class ScreenshootHelper
 		// Disabled so the camera renders only on the explicit Render call, not each frame.
 		camera.enabled = false;
 		camera.CopyFrom(Camera.main);
-		camera.targetTexture = new RenderTexture(_TextureResolution, _TextureResolution, 24);
+		RenderTexture renderTexture = new RenderTexture(_TextureResolution, _TextureResolution, 24);
+		camera.targetTexture = renderTexture;
 		// Culling mask restricts the capture to the layers chosen for thumbnails.
 		camera.cullingMask = Singleton.DataViewer.LayerData.ScreenShootCullingMask;
 		camera.Render();
@@ -35,6 +36,9 @@ public class ScreenshootHelper
 		byte[] bytes = imageTexture.EncodeToJPG(_JpegQuality);
 		stream.Write(bytes, 0, bytes.Length);
 
+		camera.targetTexture = null;
+		renderTexture.Release();
+		UnityEngine.Object.Destroy(renderTexture);
 		UnityEngine.Object.Destroy(cameraGO);
 		UnityEngine.Object.Destroy(imageTexture);
 	}

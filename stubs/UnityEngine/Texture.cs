@@ -108,5 +108,9 @@ namespace UnityEngine
 			this.width = width;
 			this.height = height;
 		}
+
+		public void Release()
+		{
+		}
 	}
 }
