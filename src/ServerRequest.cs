@@ -206,7 +206,8 @@ public class ServerRequest
 	
 	/// <summary>
 	/// Builds the JSON body by hand. Strings are quoted. A Hashtable becomes one nested object with
-	/// every value quoted. Any other value is written unquoted via ToString. Field order follows
+	/// every value quoted. Bools are written as true/false. Any other value is written unquoted via
+	/// invariant-culture ToString. Field order follows
 	/// Hashtable enumeration, not insertion order.
 	/// </summary>
 	private byte[] GetPostRequestData()
@@ -230,12 +231,17 @@ public class ServerRequest
 				}
 				
 				// Drops the trailing comma left by the last nested member.
-				jsonData = jsonData.Substring(0, jsonData.Length - 1);
+				if (inhash.Count > 0)
+					jsonData = jsonData.Substring(0, jsonData.Length - 1);
 				jsonData += "},";
+			}
+			else if (fields[key] is bool)
+			{
+				jsonData += string.Format("\"{0}\":{1},", key, (bool)fields[key] ? "true" : "false");
 			}
 			else
 			{
-				jsonData += string.Format("\"{0}\":{1},", key, fields[key]);
+				jsonData += string.Format(System.Globalization.CultureInfo.InvariantCulture, "\"{0}\":{1},", key, fields[key]);
 			}
 		}
 		
@@ -258,7 +264,8 @@ public class ServerRequest
 	
 	/// <summary>
 	/// Coroutine. On exit, error is null on success, a connection error if the transport threw, or
-	/// the parsed body when the status is 400 or above.
+	/// the parsed body when the status is 400 or above, or a connection error if that body is not
+	/// valid JSON.
 	/// </summary>
 	public IEnumerator ProceedRequest()
 	{
@@ -302,7 +309,14 @@ public class ServerRequest
 		}
 		else if (request.response.status >= 400)
 		{
-			error = JsonUtility.FromJson<ErrorDataJSON>(request.response.Text);
+			try
+			{
+				error = JsonUtility.FromJson<ErrorDataJSON>(request.response.Text);
+			}
+			catch (System.Exception)
+			{
+				error = ErrorDataJSON.CreateConnectionError(request.response.status.ToString());
+			}
 		}
 	}
 	
