@@ -75,8 +75,7 @@ public class ShopPopup : BasePopup
 	}
 	
 	/// <summary>
-	/// Handlers are added on every show but only the slide handler is removed on hide, so showing
-	/// the popup again adds the resource handler once more.
+	/// Handlers are added on every show and removed again on hide.
 	/// </summary>
 	protected void ShowWindowInternal( EShopCategory initTab, int iSlideOffset, bool bCanChangeCategory, float fFadeTime )
 	{
@@ -190,6 +189,7 @@ public class ShopPopup : BasePopup
 	protected override void HideInternal(float fadingTime)
 	{
 		Singleton.InputHandler.SlideGesture.OnGestureSlide -= OnGestureSlide;
+		Singleton.ResourceManager.OnResourceCountChanged -= OnResourceCountChanged;
 		
 		base.HideInternal(fadingTime);
 	}
