@@ -326,6 +326,12 @@ public class SiEventManager
 					i--;
 				}
 			}
+
+			// Remove additions still pending on the locks of raises in progress
+			foreach (SiEventLock pendingLock in _siEventLockStack)
+			{
+				pendingLock.listenersToAdd.RemoveAll(toAdd => (toAdd.typeKey == typeKey) && Object.Equals(toAdd.weakRef, eventToDelete.weakRef));
+			}
 		}
 	}
 
