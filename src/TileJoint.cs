@@ -47,6 +47,7 @@ public class TileJoint : MonoBehaviour
             GetComponent<BaseRoomTile>().RemoveNorthBorderParts();            
             _bWasNorthSliced = true;
             DestroyJointsAndItsMirrors(northJoint1,northJoint2);
+            northJoint1 = northJoint2 = null;
         }
         else if (!_bWasSouthSliced && (brokenJoint == southJoint1 || brokenJoint == southJoint2))
         {
@@ -57,6 +58,7 @@ public class TileJoint : MonoBehaviour
             GetComponent<BaseRoomTile>().RemoveSouthBorderParts();
             _bWasSouthSliced = true;
             DestroyJointsAndItsMirrors(southJoint1, southJoint2);
+            southJoint1 = southJoint2 = null;
         }
         else if (!_bWasEastSliced && (brokenJoint == eastJoint1 || brokenJoint == eastJoint2))
         {
@@ -67,6 +69,7 @@ public class TileJoint : MonoBehaviour
             GetComponent<BaseRoomTile>().RemoveEastBorderParts();
             _bWasEastSliced = true;
             DestroyJointsAndItsMirrors(eastJoint1, eastJoint2);
+            eastJoint1 = eastJoint2 = null;
         }
         else if (!_bWasWestSliced && (brokenJoint == westJoint1 || brokenJoint == westJoint2))
         {
@@ -77,6 +80,12 @@ public class TileJoint : MonoBehaviour
             GetComponent<BaseRoomTile>().RemoveWestBorderParts();
             _bWasWestSliced = true;
             DestroyJointsAndItsMirrors(westJoint1, westJoint2);
+            westJoint1 = westJoint2 = null;
+        }
+        else
+        {
+            // No side was cut by this call (its pair went already), so the tile was checked then.
+            return;
         }
         // With no joints left on any side the tile has nothing holding it and is destroyed.
         if (northJoint1 == null && northJoint2 == null && southJoint1 == null && southJoint2 == null && westJoint1 == null && westJoint2 == null && eastJoint1 == null && eastJoint2 == null)
@@ -96,7 +105,7 @@ public class TileJoint : MonoBehaviour
             Joint2D[] brollen = Joint1.connectedBody.GetComponents<Joint2D>();
             for (int i = brollen.Length - 1; i >= 0; i--)
             {
-                if (brollen[i].connectedBody.gameObject == gameObject)
+                if (brollen[i].connectedBody != null && brollen[i].connectedBody.gameObject == gameObject)
                 {
                     Destroy(brollen[i]);
                 }
