@@ -172,8 +172,8 @@ public class TutorialManager : BaseControlContainer {
 			case ETutorialState.LOGIN_WINDOW:
 				break;
 
-			// Dialog states advance on any click, so the click handler is called directly with no
-			// button.
+			// Dialog states advance on any click, so the click handler is called directly with the
+			// mask as the button.
 			case ETutorialState.DIALOG_BOX_1:
 			case ETutorialState.DIALOG_BOX_2:
 			case ETutorialState.DIALOG_BOX_3:
@@ -194,7 +194,7 @@ public class TutorialManager : BaseControlContainer {
 			case ETutorialState.DIALOG_BOX_18:
 			case ETutorialState.DIALOG_BOX_19:
 			case ETutorialState.DIALOG_BOX_20:
-				OnTutorialButtonClick(go);
+				OnTutorialButtonClick(maskButton);
 				break;
 
 
@@ -1637,9 +1637,9 @@ public class TutorialManager : BaseControlContainer {
 				button.GetComponent<BaseButton>().OnClickAction -= OnTutorialButtonClick;
 				
 				Usefull.ShortCalls.ShowPopup( PopupManager.EPopupType.ARMORY_POPUP, new ArmoryPopup.ArmoryPopupParams( Singleton.CastleManager.GetSelectedRoomData(), false, 0.2f ), false );
-				// At least 10 already queued skips straight to the boost step; otherwise the
+				// At least 20 already queued skips straight to the boost step; otherwise the
 				// player must queue fast projectiles first.
-				if( _projectilesInProduction >= 10 ) {
+				if( _projectilesInProduction >= 20 ) {
 					SetState( ETutorialState.WAIT_FOR_AMMO_FINISH_1 );					
 				} else {
 					SetState( ETutorialState.SELECT_AMMO_PRODUCTION_1 );				
