@@ -154,6 +154,7 @@ public class UpgradePopup : BasePopup
 		upgradeCost = newLevel.researchCost;
 		SetPriceButton(ProjectileType);
 
+		DescribedObjectSprite.GetComponent<BaseGraphicControl>().Activate(true);
 		Usefull.Sprite.SetSprite(ProjectileAtlasRef, DescribedObjectSprite, ProjectileType.SpriteId);
 		// The projectile icon is enlarged here. The room view resets this scale to 1, because the
 		// same popup instance shows both kinds.
@@ -462,6 +463,7 @@ public class UpgradePopup : BasePopup
 				{
 					UpgradeButton.GetComponent<BaseControl>().SetGrayedOut(true);
 					RequirementContainer.GetChildByName("RequirementLabel").GetComponent<TextFieldExtension>().SetTextOnLabel(Singleton.TextManager.GetText("UPGRADENOTE"), true, false, false, false);
+					RequirementContainer.Activate(true);
 					// The requirement text shows the throne level needed for the next room level.
 					int needLvl = Singleton.DataManager.BalconomyManager.Viewer.GetThroneRoomLevelNeedeedForRoomOnLevel(roomSelected.BalconomyId, nextRoomLevel.level);
 					RequirementContainer.GetChildByName("RequirementLabelDesc").GetComponent<TextFieldExtension>().SetTextOnLabel(Singleton.TextManager.GetText("UPGRADEREQUIREMENT")+ " " + needLvl+". ", true, false, false, false);
@@ -516,6 +518,7 @@ public class UpgradePopup : BasePopup
 				UpgradeButton.GetComponent<BaseControl>().SetGrayedOut(true);
 				RequirementContainer.GetChildByName("RequirementLabel").GetComponent<TextFieldExtension>().SetTextOnLabel(Singleton.TextManager.GetText("UPGRADENOTE"), true, false, false, false);
 				RequirementContainer.GetChildByName("RequirementLabelDesc").GetComponent<TextFieldExtension>().SetTextOnLabel(Singleton.TextManager.GetText("AMMOUPGRADEWARNING"), true, false, false, false);
+				RequirementContainer.Activate(true);
 			}
 			else
 			{
@@ -538,6 +541,7 @@ public class UpgradePopup : BasePopup
 						{
 							UpgradeButton.GetComponent<BaseControl>().SetGrayedOut(true);
 							RequirementContainer.GetChildByName("RequirementLabel").GetComponent<TextFieldExtension>().SetTextOnLabel(Singleton.TextManager.GetText("UPGRADENOTE"), true, false, false, false);
+							RequirementContainer.Activate(true);
 							// The requirement text shows the laboratory level needed for the next
 							// projectile level.
 							int needLvl =  Singleton.DataManager.BalconomyManager.Viewer.GetLaboratoryRoomLevelNeedeedForProjectileOnLevel( Singleton.ProjectileManager.GetRawProjectileID(projectileSelected.ID), nextProjectileLevel.level);
