@@ -41,6 +41,7 @@ public class WorldBorder : MonoBehaviour
     void Start()
     {
         _GenerateIndices();
+        _GenerateVerts( _prevPlayfield );
 
         _mesh = new Mesh();
         _mesh.vertices = _vertices;
