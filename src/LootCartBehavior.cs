@@ -275,14 +275,14 @@ public class LootCartBehavior : MonoBehaviour
 
         // When both storages are full, nothing is saved or posted and the collection timestamp is
         // not reset, so accrual keeps running.
-        if (freeGoldSpace == 0 && freeManaSpace == 0)
+        if (freeGoldSpace <= 0 && freeManaSpace <= 0)
         {
             Usefull.ShortCalls.ShowSimpleMessageText(Singleton.TextManager.GetText("STORAGEFULL"), Color.red);
             SoundManager.PlaySFX("ui_error");
             return;
         }
 
-        if (freeGoldSpace == 0)
+        if (freeGoldSpace <= 0)
         {
             Usefull.ShortCalls.ShowSimpleMessageText(Singleton.TextManager.GetText("STORAGEFULL"), Color.red);
 
@@ -311,7 +311,7 @@ public class LootCartBehavior : MonoBehaviour
 			SpawnFlyParticleText(freeGoldSpace.ToString(), ResourceManager.ResourceType.GOLD);
         }
 
-        if (freeManaSpace == 0)
+        if (freeManaSpace <= 0)
         {
             Usefull.ShortCalls.ShowSimpleMessageText(Singleton.TextManager.GetText("STORAGEFULL"), Color.red);
 
