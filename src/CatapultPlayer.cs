@@ -14,8 +14,8 @@ public class CatapultPlayer : MonoBehaviour
     private float _maxHp = 100.0f;
 
     /// <summary>
-    /// Starts at 1 because ApplyFrame reads the frame at index − 1; a list needs at least two
-    /// frames.
+    /// Starts at 1 because ApplyFrame reads the frame at index − 1; a list of fewer than two
+    /// frames is not played.
     /// </summary>
     private int _iCurrentReplayFrame = 1;
 
@@ -59,7 +59,7 @@ public class CatapultPlayer : MonoBehaviour
     {
         if (Singleton.ReplayManager.IsPlaying == true)
         {
-            if (_iCurrentFrame == _replayFrames[_iCurrentReplayFrame].frame - 1)
+            if (_iCurrentReplayFrame < _replayFrames.Count && _iCurrentFrame == _replayFrames[_iCurrentReplayFrame].frame - 1)
             {
                 ApplyFrame();
             }
@@ -69,8 +69,8 @@ public class CatapultPlayer : MonoBehaviour
                 _iCurrentFrame++;
                 // Stops advancing at the last frame so the index never runs past the end of the
                 // list.
-                if (_iCurrentFrame == _replayFrames[_iCurrentReplayFrame].frame &&
-                    _iCurrentReplayFrame < _replayFrames.Count - 1)
+                if (_iCurrentReplayFrame < _replayFrames.Count - 1 &&
+                    _iCurrentFrame == _replayFrames[_iCurrentReplayFrame].frame)
                 {
                     _iCurrentReplayFrame++;
                 }
