@@ -121,6 +121,28 @@ public class CastleTests
 	}
 
 	[Fact]
+	public void CastleTimesAreSavedAsTheyAreReadBackOnADeviceWithDotDates()
+	{
+		Home();
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		var dots = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+		dots.DateTimeFormat.DateSeparator = ".";
+		System.Globalization.CultureInfo.CurrentCulture = dots;
+		try
+		{
+			Singleton.DataManager.ProfileManager.SyncPushProfileDataStart();
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+		// Read back as the castle's load reads them.
+		PlayerJSONProfile.CastleData profile = Singleton.DataManager.ProfileManager.JSONData.castle;
+		foreach (string time in profile.roomsList.Select(r => r.buildingStartTimestamp).Concat(new[] { profile.ammoProductionStartTimestamp }))
+			DateTime.ParseExact(time, "dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	[Fact]
 	public void RoomsAreMovedBuiltFinishedUpgradedAndCancelled()
 	{
 		Home();

@@ -60,6 +60,16 @@ public class EconomyTests
 		Assert.Equal(0, tax.ResourceToCollect.Quantity);
 		Assert.True(GameRun.Posted(mark, "CollectResourceFromCollectors"));
 
+		// With more in storage than it holds, a collect takes nothing from storage or the room.
+		int before = CastleTests.Have(Res.GOLD);
+		Writer.AddResourceQuantity("GOLD", Singleton.ResourceManager.GetFreeSpaceOfResourceOfType(Res.GOLD) + 500);
+		int over = CastleTests.Have(Res.GOLD);
+		Writer.SetProductionRoomLastCollectTime(tax, Now(-3600));
+		room.GetComponent<BaseResourceProductionRoomEdit>().CollectButtonHandler();
+		Assert.Equal(over, CastleTests.Have(Res.GOLD));
+		Assert.Equal(capacity, Singleton.CastleManager.GetProductionRoomResourceQuantity(tax));
+		Singleton.ResourceManager.RemoveResourceQuantity(Res.GOLD, over - before);
+
 		// Boosted for gems, as the premium button offers it, the room produces twice as fast.
 		Singleton.CastleManager.RoomSelectHandler(null);
 		Singleton.CastleManager.RoomSelectHandler(room);

@@ -84,4 +84,53 @@ public class ReplayTests
 			Assert.Equal(percent, score);
 		}
 	}
+
+	[Fact]
+	public void ADamagedSavedReplayIsDeletedInsteadOfFailingEachLoad()
+	{
+		GameRun.Start();
+		string file = DataManager.PathData.ReplayDataFilePath + ".dat";
+		byte[] packed;
+		using (var memory = new System.IO.MemoryStream())
+		{
+			using (var gzip = new System.IO.Compression.GZipStream(memory, System.IO.Compression.CompressionMode.Compress))
+				gzip.Write(new byte[4096], 0, 4096);
+			packed = memory.ToArray();
+		}
+		// A save cut short: half of the packed file.
+		System.IO.File.WriteAllBytes(file, packed.Take(packed.Length / 2).ToArray());
+		Assert.False(Singleton.ReplayManager.InitializeReplayFromFile());
+		Assert.False(System.IO.File.Exists(file));
+	}
+
+	[Fact]
+	public void TracksOfOneFramePlayWithoutError()
+	{
+		GameRun.Start();
+		// A catapult never moved and a tile never moved enough each leave one recorded frame.
+		var catapultFrames = Singleton.ReplayManager.GetCatapultRecordsListRef();
+		catapultFrames.Clear();
+		catapultFrames.Add(new ReplayManager.ReplayFrameWithHealth(100, 100, 0, 1, 100));
+		GameObject catapult = new GameObject("catapult");
+		catapult.AddComponent<CatapultPlayer>();
+		GameObject tile = new GameObject("tile");
+		ReplayPlayer player = tile.AddComponent<ReplayPlayer>();
+		player.Init(987654);
+		var tileFrames = Singleton.ReplayManager.CreateOrGetReplayFramesStorageInDict(player.UniqueId);
+		tileFrames.Add(new ReplayManager.ReplayFrame(100, 100, 0, 1));
+		player.GetFramesToPlay();
+		try
+		{
+			var log = GameRun.Logged(() => { Singleton.ReplayManager.StartReplaying(); GameRun.Frames(30); });
+			Assert.DoesNotContain(log, l => l.Contains("Exception"));
+			Assert.True(tile == null, "the tile was not destroyed at its last frame");
+		}
+		finally
+		{
+			Singleton.ReplayManager.PauseReplaying();
+			catapultFrames.Clear();
+			tileFrames.Clear();
+			UnityEngine.Object.Destroy(catapult);
+		}
+	}
 }
