@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 25: 300 s of real time without a tap logs the player out.</summary>
+/// <summary>300 s of real time without a tap logs the player out.</summary>
 public class ActivityTests
 {
 	/// <summary>

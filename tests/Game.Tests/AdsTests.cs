@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 using static SceneKit;
 
-/// <summary>Job 23: a video ad asked for; none available is reported to the player.</summary>
+/// <summary>A video ad asked for; none available is reported to the player.</summary>
 public class AdsTests
 {
 	[Fact]

@@ -9,7 +9,7 @@ using Res = ResourceManager.ResourceType;
 using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
 
 /// <summary>
-/// Jobs 10 and 11: scouting an enemy castle and fighting a battle against it.
+/// Scouting an enemy castle and fighting a battle against it.
 /// </summary>
 public class BattleTests
 {

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Job 18: gift box bonuses credited to the profile; consumables counted per id.</summary>
+/// <summary>Gift box bonuses credited to the profile; consumables counted per id.</summary>
 public class BonusTests
 {
 	class Gift : BonusManager.BaseGift

@@ -9,7 +9,7 @@ using RoomData = DataManager.CastleDataManager.CastleData.RoomData;
 using Res = ResourceManager.ResourceType;
 
 /// <summary>
-/// Jobs 3 and 4: the castle of the profile in the MAIN scene, and building, moving, upgrading,
+/// The castle of the profile in the MAIN scene, and building, moving, upgrading,
 /// finishing and cancelling its rooms.
 /// </summary>
 public class CastleTests

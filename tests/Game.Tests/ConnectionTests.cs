@@ -3,7 +3,7 @@ using Xunit;
 using static SceneKit;
 using static UiKit;
 
-/// <summary>Job 30: messages, connection and sound.</summary>
+/// <summary>Messages, connection and sound.</summary>
 public class ConnectionTests
 {
 	[Fact]

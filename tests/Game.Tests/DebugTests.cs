@@ -3,7 +3,7 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 31: the debug popup's server calls.</summary>
+/// <summary>The debug popup's server calls.</summary>
 public class DebugTests
 {
 	static int Stored(JsonObject profile)

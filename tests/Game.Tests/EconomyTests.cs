@@ -9,7 +9,7 @@ using ProductionRoomData = DataManager.CastleDataManager.CastleData.ProductionRo
 using Res = ResourceManager.ResourceType;
 
 /// <summary>
-/// Jobs 5 to 8: production and collection, the gem exchange, ammunition research and production,
+/// Production and collection, the gem exchange, ammunition research and production,
 /// and the catapult's upgrade, in the castle of CastleTests.Main.
 /// </summary>
 public class EconomyTests

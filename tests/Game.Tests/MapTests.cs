@@ -8,7 +8,7 @@ using static UiKit;
 using Res = ResourceManager.ResourceType;
 
 /// <summary>
-/// Job 9: the world map. The other scenes are those of BattleTests (Scenes).
+/// The world map. The other scenes are those of BattleTests (Scenes).
 /// </summary>
 public class MapTests
 {

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 29: device class and quality from the screen and memory; unsupported device goes to the restart scene.</summary>
+/// <summary>Device class and quality from the screen and memory; unsupported device goes to the restart scene.</summary>
 public class QualityTests
 {
 	[Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 24: the player is asked for a review at the rule's moment and the answer is kept.</summary>
+/// <summary>The player is asked for a review at the rule's moment and the answer is kept.</summary>
 public class RateThisAppTests
 {
 	[Fact]

@@ -5,7 +5,7 @@ using Xunit;
 using RoomType = DataManager.CastleDataManager.CastleData.RoomType;
 
 /// <summary>
-/// Job 12: a battle recorded as a replay, saved and read back, posted to the server and played back
+/// A battle recorded as a replay, saved and read back, posted to the server and played back
 /// frame by frame. The scenes are those of BattleTests (Scenes).
 /// </summary>
 public class ReplayTests

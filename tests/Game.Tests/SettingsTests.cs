@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>Job 2: application settings, temporary data and credentials files.</summary>
+/// <summary>Application settings, temporary data and credentials files.</summary>
 public class SettingsTests
 {
 	[Fact]

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-/// <summary>Job 1: start and sign in.</summary>
+/// <summary>Start and sign in.</summary>
 public class StartTests
 {
 	/// The credentials as a new start reads them from the saved file.
