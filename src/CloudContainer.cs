@@ -10,9 +10,9 @@ public class CloudContainer :  BaseControlContainer
     {
         base.Start();
         // Each cloud is set up only after the base container has started.
-        foreach (MapCloud cloudd in clouds)
+        foreach (MapCloud cloud in clouds)
         {
-            cloudd.InitCloud();
+            cloud.InitCloud();
         }
     }
 
