@@ -27,41 +27,41 @@ public class ControlLayoutExtension : MonoBehaviour
 	{
 		if( allignType != EAllignType.NONE )
 		{
-			float val = 0f;
+			float edgePosition = 0f;
 			switch( allignType )
 			{
 			case EAllignType.SCENE_TOP:
 			{
 				// Dividing by the container multiplier turns the scene-space edge into this scaled
 				// object's local units.
-				val = Usefull.Sprite.GetSceneSize().y/2f - fAllignOffset;
+				edgePosition = Usefull.Sprite.GetSceneSize().y/2f - fAllignOffset;
 				if (GetComponent<BaseControlContainer>() != null)
-				    val /= GetComponent<BaseControlContainer>().GetCurrentDeviceGlobalScaleMultiplier();
-				Usefull.SetLocalPosition(this.gameObject, new Vector3(this.gameObject.transform.localPosition.x, val, 0f));
+				    edgePosition /= GetComponent<BaseControlContainer>().GetCurrentDeviceGlobalScaleMultiplier();
+				Usefull.SetLocalPosition(this.gameObject, new Vector3(this.gameObject.transform.localPosition.x, edgePosition, 0f));
 				break;
 			}
 			case EAllignType.SCENE_BOTTOM:
 			{
-				val = -Usefull.Sprite.GetSceneSize().y/2f + fAllignOffset;
+				edgePosition = -Usefull.Sprite.GetSceneSize().y/2f + fAllignOffset;
 				if (GetComponent<BaseControlContainer>() != null)
-				    val /= GetComponent<BaseControlContainer>().GetCurrentDeviceGlobalScaleMultiplier();
-				Usefull.SetLocalPosition(this.gameObject, new Vector3(this.gameObject.transform.localPosition.x, val, 0f));
+				    edgePosition /= GetComponent<BaseControlContainer>().GetCurrentDeviceGlobalScaleMultiplier();
+				Usefull.SetLocalPosition(this.gameObject, new Vector3(this.gameObject.transform.localPosition.x, edgePosition, 0f));
 				break;
 			}
 			case EAllignType.SCENE_LEFT:
 			{
-				val = -Usefull.Sprite.GetSceneSize().x/2f + fAllignOffset;
+				edgePosition = -Usefull.Sprite.GetSceneSize().x/2f + fAllignOffset;
 				if (GetComponent<BaseControlContainer>() != null)
-					val /= GetComponent<BaseControlContainer>().GetCurrentDeviceGlobalScaleMultiplier();
-				Usefull.SetLocalPosition(this.gameObject, new Vector3(val, this.gameObject.transform.localPosition.y, 0f));
+					edgePosition /= GetComponent<BaseControlContainer>().GetCurrentDeviceGlobalScaleMultiplier();
+				Usefull.SetLocalPosition(this.gameObject, new Vector3(edgePosition, this.gameObject.transform.localPosition.y, 0f));
 				break;
 			}
 			case EAllignType.SCENE_RIGHT:
 			{
-				val = Usefull.Sprite.GetSceneSize().x/2f - fAllignOffset;
+				edgePosition = Usefull.Sprite.GetSceneSize().x/2f - fAllignOffset;
 				if (GetComponent<BaseControlContainer>() != null)
-				    val /= GetComponent<BaseControlContainer>().GetCurrentDeviceGlobalScaleMultiplier();
-				Usefull.SetLocalPosition(this.gameObject, new Vector3(val, this.gameObject.transform.localPosition.y, 0f));
+				    edgePosition /= GetComponent<BaseControlContainer>().GetCurrentDeviceGlobalScaleMultiplier();
+				Usefull.SetLocalPosition(this.gameObject, new Vector3(edgePosition, this.gameObject.transform.localPosition.y, 0f));
 				break;
 			}
 			}
