@@ -21,9 +21,9 @@ public struct ContentKey {
             return false;
         }
 
-        var que = (ContentKey)obj;
+        var other = (ContentKey)obj;
         // String == compares by value, so two null ids match.
-        return Type == que.Type && LocalId == que.LocalId;
+        return Type == other.Type && LocalId == other.LocalId;
     }
 
     public static bool operator ==(ContentKey x, ContentKey y) {
