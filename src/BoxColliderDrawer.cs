@@ -36,15 +36,15 @@ public class BoxColliderDrawer : MonoBehaviour
 	{
 		// The rectangle is drawn at the object's z rather than the collider's, so it shows as a
 		// flat outline.
-		float testZ = gameObject.transform.position.z;
+		float objectZ = gameObject.transform.position.z;
 
 		var bounds = boxCollider.bounds;
 		// p1 to p4 run bottom-left, top-left, top-right, bottom-right, so the four lines close the
 		// rectangle.
-		Vector3 p1 = new Vector3(bounds.center.x - bounds.extents.x, bounds.center.y - bounds.extents.y, testZ);
-		Vector3 p2 = new Vector3(bounds.center.x - bounds.extents.x, bounds.center.y + bounds.extents.y, testZ);
-		Vector3 p3 = new Vector3(bounds.center.x + bounds.extents.x, bounds.center.y + bounds.extents.y, testZ);
-		Vector3 p4 = new Vector3(bounds.center.x + bounds.extents.x, bounds.center.y - bounds.extents.y, testZ);
+		Vector3 p1 = new Vector3(bounds.center.x - bounds.extents.x, bounds.center.y - bounds.extents.y, objectZ);
+		Vector3 p2 = new Vector3(bounds.center.x - bounds.extents.x, bounds.center.y + bounds.extents.y, objectZ);
+		Vector3 p3 = new Vector3(bounds.center.x + bounds.extents.x, bounds.center.y + bounds.extents.y, objectZ);
+		Vector3 p4 = new Vector3(bounds.center.x + bounds.extents.x, bounds.center.y - bounds.extents.y, objectZ);
 		
 		Debug.DrawLine(p1, p2, color);
 		Debug.DrawLine(p2, p3, color);
