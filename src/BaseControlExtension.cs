@@ -29,16 +29,15 @@ public class BaseControlExtension : MonoBehaviour {
         center.x += controlCenter.x * scale.x;
         center.y += controlCenter.y * scale.y;
 
-        // This first point is the bottom-left corner.
-        Vector3 progress = new Vector3(center.x - controlSize.x * scale.x * 0.5f, center.y - controlSize.y * scale.y * 0.5f, z);
+        Vector3 bottomLeft = new Vector3(center.x - controlSize.x * scale.x * 0.5f, center.y - controlSize.y * scale.y * 0.5f, z);
         Vector3 topLeft = new Vector3(center.x - controlSize.x * scale.x * 0.5f, center.y + controlSize.y * scale.y * 0.5f, z);
         Vector3 topRight = new Vector3(center.x + controlSize.x * scale.x * 0.5f, center.y + controlSize.y * scale.y * 0.5f, z);
         Vector3 bottomRight = new Vector3(center.x + controlSize.x * scale.x * 0.5f, center.y - controlSize.y * scale.y * 0.5f, z);
 		
 		
-		Debug.DrawLine( progress, topLeft, Color.red);
+		Debug.DrawLine( bottomLeft, topLeft, Color.red);
 		Debug.DrawLine( topLeft, topRight, Color.red);
 		Debug.DrawLine( topRight, bottomRight, Color.red);
-		Debug.DrawLine( bottomRight, progress, Color.red);
+		Debug.DrawLine( bottomRight, bottomLeft, Color.red);
 	}
 }
