@@ -21,12 +21,12 @@ public class CurtainTextElement : CurtainBaseElement
 		textMesh.text = text;
 
         replacementMaterialResource = Resources.Load("Materials/LoadingCurtainText") as Material;
-        Texture orgText = textMesh.font.material.mainTexture;
+        Texture fontTexture = textMesh.font.material.mainTexture;
         // The material is copied so alpha and matrix changes stay off the shared resource. It
         // takes the font's texture so the glyphs still render.
-        currentMaterial = (Material)Instantiate(replacementMaterialResource);
+        currentMaterial = Instantiate(replacementMaterialResource);
 	    GetComponent<Renderer>().sharedMaterial = currentMaterial;
-        currentMaterial.mainTexture = orgText;
+        currentMaterial.mainTexture = fontTexture;
 
         Refresh(text, offsetFromLB, size, anchor, customScale);
     }
@@ -48,10 +48,10 @@ public class CurtainTextElement : CurtainBaseElement
         scalingFactor.y *= customScale.y;
 
         // Offsets start from -1 on both axes, so (0,0) is the left-bottom corner.
-        Matrix4x4 n = Matrix4x4.TRS(new Vector3(-1.0f + offsetFromLB.x, -1.0f + offsetFromLB.y, 0.0f), Quaternion.identity, scalingFactor);
-	    currentMaterial.SetMatrix("_matrix", n);
+        Matrix4x4 textMatrix = Matrix4x4.TRS(new Vector3(-1.0f + offsetFromLB.x, -1.0f + offsetFromLB.y, 0.0f), Quaternion.identity, scalingFactor);
+	    currentMaterial.SetMatrix("_matrix", textMatrix);
 
-        _baseMatrix = n;
+        _baseMatrix = textMatrix;
     }
 
     /// <summary>
@@ -61,30 +61,30 @@ public class CurtainTextElement : CurtainBaseElement
     Vector4 GetScaleToFitTextInSize(Vector3 unmodifiedSize, Vector3 targetsize)
     {
         float ratio = unmodifiedSize.x / targetsize.x;
-        Vector4 n = new Vector4(1.0f / ratio, 1.0f / ratio, 1.0f, 1.0f);
-        return n;
+        Vector4 scale = new Vector4(1.0f / ratio, 1.0f / ratio, 1.0f, 1.0f);
+        return scale;
     }
 
     public override void SetAlpha(float alpha)
     {
-	    Color colr = currentMaterial.color;
-        colr.a       = alpha;
-        currentMaterial.color = colr;
+	    Color color = currentMaterial.color;
+        color.a       = alpha;
+        currentMaterial.color = color;
 
         base.SetAlpha(alpha);
     }
 	
 	public override void SetUVScaling(float uvscaling)
 	{
-		Matrix4x4 n = new Matrix4x4();
-        n.SetTRS(Vector3.zero, Quaternion.identity, 
+		Matrix4x4 uvMatrix = new Matrix4x4();
+        uvMatrix.SetTRS(Vector3.zero, Quaternion.identity, 
                  new Vector3(1.0f / uvscaling, 1.0f / uvscaling, 1.0f));
 
         // This builds on the stored base matrix, so repeated calls don't add up. A value of 2
         // halves the scale.
-        n = _baseMatrix * n;
+        uvMatrix = _baseMatrix * uvMatrix;
 
-	    currentMaterial.SetMatrix("_matrix", n);
+	    currentMaterial.SetMatrix("_matrix", uvMatrix);
 	}
 
     private TextMesh InitializeTextMesh()
