@@ -73,11 +73,9 @@ public class ComponentAudioRolling : ComponentAudio
 		{
 			return false;
 		}
-		float maxVelocity = 20.0f;
-		
 		// Volume scales linearly with impact speed: 10 units/s gives 10 / 20 = 0.5 before the
 		// multiplier.
-		float collisionVolume = velocity / maxVelocity;
+		float collisionVolume = velocity / collisionMaxVelocity;
 		
 		if(CalculatePriority(collider))
 		{
