@@ -108,24 +108,24 @@ public class EndBattleData
 		{
 			if (resources.Quantity != 0)
 			{
-				ResourcesInfo item = new ResourcesInfo
+				ResourcesInfo resourcesInfo = new ResourcesInfo
 				{
 					resourceType = resources.ResourceType,
 					quantity = resources.Quantity
 				};
-				endBattleData.resourcesList.Add(item);
+				endBattleData.resourcesList.Add(resourcesInfo);
 			}
 		}
-		foreach (DataManager.CastleDataManager.CastleData.StorageResorcesData resources2 in resourcesWithoutCollectorsList)
+		foreach (DataManager.CastleDataManager.CastleData.StorageResorcesData resourcesWithoutCollectors in resourcesWithoutCollectorsList)
 		{
-			if (resources2.Quantity != 0)
+			if (resourcesWithoutCollectors.Quantity != 0)
 			{
-				ResourcesInfo item2 = new ResourcesInfo
+				ResourcesInfo resourcesWithoutCollectorsInfo = new ResourcesInfo
 				{
-					resourceType = resources2.ResourceType,
-					quantity = resources2.Quantity
+					resourceType = resourcesWithoutCollectors.ResourceType,
+					quantity = resourcesWithoutCollectors.Quantity
 				};
-				endBattleData.resourcesWithoutCollectorsList.Add(item2);
+				endBattleData.resourcesWithoutCollectorsList.Add(resourcesWithoutCollectorsInfo);
 			}
 		}
 		endBattleData.stars = stars;
