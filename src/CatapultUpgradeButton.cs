@@ -31,22 +31,22 @@ public class CatapultUpgradeButton : BaseButton
 
 	public void InitCatapultUpgradeButton(string roomId)
 	{
-		DataManager.CastleDataManager.CastleData.RoomData roomByName = Singleton.DataManager.CastleManager.Viewer.GetRoomByName(roomId);
+		DataManager.CastleDataManager.CastleData.RoomData workshopRoom = Singleton.DataManager.CastleManager.Viewer.GetRoomByName(roomId);
 		// The handler added here is removed in OnDestroy. Calling init more than once adds it
 		// again each time.
 		Singleton.ResourceManager.OnResourceCountChanged += new ResourceManager.ResourceCountChanged(ResourceManager_OnResourceCountChanged);
 		IcoGraphic.SetSprite(this.GetSpriteNameFromUpgradeType(this.UpgradeType));
 		// The next level is the stored research level plus one. The entry must exist for this
 		// upgrade id, or Find returns null and this throws.
-		int num = Singleton.DataManager.ProfileManager.JSONData.castle.catapultResearchList.Find((PlayerJSONProfile.CastleData.CatapultResearchData x) => x.upgradeId == this.UpgradeType.ToString()).upgradeLevel + 1;
-		if (Singleton.DataManager.BalconomyManager.Viewer.IsLevelUpgradeExist(num, this.UpgradeType.ToString()))
+		int nextLevel = Singleton.DataManager.ProfileManager.JSONData.castle.catapultResearchList.Find((PlayerJSONProfile.CastleData.CatapultResearchData x) => x.upgradeId == this.UpgradeType.ToString()).upgradeLevel + 1;
+		if (Singleton.DataManager.BalconomyManager.Viewer.IsLevelUpgradeExist(nextLevel, this.UpgradeType.ToString()))
 		{
-			this.LevelText.SetTextOnLabel(num.ToString(), true, false, false, false);
-			if (Singleton.DataManager.BalconomyManager.Viewer.IsWorkshopLevelIsHighEnoughToUpgradeThisStat(roomByName.Level, Singleton.DataManager.ProfileManager.JSONData.castle.catapultResearchList.Find((PlayerJSONProfile.CastleData.CatapultResearchData x) => x.upgradeId == this.UpgradeType.ToString()).upgradeLevel + 1, this.UpgradeType.ToString()))
+			this.LevelText.SetTextOnLabel(nextLevel.ToString(), true, false, false, false);
+			if (Singleton.DataManager.BalconomyManager.Viewer.IsWorkshopLevelIsHighEnoughToUpgradeThisStat(workshopRoom.Level, Singleton.DataManager.ProfileManager.JSONData.castle.catapultResearchList.Find((PlayerJSONProfile.CastleData.CatapultResearchData x) => x.upgradeId == this.UpgradeType.ToString()).upgradeLevel + 1, this.UpgradeType.ToString()))
 			{
 				this.RequirementBadge.GetComponent<BaseControl>().Activate(false);
 				this.CostBadge.GetComponent<BaseControl>().Activate(true);
-				int costOfThisUpgrade = Singleton.DataManager.BalconomyManager.Viewer.GetCostOfThisUpgrade(num, this.UpgradeType.ToString());
+				int costOfThisUpgrade = Singleton.DataManager.BalconomyManager.Viewer.GetCostOfThisUpgrade(nextLevel, this.UpgradeType.ToString());
 				this.CostText.SetTextAndUpdateControlWidth(costOfThisUpgrade.ToString(), 10f, this.CostText.gameObject);
 				this.CostIco.SetSprite(this.GetCostIcoFromUpgradeType(this.UpgradeType));
 				ResourceManager.ResourceType costCurrencyTypeOfThisUpgrade = Singleton.DataManager.BalconomyManager.Viewer.GetCostCurrencyTypeOfThisUpgrade(this.UpgradeType.ToString());
@@ -75,9 +75,9 @@ public class CatapultUpgradeButton : BaseButton
 				this.RequirementText.SetTextAndUpdateControlWidth(string.Concat(new string[]
 				{
 					"Level ",
-					Singleton.DataManager.BalconomyManager.Viewer.GetWorkshopLevelNeededForThisUpgrade(num, this.UpgradeType.ToString()).ToString(),
+					Singleton.DataManager.BalconomyManager.Viewer.GetWorkshopLevelNeededForThisUpgrade(nextLevel, this.UpgradeType.ToString()).ToString(),
 					" ",
-					roomByName.BalconomyId,
+					workshopRoom.BalconomyId,
 					" ",
 					Singleton.TextManager.GetText("REQUIREDLABEL")
 				}), 10f, this.CostText.gameObject);
@@ -176,12 +176,12 @@ public class CatapultUpgradeButton : BaseButton
 		base.GreyedOutClickActionInternal();
 		// A button greyed for a missing workshop level shows the reason as three red messages, the
 		// last one giving the required workshop level.
-		int num = Singleton.DataManager.ProfileManager.JSONData.castle.catapultResearchList.Find((PlayerJSONProfile.CastleData.CatapultResearchData x) => x.upgradeId == this.UpgradeType.ToString()).upgradeLevel + 1;
-		if (!Singleton.DataManager.BalconomyManager.Viewer.IsLevelUpgradeExist(num, this.UpgradeType.ToString()))
+		int nextLevel = Singleton.DataManager.ProfileManager.JSONData.castle.catapultResearchList.Find((PlayerJSONProfile.CastleData.CatapultResearchData x) => x.upgradeId == this.UpgradeType.ToString()).upgradeLevel + 1;
+		if (!Singleton.DataManager.BalconomyManager.Viewer.IsLevelUpgradeExist(nextLevel, this.UpgradeType.ToString()))
 		{
 			return;
 		}
-		int workshopLevelNeededForThisUpgrade = Singleton.DataManager.BalconomyManager.Viewer.GetWorkshopLevelNeededForThisUpgrade(num, this.UpgradeType.ToString());
+		int workshopLevelNeededForThisUpgrade = Singleton.DataManager.BalconomyManager.Viewer.GetWorkshopLevelNeededForThisUpgrade(nextLevel, this.UpgradeType.ToString());
 		Usefull.ShortCalls.ShowSimpleMessageText(Singleton.TextManager.GetText("MESSAGEPOPUPTITLE_11"), Color.red);
 		Usefull.ShortCalls.ShowSimpleMessageText(Singleton.TextManager.GetText("MAINUPGRADEINFO_2"), Color.red);
 		Usefull.ShortCalls.ShowSimpleMessageText(string.Concat(Singleton.TextManager.GetText("CATAPULTUPGRADEREQ"), " ", workshopLevelNeededForThisUpgrade), Color.red);
