@@ -112,13 +112,13 @@ public class Castle : MonoBehaviour
 			}
 		}
 
-		Vector3 retVal = (Vector3)((TopLeft + BotRight) / 2);
+		Vector3 center = (Vector3)((TopLeft + BotRight) / 2);
 		if (this.bShowDebugMarkers)
 		{
 			// The debug marker keeps its own z.
-			Usefull.SetWorldPosition(middleCastleMarker, new Vector3(retVal.x, retVal.y, middleCastleMarker.transform.position.z));
+			Usefull.SetWorldPosition(middleCastleMarker, new Vector3(center.x, center.y, middleCastleMarker.transform.position.z));
 		}
-		return retVal;
+		return center;
 	}
 
 	/// <summary>
@@ -128,9 +128,9 @@ public class Castle : MonoBehaviour
 	/// </summary>
 	public float GetLeftBoundOfCastle()
 	{
-		float retVal = float.MaxValue;
-		float topMost = float.MaxValue;
-		GameObject topMostRoom = null;
+		float leftBound = float.MaxValue;
+		float leftMost = float.MaxValue;
+		GameObject leftMostRoom = null;
 		foreach (GameObject roomGo in this.Rooms)
 		{
 			if (roomGo == null)
@@ -138,53 +138,53 @@ public class Castle : MonoBehaviour
 				continue;
 			}
 			//go through rooms to get the leftmost one
-			if (roomGo.transform.position.x < topMost && roomGo.transform.childCount > 0)
+			if (roomGo.transform.position.x < leftMost && roomGo.transform.childCount > 0)
 			{
-				topMost = roomGo.transform.position.x;
-				topMostRoom = roomGo;
+				leftMost = roomGo.transform.position.x;
+				leftMostRoom = roomGo;
 			}
 		}
 
-		if (topMostRoom != null)
+		if (leftMostRoom != null)
 		{
-			topMost = float.MaxValue;
+			leftMost = float.MaxValue;
 			GameObject leftMostRoomTile = null;
-			BaseRoom topMostRoomComponent = topMostRoom.GetComponent<BaseRoom>();
+			BaseRoom leftMostRoomComponent = leftMostRoom.GetComponent<BaseRoom>();
 
-			foreach (GameObject roomTileGo in topMostRoomComponent.RoomGrid)
+			foreach (GameObject roomTileGo in leftMostRoomComponent.RoomGrid)
 			{
 				if (roomTileGo == null)
 				{
 					continue;
 				}
-				if (roomTileGo.transform.position.x < topMost)
+				if (roomTileGo.transform.position.x < leftMost)
 				{
-					topMost = roomTileGo.transform.position.x;
+					leftMost = roomTileGo.transform.position.x;
 					leftMostRoomTile = roomTileGo;
 				}
 			}
 
 			if (leftMostRoomTile != null)
 			{
-				retVal = leftMostRoomTile.transform.position.x - BaseRoom.RoomGridSize * 0.5f;
+				leftBound = leftMostRoomTile.transform.position.x - BaseRoom.RoomGridSize * 0.5f;
 			}
 			else
 			{
-				retVal = topMostRoom.transform.position.x;
+				leftBound = leftMostRoom.transform.position.x;
 			}
 		}
 		else
 		{
-			retVal = this.gameObject.transform.position.x;
+			leftBound = this.gameObject.transform.position.x;
 		}
 
 		if (this.bShowDebugMarkers)
 		{
 			// Reads middleCastleMarker, so that marker must be assigned whenever debug markers are
 			// shown.
-			Usefull.SetWorldPosition(leftBoundMarker, new Vector3(retVal, this.middleCastleMarker.transform.position.y, this.middleCastleMarker.transform.position.z));
+			Usefull.SetWorldPosition(leftBoundMarker, new Vector3(leftBound, this.middleCastleMarker.transform.position.y, this.middleCastleMarker.transform.position.z));
 		}
-		return retVal;
+		return leftBound;
 	}
 
 	public void HideFlagForDrag()
@@ -245,7 +245,7 @@ public class Castle : MonoBehaviour
 						// Uses the first grid slot whose BaseRoomTile holds a RoomTile.
 						if (topMostRoom.GetComponent<BaseRoom>().RoomGrid[i].GetComponent<BaseRoomTile>().RoomTile != null)
 						{
-							FlagGO = GameObject.Instantiate(FlagPrefab, topMostRoom.GetComponent<BaseRoom>().RoomGrid[i].gameObject.transform) as GameObject;
+							FlagGO = GameObject.Instantiate(FlagPrefab, topMostRoom.GetComponent<BaseRoom>().RoomGrid[i].gameObject.transform);
 							// World position is set after parenting, so the anchor holds whatever
 							// the parent's transform is.
 							FlagGO.transform.position = flagPos;
@@ -257,7 +257,7 @@ public class Castle : MonoBehaviour
 			else if (Singleton.ScenesManager.GetSceneType() == ScenesManager.ESceneType.SCENE_MAIN || Singleton.ScenesManager.GetSceneType() == ScenesManager.ESceneType.SCENE_SCOUT)
 			{
 				// In the main and scout scenes the castle itself is the parent.
-				FlagGO = GameObject.Instantiate(FlagPrefab, this.gameObject.transform) as GameObject;
+				FlagGO = GameObject.Instantiate(FlagPrefab, this.gameObject.transform);
 				FlagGO.transform.position = flagPos;
 			}
 			
