@@ -115,7 +115,7 @@ public class AttributeProjectile : BaseProjectile
 
 		if (DamageObject != null)
 		{
-			GameObject explosion = (GameObject)Instantiate(DamageObject, transform.position, new Quaternion());
+			GameObject explosion = Instantiate(DamageObject, transform.position, new Quaternion());
 			explosion.GetComponent<ExplosionDamageObject>().SetParams(this, fProjectileDamage, fExplosionForce, fProjectileRadius);
 		}
 		SoundManager.PlayCappedSFX("fxProjectileExplosive", "projectile");

@@ -77,7 +77,7 @@ public class BaseCatapultControl : MonoBehaviour
 		}
 
 		GameObject prefab = Resources.Load(PROJECTILES_PATH + projectileData.PrefabId) as GameObject;
-		GameObject projectileGO = prefab != null ? (GameObject)Instantiate(prefab) : null;
+		GameObject projectileGO = prefab != null ? Instantiate(prefab) : null;
 		BaseProjectile projectile = projectileGO != null ? projectileGO.GetComponent<BaseProjectile>() : null;
 		if (projectile == null)
 		{

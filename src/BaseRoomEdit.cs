@@ -213,7 +213,7 @@ public class BaseRoomEdit : BaseFunctionalRoom
 			return;
 		}
 
-		upgradeNotificationGO = (GameObject)(Instantiate(properties.notificationPrefab));
+		upgradeNotificationGO = Instantiate(properties.notificationPrefab);
 		upgradeNotificationGO.transform.parent = mainSceneLayout.transform;
 		upgradeNotificationGO.transform.position = MathUtils.CameraUtils.WorldPositionToGuiScreenPosition(GetUpgradeNotificationAnchor());
 		upgradeNotificationGO.name = "upgradeNotification";

@@ -22,7 +22,7 @@ public class ChainProjectile : AttributeProjectile
     {
         // The chain visual is a separate object created at load time and destroyed together with
         // this projectile in OnDestroy.
-        myChain = (GameObject)Instantiate(chainsPrefab);
+        myChain = Instantiate(chainsPrefab);
         myChain.transform.parent = transform.parent;
 		Usefull.SetLocalPosition(myChain, gameObject.transform.localPosition);
         myChain.GetComponent<ComponentRenderPriorityOffset>().SetGlobalRenderPriorityOffsetToObject(Singleton.CatapultManager.Catapult);
@@ -68,7 +68,7 @@ public class ChainProjectile : AttributeProjectile
             // fires every second physics step.
             if (fHitIntervalCounter > hitInterval)
             {
-                GameObject spawnedExplosion = (GameObject)Instantiate(DamageObject, transform.position, new Quaternion());
+                GameObject spawnedExplosion = Instantiate(DamageObject, transform.position, new Quaternion());
                 // Damage, force and radius are all scaled by drillDamageReduce; at 0.5 each drill
                 // explosion is half of a full hit.
                 spawnedExplosion.GetComponent<ExplosionDamageObject>().SetParams(this, fProjectileDamage * drillDamageReduce, fExplosionForce * drillDamageReduce, fProjectileRadius * drillDamageReduce);

@@ -28,7 +28,7 @@ public class ClusterProjectile : AttributeProjectile
         {
             // The clone copies IsParentProjectile as true; it must be cleared before the child's
             // SetParams runs, or each child would spawn children of its own.
-            _childProjectiles[i] = (GameObject)Instantiate(this.gameObject); // instantiate one the same parent type projectiles from itselve and set -> IsParentProjectile  to false and SetParams
+            _childProjectiles[i] = Instantiate(this.gameObject); // instantiate one the same parent type projectiles from itselve and set -> IsParentProjectile  to false and SetParams
         }
 
         for (int i = 0; i < ClusterProjectilesCount; i++)
