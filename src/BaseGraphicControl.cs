@@ -61,9 +61,9 @@ public class BaseGraphicControl : BaseControl
 				// The grey is the mean of the base RGB, and its alpha is 1. Example: (0.9, 0.3,
 				// 0.0) gives 0.4.
 				float value = (_baseColor.r + _baseColor.g + _baseColor.b) / 3;
-				Color grayScableColor = new Color(value, value, value);
+				Color grayscaleColor = new Color(value, value, value);
 				
-				_textMesh.GetComponent<TextFieldExtension>().SetColor(grayScableColor, false);
+				_textMesh.GetComponent<TextFieldExtension>().SetColor(grayscaleColor, false);
 			} else {
 				// A greyscale material is looked up by atlas texture name. If the shared scene is
 				// not initialized or no material matches, the current material stays.
