@@ -202,17 +202,17 @@ public class BundlesDownloader : IBaseDownloader
 	
 	public string GetBuildTargetInRuntime()
 	{
-		string rv = string.Empty;
+		string buildTarget = string.Empty;
 		switch(Application.platform)
 		{
-		case RuntimePlatform.IPhonePlayer: rv = "iOS"; break;
-		case RuntimePlatform.WindowsPlayer: rv = "StandaloneWindows"; break;
-		case RuntimePlatform.OSXPlayer: rv = "iOS"; break;
-		case RuntimePlatform.OSXEditor: rv = "iOS"; break;
-		case RuntimePlatform.WindowsEditor: rv = "StandaloneWindows"; break;
-		default: rv = string.Empty; break;
+		case RuntimePlatform.IPhonePlayer: buildTarget = "iOS"; break;
+		case RuntimePlatform.WindowsPlayer: buildTarget = "StandaloneWindows"; break;
+		case RuntimePlatform.OSXPlayer: buildTarget = "iOS"; break;
+		case RuntimePlatform.OSXEditor: buildTarget = "iOS"; break;
+		case RuntimePlatform.WindowsEditor: buildTarget = "StandaloneWindows"; break;
+		default: buildTarget = string.Empty; break;
 		}
-		return rv;
+		return buildTarget;
 	}
 }
 
@@ -233,16 +233,16 @@ public class RequiredDownloadsManager
 			{
 				return false;
 			}
-			int doneDownloaders = 0;
+			int activeDownloaders = 0;
 			for (int i = 0; i < _downloaders.Count; i++)
 			{
 				if (_downloaders[i].Status == IBaseDownloader.EStatus.BEFORE_START || _downloaders[i].Status == IBaseDownloader.EStatus.DOWNLOAD_IN_PROGRESS)
 				{
-					doneDownloaders++;
+					activeDownloaders++;
 				}	
 			}
 			
-			if (doneDownloaders == 0)
+			if (activeDownloaders == 0)
 			{
 				return false;
 			}
