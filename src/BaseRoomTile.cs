@@ -53,8 +53,8 @@ public class BaseRoomTile : BaseDestructibleControl
         {
             _BaseRoomOwner.OnRoomDamage(damage);
         }
-        float locSinglePartHp = _fHealthPoints / MaxHealthPoints;
-        if (locSinglePartHp <= .5f && _fHealthPoints > 0) 
+        float healthRatio = _fHealthPoints / MaxHealthPoints;
+        if (healthRatio <= .5f && _fHealthPoints > 0) 
         {
             TurnOnPhysics();
         }
