@@ -41,8 +41,8 @@ public class BIManager
 	{
 		_flurryBAImplementation.StartSession("YOUR_FLURRY_API_KEY");
 
-		biWrappers.Add(_flurryBAImplementation as BIWrapper);
-		biWrappers.Add(_GAImplementation as BIWrapper);
+		biWrappers.Add(_flurryBAImplementation);
+		biWrappers.Add(_GAImplementation);
 
 
 
