@@ -343,7 +343,7 @@ public class BaseRoomBattle : BaseFunctionalRoom
 		{
 			return null;
 		}
-		GameObject shot = (GameObject)Instantiate(prefab);
+		GameObject shot = Instantiate(prefab);
 		shot.transform.parent = transform.parent;
 		shot.transform.position = GetFlagAnchor();
 		return shot;
