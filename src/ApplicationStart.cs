@@ -180,52 +180,52 @@ public class ApplicationStart : MonoBehaviour
 	}
 
 	public void OnInitComplete(ServerRequest request){
-		InitData _data = request.GetData<InitData>();
+		InitData initData = request.GetData<InitData>();
 
 		// Get Saved profile data if offline mode is enabled
 		if(ServerManager.workOffline_Profile){
 			if(File.Exists(Application.persistentDataPath + "/offlineProfile.json")){
-				string _fileContents = File.ReadAllText (Application.persistentDataPath + "/offlineProfile.json");
-				if(!string.IsNullOrEmpty(_fileContents))
-					_data.user = JsonUtility.FromJson<PlayerJSONProfile>(_fileContents);
+				string fileContents = File.ReadAllText (Application.persistentDataPath + "/offlineProfile.json");
+				if(!string.IsNullOrEmpty(fileContents))
+					initData.user = JsonUtility.FromJson<PlayerJSONProfile>(fileContents);
 			}else{
-				File.WriteAllText(Application.persistentDataPath + "/offlineProfile.json",JsonUtility.ToJson(_data.user,true));
+				File.WriteAllText(Application.persistentDataPath + "/offlineProfile.json",JsonUtility.ToJson(initData.user,true));
 			}
 		}
 
 		// Get Saved balconomy data if offline mode is enabled
 		if(ServerManager.workOffline_Balconomy){
 			if(File.Exists(Application.persistentDataPath + "/offlineBalconomy.json")){
-				string _fileContents = File.ReadAllText (Application.persistentDataPath + "/offlineBalconomy.json");
-				if(!string.IsNullOrEmpty(_fileContents))
-					_data.balconomy = JsonUtility.FromJson<BalconomyDataManager.BalconomyData>(_fileContents);
+				string fileContents = File.ReadAllText (Application.persistentDataPath + "/offlineBalconomy.json");
+				if(!string.IsNullOrEmpty(fileContents))
+					initData.balconomy = JsonUtility.FromJson<BalconomyDataManager.BalconomyData>(fileContents);
 			}else{
-				File.WriteAllText(Application.persistentDataPath + "/offlineBalconomy.json",JsonUtility.ToJson(_data.balconomy,true));
+				File.WriteAllText(Application.persistentDataPath + "/offlineBalconomy.json",JsonUtility.ToJson(initData.balconomy,true));
 			}
 		}
 
-		Singleton.DataManager.BalconomyManager.InstallBalconomy(_data.balconomy);
+		Singleton.DataManager.BalconomyManager.InstallBalconomy(initData.balconomy);
 		
-		Singleton.ServerManager.UserAccessToken = _data.access_token;
-		ServerSetup.UserToken = _data.access_token;
+		Singleton.ServerManager.UserAccessToken = initData.access_token;
+		ServerSetup.UserToken = initData.access_token;
 		
 		
 		// On some cases password for current user is restored from Server
 		// if there's no data from Server - use existing password for saving new credential data
 		string password = Singleton.DataManager.Credentials.Password;
-		if(string.IsNullOrEmpty(_data.password) == false)
+		if(string.IsNullOrEmpty(initData.password) == false)
 		{
-			password = _data.password;
+			password = initData.password;
 		}
 
 		OneSignal.StartInit("YOUR_ONESIGNAL_APP_ID", "YOUR_GOOGLE_PROJECT_NUMBER")
 		.EndInit();
 
 		// Send client id to one signal tag
-		OneSignal.SendTag("UserObjectId", _data.user._id);
+		OneSignal.SendTag("UserObjectId", initData.user._id);
 
-		Singleton.DataManager.Credentials.SaveCloudCredentials(_data.user._id, _data.user.userId, _data.user.email, password, Singleton.DataManager.Credentials.IsSecured, string.Empty);
-		Singleton.DataManager.ProfileManager.InstallProfile(_data.user, false);
+		Singleton.DataManager.Credentials.SaveCloudCredentials(initData.user._id, initData.user.userId, initData.user.email, password, Singleton.DataManager.Credentials.IsSecured, string.Empty);
+		Singleton.DataManager.ProfileManager.InstallProfile(initData.user, false);
 		
 		Singleton.ServerManager.RaiseUserChangeEvent();
 		
@@ -261,9 +261,9 @@ public class ApplicationStart : MonoBehaviour
 			break;
 
 		case ErrorDataJSON.ErrorType.FORBIDDEN:
-			Timer _timer = new Timer();
-			_timer.OnTimeElapsed += TryLoginAgain;
-			_timer.Start(1.0f);
+			Timer retryTimer = new Timer();
+			retryTimer.OnTimeElapsed += TryLoginAgain;
+			retryTimer.Start(1.0f);
 
 			
 			break;
@@ -297,52 +297,52 @@ public class ApplicationStart : MonoBehaviour
 	
 	public void OnInitCompleteAfterError(ServerRequest request)
 	{
-		InitData _data = request.GetData<InitData>();
+		InitData initData = request.GetData<InitData>();
 
 		// Get Saved profile data if offline mode is enabled
 		if(ServerManager.workOffline_Profile){
 			if(File.Exists(Application.persistentDataPath + "/offlineProfile.json")){
-				string _fileContents = File.ReadAllText (Application.persistentDataPath + "/offlineProfile.json");
-				if(!string.IsNullOrEmpty(_fileContents))
-					_data.user = JsonUtility.FromJson<PlayerJSONProfile>(_fileContents);
+				string fileContents = File.ReadAllText (Application.persistentDataPath + "/offlineProfile.json");
+				if(!string.IsNullOrEmpty(fileContents))
+					initData.user = JsonUtility.FromJson<PlayerJSONProfile>(fileContents);
 			}else{
-				File.WriteAllText(Application.persistentDataPath + "/offlineProfile.json",JsonUtility.ToJson(_data.user,true));
+				File.WriteAllText(Application.persistentDataPath + "/offlineProfile.json",JsonUtility.ToJson(initData.user,true));
 			}
 		}
 
 		// Get Saved balconomy data if offline mode is enabled
 		if(ServerManager.workOffline_Balconomy){
 			if(File.Exists(Application.persistentDataPath + "/offlineBalconomy.json")){
-				string _fileContents = File.ReadAllText (Application.persistentDataPath + "/offlineBalconomy.json");
-				if(!string.IsNullOrEmpty(_fileContents))
-					_data.balconomy = JsonUtility.FromJson<BalconomyDataManager.BalconomyData>(_fileContents);
+				string fileContents = File.ReadAllText (Application.persistentDataPath + "/offlineBalconomy.json");
+				if(!string.IsNullOrEmpty(fileContents))
+					initData.balconomy = JsonUtility.FromJson<BalconomyDataManager.BalconomyData>(fileContents);
 			}else{
-				File.WriteAllText(Application.persistentDataPath + "/offlineBalconomy.json",JsonUtility.ToJson(_data.balconomy,true));
+				File.WriteAllText(Application.persistentDataPath + "/offlineBalconomy.json",JsonUtility.ToJson(initData.balconomy,true));
 			}
 		}
 
-		Singleton.DataManager.BalconomyManager.InstallBalconomy(_data.balconomy);		
+		Singleton.DataManager.BalconomyManager.InstallBalconomy(initData.balconomy);		
 		
-		Singleton.ServerManager.UserAccessToken = _data.access_token;
-		ServerSetup.UserToken = _data.access_token;
+		Singleton.ServerManager.UserAccessToken = initData.access_token;
+		ServerSetup.UserToken = initData.access_token;
 		
 		
 		// On some cases password for current user is restored from Server
 		// if there's no data from Server - use existing password for saving new credential data
 		string password = Singleton.DataManager.Credentials.Password;
-		if(string.IsNullOrEmpty(_data.password) == false)
+		if(string.IsNullOrEmpty(initData.password) == false)
 		{
-			password = _data.password;
+			password = initData.password;
 		}
 
 		OneSignal.StartInit("YOUR_ONESIGNAL_APP_ID", "YOUR_GOOGLE_PROJECT_NUMBER")
 		.EndInit();
 		
 		// Send client id to one signal tag
-		OneSignal.SendTag("UserObjectId", _data.user._id);
+		OneSignal.SendTag("UserObjectId", initData.user._id);
 
-		Singleton.DataManager.Credentials.SaveCloudCredentials(_data.user._id, _data.user.userId, _data.user.email, password, Singleton.DataManager.Credentials.IsSecured, string.Empty);
-		Singleton.DataManager.ProfileManager.InstallProfile(_data.user, false);
+		Singleton.DataManager.Credentials.SaveCloudCredentials(initData.user._id, initData.user.userId, initData.user.email, password, Singleton.DataManager.Credentials.IsSecured, string.Empty);
+		Singleton.DataManager.ProfileManager.InstallProfile(initData.user, false);
 		
 		Singleton.ServerManager.RaiseUserChangeEvent();
 		
@@ -370,9 +370,9 @@ public class ApplicationStart : MonoBehaviour
 			break;
 
 		case ErrorDataJSON.ErrorType.FORBIDDEN:
-			Timer _timer = new Timer();
-			_timer.OnTimeElapsed += TryLoginAgain;
-			_timer.Start(1.0f);
+			Timer retryTimer = new Timer();
+			retryTimer.OnTimeElapsed += TryLoginAgain;
+			retryTimer.Start(1.0f);
 
 			break;
 			
