@@ -147,15 +147,15 @@ public class CameraSelector
 		// (0.5,0); dragging to (3,0) gives (3.5,0).
 		if (_dragDropDescEvent.state == DragDropDesc.State.DROP)
 		{
-			Vector3 v = (Vector3)selectedObject.camera.ScreenToWorldPosition(v3TapScreenPosition);
-			_v3OffsetBetweenObjectAndTapPosition = selectedObject.gameObject.transform.position - v;
+			Vector3 tapPositionWorld = (Vector3)selectedObject.camera.ScreenToWorldPosition(v3TapScreenPosition);
+			_v3OffsetBetweenObjectAndTapPosition = selectedObject.gameObject.transform.position - tapPositionWorld;
 			_dragDropDescEvent.state = DragDropDesc.State.START;
 			_dragDropDescEvent.dragObject = selectedObject.gameObject;
-			_dragDropDescEvent.startPositionWorld = v;
+			_dragDropDescEvent.startPositionWorld = tapPositionWorld;
 			_dragDropDescEvent.screenPosition = v3TapScreenPosition;
 			_dragDropDescEvent.dragDeltaPositionWorld = Vector3.zero;
-			_dragDropDescEvent.dragPositionWorld = v;
-			_dragDropDescEvent.objectDragPointPositionWithOffset = v + _v3OffsetBetweenObjectAndTapPosition;
+			_dragDropDescEvent.dragPositionWorld = tapPositionWorld;
+			_dragDropDescEvent.objectDragPointPositionWithOffset = tapPositionWorld + _v3OffsetBetweenObjectAndTapPosition;
 			OnDragDrop(_dragDropDescEvent);
 		}
 	}
@@ -164,14 +164,14 @@ public class CameraSelector
 	{
 		if (_dragDropDescEvent.state != DragDropDesc.State.DROP)
 		{
-			Vector3 vector = (Vector3)selectedObject.camera.ScreenToWorldPosition(v3TapScreenPosition);
+			Vector3 tapPositionWorld = (Vector3)selectedObject.camera.ScreenToWorldPosition(v3TapScreenPosition);
 			_dragDropDescEvent.state = DragDropDesc.State.DRAG;
 			_dragDropDescEvent.dragObject = selectedObject.gameObject;
 			_dragDropDescEvent.screenPosition = v3TapScreenPosition;
 			// The delta is measured from the previous drag position, not from the start.
-			_dragDropDescEvent.dragDeltaPositionWorld = vector - _dragDropDescEvent.dragPositionWorld;
-			_dragDropDescEvent.dragPositionWorld = vector;
-			_dragDropDescEvent.objectDragPointPositionWithOffset = vector + _v3OffsetBetweenObjectAndTapPosition;
+			_dragDropDescEvent.dragDeltaPositionWorld = tapPositionWorld - _dragDropDescEvent.dragPositionWorld;
+			_dragDropDescEvent.dragPositionWorld = tapPositionWorld;
+			_dragDropDescEvent.objectDragPointPositionWithOffset = tapPositionWorld + _v3OffsetBetweenObjectAndTapPosition;
 			OnDragDrop(_dragDropDescEvent);
 		}
 	}
@@ -180,13 +180,13 @@ public class CameraSelector
 	{
 		if (_dragDropDescEvent.state != DragDropDesc.State.DROP)
 		{
-			Vector3 vector = (Vector3)selectedObject.camera.ScreenToWorldPosition(v3TapScreenPosition);
+			Vector3 tapPositionWorld = (Vector3)selectedObject.camera.ScreenToWorldPosition(v3TapScreenPosition);
 			_dragDropDescEvent.state = DragDropDesc.State.DROP;
 			_dragDropDescEvent.dragObject = selectedObject.gameObject;
 			_dragDropDescEvent.screenPosition = v3TapScreenPosition;
-			_dragDropDescEvent.dragDeltaPositionWorld = vector - _dragDropDescEvent.dragPositionWorld;
-			_dragDropDescEvent.dragPositionWorld = vector;
-			_dragDropDescEvent.objectDragPointPositionWithOffset = vector + _v3OffsetBetweenObjectAndTapPosition;
+			_dragDropDescEvent.dragDeltaPositionWorld = tapPositionWorld - _dragDropDescEvent.dragPositionWorld;
+			_dragDropDescEvent.dragPositionWorld = tapPositionWorld;
+			_dragDropDescEvent.objectDragPointPositionWithOffset = tapPositionWorld + _v3OffsetBetweenObjectAndTapPosition;
 			OnDragDrop(_dragDropDescEvent);
 		}
 	}
@@ -226,14 +226,14 @@ public class CameraSelector
 		{
 			if (!_bSlideDistanceToCancelClickExceeded)
 			{
-				Vector2 currentScreenPosition = _selectedSlideArea.currentScreenPosition;
+				Vector2 previousScreenPosition = _selectedSlideArea.currentScreenPosition;
 				_selectedSlideArea.currentScreenPosition = Singleton.InputHandler.TapGesture.GetTapPosition(_selectedSlideArea.tapId).ToVector2();
 				// Slide distance is summed per axis as a fraction of the screen, so it does not
 				// depend on resolution. For example, on a 1000x500 screen a move of 50 px in x and
 				// 25 px in y adds 0.05 + 0.05 = 0.1. That is not over the 0.1 limit, so the click
 				// is not yet canceled.
-				_fCumulativeSlideDist += Mathf.Abs(_selectedSlideArea.currentScreenPosition.x - currentScreenPosition.x) / (float)Screen.width + Mathf.Abs(_selectedSlideArea.currentScreenPosition.y - currentScreenPosition.y) / (float)Screen.height;
-				if (_fCumulativeSlideDist > 0.1f)
+				_fCumulativeSlideDist += Mathf.Abs(_selectedSlideArea.currentScreenPosition.x - previousScreenPosition.x) / (float)Screen.width + Mathf.Abs(_selectedSlideArea.currentScreenPosition.y - previousScreenPosition.y) / (float)Screen.height;
+				if (_fCumulativeSlideDist > SLIDE_DIST_TO_CANCEL_CLICK)
 				{
 					_bSlideDistanceToCancelClickExceeded = true;
 				}
@@ -312,26 +312,26 @@ public class CameraSelector
 		{
 			Singleton.CameraManager.RefreshCameraReferences();
 		}
-		BaseCamera gUICamera = Singleton.CameraManager.GUICamera;
-		Collider2D overlapPointCollider = GetOverlapPointCollider(tapDescription.tapPosition, gUICamera);
+		BaseCamera camera = Singleton.CameraManager.GUICamera;
+		Collider2D overlapPointCollider = GetOverlapPointCollider(tapDescription.tapPosition, camera);
 		// A widget flagged as a gesture collider is not selected itself. The tap is passed through
 		// to whatever lies beneath it.
 		if (overlapPointCollider != null && overlapPointCollider.GetComponent<GUIWidgetInput>() != null && overlapPointCollider.GetComponent<GUIWidgetInput>().gestureCollider)
 		{
-			overlapPointCollider = ResolveTapDownOnGestureColliderAndGetObjectBelow(overlapPointCollider, gUICamera, ref tapDescription);
+			overlapPointCollider = ResolveTapDownOnGestureColliderAndGetObjectBelow(overlapPointCollider, camera, ref tapDescription);
 		}
 		if (overlapPointCollider != null)
 		{
-			Selected(overlapPointCollider, gUICamera, tapDescription.tapId, tapDescription.tapCount);
+			Selected(overlapPointCollider, camera, tapDescription.tapId, tapDescription.tapCount);
 			return;
 		}
 		// The game camera is only tested when nothing on the GUI camera was hit, so the interface
 		// always wins over the world.
-		gUICamera = Singleton.CameraManager.GameCamera;
-		Collider2D overlapPointCollider2 = GetOverlapPointCollider(tapDescription.tapPosition, Singleton.CameraManager.GameCamera);
-		if (overlapPointCollider2 != null)
+		camera = Singleton.CameraManager.GameCamera;
+		Collider2D gameCameraCollider = GetOverlapPointCollider(tapDescription.tapPosition, Singleton.CameraManager.GameCamera);
+		if (gameCameraCollider != null)
 		{
-			Selected(overlapPointCollider2, gUICamera, tapDescription.tapId, tapDescription.tapCount);
+			Selected(gameCameraCollider, camera, tapDescription.tapId, tapDescription.tapCount);
 		}
 		else
 		{
@@ -395,12 +395,12 @@ public class CameraSelector
 	{
 		if (_selectedObject.gameObject.GetComponent<GUIWidgetInput>() != null && _selectedObject.gameObject.GetComponent<GUIWidgetInput>().cancelOnSlide)
 		{
-			Vector2 vector = _selectedObject.v3CurrentPositionScreen;
+			Vector2 previousScreenPosition = _selectedObject.v3CurrentPositionScreen;
 			_selectedObject.v3CurrentPositionScreen = Singleton.InputHandler.TapGesture.GetTapPosition(_selectedObject.tapId).ToVector2();
 			// Same normalized sum as the slide area. It shares the same accumulator, so movement
 			// counted there also counts toward this limit.
-			_fCumulativeSlideDist += Mathf.Abs(_selectedObject.v3CurrentPositionScreen.x - vector.x) / (float)Screen.width + Mathf.Abs(_selectedObject.v3CurrentPositionScreen.y - vector.y) / (float)Screen.height;
-			if (_fCumulativeSlideDist > 0.1f)
+			_fCumulativeSlideDist += Mathf.Abs(_selectedObject.v3CurrentPositionScreen.x - previousScreenPosition.x) / (float)Screen.width + Mathf.Abs(_selectedObject.v3CurrentPositionScreen.y - previousScreenPosition.y) / (float)Screen.height;
+			if (_fCumulativeSlideDist > SLIDE_DIST_TO_CANCEL_CLICK)
 			{
 				_bSlideDistanceToCancelClickExceeded = true;
 			}
@@ -485,14 +485,14 @@ public class CameraSelector
 
 	private float GetStartRayDepth()
 	{
-		float result = _selectedObject.camera.transform.position.z;
+		float rayStartDepth = _selectedObject.camera.transform.position.z;
 		// While a slide area is active, hit tests start below it, so the area never counts as the
 		// pressed object.
 		if (GetActiveSlideArea() != null)
 		{
-			result = GetRayStartDepthUnderSlideArea();
+			rayStartDepth = GetRayStartDepthUnderSlideArea();
 		}
-		return result;
+		return rayStartDepth;
 	}
 
 	public GameObject GetSelectetObject()
