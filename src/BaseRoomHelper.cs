@@ -58,7 +58,7 @@ using System.Collections.Generic;
                 string firstCharacter = Char.ConvertFromUtf32((int)'a' + i);
                 for(int j = 0; j < RoomWidth; j++)
                 {
-                    GameObject gridElement = (GameObject)GameObject.Instantiate(BaseRoomTilePrefab);
+                    GameObject gridElement = GameObject.Instantiate(BaseRoomTilePrefab);
                     gridElement.name = firstCharacter + (j+1).ToString();
 
                     baseScript.RoomGrid[i * RoomWidth + j] = gridElement;
@@ -197,10 +197,10 @@ using System.Collections.Generic;
 
             foreach(SpriteSlicer2DSliceInfo sliced in slicedObjectInfo) {
 
-                foreach(GameObject obj in sliced.ChildObjects)
+                foreach(GameObject piece in sliced.ChildObjects)
                 {
-                    BaseDestructibleControl oo = obj.AddComponent<BaseDestructibleControl>();
-    				oo.destructileType  = DataManager.CastleDataManager.GetDestructibleType(room.RoomType);
+                    BaseDestructibleControl destructible = piece.AddComponent<BaseDestructibleControl>();
+    				destructible.destructileType  = DataManager.CastleDataManager.GetDestructibleType(room.RoomType);
                 }
             }
         }
@@ -255,9 +255,9 @@ using System.Collections.Generic;
         {
             // Markers are parented to the tile so the local positions below become world points
             // for the slice.
-            Transform transform1 = new GameObject().transform;
-            Transform transform2 = new GameObject().transform;
-            transform1.parent = transform2.parent = objectToCut.transform;
+            Transform cutStart = new GameObject().transform;
+            Transform cutEnd = new GameObject().transform;
+            cutStart.parent = cutEnd.parent = objectToCut.transform;
             float half = BaseRoom.RoomGridSize / 2f;
             float quarter = BaseRoom.RoomGridSize / 4f;
             // Puts each end point 0.05 beyond its edge, outside the tile.
@@ -268,30 +268,30 @@ using System.Collections.Generic;
                 case SpriteCutDirection.NORTH_WEST:
                 // End points lie in the outer quarter of each edge. With a grid size of 1, x falls
                 // in -0.5 to -0.25 on the top edge.
-                transform1.localPosition = new Vector3((UnityEngine.Random.Range(-half, -quarter)), (half + pivotOffset));
-                transform2.localPosition = new Vector3((-half - pivotOffset), (UnityEngine.Random.Range(quarter, half)));
+                cutStart.localPosition = new Vector3((UnityEngine.Random.Range(-half, -quarter)), (half + pivotOffset));
+                cutEnd.localPosition = new Vector3((-half - pivotOffset), (UnityEngine.Random.Range(quarter, half)));
                 break;
 
                 case SpriteCutDirection.NORTH_EAST:
-                transform1.localPosition = new Vector3((UnityEngine.Random.Range(quarter, half)), (half + pivotOffset));
-                transform2.localPosition = new Vector3((half + pivotOffset), (UnityEngine.Random.Range(quarter, half)));
+                cutStart.localPosition = new Vector3((UnityEngine.Random.Range(quarter, half)), (half + pivotOffset));
+                cutEnd.localPosition = new Vector3((half + pivotOffset), (UnityEngine.Random.Range(quarter, half)));
                 break;
 
                 case SpriteCutDirection.SOUTH_EAST:
-                transform1.localPosition = new Vector3((UnityEngine.Random.Range(quarter, half)), (-half - pivotOffset));
-                transform2.localPosition = new Vector3((half + pivotOffset), (UnityEngine.Random.Range(-quarter, -half)));
+                cutStart.localPosition = new Vector3((UnityEngine.Random.Range(quarter, half)), (-half - pivotOffset));
+                cutEnd.localPosition = new Vector3((half + pivotOffset), (UnityEngine.Random.Range(-quarter, -half)));
                 break;
 
                 case SpriteCutDirection.SOUTH_WEST:
-                transform1.localPosition = new Vector3((UnityEngine.Random.Range(-quarter, -half)), (-half - pivotOffset));
-                transform2.localPosition = new Vector3((-half - pivotOffset), (UnityEngine.Random.Range(-quarter, -half)));
+                cutStart.localPosition = new Vector3((UnityEngine.Random.Range(-quarter, -half)), (-half - pivotOffset));
+                cutEnd.localPosition = new Vector3((-half - pivotOffset), (UnityEngine.Random.Range(-quarter, -half)));
                 break;
             }
 
             List<SpriteSlicer2DSliceInfo> slicedObjectInfo = new List<SpriteSlicer2DSliceInfo>();
             GameObject choosenSlicedMesh = null;
 
-            SpriteSlicer2D.SliceSprite(transform1.position, transform2.position, objectToCut, false, ref slicedObjectInfo); 
+            SpriteSlicer2D.SliceSprite(cutStart.position, cutEnd.position, objectToCut, false, ref slicedObjectInfo); 
 
             if (slicedObjectInfo.Count != 0)
             {
@@ -320,8 +320,8 @@ using System.Collections.Generic;
                 choosenSlicedMesh = objectToCut;
             }
 
-            GameObject.Destroy(transform1.gameObject);
-            GameObject.Destroy(transform2.gameObject);
+            GameObject.Destroy(cutStart.gameObject);
+            GameObject.Destroy(cutEnd.gameObject);
 
             objectToCut = choosenSlicedMesh;
 
@@ -329,8 +329,8 @@ using System.Collections.Generic;
             // later in PrepareRoomTiles.
             if(borderRef != null)
             {
-                BaseDestructibleControl tmpBDC = borderRef.AddComponent<BaseDestructibleControl>();
-            	tmpBDC.destructileType = DataManager.CastleDataManager.GetDestructibleType(room.RoomType);
+                BaseDestructibleControl borderDestructible = borderRef.AddComponent<BaseDestructibleControl>();
+            	borderDestructible.destructileType = DataManager.CastleDataManager.GetDestructibleType(room.RoomType);
             }
         }
 
