@@ -49,7 +49,7 @@ public class BaseSlideButtonsTab : BaseControlContainer
 		}
 		for( int a = _iFirstInstanceIndex; a < slideButtons.Length; a++ )
 		{
-			GameObject newButton = (GameObject)Instantiate( buttonInstance );
+			GameObject newButton = Instantiate( buttonInstance );
 			newButton.transform.parent = gameObject.transform;
 			newButton.transform.localScale = buttonInstance.transform.localScale;
 			newButton.name = "slideButton_" + a;
@@ -291,11 +291,11 @@ public class BaseSlideButtonsTab : BaseControlContainer
 			
 			// A touch landing on a row still gliding faster than 5 is treated as a stop, not a
 			// button press.
-			bool isPress = Mathf.Abs( _fSlideSpeed ) > 5.0f;
+			bool isGlideStop = Mathf.Abs( _fSlideSpeed ) > 5.0f;
 
 			for( int n = 0; n < slideButtons.Length; n++ )
 			{
-				slideButtons[n].GetComponent<BaseSlideButton>().ignoreNexReleaseButtonEvent = isPress;
+				slideButtons[n].GetComponent<BaseSlideButton>().ignoreNexReleaseButtonEvent = isGlideStop;
 			}
 		}
 		else if( slideDescription.slidePhase == Gestures.Slide.SlidePhase.SLIDE_MOVED )
