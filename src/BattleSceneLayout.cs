@@ -57,7 +57,7 @@ public class BattleSceneLayout : SceneGuiLayoutBase
         // the slot stays visible when its control is turned off.
         for(int i = 0; i < ProjectileBatleControlTab.Length; ++i)
         {
-            GameObject slot = GameObject.Instantiate(EmptyAmmoSlotSpritePrefab) as GameObject;
+            GameObject slot = GameObject.Instantiate(EmptyAmmoSlotSpritePrefab);
             
             slot.transform.parent = ProjectileBatleControlTab[i].transform.parent;
             slot.transform.localPosition = ProjectileBatleControlTab[i].transform.localPosition;
@@ -174,8 +174,8 @@ public class BattleSceneLayout : SceneGuiLayoutBase
             // and flies to Star_3.
             for(int y = 0; y < countOfStars - 1; ++y)
             {
-                GameObject obj = StarsContainer.GetComponent<BaseControlContainer>().GetChildByName("Star_" + (y + 1).ToString());
-                Usefull.Sprite.ChangeSprite(obj, "star01");
+                GameObject star = StarsContainer.GetComponent<BaseControlContainer>().GetChildByName("Star_" + (y + 1).ToString());
+                Usefull.Sprite.ChangeSprite(star, "star01");
             }
 
             // Only counts 1 to 3 start a flying star; any other count starts none.
@@ -232,7 +232,7 @@ public class BattleSceneLayout : SceneGuiLayoutBase
         {
             _lastFlyResourcesTime = Time.time;
             
-            FlyingResourceControl resource = (GameObject.Instantiate(this.FlyingResourcePrefabRef.gameObject) as GameObject).GetComponent<FlyingResourceControl>();
+            FlyingResourceControl resource = GameObject.Instantiate(this.FlyingResourcePrefabRef.gameObject).GetComponent<FlyingResourceControl>();
             resource.transform.parent = roomRef.transform;
             resource.transform.localPosition = Vector3.zero;
             resource.GetComponent<ComponentRenderPriorityOffset>().SetRenderQueueValue();
@@ -261,11 +261,11 @@ public class BattleSceneLayout : SceneGuiLayoutBase
                 SoundManager.PlaySFX("fxGuiManaCollect");
                 resource.Init(PlayerGold.gameObject);
                 
-                FlyingResourceControl resource1 = (GameObject.Instantiate(this.FlyingResourcePrefabRef.gameObject) as GameObject).GetComponent<FlyingResourceControl>();
-                resource1.transform.parent = roomRef.transform;
-                resource1.transform.localPosition = Vector3.zero;
-                resource1.GetComponent<ComponentRenderPriorityOffset>().SetRenderQueueValue();
-                resource1.Init(PlayerMana.gameObject);
+                FlyingResourceControl manaResource = GameObject.Instantiate(this.FlyingResourcePrefabRef.gameObject).GetComponent<FlyingResourceControl>();
+                manaResource.transform.parent = roomRef.transform;
+                manaResource.transform.localPosition = Vector3.zero;
+                manaResource.GetComponent<ComponentRenderPriorityOffset>().SetRenderQueueValue();
+                manaResource.Init(PlayerMana.gameObject);
                 
                 break;
             }
@@ -370,7 +370,7 @@ public class BattleSceneLayout : SceneGuiLayoutBase
     
     private void SpawnProjectileIndicator(GameObject projectileRef)
     {
-        GameObject projIndicator = GameObject.Instantiate(ProjectileIndicatorPrefabRef) as GameObject;
+        GameObject projIndicator = GameObject.Instantiate(ProjectileIndicatorPrefabRef);
         projIndicator.transform.parent = this.transform;
 		// Passes the layout's anchors so the indicator is kept within the screen area.
 		projIndicator.GetComponent<ProjectileIndicatorControl>().SetProjectileRef(projectileRef, bottomLefAnchor, topRightAnchor);
@@ -387,13 +387,13 @@ public class BattleSceneLayout : SceneGuiLayoutBase
         BaseControl win = GetChildByName("scorePoints").GetComponent<BaseControl>();
         BaseControl banner = GetChildByName("enemyBanner").GetComponent<BaseControl>();
         BaseControl battleCounter = GetChildByName("CounterToBattleStart").GetComponent<BaseControl>();
-        BaseControl qutBatle = GetChildByName("buttonQuit").GetComponent<BaseControl>();
+        BaseControl quitBattleButton = GetChildByName("buttonQuit").GetComponent<BaseControl>();
 
         if(show)
         {
             banner.Show(time);
             battleCounter.Show(time);
-            qutBatle.Show(time);
+            quitBattleButton.Show(time);
             StartButtonContainer.GetComponent<BaseControl>().Show(time);
             ProjectileSelectorContainer.GetComponent<BaseControl>().Hide(time);
 
@@ -412,7 +412,7 @@ public class BattleSceneLayout : SceneGuiLayoutBase
             win.Hide(time);
             banner.Hide(time);
             battleCounter.Hide(time);
-            qutBatle.Hide(time);
+            quitBattleButton.Hide(time);
             StartButtonContainer.GetComponent<BaseControl>().Hide(time);
             ProjectileSelectorContainer.GetComponent<BaseControl>().Show(time);
         }
