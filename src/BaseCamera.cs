@@ -266,10 +266,10 @@ public class BaseCamera : MonoBehaviour
 		}
 	}
 
-	public void MoveTo(GameObject obj, ECameraCurve curveType, float t)
+	public void MoveTo(GameObject target, ECameraCurve curveType, float t)
 	{
 		_TargetRigidBody = null;
-		MoveToInternal(obj.transform.position, curveType, t);
+		MoveToInternal(target.transform.position, curveType, t);
 	}
 
 	public void MoveTo(Vector3 v3DestPoint, ECameraCurve curveType, float t)
@@ -316,31 +316,31 @@ public class BaseCamera : MonoBehaviour
 		_cameraState = ECameraState.CAMERA_MOVE_TO;
 	}
 
-	public void SetTarget(GameObject obj)
+	public void SetTarget(GameObject target)
 	{
-		_v3DestPosition = new Vector3(	obj.transform.position.x, 
-		                              	obj.transform.position.y, 
+		_v3DestPosition = new Vector3(	target.transform.position.x, 
+		                              	target.transform.position.y, 
 		                              	_myCamera.transform.position.z);
 		// The camera jumps to the object each frame with no easing and keeps that position until
 		// another move is called.
 		_cameraState = ECameraState.CAMERA_SET_TARGET;
 	}
 
-	public void SetTarget(GameObject obj, ECameraCurve curveType, float t)
+	public void SetTarget(GameObject target, ECameraCurve curveType, float t)
 	{
-		MoveTo(obj, curveType, t);
+		MoveTo(target, curveType, t);
 	}
 
 	/// <summary>
 	/// The destination and start set here are overwritten by MoveTo, which resets both from the
 	/// current position.
 	/// </summary>
-	public void SetTarget(GameObject obj, float offset , ECameraCurve curveType, float t)
+	public void SetTarget(GameObject target, float offset , ECameraCurve curveType, float t)
 	{
 		_v3StartPosition = _myCamera.transform.position;
 		
-		_v3DestPosition = new Vector3(	obj.transform.position.x + offset, 
-		                              	obj.transform.position.y, 
+		_v3DestPosition = new Vector3(	target.transform.position.x + offset, 
+		                              	target.transform.position.y, 
 		                              	_myCamera.transform.position.z);
 		MoveTo(_v3DestPosition, curveType, t);
 	}
@@ -782,22 +782,22 @@ public class BaseCamera : MonoBehaviour
 		return _myCamera.ScreenToWorldPoint(v2ScreenPosition);
 	}
 
-	public Vector2 WorldToScreenPosition(Vector2 v2ScreenPosition)
+	public Vector2 WorldToScreenPosition(Vector2 v2WorldPosition)
 	{
-		return _myCamera.WorldToScreenPoint(v2ScreenPosition);
+		return _myCamera.WorldToScreenPoint(v2WorldPosition);
 	}
 
 
-	public Vector2 WorldToVirtualScreenPosition(Vector2 v2ScreenPosition)
+	public Vector2 WorldToVirtualScreenPosition(Vector2 v2WorldPosition)
 	{
-		Vector2 trans = new Vector2();
-		Vector3 v3Tmp = _myCamera.WorldToScreenPoint(v2ScreenPosition);
+		Vector2 v2VirtualPosition = new Vector2();
+		Vector3 v3ScreenPosition = _myCamera.WorldToScreenPoint(v2WorldPosition);
 		// Maps pixels to a virtual screen 1536 units tall, with width set by aspect; then the
 		// origin moves to the screen center.
-		trans.x = SCENE_VIRTUAL_HEIGHT * _myCamera.aspect * v3Tmp.x/_myCamera.pixelWidth;
-		trans.y = SCENE_VIRTUAL_HEIGHT * v3Tmp.y/_myCamera.pixelHeight;
-		trans -= new Vector2( GetVirtualWidth()/2, GetVirtualHeight()/2);//virtual(0, 0)
-		return trans;
+		v2VirtualPosition.x = SCENE_VIRTUAL_HEIGHT * _myCamera.aspect * v3ScreenPosition.x/_myCamera.pixelWidth;
+		v2VirtualPosition.y = SCENE_VIRTUAL_HEIGHT * v3ScreenPosition.y/_myCamera.pixelHeight;
+		v2VirtualPosition -= new Vector2( GetVirtualWidth()/2, GetVirtualHeight()/2);//virtual(0, 0)
+		return v2VirtualPosition;
 	}
 	
 	public int GetCullingMask()
