@@ -82,15 +82,15 @@ public partial class DataManager
 
 			public int GetRoomLevelConstructionTime(string roomId, int level)
 			{
-				var param = _balconomyRawData.balance.roomParams.Find( x => x.id == roomId );
+				var roomParam = _balconomyRawData.balance.roomParams.Find( x => x.id == roomId );
 				
-				if(param == null)
+				if(roomParam == null)
 				{
 					DebugUtils.LogWarning("Room param for " + roomId + " couldn't be found in balconomy version: " + _balconomyRawData.version);
 				}
 
 				// Warnings here do not stop execution; a missing room or level throws when read.
-				var roomLevel = param.roomLevels.Find( x => x.level == level );
+				var roomLevel = roomParam.roomLevels.Find( x => x.level == level );
 
 				if(roomLevel == null)
 				{
@@ -126,14 +126,14 @@ public partial class DataManager
 
 			public RoomLevel GetRoomLevelData(string roomId, int level)
 			{
-				var param = _balconomyRawData.balance.roomParams.Find( x => x.id == roomId );
+				var roomParam = _balconomyRawData.balance.roomParams.Find( x => x.id == roomId );
 
-				if(param == null)
+				if(roomParam == null)
 				{
 					DebugUtils.LogWarning("Room param for " + roomId + " couldn't be found in balconomy version: " + _balconomyRawData.version);
 				}
 				
-				var roomLevel = param.roomLevels.Find( x => x.level == level );
+				var roomLevel = roomParam.roomLevels.Find( x => x.level == level );
 				
 				if(roomLevel == null)
 				{
@@ -155,14 +155,14 @@ public partial class DataManager
 			
 			public int GetRoomCapacity(string roomId, int level, string resourceType)
 			{
-				var param = _balconomyRawData.balance.roomParams.Find( x => x.id == roomId );
+				var roomParam = _balconomyRawData.balance.roomParams.Find( x => x.id == roomId );
 				
-				if(param == null)
+				if(roomParam == null)
 				{
 					DebugUtils.LogWarning("Room param for " + roomId + " couldn't be found in balconomy version: " + _balconomyRawData.version);
 				}
 				
-				var roomLevel = param.roomLevels.Find( x => x.level == level );
+				var roomLevel = roomParam.roomLevels.Find( x => x.level == level );
 				
 				if(roomLevel == null)
 				{
@@ -182,16 +182,16 @@ public partial class DataManager
 
 			public RoomLevel GetRoomMaxLevelData(string roomId)
 			{
-				var param = _balconomyRawData.balance.roomParams.Find( x => x.id == roomId );
+				var roomParam = _balconomyRawData.balance.roomParams.Find( x => x.id == roomId );
 
-				if(param == null)
+				if(roomParam == null)
 				{
 					DebugUtils.LogWarning("Room param for " + roomId + " couldn't be found in balconomy version: " + _balconomyRawData.version);
 				}
 				
 				// The last entry is taken as the max level, so room levels must be stored in
 				// ascending order. An empty level list throws ArgumentOutOfRangeException here.
-				RoomLevel maxRoomLevel = param.roomLevels[param.roomLevels.Count - 1];
+				RoomLevel maxRoomLevel = roomParam.roomLevels[roomParam.roomLevels.Count - 1];
 				return maxRoomLevel;
 			}
 
@@ -301,24 +301,24 @@ public partial class DataManager
 			{
 				// The profile's current explorer room level is also used as the radar level.
 				int iRadarRoomLevel = Singleton.DataManager.ProfileManager.Viewer.GetExplorerRoomLevel();	
-				var explorerStatsIterator = _balconomyRawData.balance.radarRanges.Find(x => x.level == iRadarRoomLevel);
+				var radarRange = _balconomyRawData.balance.radarRanges.Find(x => x.level == iRadarRoomLevel);
 
-				if (explorerStatsIterator == null)
+				if (radarRange == null)
 				{
 					DebugUtils.LogWarning("Radar ranges couldn't be found for level: " + iRadarRoomLevel);
 				}
 				// An explorer level missing from radarRanges throws here after the warning.
-				return explorerStatsIterator.cloudRange;
+				return radarRange.cloudRange;
 			}
 			public int GetRadarCloudRange(int level)
 			{
-				var explorerStatsIterator = _balconomyRawData.balance.radarRanges.Find(x => x.level == level);
+				var radarRange = _balconomyRawData.balance.radarRanges.Find(x => x.level == level);
 
-				if (explorerStatsIterator == null)
+				if (radarRange == null)
 				{
 					DebugUtils.LogWarning("Radar ranges couldn't be found for level: " + level);
 				}
-				return explorerStatsIterator.cloudRange;
+				return radarRange.cloudRange;
 			}
 
 			public int GetNextLevelSlotRange()
@@ -330,24 +330,24 @@ public partial class DataManager
 				{
 					iRadarRoomLevel++;
 				}
-				var explorerStatsIterator = _balconomyRawData.balance.radarRanges.Find(x => x.level == iRadarRoomLevel);
+				var radarRange = _balconomyRawData.balance.radarRanges.Find(x => x.level == iRadarRoomLevel);
 
-				if (explorerStatsIterator == null)
+				if (radarRange == null)
 				{
 					DebugUtils.LogWarning("Radar ranges couldn't be found for level: " + iRadarRoomLevel);
 				}
-				return explorerStatsIterator.slotRange;
+				return radarRange.slotRange;
 			}
 			public int GetRadarSlotRange()
 			{
 				int iRadarRoomLevel = Singleton.DataManager.ProfileManager.Viewer.GetExplorerRoomLevel();
-				var explorerStatsIterator = _balconomyRawData.balance.radarRanges.Find(x => x.level == iRadarRoomLevel);
+				var radarRange = _balconomyRawData.balance.radarRanges.Find(x => x.level == iRadarRoomLevel);
 
-				if (explorerStatsIterator == null)
+				if (radarRange == null)
 				{
 					DebugUtils.LogWarning("Radar ranges couldn't be found for level: " + iRadarRoomLevel);
 				}
-				return explorerStatsIterator.slotRange;
+				return radarRange.slotRange;
 			}
 
 			public bool IsLevelUpgradeExist(int StatLevelAfterUpgrade, string whichStat)
