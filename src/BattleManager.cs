@@ -550,7 +550,7 @@ public class BattleManager
 			this._productionRoomsLooted.Clear();
 		}
 
-		int resourceAmountLooted = Singleton.ResourceManager.GoldLooted;
+		int goldAmountLooted = Singleton.ResourceManager.GoldLooted;
 		int manaAmountLooted = Singleton.ResourceManager.ManaLooted;
 
 		// summary tutorial
@@ -579,11 +579,11 @@ public class BattleManager
 
 				StorageResorcesData tempResData = new StorageResorcesData();
 				tempResData.ResourceType = "GOLD";
-				tempResData.Quantity = resourceAmountLooted;
+				tempResData.Quantity = goldAmountLooted;
 				lootResList.Add(tempResData);
 
 				//setting final gold amount
-				int finalGold = resourceAmountLooted;
+				int finalGold = goldAmountLooted;
 				foreach(BattleProductionRoomData prodRoomData in _productionRoomsLooted) {
 					if(prodRoomData.roomType == RoomType.TAX_COLLECTOR) {
 						finalGold -= prodRoomData.resourcesQuantity; 
@@ -624,7 +624,7 @@ public class BattleManager
 		Singleton.StoryManager.BattleEnded( this.enemyPlayerData, this._iStarsCount );
 
 		#region new summary popup 
-		SummaryPopup.SummaryPopupParams params_ = new SummaryPopup.SummaryPopupParams(
+		SummaryPopup.SummaryPopupParams summaryParams = new SummaryPopup.SummaryPopupParams(
 				this._iStarsCount,
 				(int)this._fBattleResult,
 				goldLooted,
@@ -632,7 +632,7 @@ public class BattleManager
 				tropiesToEarn,
 				0.5f);
 
-		Usefull.ShortCalls.ShowPopupWithDelay(PopupManager.EPopupType.SUMMARY_POPUP, params_, 1f, true);
+		Usefull.ShortCalls.ShowPopupWithDelay(PopupManager.EPopupType.SUMMARY_POPUP, summaryParams, 1f, true);
 		Singleton.GameManager.DisableGameManager();
 		Singleton.ProjectileManager.ResetAllProjectileCooldown();
 		#endregion
@@ -647,7 +647,7 @@ public class BattleManager
 			Singleton.ReplayManager.StopRecording();
 		}
 
-		Singleton.BIManager.LogEvent<BIManager.RESOURCE_COLLECT_BAEVENT>(BIManager.RESOURCE_COLLECT_BAEVENT.ATTACK_LOOT, "GOLD_AMOUNT", resourceAmountLooted.ToString(), "MANA_AMOUNT", manaAmountLooted.ToString() );
+		Singleton.BIManager.LogEvent<BIManager.RESOURCE_COLLECT_BAEVENT>(BIManager.RESOURCE_COLLECT_BAEVENT.ATTACK_LOOT, "GOLD_AMOUNT", goldAmountLooted.ToString(), "MANA_AMOUNT", manaAmountLooted.ToString() );
 		//BI tasks
 		if( this._iStarsCount > 0 ) { // with stars always win
 			Singleton.BIManager.LogEvent<BIManager.USER_ATTACK_RESULT_BAEVENT>(BIManager.USER_ATTACK_RESULT_BAEVENT.ATTACK_WON);
@@ -741,7 +741,7 @@ public class BattleManager
 
 			if ( !Singleton.DataManager.CastleManager.EnemyCastleViewer.IsThisRoomFortification( battleRoom.GetRoomName() ) )
 			{
-				this._enemyCastleRooms.Add(battleRoom as BaseRoom);
+				this._enemyCastleRooms.Add(battleRoom);
 			}
 		}
 		
