@@ -371,7 +371,7 @@ public class CastleManager{
 				OnCastleRoomEvent(RoomEventType.ROOM_MOVED_TO_VALID_POSITION,roomDragged);
 			}
 			
-			((Component)myCastle).GetComponent<Castle>().SetFlagInProperPosition();
+			myCastle.GetComponent<Castle>().SetFlagInProperPosition();
 		}
 
 		// A new room is put down wherever it lands, valid or not; the tutorial listens for this.
@@ -459,7 +459,7 @@ public class CastleManager{
 					
 					_insertedRoom = null;
 				
-					((Component)myCastle).GetComponent<Castle>().SetFlagInProperPosition();
+					myCastle.GetComponent<Castle>().SetFlagInProperPosition();
 
 					_gridData.ClearGridData();
 					_gridData.CreateRoomTilesGrid(myCastle.Rooms);
@@ -513,7 +513,7 @@ public class CastleManager{
 				_gridData.ClearGridData();
 				_gridData.CreateRoomTilesGrid(myCastle.Rooms);
 
-				((Component)myCastle).GetComponent<Castle>().SetFlagInProperPosition();
+				myCastle.GetComponent<Castle>().SetFlagInProperPosition();
 
 				_productionRoomsList = Singleton.DataManager.CastleManager.Viewer.GetProductionRoomsList();	
 			}
@@ -630,8 +630,8 @@ public class CastleManager{
 				
 				// The time used is for the next level, Level + 1, which matches
 				// GetRemainingRoomConstructionTime.
-				int prodTime = Singleton.DataManager.BalconomyManager.Viewer.GetRoomLevelConstructionTime(roomRef.BalconomyId, roomRef.Level + 1);
-				Singleton.DataManager.CastleManager.Writer.SetProductionRoomLastCollectTime((ProductionRoomData)roomRef, Singleton.TimeMachine.GetRealUtcTime().Add(TimeSpan.FromSeconds(prodTime)));
+				int upgradeTime = Singleton.DataManager.BalconomyManager.Viewer.GetRoomLevelConstructionTime(roomRef.BalconomyId, roomRef.Level + 1);
+				Singleton.DataManager.CastleManager.Writer.SetProductionRoomLastCollectTime((ProductionRoomData)roomRef, Singleton.TimeMachine.GetRealUtcTime().Add(TimeSpan.FromSeconds(upgradeTime)));
 			}
 
 			Usefull.Request.PostUpgradeRoom(roomRef.Name, Singleton.TimeMachine.GetRealUtcTime().ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
@@ -682,7 +682,7 @@ public class CastleManager{
 		GameObject go = Singleton.DataManager.PrefabLoader.InstiantiateRoomPrefabInCurrentThemeForMode(room.ToString());
 		
 		BaseRoom roomRef = go.GetComponent<BaseRoom>();
-		go.transform.parent = ((Component)myCastle).transform;
+		go.transform.parent = myCastle.transform;
 		
 		//Initialize room with dummy name and id
 		RoomData roomData = new RoomData(room, 0, -1);
@@ -691,12 +691,12 @@ public class CastleManager{
 		//Some hacking due to initialization problems
 		myCastle.Rooms.Add(go);
 		
-		Vector3 screenPos = (Vector3)Singleton.CameraManager.GameCamera.ScreenToWorldPosition(new Vector2(Screen.width/2f, Screen.height/2f));
-		Vector3 offsetToAlignToGrid = (Vector3)gridLayout.AlignPositionToGrid(ref screenPos, 
+		Vector3 screenCenterWorldPos = (Vector3)Singleton.CameraManager.GameCamera.ScreenToWorldPosition(new Vector2(Screen.width/2f, Screen.height/2f));
+		Vector3 offsetToAlignToGrid = (Vector3)gridLayout.AlignPositionToGrid(ref screenCenterWorldPos, 
 		                                                                      new Vector2(roomRef.RoomWidth, roomRef.RoomHeight));
 		
 		//correct it to world position
-		Vector3 worldPos = screenPos + offsetToAlignToGrid;
+		Vector3 worldPos = screenCenterWorldPos + offsetToAlignToGrid;
 		
 		// The z value puts the new room at the same depth used for reinforcement rooms.
 		worldPos.z = 0.2f;
@@ -719,9 +719,9 @@ public class CastleManager{
 		GameObject go = Singleton.DataManager.PrefabLoader.InstiantiateRoomPrefabInCurrentThemeForMode(room.ToString());
 		go.GetComponent<BaseRoom>().Initialize(roomData.Name, roomData.BalconomyId, roomData.Type, roomData.Level, roomData.IsUnderConstruction);
 		
-		go.transform.parent = ((Component)myCastle).transform;
+		go.transform.parent = myCastle.transform;
 		
-		((Component)myCastle).GetComponent<Castle>().Rooms.Add(go);
+		myCastle.GetComponent<Castle>().Rooms.Add(go);
 
 		Singleton.CastleManager.FlippedReinforcementHandler(go, new Vector3(x, y, 0.2f));
 	}
@@ -812,7 +812,7 @@ public class CastleManager{
 		Singleton.DataManager.CastleManager.Writer.CancelRoomConstruction(roomDataRef.Name);
 		Singleton.DataManager.ProfileManager.PushImmediatelyProfileData();
 		
-		((Component)myCastle).GetComponent<Castle>().SetFlagInProperPosition();
+		myCastle.GetComponent<Castle>().SetFlagInProperPosition();
 	}
 	
 	public void CollectResourcesFromProductionRoom(string roomId, BaseResourceProductionRoomEdit roomRef)
@@ -837,11 +837,11 @@ public class CastleManager{
 		
 		int quantityProduced = GetQuantityProducedSinceLastCheck(productionRoomData);
 		
-		int qtyOnGO = productionRoomData.ResourceToCollect.Quantity;
+		int qtyInRoom = productionRoomData.ResourceToCollect.Quantity;
 		
 		// The stored quantity plus the new production is capped at the room's storage capacity, so
 		// anything produced beyond the cap is lost.
-		int qtyToCollect = Mathf.Clamp(qtyOnGO + quantityProduced, 0, maxStorageCapacity);
+		int qtyToCollect = Mathf.Clamp(qtyInRoom + quantityProduced, 0, maxStorageCapacity);
 		
 		// Nothing to collect plays the error sound and returns without posting or saving.
 		if( qtyToCollect == 0 )
@@ -931,29 +931,29 @@ public class CastleManager{
 	
 	public void DebugUpgradeAllRooms()
 	{
-		List<RoomData> listROOMS = Singleton.DataManager.CastleManager.Viewer.GetAllCastleDataForInit().RoomsList;
-		for(int i=0; i<listROOMS.Count; i++)
+		List<RoomData> allRooms = Singleton.DataManager.CastleManager.Viewer.GetAllCastleDataForInit().RoomsList;
+		for(int i=0; i<allRooms.Count; i++)
 		{
-			if(!CanRoomBeUpdated(listROOMS[i]))
+			if(!CanRoomBeUpdated(allRooms[i]))
 			{
 				continue;
 			}
 			
-			GameObject roomGO = GetRoomObjectFromRoomDataRef(listROOMS[i]);
+			GameObject roomGO = GetRoomObjectFromRoomDataRef(allRooms[i]);
 			
 			if(roomGO == null)
 			{
 				continue;
 			}
 			
-			Singleton.DataManager.CastleManager.Writer.FinishRoomConstruction(listROOMS[i].Name);
+			Singleton.DataManager.CastleManager.Writer.FinishRoomConstruction(allRooms[i].Name);
 			BaseRoomEdit roomRef = roomGO.GetComponent<BaseRoomEdit>();
 			roomRef.Initialize(
-				listROOMS[i].Name, 
-				listROOMS[i].BalconomyId, 
-				listROOMS[i].Type, 
-				listROOMS[i].Level, 
-				listROOMS[i].IsUnderConstruction);
+				allRooms[i].Name, 
+				allRooms[i].BalconomyId, 
+				allRooms[i].Type, 
+				allRooms[i].Level, 
+				allRooms[i].IsUnderConstruction);
 			OnCastleRoomEvent(RoomEventType.ROOM_CONSTRUCTION_FINISHED,roomRef.gameObject);
 		}
 	}
@@ -1277,7 +1277,7 @@ public class CastleManager{
 	private void InitializeCastleForBattle()
 	{
 		if (myCastle != null) {
-			((Component)myCastle).GetComponent<CastleHelper>().PrepareRooms();
+			myCastle.GetComponent<CastleHelper>().PrepareRooms();
 			FindRoomTileNeighbours(_gridData);
 
 			Singleton.CatapultManager.ResetCatapult();	//Sets catapult to correct position.
@@ -1293,7 +1293,7 @@ public class CastleManager{
 	public void InitializeCastleForReplay()
 	{
 		if (myCastle != null) {
-			((Component)myCastle).GetComponent<CastleHelper>().PrepareRoomsForReplay();
+			myCastle.GetComponent<CastleHelper>().PrepareRoomsForReplay();
 		} else {
 			DebugUtils.Log("Can't initialize castle for replay - my castle is null!");
 		}
@@ -1352,10 +1352,10 @@ public class CastleManager{
 		// A null data value leaves the castle unchanged and _bInitialized false.
 		if (castleDataToLoad != null) {
 			//REMOVE ALL ROOMS OR TILES
-			foreach (var room in ((Component)myCastle).GetComponent<Castle>().Rooms) { //remove rooms
+			foreach (var room in myCastle.GetComponent<Castle>().Rooms) { //remove rooms
 				GameObject.Destroy(room.gameObject);
 			}
-			((Component)myCastle).GetComponent<Castle>().Rooms.Clear(); //clear rooms List
+			myCastle.GetComponent<Castle>().Rooms.Clear(); //clear rooms List
 			
 			DestroyCache destroyCacheRef = GameObject.Find("DestroyCache").GetComponent<DestroyCache>();
 			
@@ -1366,7 +1366,7 @@ public class CastleManager{
 			for(int i=0; i<castleDataToLoad.RoomsList.Count; i++) {
 				GameObject go = Singleton.DataManager.PrefabLoader.InstiantiateRoomPrefabInCurrentThemeForMode(
 					castleDataToLoad.RoomsList[i].Type.ToString());
-				go.transform.parent = ((Component)myCastle).transform;
+				go.transform.parent = myCastle.transform;
 				
 				// Positions come from the active layout. A room with no position in that layout
 				// keeps the position of its prefab.
@@ -1379,7 +1379,7 @@ public class CastleManager{
 					castleDataToLoad.RoomsList[i].Level,
 					castleDataToLoad.RoomsList[i].IsUnderConstruction
 				);
-				((Component)myCastle).GetComponent<Castle>().Rooms.Add(go);
+				myCastle.GetComponent<Castle>().Rooms.Add(go);
 			}
 			
 			// The grid is built only after all rooms are instantiated and positioned, because it
@@ -1394,11 +1394,11 @@ public class CastleManager{
 	private void LoadCastleFromReplayData(ReplayDataManager.CastleData castleDataToLoad) {
 		if (castleDataToLoad != null) {
 			//REMOVE ALL ROOMS OR TILES
-			foreach (var room in ((Component)myCastle).GetComponent<Castle>().Rooms)
+			foreach (var room in myCastle.GetComponent<Castle>().Rooms)
 			{ //remove rooms
 				GameObject.Destroy(room.gameObject);
 			}
-			((Component)myCastle).GetComponent<Castle>().Rooms.Clear(); //clear rooms List
+			myCastle.GetComponent<Castle>().Rooms.Clear(); //clear rooms List
 			
 			DestroyCache destroyCacheRef = GameObject.Find("DestroyCache").GetComponent<DestroyCache>();
 			
@@ -1413,7 +1413,7 @@ public class CastleManager{
 				
 				GameObject go = Singleton.DataManager.PrefabLoader.InstiantiateRoomPrefabInCurrentThemeForMode(
 					roomData.RoomType.ToString());
-				go.transform.parent = ((Component)myCastle).transform;
+				go.transform.parent = myCastle.transform;
 				
 				Usefull.SetLocalPosition(go, new Vector2(castleDataToLoad.RoomsList[i].Position.x, castleDataToLoad.RoomsList[i].Position.y));
 				
@@ -1428,7 +1428,7 @@ public class CastleManager{
 					roomData.RoomLevel,
 					roomData.IsUnderConstruction
 					);
-				((Component)myCastle).GetComponent<Castle>().Rooms.Add(go);
+				myCastle.GetComponent<Castle>().Rooms.Add(go);
 			}
 			
 			Singleton.CastleManager.InitializeCastleForReplay();
@@ -1555,7 +1555,7 @@ public class CastleManager{
 			InitializeCastleForEdit();
 		}
 
-		((Component)myCastle).GetComponent<Castle>().SetFlagInProperPosition();
+		myCastle.GetComponent<Castle>().SetFlagInProperPosition();
 	}
 
 
