@@ -64,12 +64,12 @@ public class BaseFunctionalRoom : BaseRoom
     }
     
     // to change layer for a room's children.
-    protected void SetLayerRecursively(GameObject obj, string layer)
+    protected void SetLayerRecursively(GameObject target, string layer)
     {
         // NameToLayer returns -1 for an unknown layer name, and assigning that to a layer throws.
-        obj.layer = LayerMask.NameToLayer(layer);
+        target.layer = LayerMask.NameToLayer(layer);
 
-        foreach (Transform child in obj.transform)
+        foreach (Transform child in target.transform)
         {
             SetLayerRecursively(child.gameObject, layer);
         }
