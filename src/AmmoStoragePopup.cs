@@ -20,7 +20,7 @@ public class AmmoStoragePopup : BasePopup
 		public AmmoStorageRoomEdit StorageRoomRef; //!< Reference to the Ammo Storage room edit.
 
 		//! Constructor
-		public AmmoStoragePopupParams(float fadeTime = 0.2f) :
+		public AmmoStoragePopupParams(float fadeTime = DEFAULT_FADE_TIME) :
 			base(fadeTime)
 		{
 
@@ -131,7 +131,7 @@ public class AmmoStoragePopup : BasePopup
 					// Opens the armory for the room found by the id "armory", with info buttons
 					// shown.
 					Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.ARMORY_POPUP, 
-						new ArmoryPopup.ArmoryPopupParams(Singleton<DataManager>.Instance.CastleManager.Viewer.GetRoomByID("armory"), true, 0.2f), true, false);
+						new ArmoryPopup.ArmoryPopupParams(Singleton<DataManager>.Instance.CastleManager.Viewer.GetRoomByID("armory"), true, DEFAULT_FADE_TIME), true, false);
 				break;
 			default:
 				break;

@@ -61,7 +61,7 @@ public class ArmoryPopup : BasePopup
          * \param roomReference Reference to the room in the player castles list.
 		 * \param showInfoButtons Info buttons which can be used to select stone on order in the armory popup.
 		 */
-        public ArmoryPopupParams(DataManager.CastleDataManager.CastleData.RoomData roomReference, bool showInfoButtons = true, float fadeTime = 0.2f) :
+        public ArmoryPopupParams(DataManager.CastleDataManager.CastleData.RoomData roomReference, bool showInfoButtons = true, float fadeTime = DEFAULT_FADE_TIME) :
             base(fadeTime)
         {
             RoomRef = roomReference;
@@ -426,7 +426,7 @@ public class ArmoryPopup : BasePopup
 				break;
             case "StorageButton":
                     Usefull.ShortCalls.ShowPopup(PopupManager.EPopupType.AMMO_STORAGE_POPUP,
-                                                 new AmmoStoragePopup.AmmoStoragePopupParams(0.2f), true, false);
+                                                 new AmmoStoragePopup.AmmoStoragePopupParams(DEFAULT_FADE_TIME), true, false);
                 break;
             case "buttonVideo":
                     // The boost is logged only if an ad actually started; the reward comes later,

@@ -298,11 +298,11 @@ public class BattleSceneLayout : SceneGuiLayoutBase
         // faded in or out every frame.
         if(Singleton.GameManager.IsBattleInProgress() && !Singleton.CatapultManager.IsCatapultVisibleOnScreen())
         {
-            ReturnToCatapultButton.GetComponent<BaseControl>().Show(0.2f);
+            ReturnToCatapultButton.GetComponent<BaseControl>().Show(DEFAULT_FADE_TIME);
         }
         else
         {
-            ReturnToCatapultButton.GetComponent<BaseControl>().Hide(0.2f);
+            ReturnToCatapultButton.GetComponent<BaseControl>().Hide(DEFAULT_FADE_TIME);
         }
     }
     #endregion
@@ -325,12 +325,12 @@ public class BattleSceneLayout : SceneGuiLayoutBase
         // as it is.
         if( projectile == null )
         {
-            ProjectileSelectorContainer.GetComponent<BaseControlContainer>().GetChildByName("ProjectileSprite").GetComponent<BaseControl>().Hide(0.2f);
+            ProjectileSelectorContainer.GetComponent<BaseControlContainer>().GetChildByName("ProjectileSprite").GetComponent<BaseControl>().Hide(DEFAULT_FADE_TIME);
         }
         else
         {
-            ProjectileSelectorContainer.GetComponent<BaseControlContainer>().GetChildByName("SelectProjectileLabel").GetComponent<BaseControl>().Show(0.2f);
-            ProjectileSelectorContainer.GetComponent<BaseControlContainer>().GetChildByName("ProjectileSprite").GetComponent<BaseControl>().Show(0.2f);
+            ProjectileSelectorContainer.GetComponent<BaseControlContainer>().GetChildByName("SelectProjectileLabel").GetComponent<BaseControl>().Show(DEFAULT_FADE_TIME);
+            ProjectileSelectorContainer.GetComponent<BaseControlContainer>().GetChildByName("ProjectileSprite").GetComponent<BaseControl>().Show(DEFAULT_FADE_TIME);
             Usefull.Sprite.ChangeSprite( ProjectileSelectorContainer.GetComponent<BaseControlContainer>().GetChildByName("ProjectileSprite").GetComponent<tk2dSprite>(), projectile.SpriteId);
         }
     }
@@ -382,7 +382,7 @@ public class BattleSceneLayout : SceneGuiLayoutBase
         ChangeInBattleLayout(true);
     }
 
-    private void ChangeBeforeBattleLayout(bool show, float time = 0.2f)
+    private void ChangeBeforeBattleLayout(bool show, float time = DEFAULT_FADE_TIME)
     {
         BaseControl win = GetChildByName("scorePoints").GetComponent<BaseControl>();
         BaseControl banner = GetChildByName("enemyBanner").GetComponent<BaseControl>();
@@ -418,7 +418,7 @@ public class BattleSceneLayout : SceneGuiLayoutBase
         }
     }
 
-    private void ChangeInBattleLayout(bool show, float time = 0.2f)
+    private void ChangeInBattleLayout(bool show, float time = DEFAULT_FADE_TIME)
     {
         BaseControl endBattle = GetChildByName("buttonEndBattle").GetComponent<BaseControl>();
         BaseControl battleResults = GetChildByName("battleResults").GetComponent<BaseControl>();
@@ -489,11 +489,11 @@ public class BattleSceneLayout : SceneGuiLayoutBase
         BaseControl endBattle = GetChildByName("buttonEndBattle").GetComponent<BaseControl>();
         if(bShow)
         {
-            endBattle.Show(0.2f);
+            endBattle.Show(DEFAULT_FADE_TIME);
         }
         else
         {
-            endBattle.Hide(0.2f);
+            endBattle.Hide(DEFAULT_FADE_TIME);
         }
     }
     
@@ -516,7 +516,7 @@ public class BattleSceneLayout : SceneGuiLayoutBase
                 // hide.
                 if(battleCounter)
                 {
-                    battleCounter.Hide(0.2f);
+                    battleCounter.Hide(DEFAULT_FADE_TIME);
                 }
                 Singleton.BattleManager.EndBattle();
                 break;
