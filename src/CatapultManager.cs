@@ -277,32 +277,32 @@ public class CatapultManager
 
 	public virtual void VisualUpgradeCatapultToLevel(int newLevel)
 	{
-		tk2dSprite toChangeFrame = Catapult.GetComponent<BaseCatapultHelper>().frame;
-		if(toChangeFrame != null)
+		tk2dSprite partSprite = Catapult.GetComponent<BaseCatapultHelper>().frame;
+		if(partSprite != null)
 		{
-			string frameName = toChangeFrame.GetCurrentSpriteDef().name;
-			string frameCollection = toChangeFrame.Collection.name;
+			string spriteName = partSprite.GetCurrentSpriteDef().name;
+			string collectionName = partSprite.Collection.name;
 			// Sprite and collection names must contain "Lev1"; for level 3, "armLev1" becomes
 			// "armLev3". A frame already set to another level has no "Lev1", so the name stays
 			// unchanged.
-			frameName = frameName.Replace("Lev1", "Lev" + newLevel);
-			frameCollection = frameCollection.Replace("Lev1", "Lev" + newLevel);
-			tk2dSpriteCollectionData newCollection = Catapult.GetComponent<BaseCatapultHelper>().GetCollectionData(frameCollection);
+			spriteName = spriteName.Replace("Lev1", "Lev" + newLevel);
+			collectionName = collectionName.Replace("Lev1", "Lev" + newLevel);
+			tk2dSpriteCollectionData newCollection = Catapult.GetComponent<BaseCatapultHelper>().GetCollectionData(collectionName);
 			
-			toChangeFrame.SetSprite(newCollection, frameName);
+			partSprite.SetSprite(newCollection, spriteName);
 			
 		}
 		
-		toChangeFrame = Catapult.GetComponent<BaseCatapultHelper>().arm;
-		if(toChangeFrame != null)
+		partSprite = Catapult.GetComponent<BaseCatapultHelper>().arm;
+		if(partSprite != null)
 		{
-			string frameName = toChangeFrame.GetCurrentSpriteDef().name;
-			string frameCollection = toChangeFrame.Collection.name;
-			frameName = frameName.Replace("Lev1", "Lev" + newLevel);
-			frameCollection = frameCollection.Replace("Lev1", "Lev" + newLevel);
-			tk2dSpriteCollectionData newCollection = Catapult.GetComponent<BaseCatapultHelper>().GetCollectionData(frameCollection);
+			string spriteName = partSprite.GetCurrentSpriteDef().name;
+			string collectionName = partSprite.Collection.name;
+			spriteName = spriteName.Replace("Lev1", "Lev" + newLevel);
+			collectionName = collectionName.Replace("Lev1", "Lev" + newLevel);
+			tk2dSpriteCollectionData newCollection = Catapult.GetComponent<BaseCatapultHelper>().GetCollectionData(collectionName);
 			
-			toChangeFrame.SetSprite(newCollection, frameName);
+			partSprite.SetSprite(newCollection, spriteName);
 		}
 	}
 
