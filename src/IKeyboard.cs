@@ -39,10 +39,10 @@ public class IKeyboard
 
 	public virtual void EditText(TextFieldExtension textLabel, bool bShowCurrentText = false, bool bSecurity = false, bool bShowTopBar = false, bool emailKeyboard = false, bool upperCase = false)
 	{
-		EditLabelResult arg = default(EditLabelResult);
-		arg.bChanged = false;
-		arg.sLabelText = string.Empty;
-		CallOnEditFinishEvent(arg);
+		EditLabelResult editResult = default(EditLabelResult);
+		editResult.bChanged = false;
+		editResult.sLabelText = string.Empty;
+		CallOnEditFinishEvent(editResult);
 	}
 
 	public virtual void ForceEndEditText()
