@@ -65,16 +65,16 @@ public class KeyboardPC : IKeyboard
 			// at most one character is deleted per frame.
 			bool bBackSpaceWasUsedInThisFrame = _bBackSpaceWasUsedInThisFrame;
 			_fCursorBlinkProgress += Singleton.TimeMachine.deltaTimeReal;
-			bool flag = false;
+			bool bBlinkToggled = false;
 			if (_fCursorBlinkProgress > _fCursorBlinkTime)
 			{
-				flag = true;
+				bBlinkToggled = true;
 				_bBlink = !_bBlink;
 				_fCursorBlinkProgress = 0f;
 			}
 			// Blink ticks go through the key handling with no key held, which needs empty
 			// inputString to append nothing.
-			if (Input.anyKey || flag)
+			if (Input.anyKey || bBlinkToggled)
 			{
 				if (Input.anyKeyDown)
 				{
@@ -102,13 +102,12 @@ public class KeyboardPC : IKeyboard
 				}
 				else if (_editedText.Length < _editedLabel.GetMaxChars())
 				{
-					string stIn = Input.inputString;
-					string stIn2 = ValidateString(stIn);
+					string sTypedText = ValidateString(Input.inputString);
 					if (_bUpperCaseOnly)
 					{
-						stIn2 = stIn2.ToUpper();
+						sTypedText = sTypedText.ToUpper();
 					}
-					_editedText += stIn2;
+					_editedText += sTypedText;
 					_editedLabel.SetColor(Color.red, false);
 					_editedLabel.SetTextOnLabel(_editedText, false, true, _bBlink, _bSecurity);
 				}
@@ -139,28 +138,28 @@ public class KeyboardPC : IKeyboard
 		}
 		_editedLabel.SetColor(_editedLabel.baseColor, false);
 		_editedLabel.SetTextOnLabel(sLabelText, false, false, false, _bSecurity);
-		IKeyboard.EditLabelResult arg = default(IKeyboard.EditLabelResult);
-		arg.bChanged = bResult;
-		arg.sLabelText = sLabelText;
-		CallOnEditFinishEvent(arg);
+		IKeyboard.EditLabelResult editResult = default(IKeyboard.EditLabelResult);
+		editResult.bChanged = bResult;
+		editResult.sLabelText = sLabelText;
+		CallOnEditFinishEvent(editResult);
 		_editedLabel = null;
 		_bEdit = false;
 	}
 
 	private string ValidateString(string stIn)
 	{
-		int num = -1;
+		int lastSurrogateIndex = -1;
 		for (int i = 0; i < stIn.Length; i++)
 		{
 			if (stIn[i] == '\uD83C' || stIn[i] == '\uD83D')
 			{
-				num = i;
+				lastSurrogateIndex = i;
 			}
 		}
-		if (num != -1 && stIn.Length - num >= 2)
+		if (lastSurrogateIndex != -1 && stIn.Length - lastSurrogateIndex >= 2)
 		{
-			stIn = stIn.Remove(num, 2);
-			stIn = stIn.Insert(num, "�");
+			stIn = stIn.Remove(lastSurrogateIndex, 2);
+			stIn = stIn.Insert(lastSurrogateIndex, "�");
 			stIn = ValidateString(stIn);
 		}
 		return stIn;
