@@ -84,10 +84,10 @@ public class KeyboardIOSAndroid : IKeyboard
 			if (_touchKeyboard.active)
 			{
 				_fCursorBlinkProgress += Singleton.TimeMachine.deltaTimeReal;
-				bool flag = false;
+				bool bBlinkToggled = false;
 				if (_fCursorBlinkProgress > _fCursorBlinkTime)
 				{
-					flag = true;
+					bBlinkToggled = true;
 					_bBlink = !_bBlink;
 					_fCursorBlinkProgress = 0f;
 				}
@@ -99,21 +99,21 @@ public class KeyboardIOSAndroid : IKeyboard
 				}
 				else
 				{
-					string stIn = ValidateString(_touchKeyboard.text);
+					string sKeyboardText = ValidateString(_touchKeyboard.text);
 					if (_bUpperCaseOnly)
 					{
-						stIn = stIn.ToUpper();
+						sKeyboardText = sKeyboardText.ToUpper();
 					}
 					// The label is redrawn on a blink tick even when the text has not changed, so
 					// the cursor keeps flashing.
-					if (flag || !_editedText.Equals(stIn))
+					if (bBlinkToggled || !_editedText.Equals(sKeyboardText))
 					{
-						if (!_editedText.Equals(stIn))
+						if (!_editedText.Equals(sKeyboardText))
 						{
 							SoundManager.PlaySFX("fxTutorialLoginText", false, false, 0f, float.MaxValue, float.MaxValue, default(Vector3), null, SoundDuckingSetting.DoNotDuck, 0f, 1f);
 						}
-						_editedText = stIn;
-						_editedLabel.SetTextOnLabel(_editedText, false, true, flag, _bSecurity);
+						_editedText = sKeyboardText;
+						_editedLabel.SetTextOnLabel(_editedText, false, true, bBlinkToggled, _bSecurity);
 					}
 				}
 			}
@@ -150,10 +150,10 @@ public class KeyboardIOSAndroid : IKeyboard
 		}
 		_editedLabel.SetColor(_editedLabel.baseColor, true);
 		_editedLabel.SetTextOnLabel(sLabelText, false, false, false, _bSecurity);
-		IKeyboard.EditLabelResult arg = default(IKeyboard.EditLabelResult);
-		arg.bChanged = bResult;
-		arg.sLabelText = sLabelText;
-		CallOnEditFinishEvent(arg);
+		IKeyboard.EditLabelResult editResult = default(IKeyboard.EditLabelResult);
+		editResult.bChanged = bResult;
+		editResult.sLabelText = sLabelText;
+		CallOnEditFinishEvent(editResult);
 		_editedLabel = null;
 		_touchKeyboard = null;
 		if (_keyboardMask != null)
@@ -169,19 +169,19 @@ public class KeyboardIOSAndroid : IKeyboard
 	/// </summary>
 	private string ValidateString(string stIn)
 	{
-		int num = -1;
+		int lastSurrogateIndex = -1;
 		for (int i = 0; i < stIn.Length; i++)
 		{
 			if (stIn[i] == '\uD83C' || stIn[i] == '\uD83D')
 			{
-				num = i;
+				lastSurrogateIndex = i;
 			}
 		}
 		// A lone high surrogate at the very end is kept, so a half-typed pair is not split.
-		if (num != -1 && stIn.Length - num >= 2)
+		if (lastSurrogateIndex != -1 && stIn.Length - lastSurrogateIndex >= 2)
 		{
-			stIn = stIn.Remove(num, 2);
-			stIn = stIn.Insert(num, "�");
+			stIn = stIn.Remove(lastSurrogateIndex, 2);
+			stIn = stIn.Insert(lastSurrogateIndex, "�");
 			stIn = ValidateString(stIn);
 		}
 		return stIn;
