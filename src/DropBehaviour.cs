@@ -9,7 +9,7 @@ public class DropBehaviour : MonoBehaviour
 {
     public AnimationCurve dropScaleCurve;
     private bool _bAnimateInProgress = false;
-    private float _currtntTime;
+    private float _currentTime;
     public float dropTime = 1f;
 
     public delegate void BehaviourComplete(GameObject go);
@@ -22,7 +22,7 @@ public class DropBehaviour : MonoBehaviour
     public void Drop(bool bShow = true)
     {
         _bAnimateInProgress = true;
-        _currtntTime = 0f;
+        _currentTime = 0f;
 
         if (bShow == true)
         {
@@ -45,25 +45,25 @@ public class DropBehaviour : MonoBehaviour
     {
         gameObject.transform.localScale = Vector3.one;
         _bAnimateInProgress = false;
-        _currtntTime = 0f;
+        _currentTime = 0f;
     }
 
     private void Update()
     {
         if (_bAnimateInProgress == true)
         {
-            _currtntTime += Singleton.TimeMachine.deltaTimeReal;
+            _currentTime += Singleton.TimeMachine.deltaTimeReal;
             // Time is clamped to dropTime so the last scale is the curve value at 1; the event
             // fires before that scale is set.
-            if (_currtntTime > dropTime)
+            if (_currentTime > dropTime)
             {
-                _currtntTime = dropTime;
+                _currentTime = dropTime;
                 _bAnimateInProgress = false;
                 OnDropComplete(gameObject);
             }
-            float prValue = _currtntTime / dropTime;
-            float scValue = dropScaleCurve.Evaluate(prValue);
-            gameObject.transform.localScale = new Vector3(scValue, scValue, 1f);
+            float progress = _currentTime / dropTime;
+            float scale = dropScaleCurve.Evaluate(progress);
+            gameObject.transform.localScale = new Vector3(scale, scale, 1f);
         }
     }
 
