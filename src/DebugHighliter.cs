@@ -13,7 +13,7 @@ public class DebugHighliter : MonoBehaviour
 		public Color _color { get; private set; }
 	}
 	// == PRIVATE ==
-	bool _stared = false;
+	bool _started = false;
 	tk2dSprite[] spritesToHighlight;
 	Color[] _savedColors;
 
@@ -22,7 +22,7 @@ public class DebugHighliter : MonoBehaviour
 	{
 		// The flag keeps a repeated Start from resaving colors that may already be tinted and from
 		// registering the handler twice.
-		if ( _stared ) return;
+		if ( _started ) return;
 		// Only sprites present at Start are tracked; children added later are never tinted or
 		// restored.
 		spritesToHighlight = gameObject.GetComponentsInChildren<tk2dSprite>();
@@ -34,7 +34,7 @@ public class DebugHighliter : MonoBehaviour
 
 		Singleton.SiEventManager.RegisterEventHandler<DebugHighliterSiEvent>( OnDebugHighliterSiEvent );
 
-		_stared = true;
+		_started = true;
 	}
 
 	void OnDebugHighliterSiEvent( DebugHighliterSiEvent siEvent )
