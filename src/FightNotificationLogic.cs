@@ -23,10 +23,10 @@ public static class FightNotificationLogic
 		_listNotificationInbox = new List<NotificationCategoryHelper.SingleNotification>();
 		foreach (FightNotification fight in data.fights)
 		{
-			DateTime utcTimeFromNixTimestamp = Usefull.Time.GetUTCTimeFromNixTimestamp(fight.timestamp);
+			DateTime fightTime = Usefull.Time.GetUTCTimeFromNixTimestamp(fight.timestamp);
 			// Only fights newer than the last time notifications were viewed raise the
 			// new-notification flags; older fights still go into the lists.
-			if (DateTime.Compare(utcTimeFromNixTimestamp, lastNotificationVisible) > 0)
+			if (DateTime.Compare(fightTime, lastNotificationVisible) > 0)
 			{
 				// Flags are only set, never cleared here.
 				NewNotificationIndicatorControl.bNewNotification = true;
@@ -44,13 +44,13 @@ public static class FightNotificationLogic
 			{
 				// The opponent's data goes into the entry: the defender for an attack, the
 				// attacker below for a defence, each paired with the local player's own earn.
-				NotificationCategoryHelper.SingleNotification item = new NotificationCategoryHelper.SingleNotification(result, NotificationPopup.ENotificationCategory.NOTIFICATION_ATTACK, fight.defender.userId, fight.defender.username, string.Empty, fight.defenderTrophies, fight.ammoList, fight.GetResources("GOLD"), fight.GetResources("MANA"), utcTimeFromNixTimestamp, fight.attackerEarn, fight.percent, fight.stars, fight.replay, fight.revenge, fight._id);
-				_listNotificationAttack.Add(item);
+				NotificationCategoryHelper.SingleNotification attackNotification = new NotificationCategoryHelper.SingleNotification(result, NotificationPopup.ENotificationCategory.NOTIFICATION_ATTACK, fight.defender.userId, fight.defender.username, string.Empty, fight.defenderTrophies, fight.ammoList, fight.GetResources("GOLD"), fight.GetResources("MANA"), fightTime, fight.attackerEarn, fight.percent, fight.stars, fight.replay, fight.revenge, fight._id);
+				_listNotificationAttack.Add(attackNotification);
 			}
 			else
 			{
-				NotificationCategoryHelper.SingleNotification item2 = new NotificationCategoryHelper.SingleNotification(result, NotificationPopup.ENotificationCategory.NOTIFICATION_DEFENCE, fight.attacker.userId, fight.attacker.username, string.Empty, fight.attackerTrophies, fight.ammoList, fight.GetResources("GOLD"), fight.GetResources("MANA"), utcTimeFromNixTimestamp, fight.defenderEarn, fight.percent, fight.stars, fight.replay, fight.revenge, fight._id);
-				_listNotificationDefence.Add(item2);
+				NotificationCategoryHelper.SingleNotification defenceNotification = new NotificationCategoryHelper.SingleNotification(result, NotificationPopup.ENotificationCategory.NOTIFICATION_DEFENCE, fight.attacker.userId, fight.attacker.username, string.Empty, fight.attackerTrophies, fight.ammoList, fight.GetResources("GOLD"), fight.GetResources("MANA"), fightTime, fight.defenderEarn, fight.percent, fight.stars, fight.replay, fight.revenge, fight._id);
+				_listNotificationDefence.Add(defenceNotification);
 			}
 		}
 	}
