@@ -20,8 +20,8 @@ public class FreezeEffect : BaseRoomTileEffect
         _fElapsedTime += Time.deltaTime;
 
         // Normalised time from 0 to 1 drives the alpha curve over the effect's duration.
-        float scaleValue = maskScale.Evaluate(_fElapsedTime/fDurationEffect);
-        this.GetComponent<tk2dSprite>().color = new Color(1.0f, 1.0f, 1.0f, scaleValue);
+        float alpha = maskScale.Evaluate(_fElapsedTime/fDurationEffect);
+        this.GetComponent<tk2dSprite>().color = new Color(1.0f, 1.0f, 1.0f, alpha);
 
         // Runs once elapsed time passes the duration and destroys the effect object.
         if (_fElapsedTime > fDurationEffect)
