@@ -10,15 +10,15 @@ public class DefensiveProjectileEventReplayPlayer : BaseEventReplayPlayer
     {
         base.Init(replayEvt);
 
-        ReplayManager.LaserProjectileReplayEvent test = replayEvt as ReplayManager.LaserProjectileReplayEvent;
-        if (test != null)
+        ReplayManager.LaserProjectileReplayEvent laserEvent = replayEvt as ReplayManager.LaserProjectileReplayEvent;
+        if (laserEvent != null)
         {
-            _replayFrames = test.ReplayFrames;
+            _replayFrames = laserEvent.ReplayFrames;
             // The count matches the frame list so that destruction happens before index − 1 runs
             // past the last frame.
             _iFramesCountToPlay = _replayFrames.Count;
-            transform.position = new Vector3(0f, 0f, test.zPosition);
-            _originPoint = test.OriginPosition;
+            transform.position = new Vector3(0f, 0f, laserEvent.zPosition);
+            _originPoint = laserEvent.OriginPosition;
         }
         else
         {
