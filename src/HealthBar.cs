@@ -12,12 +12,12 @@ public class HealthBar : MonoBehaviour
 
 	private GameObject _HealthBarSlotInParent;
 
-	public void Init(GameObject Parent, float currentHP, float MaxHp)
+	public void Init(GameObject target, float currentHP, float MaxHp)
 	{
-		this._Target = Parent;
-		if (Parent.transform.FindChild("HealthBarSlot") != null)
+		this._Target = target;
+		if (target.transform.FindChild("HealthBarSlot") != null)
 		{
-			this._HealthBarSlotInParent = Parent.transform.FindChild("HealthBarSlot").gameObject;
+			this._HealthBarSlotInParent = target.transform.FindChild("HealthBarSlot").gameObject;
 		}
 		this.SetHealthBar(currentHP, MaxHp);
 		Singleton.SiEventManager.RegisterEventHandler<BattleManager.HealthBarEvent>(new SiEventManager.SiEventHandler<BattleManager.HealthBarEvent>(this.BattleManager_OnHealthBarEvent));
