@@ -47,13 +47,13 @@ public class FloatingObjectBehaviour : MonoBehaviour
 			// Uses real delta time, so the motion keeps running while game time is paused or
 			// scaled.
 			_fChangePosProgress += Singleton.TimeMachine.deltaTimeReal;
-			float f = _fChangePosProgress / _fLerpTime;
+			float progress = _fChangePosProgress / _fLerpTime;
 
-			if( f < 1f )
+			if( progress < 1f )
 			{
-                f = MathUtils.Progress.AcceleratedSlowdown(f);
-				_v3BaseIslandPosition.x = Mathf.Lerp( _v3OldPosition.x, _v3NewPosition.x, f );
-				_v3BaseIslandPosition.y = Mathf.Lerp( _v3OldPosition.y, _v3NewPosition.y, f );
+                progress = MathUtils.Progress.AcceleratedSlowdown(progress);
+				_v3BaseIslandPosition.x = Mathf.Lerp( _v3OldPosition.x, _v3NewPosition.x, progress );
+				_v3BaseIslandPosition.y = Mathf.Lerp( _v3OldPosition.y, _v3NewPosition.y, progress );
 			}
 			else
 			{
