@@ -34,18 +34,18 @@ public class DeviceSensors
 			if (_valueWasSet)
 			{
 				float totalTimeGame = Singleton.TimeMachine.totalTimeGame;
-				float num = _Q * ((totalTimeGame - _lastT) / _maxDeltaT);
+				float blendFactor = _Q * ((totalTimeGame - _lastT) / _maxDeltaT);
 				_lastT = totalTimeGame;
 				// With the factor capped at 1, a long gap between reads returns the raw value
 				// instead of going past it.
-				if (num > 1f)
+				if (blendFactor > 1f)
 				{
-					num = 1f;
+					blendFactor = 1f;
 				}
 				_currentValue = GetRawValue();
-				_currentValue.x = Mathf.Lerp(_prevValue.x, _currentValue.x, num);
-				_currentValue.y = Mathf.Lerp(_prevValue.y, _currentValue.y, num);
-				_currentValue.z = Mathf.Lerp(_prevValue.z, _currentValue.z, num);
+				_currentValue.x = Mathf.Lerp(_prevValue.x, _currentValue.x, blendFactor);
+				_currentValue.y = Mathf.Lerp(_prevValue.y, _currentValue.y, blendFactor);
+				_currentValue.z = Mathf.Lerp(_prevValue.z, _currentValue.z, blendFactor);
 				_prevValue = _currentValue;
 			}
 			else
