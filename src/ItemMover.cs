@@ -83,20 +83,20 @@ public class ItemMover : MonoBehaviour
 			float t = MathUtils.Progress.AcceleratedSlowdown(_lerpProgress);
 			if (_isLerpingPosition)
 			{
-				Vector3 manipulatorValue = Vector3.Lerp(_startPosition, _endPosition, t);
-				_gameObject.SendMessage("onManipulatorPosition", manipulatorValue, SendMessageOptions.DontRequireReceiver);
+				Vector3 position = Vector3.Lerp(_startPosition, _endPosition, t);
+				_gameObject.SendMessage("onManipulatorPosition", position, SendMessageOptions.DontRequireReceiver);
 			}
 			if (_isLerpingScale)
 			{
 				// Only x/y are lerped; z is fixed at 1, and the start scale is read from
 				// localScale.x alone.
-				Vector3 manipulatorValue2 = Vector3.Lerp(new Vector3(_startScale, _startScale, 1f), new Vector3(_endScale, _endScale, 1f), t);
-				_gameObject.SendMessage("onManipulatorScale", manipulatorValue2, SendMessageOptions.DontRequireReceiver);
+				Vector3 scale = Vector3.Lerp(new Vector3(_startScale, _startScale, 1f), new Vector3(_endScale, _endScale, 1f), t);
+				_gameObject.SendMessage("onManipulatorScale", scale, SendMessageOptions.DontRequireReceiver);
 			}
 			if (_isLerpingRotation)
 			{
-				Quaternion manipulatorValue3 = Quaternion.Lerp(_startRotation, _endRotation, t);
-				_gameObject.SendMessage("onManipulatorRotate", manipulatorValue3, SendMessageOptions.DontRequireReceiver);
+				Quaternion rotation = Quaternion.Lerp(_startRotation, _endRotation, t);
+				_gameObject.SendMessage("onManipulatorRotate", rotation, SendMessageOptions.DontRequireReceiver);
 			}
 			// Exact equality holds because Clamp01 returns exactly 1 on overshoot.
 			if (_lerpProgress == 1f)
