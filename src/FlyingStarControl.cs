@@ -65,7 +65,7 @@ public class FlyingStarControl : BaseControl
 		// Flight begins only when the first pulse reaches its largest scale, so the star swells in
 		// place before it moves.
 		this.traceStar.GetComponent<PulseBehaviour>().OnPulseMaxScaleReached += this.OnPulseMaxScaleReached;
-		SoundManager.PlaySFX("fxGameBattleStarWin", true, false, 0f, 3.40282347E+38f, 3.40282347E+38f, default(Vector3), null, SoundDuckingSetting.DoNotDuck, 0f, 1f);
+		SoundManager.PlaySFX("fxGameBattleStarWin", true, false, 0f, float.MaxValue, float.MaxValue, default(Vector3), null, SoundDuckingSetting.DoNotDuck, 0f, 1f);
 	}
 
 	private void OnPulseMaxScaleReached(GameObject go)
