@@ -38,11 +38,11 @@ public class HealthBarsContainer : MonoBehaviour
 		{
 			// Only drops the list entry; each HealthBar handles the same event itself and destroys
 			// its own object.
-			foreach (GameObject current in this.HealthBarObjects)
+			foreach (GameObject healthBar in this.HealthBarObjects)
 			{
-				if (current.GetComponent<HealthBar>().GetTarget() == evt.HealthBarTarget)
+				if (healthBar.GetComponent<HealthBar>().GetTarget() == evt.HealthBarTarget)
 				{
-					this.HealthBarObjects.Remove(current);
+					this.HealthBarObjects.Remove(healthBar);
 					// Returns at once after Remove, so the foreach never continues over the
 					// changed list.
 					return;
@@ -53,9 +53,9 @@ public class HealthBarsContainer : MonoBehaviour
 		{
 			// Keeps one bar per target: any event for a target without a bar creates one, even
 			// when it only updates health.
-			foreach (GameObject current2 in this.HealthBarObjects)
+			foreach (GameObject healthBar in this.HealthBarObjects)
 			{
-				if (current2.GetComponent<HealthBar>().GetTarget() == evt.HealthBarTarget)
+				if (healthBar.GetComponent<HealthBar>().GetTarget() == evt.HealthBarTarget)
 				{
 					return;
 				}
@@ -64,13 +64,13 @@ public class HealthBarsContainer : MonoBehaviour
 		}
 	}
 
-	private void RequireNewHealthBar(float curr, float max, GameObject obj)
+	private void RequireNewHealthBar(float curr, float max, GameObject target)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(this.HealthBarPrefab) as GameObject;
-		this.HealthBarObjects.Add(gameObject);
-		gameObject.transform.parent = base.transform;
-		gameObject.transform.position = obj.transform.position;
+		GameObject healthBar = UnityEngine.Object.Instantiate(this.HealthBarPrefab) as GameObject;
+		this.HealthBarObjects.Add(healthBar);
+		healthBar.transform.parent = base.transform;
+		healthBar.transform.position = target.transform.position;
 		// Init also subscribes the new bar, so it reacts to the following events for its target.
-		gameObject.GetComponent<HealthBar>().Init(obj, curr, max);
+		healthBar.GetComponent<HealthBar>().Init(target, curr, max);
 	}
 }
