@@ -56,17 +56,17 @@ public class FlyingResourceControl : MonoBehaviour
 			this.time += Singleton.TimeMachine.deltaTimeReal;
 			if (this.time < 1f)
 			{
-				Vector3 vector = Vector3.Lerp(this.startPosition, this.endPosition, this.trace1RandomProgress.Evaluate(this.time));
-				Vector3 vector2 = Vector3.Lerp(this.startPosition, this.endPosition, this.trace2RandomProgress.Evaluate(this.time));
-				Vector3 vector3 = Vector3.Lerp(this.startPosition, this.endPosition, this.trace3RandomProgress.Evaluate(this.time));
+				Vector3 trace1Position = Vector3.Lerp(this.startPosition, this.endPosition, this.trace1RandomProgress.Evaluate(this.time));
+				Vector3 trace2Position = Vector3.Lerp(this.startPosition, this.endPosition, this.trace2RandomProgress.Evaluate(this.time));
+				Vector3 trace3Position = Vector3.Lerp(this.startPosition, this.endPosition, this.trace3RandomProgress.Evaluate(this.time));
 				// The X curves bend each copy sideways from the straight line; dispersionForce
 				// scales the bend, so a curve value of 0.5 with force 2 shifts a copy by 1 unit.
-				vector.x += this.trace1PositionXModify.Evaluate(this.time) * this.dispersionForce;
-				vector2.x += this.trace2PositionXModify.Evaluate(this.time) * this.dispersionForce;
-				vector3.x += this.trace3PositionXModify.Evaluate(this.time) * this.dispersionForce;
-				this.trace1.transform.position = vector;
-				this.trace2.transform.position = vector2;
-				this.trace3.transform.position = vector3;
+				trace1Position.x += this.trace1PositionXModify.Evaluate(this.time) * this.dispersionForce;
+				trace2Position.x += this.trace2PositionXModify.Evaluate(this.time) * this.dispersionForce;
+				trace3Position.x += this.trace3PositionXModify.Evaluate(this.time) * this.dispersionForce;
+				this.trace1.transform.position = trace1Position;
+				this.trace2.transform.position = trace2Position;
+				this.trace3.transform.position = trace3Position;
 			}
 			else
 			{
@@ -93,10 +93,10 @@ public class FlyingResourceControl : MonoBehaviour
 	public void Init(GameObject resourceButtonReference)
 	{
 		this.resourceButtonReference = resourceButtonReference;
-		GameObject childByName = resourceButtonReference.GetComponent<BaseControlContainer>().GetChildByName("resourceIco");
-		this.endPosition = childByName.transform.position;
+		GameObject resourceIcon = resourceButtonReference.GetComponent<BaseControlContainer>().GetChildByName("resourceIco");
+		this.endPosition = resourceIcon.transform.position;
 		// Clones the counter's icon so the flying copies look the same as the target.
-		this.trace1 = (UnityEngine.Object.Instantiate(childByName) as GameObject);
+		this.trace1 = (UnityEngine.Object.Instantiate(resourceIcon) as GameObject);
 		this.trace1.GetComponent<BaseGraphicControl>().SetColor(new Color(1f, 1f, 1f, 0.7f), true, true, false);
 		if (this.smokeParticle == null)
 		{
@@ -104,8 +104,8 @@ public class FlyingResourceControl : MonoBehaviour
 		}
 		// Converts from the game camera to the GUI camera through screen space, so the flight
 		// starts where this object appears on screen but moves in GUI space.
-		Vector3 position = Singleton.CameraManager.GameCamera.GetComponent<Camera>().WorldToScreenPoint(base.transform.position);
-		this.startPosition = Singleton.CameraManager.GUICamera.GetComponent<Camera>().ScreenToWorldPoint(position);
+		Vector3 screenPosition = Singleton.CameraManager.GameCamera.GetComponent<Camera>().WorldToScreenPoint(base.transform.position);
+		this.startPosition = Singleton.CameraManager.GUICamera.GetComponent<Camera>().ScreenToWorldPoint(screenPosition);
 		// Takes the button's depth so the copies draw on the same GUI layer as the counter.
 		this.startPosition.z = resourceButtonReference.transform.position.z;
 		this.trace1.transform.position = this.startPosition;
@@ -127,8 +127,8 @@ public class FlyingResourceControl : MonoBehaviour
 	{
 		// Picks which of the progress curves a copy uses, so the three copies arrive at different
 		// paces.
-		int num = MathUtils.Random.Range(1, 3);
-		switch (num)
+		int variation = MathUtils.Random.Range(1, 3);
+		switch (variation)
 		{
 		case 1:
 			return this.traceProgressVariation1;
