@@ -13,7 +13,7 @@ public class GraphicControlExtension : MonoBehaviour
     public event OnSpriteLoaded OnSpriteLoadComplete = a => { }; 
 
     public delegate void OnSpriteLoaded(bool bResult);
-    private tk2dSpriteCollectionData _dynamicSpriteCollectionGO;
+    private tk2dSpriteCollectionData _dynamicSpriteCollection;
     private IEnumerator _loadSpriteCorutineIE;
     private bool _bLoadSpritePending;
     private tk2dSpriteCollectionData _sourceCollection;
@@ -44,9 +44,9 @@ public class GraphicControlExtension : MonoBehaviour
     }
 
     private void FreeDynamicSpriteCollection() {
-        if(_dynamicSpriteCollectionGO != null) {
-            Destroy(_dynamicSpriteCollectionGO);
-            _dynamicSpriteCollectionGO = null;
+        if(_dynamicSpriteCollection != null) {
+            Destroy(_dynamicSpriteCollection);
+            _dynamicSpriteCollection = null;
             Resources.UnloadUnusedAssets();
         }
     }
@@ -92,9 +92,9 @@ public class GraphicControlExtension : MonoBehaviour
         bool bLoadDefaultSprite = string.IsNullOrEmpty(sNewSpriteName);
         if(!bLoadDefaultSprite) {
             
-            ResourceRequest rr = Resources.LoadAsync(sPath + sNewSpriteName);
-            yield return rr;
-            Texture2D texture = (Texture2D)rr.asset;
+            ResourceRequest resourceRequest = Resources.LoadAsync(sPath + sNewSpriteName);
+            yield return resourceRequest;
+            Texture2D texture = (Texture2D)resourceRequest.asset;
 
             if(texture != null) {
                 GameObject containerSprites = GameObject.Find("DynamicAssets");
@@ -109,21 +109,21 @@ public class GraphicControlExtension : MonoBehaviour
                     // so a match reuses that collection instead of building a second one for the
                     // same texture.
                     if(containerSprites.transform.GetChild(i).name.Equals(sNewSpriteName)) {
-                        _dynamicSpriteCollectionGO = containerSprites.transform.GetChild(i).GetComponent<tk2dSpriteCollectionData>();
+                        _dynamicSpriteCollection = containerSprites.transform.GetChild(i).GetComponent<tk2dSpriteCollectionData>();
                         bSpriteFound = true;
                         break;
                     }
                 }
 
                 if(!bSpriteFound) {
-                    _dynamicSpriteCollectionGO = tk2dHelper.CreateTexturedSpriteCollectionData(texture, texture.width, texture.height, true);
-                    _dynamicSpriteCollectionGO.transform.parent = containerSprites.transform;
-                    _dynamicSpriteCollectionGO.name = sNewSpriteName;
-                    _dynamicSpriteCollectionGO.spriteDefinitions[0].texelSize.Set(1f, 1f);
+                    _dynamicSpriteCollection = tk2dHelper.CreateTexturedSpriteCollectionData(texture, texture.width, texture.height, true);
+                    _dynamicSpriteCollection.transform.parent = containerSprites.transform;
+                    _dynamicSpriteCollection.name = sNewSpriteName;
+                    _dynamicSpriteCollection.spriteDefinitions[0].texelSize.Set(1f, 1f);
                 }
 
-                _sprite.SetSprite(_dynamicSpriteCollectionGO, 0);
-                _dynamicSpriteCollectionGO.spriteDefinitions[0].name = sNewSpriteName;
+                _sprite.SetSprite(_dynamicSpriteCollection, 0);
+                _dynamicSpriteCollection.spriteDefinitions[0].name = sNewSpriteName;
             } else {
                 // No texture under the path, so the name is looked up in the sprite's previous
                 // collection instead.
