@@ -68,10 +68,10 @@ public class DeltaDNABIWrapper : BIWrapper
 				.AddParam("transactionType", transaction.TransactionType)
 				.AddParam("userLevel", transaction.UserLevel);
 		
-		Product p = new Product()
+		Product product_spent = new Product()
 				.SetRealCurrency(transaction.RealCurrency.Type, (int)(transaction.RealCurrency.Amount*100)); // our amount is real currency * 100
 
-		event_transaction.AddParam("productsSpent", p);
+		event_transaction.AddParam("productsSpent", product_spent);
 		
 		if(transaction.ProductsReceived != null)
 		{
