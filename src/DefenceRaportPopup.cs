@@ -157,21 +157,21 @@ public class DefenceRaportPopup : BasePopup
     /// minutes gives "1d 5m " plus the suffix, and under one minute gives an empty label with no
     /// suffix.
     /// </summary>
-    private void SetTime(TimeSpan remainingTime)
+    private void SetTime(TimeSpan timeSinceFight)
     {
-        string sRemainingTime = string.Empty;
+        string sTimeSinceFight = string.Empty;
 
-        if (remainingTime.Days != 0)
-            sRemainingTime += remainingTime.Days.ToString() + "d ";
-        if (remainingTime.Hours != 0)
-            sRemainingTime += remainingTime.Hours.ToString() + "h ";
-        if (remainingTime.Minutes != 0)
-            sRemainingTime += remainingTime.Minutes.ToString() + "m ";
+        if (timeSinceFight.Days != 0)
+            sTimeSinceFight += timeSinceFight.Days.ToString() + "d ";
+        if (timeSinceFight.Hours != 0)
+            sTimeSinceFight += timeSinceFight.Hours.ToString() + "h ";
+        if (timeSinceFight.Minutes != 0)
+            sTimeSinceFight += timeSinceFight.Minutes.ToString() + "m ";
 
-        if (!string.IsNullOrEmpty(sRemainingTime))
-            sRemainingTime += Singleton.TextManager.GetText("NOTIFTIMESTAMP");
+        if (!string.IsNullOrEmpty(sTimeSinceFight))
+            sTimeSinceFight += Singleton.TextManager.GetText("NOTIFTIMESTAMP");
 
-        TimeSinceLabel.SetTextOnLabel(sRemainingTime, true);
+        TimeSinceLabel.SetTextOnLabel(sTimeSinceFight, true);
     }
     #endregion
 
