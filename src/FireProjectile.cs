@@ -16,7 +16,7 @@ public class FireProjectile : AttributeProjectile
 
 		if(DamageObject!=null)
 		{
-			GameObject damageObj = (GameObject)Instantiate(DamageObject, transform.position, new Quaternion());
+			GameObject damageObj = Instantiate(DamageObject, transform.position, new Quaternion());
 			damageObj.GetComponent<FireDamageObject>().SetParams(fProjectileDamage, fProjectileRadius);
 			damageObj.name = "FireDamageObject";
 		}
