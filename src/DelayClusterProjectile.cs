@@ -53,7 +53,7 @@ public class DelayClusterProjectile : AttributeProjectile
 
         for (int i = 0; i < DebrisCount; i++)
         {
-            _childProjectiles[i] = (GameObject)Instantiate(debrisPrefab);
+            _childProjectiles[i] = Instantiate(debrisPrefab);
             _childProjectiles[i].transform.parent = transform.parent;
             _childProjectiles[i].transform.localScale = Vector3.one;
             _childProjectiles[i].transform.localPosition = Vector3.zero;
@@ -146,7 +146,7 @@ public class DelayClusterProjectile : AttributeProjectile
 
     private void ProcessShell()
     {
-        GameObject shell = (GameObject)Instantiate(shellPrefab);
+        GameObject shell = Instantiate(shellPrefab);
         shell.transform.parent = this.transform.parent;
         // Note that a world position is passed to SetLocalPosition here.
         Vector3 pos = Circle(gameObject.transform.position, 0.3f, 230f);
