@@ -66,7 +66,7 @@ public class HealthBarsContainer : MonoBehaviour
 
 	private void RequireNewHealthBar(float curr, float max, GameObject target)
 	{
-		GameObject healthBar = UnityEngine.Object.Instantiate(this.HealthBarPrefab) as GameObject;
+		GameObject healthBar = UnityEngine.Object.Instantiate(this.HealthBarPrefab);
 		this.HealthBarObjects.Add(healthBar);
 		healthBar.transform.parent = base.transform;
 		healthBar.transform.position = target.transform.position;
