@@ -96,7 +96,7 @@ public class FlyingResourceControl : MonoBehaviour
 		GameObject resourceIcon = resourceButtonReference.GetComponent<BaseControlContainer>().GetChildByName("resourceIco");
 		this.endPosition = resourceIcon.transform.position;
 		// Clones the counter's icon so the flying copies look the same as the target.
-		this.trace1 = (UnityEngine.Object.Instantiate(resourceIcon) as GameObject);
+		this.trace1 = UnityEngine.Object.Instantiate(resourceIcon);
 		this.trace1.GetComponent<BaseGraphicControl>().SetColor(new Color(1f, 1f, 1f, 0.7f), true, true, false);
 		if (this.smokeParticle == null)
 		{
@@ -115,8 +115,8 @@ public class FlyingResourceControl : MonoBehaviour
 			// inherit both the scale and the start position.
 			this.trace1.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
 		}
-		this.trace2 = (UnityEngine.Object.Instantiate(this.trace1) as GameObject);
-		this.trace3 = (UnityEngine.Object.Instantiate(this.trace1) as GameObject);
+		this.trace2 = UnityEngine.Object.Instantiate(this.trace1);
+		this.trace3 = UnityEngine.Object.Instantiate(this.trace1);
 		this.trace1RandomProgress = this.RandomlySelectProgressCurve();
 		this.trace2RandomProgress = this.RandomlySelectProgressCurve();
 		this.trace3RandomProgress = this.RandomlySelectProgressCurve();
