@@ -27,8 +27,7 @@ public class EnemyCastleOnMap : BaseGraphicControl
 
 	protected void OnControlButtonClick(GameObject go)
 	{
-		string name = go.name;
-		if (name == "poking")
+		if (go.name == "poking")
 		{
 			Singleton.StoryManager.ClickBossHiddenCastle();
 		}
