@@ -283,15 +283,15 @@ public partial class DataManager
 
   public void LoadList(string objectListPath, Dictionary<string, string> dictionary)
   {
-    UidFileArray array = XMLSerializer.DeserializeFromXMLTextAsset<UidFileArray>(objectListPath, ECryptoKey.NO_ENCRYPTION);
+    UidFileArray objectList = XMLSerializer.DeserializeFromXMLTextAsset<UidFileArray>(objectListPath, ECryptoKey.NO_ENCRYPTION);
     // Dictionary.Add throws on a duplicate name, whether the name repeats in the list or is
     // already in the caller's dictionary. Entries added before the duplicate stay in the
     // dictionary.
-    for (int i = 0;i < array.Objects.Count;i++)
+    for (int i = 0;i < objectList.Objects.Count;i++)
     {
-      dictionary.Add(array.Objects[i].name, array.Objects[i].value);
+      dictionary.Add(objectList.Objects[i].name, objectList.Objects[i].value);
     }
-    array = null;
+    objectList = null;
   }
 
   /// <summary>
@@ -743,12 +743,12 @@ public partial class DataManager
         }
         // Levels are matched by their level field, not by list position, so level 2 is found
         // wherever it sits in the list.
-        ProjectileLevel tmpDesc = param.projectileLevels.Find(x => x.level == level);
-        if (tmpDesc == null)
+        ProjectileLevel projectileLevel = param.projectileLevels.Find(x => x.level == level);
+        if (projectileLevel == null)
         {
           DebugUtils.LogWarning("Projectile level" + level + " for " + projectileId + " couldn't be found in balconomy version: " + _balconomyRawData.version);
         }
-        return tmpDesc.constructionTime;
+        return projectileLevel.constructionTime;
       }
 
       public int GetProjectileResearchTime(string projectileId, int level)
@@ -758,12 +758,12 @@ public partial class DataManager
         {
           DebugUtils.LogWarning("Projectile param for " + projectileId + " couldn't be found in balconomy version: " + _balconomyRawData.version);
         }
-        ProjectileLevel tmpDesc = param.projectileLevels.Find(x => x.level == level);
-        if (tmpDesc == null)
+        ProjectileLevel projectileLevel = param.projectileLevels.Find(x => x.level == level);
+        if (projectileLevel == null)
         {
           DebugUtils.LogWarning("Projectile level" + level + " for " + projectileId + " couldn't be found in balconomy version: " + _balconomyRawData.version);
         }
-        return tmpDesc.researchTime;
+        return projectileLevel.researchTime;
       }
 
       public int GetProjectileSpaceRequirement(string projectileId, int level)
@@ -777,12 +777,12 @@ public partial class DataManager
           return 1;
         }
 
-        ProjectileLevel tmpDesc = param.projectileLevels.Find(x => x.level == level);
-        if (tmpDesc == null)
+        ProjectileLevel projectileLevel = param.projectileLevels.Find(x => x.level == level);
+        if (projectileLevel == null)
         {
           DebugUtils.LogWarning("Projectile level" + level + " for " + projectileId + " couldn't be found in balconomy version: " + _balconomyRawData.version);
         }
-        return tmpDesc.storageSpace;
+        return projectileLevel.storageSpace;
       }
 
       public string GetProjectileName(string projectileId)
@@ -805,12 +805,12 @@ public partial class DataManager
           return null;
         }
 
-        ProjectileLevel tmpDesc = param.projectileLevels.Find(x => x.level == level);
-        if (tmpDesc == null)
+        ProjectileLevel projectileLevel = param.projectileLevels.Find(x => x.level == level);
+        if (projectileLevel == null)
         {
           DebugUtils.LogWarning("Projectile level" + level + " for " + projectileId + " couldn't be found in balconomy version: " + _balconomyRawData.version);
         }
-        return tmpDesc;
+        return projectileLevel;
       }
 
       public ProjectileLevel GetProjectileMaxLevelData(string projectileId)
