@@ -557,11 +557,11 @@ public partial class DataManager
             /// <summary>
             /// Changes the position of the room. If we already have saved room position, method will change position, if not - new data will be added
             /// </summary>
-            public void ChangeRoomPosition(int roomName, Vector2 position)
+            public void ChangeRoomPosition(int roomLayoutId, Vector2 position)
             {
                 for (int i = 0; i < _castleRawData.Layouts[_castleRawData.activeLayout].RoomPositions.Count; i++)
                 {
-                    if (_castleRawData.Layouts[_castleRawData.activeLayout].RoomPositions[i].RoomID == roomName)
+                    if (_castleRawData.Layouts[_castleRawData.activeLayout].RoomPositions[i].RoomID == roomLayoutId)
                     {
                         _castleRawData.Layouts[_castleRawData.activeLayout].RoomPositions[i].Position = position;
                         Singleton.DataManager.CastleManager.CallCastleDataRefresh(CastleRefreshDataType.ROOMS);
@@ -569,7 +569,7 @@ public partial class DataManager
                     }
                 }
 
-                _castleRawData.Layouts[_castleRawData.activeLayout].RoomPositions.Add(new CastleData.RoomsLayout.RoomPosition(roomName, position));
+                _castleRawData.Layouts[_castleRawData.activeLayout].RoomPositions.Add(new CastleData.RoomsLayout.RoomPosition(roomLayoutId, position));
                 // Keeps the positions ordered by RoomID after each new entry. Updating an existing
                 // entry does not change its id, so no sort is needed on that path.
                 _castleRawData.Layouts[_castleRawData.activeLayout].RoomPositions.Sort((x, y) => x.RoomID.CompareTo(y.RoomID));
