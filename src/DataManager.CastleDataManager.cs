@@ -206,18 +206,18 @@ public partial class DataManager
         /// Ammo, production and research lists stay null, so the enemy viewer must not be asked for
         /// them. The result and usage arguments are not checked here.
         /// </summary>
-        private void OnEnemyCastleDataDownloaded(List<PlayerJSONProfile.CastleData.RoomData> castleData, PlayerJSONProfile.CastleData.RoomListLayout layoutData, List<PlayerJSONProfile.CastleData.StorageResorcesData> resourcesData, ProfileDataManager.ProfileDataPullResult result, ProfileDataManager.ProfileDataPullUsage usage)
+        private void OnEnemyCastleDataDownloaded(List<PlayerJSONProfile.CastleData.RoomData> roomsData, PlayerJSONProfile.CastleData.RoomListLayout layoutData, List<PlayerJSONProfile.CastleData.StorageResorcesData> resourcesData, ProfileDataManager.ProfileDataPullResult result, ProfileDataManager.ProfileDataPullUsage usage)
         {
             _enemyCastleData = new CastleData();
 
             _enemyCastleData.RoomsList = new List<CastleData.RoomData>();
-            for (int i = 0; i < castleData.Count; i++)
+            for (int i = 0; i < roomsData.Count; i++)
             {
                 CastleData.RoomData loadedRoom;
 
                 // Same type-to-subclass mapping as the player's load; both switches have to be
                 // kept in step when a storage or production type is added.
-                switch ((CastleData.RoomType)Enum.Parse(typeof(CastleData.RoomType), castleData[i].roomType))
+                switch ((CastleData.RoomType)Enum.Parse(typeof(CastleData.RoomType), roomsData[i].roomType))
                 {
 
                     case CastleData.RoomType.THRONE:
@@ -234,7 +234,7 @@ public partial class DataManager
                         break;
                 }
 
-                loadedRoom.Deserialize(castleData[i]);
+                loadedRoom.Deserialize(roomsData[i]);
 
                 _enemyCastleData.RoomsList.Add(loadedRoom);
             }

@@ -15,7 +15,7 @@ public partial class DataManager
 
 		public delegate void OnProfileJSONDataToSaveHandler(PlayerJSONProfile profileData);
 
-		public delegate void OnCastleDataSyncPullHandler(List<PlayerJSONProfile.CastleData.RoomData> castleData,
+		public delegate void OnCastleDataSyncPullHandler(List<PlayerJSONProfile.CastleData.RoomData> roomsData,
 			PlayerJSONProfile.CastleData.RoomListLayout layoutData, List<PlayerJSONProfile.CastleData.StorageResorcesData> resourcesData, ProfileDataPullResult result, ProfileDataPullUsage usage);
 
 		public enum ProfileDataPullResult
@@ -541,10 +541,10 @@ public partial class DataManager
 			JSONData = newProfileData;
 		}
 
-		public void CallOnCastleDataSyncPullEvent(List<PlayerJSONProfile.CastleData.RoomData> castleData,
+		public void CallOnCastleDataSyncPullEvent(List<PlayerJSONProfile.CastleData.RoomData> roomsData,
 			PlayerJSONProfile.CastleData.RoomListLayout layoutData, List<PlayerJSONProfile.CastleData.StorageResorcesData> resourcesData, ProfileDataPullResult result, ProfileDataPullUsage usage)
 		{
-			OnCastleDataSyncPull(castleData, layoutData, resourcesData, result, usage);
+			OnCastleDataSyncPull(roomsData, layoutData, resourcesData, result, usage);
 		}
 
 		public void PushImmediatelyProfileData()
