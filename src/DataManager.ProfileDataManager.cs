@@ -65,17 +65,17 @@ public partial class DataManager
 
 			private string TranslateDecorUIDToTextureName(string profileDecorUID)
 			{
-				string text = string.Empty;
+				string textureName = string.Empty;
 				if (profileDecorUID.Length >= 6 && profileDecorUID.StartsWith("deco"))
 				{
-					int result = -1;
-					string text2 = profileDecorUID.Substring(4, profileDecorUID.Length - 4);
-					if (int.TryParse(text2, out result))
+					int decorNumber = -1;
+					string decorSuffix = profileDecorUID.Substring(4, profileDecorUID.Length - 4);
+					if (int.TryParse(decorSuffix, out decorNumber))
 					{
-						text = "profileDecor_" + text2;
+						textureName = "profileDecor_" + decorSuffix;
 					}
 				}
-				return text;
+				return textureName;
 			}
 
 			public int GetHardBonus()
@@ -186,9 +186,9 @@ public partial class DataManager
 
 			public bool IsAnyEnemyCastleDefeated()
 			{
-				foreach (PlayerJSONProfile.MapSlot item in _profileRawJSONData.map)
+				foreach (PlayerJSONProfile.MapSlot mapSlot in _profileRawJSONData.map)
 				{
-					if (item.defeated)
+					if (mapSlot.defeated)
 					{
 						return true;
 					}
@@ -198,15 +198,15 @@ public partial class DataManager
 
 			public int GetNumberOfDefeatedCastles()
 			{
-				int num = 0;
-				foreach (PlayerJSONProfile.MapSlot item in _profileRawJSONData.map)
+				int defeatedCount = 0;
+				foreach (PlayerJSONProfile.MapSlot mapSlot in _profileRawJSONData.map)
 				{
-					if (item.defeated)
+					if (mapSlot.defeated)
 					{
-						num++;
+						defeatedCount++;
 					}
 				}
-				return num;
+				return defeatedCount;
 			}
 
 			public int GetQuantityOfResourcesInLootCart(ResourceManager.ResourceType type)
