@@ -23,9 +23,9 @@ public partial class DataManager {
             _replayData = LoadCachedReplayData(GetReplayFilePath());
             return _replayData;
         }
-        public ReplayData LoadReplayDataFromByteArray(byte[] array)
+        public ReplayData LoadReplayDataFromByteArray(byte[] replayBytes)
         {
-            _replayData = DeserializeFromByteArray(array);
+            _replayData = DeserializeFromByteArray(replayBytes);
             return _replayData;
         }
         public void SaveReplayData()
@@ -57,11 +57,11 @@ public partial class DataManager {
             string replayFilePath = GetReplayFilePath();
             using (FileStream fileStream = new FileStream(replayFilePath + ".dat", FileMode.Open, FileAccess.Read, FileShare.None))
             {
-                byte[] array = new byte[fileStream.Length];
-                fileStream.Read(array, 0, (int)fileStream.Length);
+                byte[] replayBytes = new byte[fileStream.Length];
+                fileStream.Read(replayBytes, 0, (int)fileStream.Length);
                 fileStream.Flush();
                 fileStream.Close();
-                Singleton.BattleManager.bReplay = array;
+                Singleton.BattleManager.bReplay = replayBytes;
             }
             Singleton.BattleManager.SendReplay();
         }
@@ -151,10 +151,10 @@ public partial class DataManager {
             }
             return result;
         }
-        private ReplayData DeserializeFromByteArray(byte[] array)
+        private ReplayData DeserializeFromByteArray(byte[] replayBytes)
         {
             ReplayData result = null;
-            using (MemoryStream memoryStream = new MemoryStream(array))
+            using (MemoryStream memoryStream = new MemoryStream(replayBytes))
             {
                 using (Ionic.Zlib.GZipStream gZipStream = new Ionic.Zlib.GZipStream(memoryStream, Ionic.Zlib.CompressionMode.Decompress))
                 {
