@@ -198,11 +198,11 @@ public partial class DataManager
 
         private TemporaryData LoadTemporaryDefaultData()
         {
-            string temporaryDataXMLString = PathData.TemporaryDataBuildInFilePath;
+            string defaultDataPath = PathData.TemporaryDataBuildInFilePath;
 
             // The built-in default is read with no key and is the last fallback, so this path has
             // no null check.
-            TemporaryData temporaryData = XMLSerializer.DeserializeFromXMLTextAsset<TemporaryData>(temporaryDataXMLString, ECryptoKey.NO_ENCRYPTION);
+            TemporaryData temporaryData = XMLSerializer.DeserializeFromXMLTextAsset<TemporaryData>(defaultDataPath, ECryptoKey.NO_ENCRYPTION);
 
             float version = float.Parse(temporaryData.version);            
 
