@@ -12,9 +12,9 @@ public class GUIClippingViewport : MonoBehaviour {
 	{
 		public GameObject objToAdd;
 		public Shader shaderToUse;
-		public EventAddGameObjectToViewport(GameObject obj,Shader shadertoUse = null)
+		public EventAddGameObjectToViewport(GameObject gameObjectToAdd,Shader shadertoUse = null)
 		{
-			objToAdd = obj;
+			objToAdd = gameObjectToAdd;
 			shaderToUse = shadertoUse;
 		}
 	}
@@ -313,14 +313,14 @@ public class GUIClippingViewport : MonoBehaviour {
 	/// <summary>
 	/// Recursion covers the whole subtree, so every renderer under the object is clipped.
 	/// </summary>
-	void ProcessGameObject(Transform obj ,Shader shaderToUse = null)
+	void ProcessGameObject(Transform objectTransform ,Shader shaderToUse = null)
 	{
-		ProcessRenderer(obj.GetComponent<Renderer>(),shaderToUse);
+		ProcessRenderer(objectTransform.GetComponent<Renderer>(),shaderToUse);
 		
-		for(int i=0; i<obj.childCount; i++)
+		for(int i=0; i<objectTransform.childCount; i++)
 		{
 			//pobieramy any dziecka i procesujemy go również 
-			ProcessGameObject(obj.GetChild(i),shaderToUse);
+			ProcessGameObject(objectTransform.GetChild(i),shaderToUse);
 		}
 	}
 	
