@@ -728,15 +728,15 @@ public class Gestures
 				// and a scale of 1.05³ ≈ 1.158, so touchDeltaMag ≈ 11.58 and the difference ≈
 				// -1.58, the same sign as fingers spreading apart. An axis under 0.1 gives 0 steps
 				// and a difference of 0.
-				int num = (int)Mathf.Abs(mouseWheelAxis*10);
+				int wheelSteps = (int)Mathf.Abs(mouseWheelAxis*10);
 				float scale = 1;
 				if(mouseWheelAxis > 0)
 				{
-					for(int i=0; i<num; i++) scale *= 1 + MOUSE_ZOOM_SPEED;
+					for(int i=0; i<wheelSteps; i++) scale *= 1 + MOUSE_ZOOM_SPEED;
 				}
 				else
 				{
-					for(int i=0; i<num; i++) scale *= 1/(1 + MOUSE_ZOOM_SPEED);
+					for(int i=0; i<wheelSteps; i++) scale *= 1/(1 + MOUSE_ZOOM_SPEED);
 				}
 				
 				_gestureZoomDesc.phase = ZoomPhase.ZOOM_MOVED;
