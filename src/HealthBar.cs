@@ -63,7 +63,7 @@ public class HealthBar : MonoBehaviour
 		if (currentHP > 0f)
 		{
 			// Width is the health fraction times 2, so 30 of 60 HP gives a 1 x 0.2 bar.
-			base.GetComponent<tk2dTiledSprite>().dimensions = new Vector2(currentHP / MaxHp * 2f, 0.2f);
+			base.GetComponent<tk2dTiledSprite>().dimensions = new Vector2(currentHP / MaxHp * MAX_HEALTH_BAR_WIDTH, 0.2f);
 			base.transform.rotation = Quaternion.identity;
 			Color color;
 			color = new Color();
