@@ -137,19 +137,19 @@ public class LaboratoryPopup : BasePopup
     #region WindowRoutines
     public void PrepareWindowObjects()
     {
-        System.Collections.Generic.List<ProjectileManager.ProjectileProducibility> res = Singleton.ProjectileManager.GetResearchListForLabLevel(laboratoryRoomRef.Level);
+        System.Collections.Generic.List<ProjectileManager.ProjectileProducibility> researchList = Singleton.ProjectileManager.GetResearchListForLabLevel(laboratoryRoomRef.Level);
         
-        // One control per research entry; the tab filled in Awake must hold at least res.Count
+        // One control per research entry; the tab filled in Awake must hold at least researchList.Count
         // controls or indexing throws.
-        for(int i=0;i<res.Count;i++)
+        for(int i=0;i<researchList.Count;i++)
         {
             // Projektily do vyroby
-            ProjectileProductionControlTab[i].GetComponent<ProjectileControl> ().SetProjectileData (res [i].projectileData);
-            DataManager.BalconomyDataManager.ProjectileLevel productionTop = Singleton.DataManager.BalconomyManager.Viewer.GetProjectileMaxLevelData (Singleton.ProjectileManager.GetRawProjectileID (res [i].projectileData.ID));
+            ProjectileProductionControlTab[i].GetComponent<ProjectileControl> ().SetProjectileData (researchList [i].projectileData);
+            DataManager.BalconomyDataManager.ProjectileLevel productionTop = Singleton.DataManager.BalconomyManager.Viewer.GetProjectileMaxLevelData (Singleton.ProjectileManager.GetRawProjectileID (researchList [i].projectileData.ID));
             
             // An entry is active only if it is producible, still below its max level, and no other
             // research is running, because only one research can run at a time.
-            if( res [i].Productibility && productionTop.level > res [i].projectileData.Level && 
+            if( researchList [i].Productibility && productionTop.level > researchList [i].projectileData.Level && 
                (Singleton.ProjectileManager.IsSomethingResearchingNow() == false))
             {
                 ProjectileProductionControlTab[i].GetComponent<BaseControl>().SetGrayedOut(false);
