@@ -125,15 +125,15 @@ public class LetterBoxWithGradient : MonoBehaviour
 	{
 		// Bar height shrinks by the gradient height as percent drops. Example: scene height 1000,
 		// gradient 50, percent 0.5 gives 250 - 25 = 225; at percent 0 it is -50, clamped to 0.
-		float num = _sceneSize.y * percent * 0.5f - gradientHeight * (1f - percent);
-		num = Mathf.Clamp(num, 0f, float.MaxValue);
-		spriteTop.dimensions = new Vector2(_sceneSize.x, num);
-		spriteBottom.dimensions = new Vector2(_sceneSize.x, num);
+		float barHeight = _sceneSize.y * percent * 0.5f - gradientHeight * (1f - percent);
+		barHeight = Mathf.Clamp(barHeight, 0f, float.MaxValue);
+		spriteTop.dimensions = new Vector2(_sceneSize.x, barHeight);
+		spriteBottom.dimensions = new Vector2(_sceneSize.x, barHeight);
 		gradientTop.dimensions = new Vector2(_sceneSize.x, gradientHeight);
 		gradientBottom.dimensions = new Vector2(_sceneSize.x, gradientHeight);
 		// At percent 1 the gradient sits right below the bar; below 1 it slides outwards by
 		// gradientHeight * (1 - percent), off screen at 0.
-		Usefull.SetLocalPosition(gradientTop.transform, new Vector2((0f - _sceneSize.x) * 0.5f, _sceneSize.y * 0.5f - num - gradientHeight * (percent - 1f)));
-		Usefull.SetLocalPosition(gradientBottom.transform, new Vector2((0f - _sceneSize.x) * 0.5f, (0f - _sceneSize.y) * 0.5f + num + gradientHeight * (percent - 1f)));
+		Usefull.SetLocalPosition(gradientTop.transform, new Vector2((0f - _sceneSize.x) * 0.5f, _sceneSize.y * 0.5f - barHeight - gradientHeight * (percent - 1f)));
+		Usefull.SetLocalPosition(gradientBottom.transform, new Vector2((0f - _sceneSize.x) * 0.5f, (0f - _sceneSize.y) * 0.5f + barHeight + gradientHeight * (percent - 1f)));
 	}
 }
