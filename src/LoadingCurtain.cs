@@ -222,7 +222,7 @@ public class LoadingCurtain : BaseCurtain
 	public override void Initialize()
 	{
 		//Create foreground
-		GameObject 	foregorundGameObject = CreateForegroundGameObject();
+		GameObject 	foregroundGameObject = CreateForegroundGameObject();
 		
 		//Create background
 		GameObject 	backgroundGameObject = CreateBackgroundGameObject();
@@ -232,7 +232,7 @@ public class LoadingCurtain : BaseCurtain
  		//First init the text component
         CurtainTextElement componentText = this.CreateChildCurtainElement<CurtainTextElement>(
             "label",
-            foregorundGameObject);
+            foregroundGameObject);
 
         componentText.Initialize("LOADINGLABEL",
              GetLabelOffset(), 
@@ -244,7 +244,7 @@ public class LoadingCurtain : BaseCurtain
         //First init the component
         uiComponentImage = this.CreateChildCurtainElement<CurtainImageElement>(
                                                             "logo",
-                                                            foregorundGameObject);  //this is container
+                                                            foregroundGameObject);  //this is container
         
 
         uiComponentImage.Initialize(GetCurtainLogoDesc());
@@ -299,8 +299,8 @@ public class LoadingCurtain : BaseCurtain
     {
         // Maps a text id to its texture name by case only, e.g. "LOADINGTIP_07" becomes
         // "Textures/Tips/loadingTip_07"; every id in the array needs a matching resource.
-        string      str     = tipName.Replace("LOADINGTIP", "loadingTip");
-        string texturePath = "Textures/Tips/" + str;
+        string      textureName     = tipName.Replace("LOADINGTIP", "loadingTip");
+        string texturePath = "Textures/Tips/" + textureName;
 
         return texturePath;
     }
