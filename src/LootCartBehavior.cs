@@ -40,7 +40,7 @@ public class LootCartBehavior : MonoBehaviour
 
     RotateBehaviour[] _wheels;
 
-    float _fSecondsToShowLootCart = 30f;
+    float _fHoursToShowLootCart = 30f;
 
     bool _bInited;
 
@@ -51,7 +51,7 @@ public class LootCartBehavior : MonoBehaviour
         // Wheels are collected once here, so wheels added to the cart later never spin.
         _wheels = GetComponentsInChildren<RotateBehaviour>();
 
-        _fSecondsToShowLootCart = (float)Singleton.DataManager.BalconomyManager.Viewer.GetTimeToShowLootCart();
+        _fHoursToShowLootCart = (float)Singleton.DataManager.BalconomyManager.Viewer.GetTimeToShowLootCart();
         // A cart already shown in the saved profile starts parked near the castle instead of
         // driving in again.
         bool isShowed = Singleton.DataManager.ProfileManager.Viewer.IsLootCartShowed();
@@ -161,7 +161,7 @@ public class LootCartBehavior : MonoBehaviour
 
                         // TotalHours is compared against the value from GetTimeToShowLootCart, so
                         // that balance value acts as hours here.
-                        if (Singleton.DataManager.ProfileManager.Viewer.TimeBetweenNowAndLastLootCartSeen().TotalHours > _fSecondsToShowLootCart
+                        if (Singleton.DataManager.ProfileManager.Viewer.TimeBetweenNowAndLastLootCartSeen().TotalHours > _fHoursToShowLootCart
                             && Singleton.DataManager.ProfileManager.Viewer.IsAnyEnemyCastleDefeated())
                         {
                             _lootCartState = LootCartState.MOVE_TO_CASTLE;
