@@ -51,7 +51,7 @@ public class LootCartBehavior : MonoBehaviour
         // Wheels are collected once here, so wheels added to the cart later never spin.
         _wheels = GetComponentsInChildren<RotateBehaviour>();
 
-        _fHoursToShowLootCart = (float)Singleton.DataManager.BalconomyManager.Viewer.GetTimeToShowLootCart();
+        _fHoursToShowLootCart = Singleton.DataManager.BalconomyManager.Viewer.GetTimeToShowLootCart();
         // A cart already shown in the saved profile starts parked near the castle instead of
         // driving in again.
         bool isShowed = Singleton.DataManager.ProfileManager.Viewer.IsLootCartShowed();
@@ -222,7 +222,7 @@ public class LootCartBehavior : MonoBehaviour
     {
         if (_notificationButton == null)
         {
-            _notificationButton = (GameObject)(Instantiate(notificationPrefab));
+            _notificationButton = Instantiate(notificationPrefab);
 
             MainSceneLayout mainSceneLayout = FindObjectOfType<MainSceneLayout>();
             _notificationButton.transform.parent = mainSceneLayout.transform;
