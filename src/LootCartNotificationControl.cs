@@ -43,7 +43,7 @@ public class LootCartNotificationControl : BaseButton
 		}
 	}
 
-	private void OnRoomDeselected(LootCartNotificationControl.OnRoomDeselectedEvent obj)
+	private void OnRoomDeselected(LootCartNotificationControl.OnRoomDeselectedEvent evt)
 	{
 		this.OnSelected(false);
 	}
@@ -83,46 +83,46 @@ public class LootCartNotificationControl : BaseButton
 
 	private void UpdateCountOfResources()
 	{
-		int quantityOfResourcesInLootCart = Singleton.DataManager.ProfileManager.Viewer.GetQuantityOfResourcesInLootCart(ResourceManager.ResourceType.GOLD);
-		int quantityOfResourcesInLootCart2 = Singleton.DataManager.ProfileManager.Viewer.GetQuantityOfResourcesInLootCart(ResourceManager.ResourceType.MANA);
+		int goldInLootCart = Singleton.DataManager.ProfileManager.Viewer.GetQuantityOfResourcesInLootCart(ResourceManager.ResourceType.GOLD);
+		int manaInLootCart = Singleton.DataManager.ProfileManager.Viewer.GetQuantityOfResourcesInLootCart(ResourceManager.ResourceType.MANA);
 		int numberOfDefeatedCastles = Singleton.DataManager.ProfileManager.Viewer.GetNumberOfDefeatedCastles();
 		// The cap is production rate × defeated castles × fill time; a rate of 10 with 3 castles
 		// and a fill time of 8 gives 240.
-		int num = (int)(Singleton.DataManager.BalconomyManager.Viewer.GetLootCartGoldProductionRate() * (float)numberOfDefeatedCastles * Singleton.DataManager.BalconomyManager.Viewer.GetLootCartTimeToFill());
-		int num2 = (int)(Singleton.DataManager.BalconomyManager.Viewer.GetLootCartManaProductionRate() * (float)numberOfDefeatedCastles * Singleton.DataManager.BalconomyManager.Viewer.GetLootCartTimeToFill());
+		int maxGoldInLootCart = (int)(Singleton.DataManager.BalconomyManager.Viewer.GetLootCartGoldProductionRate() * (float)numberOfDefeatedCastles * Singleton.DataManager.BalconomyManager.Viewer.GetLootCartTimeToFill());
+		int maxManaInLootCart = (int)(Singleton.DataManager.BalconomyManager.Viewer.GetLootCartManaProductionRate() * (float)numberOfDefeatedCastles * Singleton.DataManager.BalconomyManager.Viewer.GetLootCartTimeToFill());
 		DateTime realUtcTime = Singleton.TimeMachine.GetRealUtcTime();
 		// Elapsed real hours since the last collection, counted in UTC.
 		double totalHours = realUtcTime.Subtract(Singleton.DataManager.ProfileManager.Viewer.GetLastLootCartCollectedTimestamp()).TotalHours;
 		// The stored amount plus the hours' production; a rate of 10, 3 castles and 2 hours adds
 		// 60 to the stored amount.
-		int num3 = (int)((double)quantityOfResourcesInLootCart + Singleton.DataManager.BalconomyManager.Viewer.GetLootCartGoldProductionRate() * (float)numberOfDefeatedCastles * totalHours);
-		int num4 = (int)((double)quantityOfResourcesInLootCart2 + Singleton.DataManager.BalconomyManager.Viewer.GetLootCartManaProductionRate() * (float)numberOfDefeatedCastles * totalHours);
+		int goldToCollect = (int)((double)goldInLootCart + Singleton.DataManager.BalconomyManager.Viewer.GetLootCartGoldProductionRate() * (float)numberOfDefeatedCastles * totalHours);
+		int manaToCollect = (int)((double)manaInLootCart + Singleton.DataManager.BalconomyManager.Viewer.GetLootCartManaProductionRate() * (float)numberOfDefeatedCastles * totalHours);
 		// Clamping keeps the shown amount between 0 and the cart's capacity.
-		num3 = Mathf.Clamp(num3, 0, num);
-		num4 = Mathf.Clamp(num4, 0, num2);
-		int freeSpaceOfResourceOfType = Singleton.ResourceManager.GetFreeSpaceOfResourceOfType(ResourceManager.ResourceType.GOLD);
-		int freeSpaceOfResourceOfType2 = Singleton.ResourceManager.GetFreeSpaceOfResourceOfType(ResourceManager.ResourceType.MANA);
-		TextFieldExtension component = this.goldLabel.GetComponent<TextFieldExtension>();
-		TextFieldExtension component2 = this.manaLabel.GetComponent<TextFieldExtension>();
-		component.SetNumber(num3, 100000000);
-		component2.SetNumber(num4, 100000000);
+		goldToCollect = Mathf.Clamp(goldToCollect, 0, maxGoldInLootCart);
+		manaToCollect = Mathf.Clamp(manaToCollect, 0, maxManaInLootCart);
+		int freeGoldSpace = Singleton.ResourceManager.GetFreeSpaceOfResourceOfType(ResourceManager.ResourceType.GOLD);
+		int freeManaSpace = Singleton.ResourceManager.GetFreeSpaceOfResourceOfType(ResourceManager.ResourceType.MANA);
+		TextFieldExtension goldText = this.goldLabel.GetComponent<TextFieldExtension>();
+		TextFieldExtension manaText = this.manaLabel.GetComponent<TextFieldExtension>();
+		goldText.SetNumber(goldToCollect, 100000000);
+		manaText.SetNumber(manaToCollect, 100000000);
 		// A red amount means collecting now would pass the player's free storage space for that
 		// resource.
-		if (num3 > freeSpaceOfResourceOfType)
+		if (goldToCollect > freeGoldSpace)
 		{
-			component.GetComponent<BaseGraphicControl>().SetColor(Color.red, false, true, false);
+			goldText.GetComponent<BaseGraphicControl>().SetColor(Color.red, false, true, false);
 		}
 		else
 		{
-			component.GetComponent<BaseGraphicControl>().RestoreTK2DDefaultColor(true);
+			goldText.GetComponent<BaseGraphicControl>().RestoreTK2DDefaultColor(true);
 		}
-		if (num4 > freeSpaceOfResourceOfType2)
+		if (manaToCollect > freeManaSpace)
 		{
-			component2.GetComponent<BaseGraphicControl>().SetColor(Color.red, false, true, false);
+			manaText.GetComponent<BaseGraphicControl>().SetColor(Color.red, false, true, false);
 		}
 		else
 		{
-			component2.GetComponent<BaseGraphicControl>().RestoreTK2DDefaultColor(true);
+			manaText.GetComponent<BaseGraphicControl>().RestoreTK2DDefaultColor(true);
 		}
 	}
 
