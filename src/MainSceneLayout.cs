@@ -615,7 +615,7 @@ public class MainSceneLayout : SceneGuiLayoutBase {
     private void OnResourceRoomCollected (BaseResourceProductionRoomEdit prodRoomRef) {
         // The flying icon starts at the producing room and is aimed at the matching counter.
         // Resource types other than gold and mana get no target.
-        FlyingResourceControl flyingResource = (Instantiate(FlyingResourceControlPrefab.gameObject) as GameObject).GetComponent<FlyingResourceControl>();
+        FlyingResourceControl flyingResource = Instantiate(FlyingResourceControlPrefab.gameObject).GetComponent<FlyingResourceControl>();
         flyingResource.gameObject.transform.parent = prodRoomRef.transform;
         flyingResource.gameObject.transform.localPosition = Vector3.zero;
         // Called after reparenting, so the render queue is set relative to the room's place in the
