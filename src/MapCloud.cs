@@ -90,7 +90,7 @@ public class MapCloud : BaseButton
 			{
 				base.GetComponentInChildren<EnemyCastleOnMap>().CloudBought();
 			}
-			SoundManager.PlaySFX("fxGameCloud", false, false, 0f, 3.40282347E+38f, 3.40282347E+38f, default(Vector3), null, SoundDuckingSetting.DoNotDuck, 0f, 1f);
+			SoundManager.PlaySFX("fxGameCloud", false, false, 0f, float.MaxValue, float.MaxValue, default(Vector3), null, SoundDuckingSetting.DoNotDuck, 0f, 1f);
 			this.Hide(0.2f);
 		}
 		else if (Singleton.GuiManager.Popups.CantorPopup.IsShowOrShowInProgress())
