@@ -116,12 +116,12 @@ public class MapManager : BaseControlContainer
 			// map is refreshed many times.
 			if (hasClouds && cloud.transform.FindChild("poking") == null)
 			{
-				GameObject obj = GameObject.Instantiate(Resources.Load("Prefabs/Map/EnemyCastleOnMap")) as GameObject;
+				GameObject pokingCastle = GameObject.Instantiate(Resources.Load("Prefabs/Map/EnemyCastleOnMap")) as GameObject;
 
-				obj.transform.parent = cloud.transform;
-				Usefull.SetWorldPosition(obj, mapSlots[boss.bossSlotId].gameObject.transform.position);
-				obj.GetComponent<EnemyCastleOnMap>().InitEnemyCastleOverCloudsOnMapSlot(mapSlots[boss.bossSlotId].gameObject, boss.bossLevel);
-				obj.name = "poking";
+				pokingCastle.transform.parent = cloud.transform;
+				Usefull.SetWorldPosition(pokingCastle, mapSlots[boss.bossSlotId].gameObject.transform.position);
+				pokingCastle.GetComponent<EnemyCastleOnMap>().InitEnemyCastleOverCloudsOnMapSlot(mapSlots[boss.bossSlotId].gameObject, boss.bossLevel);
+				pokingCastle.name = "poking";
 			}
 		}
 	}
