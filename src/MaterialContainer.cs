@@ -12,12 +12,12 @@ public class MaterialContainer : MonoBehaviour
 	{
 	}
 
-	public Material GetGreyscaleMaterialForAtlas(string spriteName)
+	public Material GetGreyscaleMaterialForAtlas(string textureName)
 	{
 		for (int i = 0; i < this.greyscaleMaterials.Length; i++)
 		{
 			// First material whose main texture name equals the argument exactly wins.
-			if (this.greyscaleMaterials[i].mainTexture.name == spriteName)
+			if (this.greyscaleMaterials[i].mainTexture.name == textureName)
 			{
 				return this.greyscaleMaterials[i];
 			}
