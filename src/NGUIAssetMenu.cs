@@ -253,46 +253,46 @@ public class BlockCurtain : BasePopup
         RotateCircle.GetComponent<RotateBehaviour>().EnableRotate(true);
 
         //-- Set info text
-        string sAskMySelf = string.Empty;
+        string sInfoTextKey = string.Empty;
         // Any type not listed here falls to the default wait text. The two LATE_LOAD types give an
         // empty key, which hides the label and leaves only the spinner.
         switch (_currentCurtainType)
         {
             case ECurtainType.CURTAIN_PROFILE_SYNC:
-                sAskMySelf = "POPBLOCKSYNC";
+                sInfoTextKey = "POPBLOCKSYNC";
                 break;
 
             case ECurtainType.LATE_LOAD:
-                sAskMySelf = string.Empty;
+                sInfoTextKey = string.Empty;
                 break;
 
             case ECurtainType.LATE_LOAD_PAGES:
-                sAskMySelf = string.Empty;
+                sInfoTextKey = string.Empty;
                 break;
 
             case ECurtainType.LEVEL_EDIT_WINDOW_PUBLISH_REPUBLISH:
-                sAskMySelf = "TUTPUBLISH";
+                sInfoTextKey = "TUTPUBLISH";
                 break;
 
             case ECurtainType.SHARE_GAME_ON_FACEBOOK:
-                sAskMySelf = "TUTFACEBOOK";
+                sInfoTextKey = "TUTFACEBOOK";
                 break;
 
             case ECurtainType.SHARE_GAME_ON_TWITTER:
-                sAskMySelf = "TUTTWITTER";
+                sInfoTextKey = "TUTTWITTER";
                 break;
 
             case ECurtainType.CURTAIN_DEFAULT:
             default:
-                sAskMySelf = "POPBLOCKWAIT";
+                sInfoTextKey = "POPBLOCKWAIT";
                 break;
         }
 
         // An empty key switches the label object off rather than showing blank text.
-        if (sAskMySelf != string.Empty)
+        if (sInfoTextKey != string.Empty)
         {
             infoLabel.SetActive(true);
-            infoLabel.GetComponent<TextFieldExtension>().SetTextOnLabel(sAskMySelf, true);
+            infoLabel.GetComponent<TextFieldExtension>().SetTextOnLabel(sInfoTextKey, true);
         }
         else
         {
@@ -418,21 +418,21 @@ public class CantorPopup : BasePopup
         switch (mode)
         {
             case CantorPopupMode.EXCHANGE:
-                string Resources = "";
+                string resourceName = "";
                 // Only GOLD and MANA have a name here. For any other value type the resource name
                 // stays empty, and the texts end with the key text and the number only.
                 switch (pdb.ResourceTypeOfValue)
                 {
                     case PriceBonusData.ResourceType.GOLD:
-                        Resources = Singleton.TextManager.GetText("RESOURCENAMEGOLD");
+                        resourceName = Singleton.TextManager.GetText("RESOURCENAMEGOLD");
                         break;
                     case PriceBonusData.ResourceType.MANA:
-                        Resources = Singleton.TextManager.GetText("RESOURCENAMEMANA");
+                        resourceName = Singleton.TextManager.GetText("RESOURCENAMEMANA");
                         break;
                 }
 
-                TitleLabel.GetComponent<TextFieldExtension>().SetTextOnLabel(Singleton.TextManager.GetText("BUYMISSRES1") + Resources.ToLower(), true);
-                MessageLabel.GetComponent<TextFieldExtension>().SetTextOnLabel(Singleton.TextManager.GetText("BUYMISSRES2") + " " + pdb.Value.ToString() + " " + Resources.ToLower() + "?", true);
+                TitleLabel.GetComponent<TextFieldExtension>().SetTextOnLabel(Singleton.TextManager.GetText("BUYMISSRES1") + resourceName.ToLower(), true);
+                MessageLabel.GetComponent<TextFieldExtension>().SetTextOnLabel(Singleton.TextManager.GetText("BUYMISSRES2") + " " + pdb.Value.ToString() + " " + resourceName.ToLower() + "?", true);
                 break;
 
             case CantorPopupMode.FREE_BUILDER:
@@ -780,10 +780,10 @@ public class DebugPopup : BasePopup
 
             case "TutorialSkipButton":
 
-                TutorialManager tm = GameObject.FindObjectOfType<TutorialManager>();
-                if (tm != null)
+                TutorialManager tutorialManager = GameObject.FindObjectOfType<TutorialManager>();
+                if (tutorialManager != null)
                 {
-                    tm.SkipTutorialToPhase(TutorialManager.ETutorialState.TUTORIAL_END);
+                    tutorialManager.SkipTutorialToPhase(TutorialManager.ETutorialState.TUTORIAL_END);
                 }
                 break;
 
