@@ -46,11 +46,11 @@ public class NotificationManager
 		}
 	}
 
-	public void OnApplicationPause(bool focus)
+	public void OnApplicationPause(bool pause)
 	{
-		// The flag is named focus but arrives from a pause callback: true schedules reminders,
-		// false clears them.
-		if (focus)
+		// True when the app goes to the background: it schedules reminders; false, on return,
+		// clears them.
+		if (pause)
 		{
 			CollectAndScheduleNotification();
 		}
@@ -129,10 +129,10 @@ public class NotificationManager
 		{
 			if (!room.IsUnderConstruction)
 			{
-				BalconomyDataManager.RoomLevel roomData = Singleton.DataManager.BalconomyManager.Viewer.GetRoomLevelData(room.BalconomyId, room.Level);
-				int maxResourceQuantityToCollect = roomData.capacity - room.ResourceToCollect.Quantity;
+				BalconomyDataManager.RoomLevel roomLevelData = Singleton.DataManager.BalconomyManager.Viewer.GetRoomLevelData(room.BalconomyId, room.Level);
+				int maxResourceQuantityToCollect = roomLevelData.capacity - room.ResourceToCollect.Quantity;
 				// Integer division truncates; a productionRate of zero throws here.
-				int secondsToFillUp = (int)(maxResourceQuantityToCollect / roomData.productionRate);
+				int secondsToFillUp = (int)(maxResourceQuantityToCollect / roomLevelData.productionRate);
 				if (secondsToFillUp > seconds)
 				{
 					seconds = secondsToFillUp;
