@@ -32,10 +32,11 @@ public class RateThisAppManager
 		CalculateSessionCount();
 	}
 
-	public void OnApplicationPause(bool focus)
+	public void OnApplicationPause(bool pause)
 	{
-		// Only a pause (false) counts toward the session tally; resuming returns early.
-		if(focus)
+		// Only a return from the background (false) counts toward the session tally; going to
+		// the background returns early.
+		if(pause)
 		{			
 			return;
 		}
