@@ -164,24 +164,24 @@ public class ResourceCacheManager
 	private Object[] GetObjectsFromWWW(WWW www, string specificObject)
 	{
 		Object[] objects 	= null;
-		AssetBundle bunlde 	= www.assetBundle;
+		AssetBundle bundle 	= www.assetBundle;
 		if (string.IsNullOrEmpty(specificObject))
         {
-        	objects 		= bunlde.LoadAllAssets();
+        	objects 		= bundle.LoadAllAssets();
 		}
 		else
 		{
-			objects 		= new Object[]{bunlde.LoadAsset(specificObject)};
+			objects 		= new Object[]{bundle.LoadAsset(specificObject)};
 		}
-        bunlde.Unload(false);
+        bundle.Unload(false);
         return objects;
 	}
 
 	public tk2dSpriteCollectionData GetLoadedParalaxAtlasSpriteCollectionData()
 	{
-		foreach (var i in volatileResoruces)
+		foreach (var entry in volatileResoruces)
 		{
-			tk2dSpriteCollectionData sprite = i.Value as tk2dSpriteCollectionData;
+			tk2dSpriteCollectionData sprite = entry.Value as tk2dSpriteCollectionData;
 			if (sprite == null)
 			{
 				continue;
@@ -197,9 +197,9 @@ public class ResourceCacheManager
 	
 	public tk2dSpriteCollectionData GetLoadedGridAtlasSpriteCollectionData()
 	{
-		foreach (var i in volatileResoruces)
+		foreach (var entry in volatileResoruces)
 		{
-			tk2dSpriteCollectionData sprite = i.Value as tk2dSpriteCollectionData;
+			tk2dSpriteCollectionData sprite = entry.Value as tk2dSpriteCollectionData;
 			if (sprite == null)
 			{
 				continue;
@@ -215,9 +215,9 @@ public class ResourceCacheManager
 	
 	public tk2dSpriteCollectionData GetLoadedObjectsAtlasSpriteCollectionData()
 	{
-		foreach (var i in volatileResoruces)
+		foreach (var entry in volatileResoruces)
 		{
-			tk2dSpriteCollectionData sprite = i.Value as tk2dSpriteCollectionData;
+			tk2dSpriteCollectionData sprite = entry.Value as tk2dSpriteCollectionData;
 			if (sprite == null)
 			{
 				continue;
@@ -276,7 +276,7 @@ public class ResourceCacheManager
     {
     }
 	
-	public void OnApplicationPause(bool focus)
+	public void OnApplicationPause(bool pause)
     {
     }
 	
@@ -286,9 +286,9 @@ public class ResourceCacheManager
 
 	public tk2dSpriteCollectionData GetSharedCollectionData()
 	{
-		foreach (var i in persistentResources)
+		foreach (var entry in persistentResources)
 		{
-			tk2dSpriteCollectionData sprite = i.Value as tk2dSpriteCollectionData;
+			tk2dSpriteCollectionData sprite = entry.Value as tk2dSpriteCollectionData;
 			if (sprite == null)
 			{
 				continue;
