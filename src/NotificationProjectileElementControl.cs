@@ -15,9 +15,9 @@ public class NotificationProjectileElementControl : MonoBehaviour {
 	public void SetProjectile(PlayerJSONProfile.CastleData.AmmoStoredData projectile)
 	{
 		// The temporary projectile data is built only to get the sprite for this ID and level.
-		ProjectileManager.BaseProjectileData gProj = new ProjectileManager.BaseProjectileData(projectile.projectileId, 1,projectile.projectileLevel,Singleton.DataManager.Credentials.Id);
+		ProjectileManager.BaseProjectileData projectileData = new ProjectileManager.BaseProjectileData(projectile.projectileId, 1,projectile.projectileLevel,Singleton.DataManager.Credentials.Id);
 		
-		projectileIco.SetSprite(gProj.SpriteId);
+		projectileIco.SetSprite(projectileData.SpriteId);
 		
 		projectileLevel.SetTextOnLabel(projectile.projectileLevel.ToString(),true,false);
 		projectileNumber.SetTextOnLabel(projectile.projectileAmount.ToString(),true,false);
