@@ -31,7 +31,7 @@ public class ParticleContainer : MonoBehaviour {
 			if (pc != null) {
 				if (pc.particleType == particleType) {
 					// Instantiates the first prefab whose type matches; null if none does.
-					pc = ((GameObject)Instantiate(particles[i])).GetComponent<ParticleControl>();
+					pc = Instantiate(particles[i]).GetComponent<ParticleControl>();
 					return pc;
 				}
 			}
@@ -43,7 +43,7 @@ public class ParticleContainer : MonoBehaviour {
     {
         // Loads from Resources under sParticlesPath by name; an unknown name makes Instantiate
         // fail.
-        GameObject clone = (GameObject)Instantiate(Resources.Load(sParticlesPath + particleID, typeof(GameObject))) as GameObject;
+        GameObject clone = (GameObject)Instantiate(Resources.Load(sParticlesPath + particleID, typeof(GameObject)));
         ParticleControl pc = clone.GetComponent<ParticleControl>();
         if (pc == null)
         {
