@@ -39,7 +39,7 @@ public class MessageManager : MonoBehaviour
 			}
 		}
 
-		GameObject messInstance = Instantiate(MessagePrefab) as GameObject;
+		GameObject messInstance = Instantiate(MessagePrefab);
 		messInstance.transform.parent = transform;
 		
 		// The message is registered with its parent container before its text is set.
