@@ -137,7 +137,7 @@ public class NotificationPopup : BasePopup
 
 	private void CreateEntry(NotificationCategoryHelper.SingleNotification notification, int index)
 	{
-		GameObject entry = Instantiate(entryTemplate) as GameObject;
+		GameObject entry = Instantiate(entryTemplate);
 		entry.name = "notification_" + index;
 		entry.transform.parent = entriesContainer.transform;
 		entry.transform.localScale = Vector3.one;
