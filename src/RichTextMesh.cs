@@ -401,7 +401,7 @@ public class RichTextMesh : MonoBehaviour
         {
             return null;
         }
-        GameObject go = GameObject.Instantiate(this.spriteInstance.gameObject) as GameObject;
+        GameObject go = GameObject.Instantiate(this.spriteInstance.gameObject);
 
         go.SetActive(true);
 
@@ -419,7 +419,7 @@ public class RichTextMesh : MonoBehaviour
 
     private TextFieldExtension CreateTextMeshGameObject(string strText)
     {
-        GameObject go = GameObject.Instantiate(this.labelInstance.gameObject) as GameObject;
+        GameObject go = GameObject.Instantiate(this.labelInstance.gameObject);
         TextMesh tm = go.GetComponent<TextMesh>();
         tm.text = strText;
         tm.offsetZ = offsetZ;
