@@ -247,10 +247,10 @@ public class PopupManager : BaseControlContainer
 	/// </summary>
 	public void AddPopup(BasePopup popup)
 	{
-		ComponentRenderPriorityOffset offsetGo = popup.GetComponent<ComponentRenderPriorityOffset>();
-		if (offsetGo != null)
+		ComponentRenderPriorityOffset renderPriorityOffset = popup.GetComponent<ComponentRenderPriorityOffset>();
+		if (renderPriorityOffset != null)
 		{
-			offsetGo.SetRenderQueueValue();
+			renderPriorityOffset.SetRenderQueueValue();
 		}
 		
 		allPopups.Add(popup);
@@ -438,10 +438,10 @@ public class PopupManager : BaseControlContainer
                 }
             }
             // dodawanie do kolejki
-            PopupWithParams PopupParams;
-            PopupParams.popup = popup;
-            PopupParams.popupParams = popupParams;
-            popupsList.Add(PopupParams);
+            PopupWithParams queuedPopup;
+            queuedPopup.popup = popup;
+            queuedPopup.popupParams = popupParams;
+            popupsList.Add(queuedPopup);
             ShowPopupQueue();
         }
 
@@ -523,15 +523,15 @@ public class PopupManager : BaseControlContainer
 	{
 		if (popupsList.Count > 0)
 		{
-			PopupWithParams PopupParams = popupsList[0];
+			PopupWithParams queuedPopup = popupsList[0];
 			
-			bool doShowPopup = CanIShowThisPopup(PopupParams.popup.descriptor.ePopupLevel);
+			bool doShowPopup = CanIShowThisPopup(queuedPopup.popup.descriptor.ePopupLevel);
 			if (doShowPopup)
 			{
 				popupsList.RemoveAt(0);
 				ShowPopupQueue();
 				
-				ShowPopupAndMask(PopupParams.popup, PopupParams.popupParams);
+				ShowPopupAndMask(queuedPopup.popup, queuedPopup.popupParams);
 			}
 		}
 	}
@@ -891,14 +891,14 @@ public class PopupManager : BaseControlContainer
 				{
 					CopyLabelParameters(labelMesh, labelExtension);
 				}
-				float leftPosition = 0.0f;
+				float dotWidth = 0.0f;
 				// TextMesh bounds ignore a leading or trailing space, so a dot is put in its place
 				// and measured first. The dot's width is then subtracted once for each side that
 				// got one.
 				if (hasSpaceAtStart || hasSpaceAtEnd)
 				{
 					referLabelMesh.text = ".";
-					leftPosition = referLabelMesh.GetComponent<Renderer>().bounds.size.x;
+					dotWidth = referLabelMesh.GetComponent<Renderer>().bounds.size.x;
 					if (hasSpaceAtStart)
 					{
 						textForCalculator = "." + textForCalculator;
@@ -912,11 +912,11 @@ public class PopupManager : BaseControlContainer
 				Vector2 bounds = referLabelMesh.GetComponent<Renderer>().bounds.size;
 				if (hasSpaceAtStart)
 				{
-					bounds.x -= leftPosition;
+					bounds.x -= dotWidth;
 				}
 				if (hasSpaceAtEnd)
 				{
-					bounds.x -= leftPosition;
+					bounds.x -= dotWidth;
 				}
 				// The reference label is scaled up by 1/0.01 in CopyLabelParameters, so dividing
 				// by 0.01 here puts both paths into the same units. For example, a bounds width of
