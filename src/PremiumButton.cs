@@ -117,35 +117,35 @@ public class PremiumButton : BaseButton
 
                 // Shows at most the two largest units, e.g. 1d 3h, 2h 15m or 4m 30s; minutes
                 // always show once hours are zero, so 0m with no seconds is possible.
-                string tsReplacement = string.Empty;
+                string timeLeftText = string.Empty;
                 if (boostTimeLeft.Days != 0)
                 {
-                    tsReplacement = boostTimeLeft.Days.ToString() + "d ";
+                    timeLeftText = boostTimeLeft.Days.ToString() + "d ";
                     if (boostTimeLeft.Hours != 0)
                     {
-                        tsReplacement += boostTimeLeft.Hours.ToString() + "h ";
+                        timeLeftText += boostTimeLeft.Hours.ToString() + "h ";
                     }
                 }
                 else 
                 {
                     if (boostTimeLeft.Hours != 0)
                     {
-                        tsReplacement += boostTimeLeft.Hours.ToString() + "h ";
+                        timeLeftText += boostTimeLeft.Hours.ToString() + "h ";
                         if (boostTimeLeft.Minutes != 0)
                         {
-                            tsReplacement += boostTimeLeft.Minutes.ToString() + "m ";
+                            timeLeftText += boostTimeLeft.Minutes.ToString() + "m ";
                         }
                     }
                     else
                     {
-                        tsReplacement += boostTimeLeft.Minutes.ToString() + "m ";
+                        timeLeftText += boostTimeLeft.Minutes.ToString() + "m ";
                         if (boostTimeLeft.Seconds != 0)
                         {
-                            tsReplacement += boostTimeLeft.Seconds.ToString() + "s";
+                            timeLeftText += boostTimeLeft.Seconds.ToString() + "s";
                         }
                     }
                 }
-                _priceTextLabel.SetTextOnLabel(tsReplacement, true);
+                _priceTextLabel.SetTextOnLabel(timeLeftText, true);
                 break;
             default:
                 DebugUtils.LogWarning("Wrong premium button state!");
