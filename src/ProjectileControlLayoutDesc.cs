@@ -35,27 +35,27 @@ public class ProjectileControlLayoutDesc : MonoBehaviour
 
         for (int i = 0; i < controlsCount; i++)
         {
-            GameObject TSpawnedProjectileControl =  Instantiate(Resources.Load("Prefabs/GUI/Controls/ProjectileControl")) as GameObject;
-            TSpawnedProjectileControl.transform.parent = transform.parent;
+            GameObject spawnedProjectileControl =  Instantiate(Resources.Load("Prefabs/GUI/Controls/ProjectileControl")) as GameObject;
+            spawnedProjectileControl.transform.parent = transform.parent;
 
-            TSpawnedProjectileControl.transform.localScale = new Vector3(controlScale, controlScale, 1); 
+            spawnedProjectileControl.transform.localScale = new Vector3(controlScale, controlScale, 1); 
 
-            TSpawnedProjectileControl.name = "ProjectileControl" + i;
-            BaseControlContainer.StaticAddControlToParent(TSpawnedProjectileControl.GetComponent<BaseControl>());
-            TSpawnedProjectileControl.GetComponent<BaseControl>().InitControl();
-            TSpawnedProjectileControl.GetComponent<ComponentRenderPriorityOffset>().SetRenderQueueValue();
+            spawnedProjectileControl.name = "ProjectileControl" + i;
+            BaseControlContainer.StaticAddControlToParent(spawnedProjectileControl.GetComponent<BaseControl>());
+            spawnedProjectileControl.GetComponent<BaseControl>().InitControl();
+            spawnedProjectileControl.GetComponent<ComponentRenderPriorityOffset>().SetRenderQueueValue();
             // Mode is set after InitControl, so data and mode settings apply only once
             // SetProjectileData is called.
-            TSpawnedProjectileControl.GetComponent<ProjectileControl>().ControlMode = projectilesControlType;
+            spawnedProjectileControl.GetComponent<ProjectileControl>().ControlMode = projectilesControlType;
 
 
             float XPos = transform.localPosition.x + horizontalSpacing * (i % columnsCount);
             // Integer division gives the row; with 3 columns, i = 7 is placed at column 1, row 2.
             float YPos = transform.localPosition.y - verticalSpacing * (Mathf.Floor(i / columnsCount));
 
-            Usefull.SetLocalPosition(TSpawnedProjectileControl, XPos, YPos);
+            Usefull.SetLocalPosition(spawnedProjectileControl, XPos, YPos);
 
-            ProjectilesTab[i] = TSpawnedProjectileControl;
+            ProjectilesTab[i] = spawnedProjectileControl;
 
         }
     }
