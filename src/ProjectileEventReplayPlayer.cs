@@ -87,77 +87,77 @@ public class ProjectileEventReplayPlayer : BaseEventReplayPlayer
         {
             case ReplayManager.EventTypeEnum.PROJECTILE_SEEKING:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/Defence/DefenceSeekingProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/Defence/DefenceSeekingProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_MORTAR:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/Defence/DefenceMortarProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/Defence/DefenceMortarProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_ARROW:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/Defence/DefenceArrowProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/Defence/DefenceArrowProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_CANNON:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/Defence/DefenceCannonballProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/Defence/DefenceCannonballProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_FAST:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/FastProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/FastProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_CLUSTER:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/ClusterProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/ClusterProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_BIG:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/BigProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/BigProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_BOOMERANG:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/BoomerangProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/BoomerangProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_ROCKET:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/RocketProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/RocketProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_SPONGE:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/SpongeProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/SpongeProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_CHAIN:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/ChainProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/ChainProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_FIRE:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/FireProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/FireProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_CARPET:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/CarpetProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/CarpetProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_CLUSTER_BOMB:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/DelayClusterProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/DelayClusterProjectile") as GameObject);
                 }
                 break;
             case ReplayManager.EventTypeEnum.PROJECTILE_CLUSTER_DEBRIS:
                 {
-                    _eventGameObject = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/DelayClusterDebrisProjectile") as GameObject);
+                    _eventGameObject = GameObject.Instantiate(Resources.Load("Prefabs/Castle/Projectiles/DelayClusterDebrisProjectile") as GameObject);
                 }
                 break;
         }
