@@ -68,36 +68,36 @@ public class ProjectileIndicatorControl : BaseControlContainer
 
     public void UpdateIndicatorPosition()
     {
-        Vector2 worldEdgeOfScreenPos = new Vector2();
-        Vector2 edgeOfScreenPos = new Vector2();
+        Vector2 edgeScreenPos = new Vector2();
+        Vector2 edgeWorldPos = new Vector2();
 
         // The anchors are GUI objects; their screen positions are turned into game-world points to
         // get the visible bounds.
-        Vector2 borderNEPos = Singleton.CameraManager.GUICamera.WorldToScreenPosition(_parentBottomLeftAnchor.transform.position);
-        Vector2 borderSWPos = Singleton.CameraManager.GUICamera.WorldToScreenPosition(_parentTopRightAnchor.transform.position);
+        Vector2 bottomLeftScreenPos = Singleton.CameraManager.GUICamera.WorldToScreenPosition(_parentBottomLeftAnchor.transform.position);
+        Vector2 topRightScreenPos = Singleton.CameraManager.GUICamera.WorldToScreenPosition(_parentTopRightAnchor.transform.position);
 
-        Vector2 borderNEWorldPos = Singleton.CameraManager.GameCamera.ScreenToWorldPosition(borderNEPos);
-        Vector2 borderSWWorldPos = Singleton.CameraManager.GameCamera.ScreenToWorldPosition(borderSWPos);
+        Vector2 bottomLeftWorldPos = Singleton.CameraManager.GameCamera.ScreenToWorldPosition(bottomLeftScreenPos);
+        Vector2 topRightWorldPos = Singleton.CameraManager.GameCamera.ScreenToWorldPosition(topRightScreenPos);
 
         // check which side of screen is targeted projectile located
         
         // west
-        if (_projectileRef.transform.position.x < borderNEWorldPos.x) 
+        if (_projectileRef.transform.position.x < bottomLeftWorldPos.x) 
         {
             indicatorDirection = IndicatorDirectionEnum.WEST;
         }
         // east
-        else if (_projectileRef.transform.position.x > borderSWWorldPos.x)
+        else if (_projectileRef.transform.position.x > topRightWorldPos.x)
         {
             indicatorDirection = IndicatorDirectionEnum.EAST;
         }
         // south
-        else if (_projectileRef.transform.position.y < borderNEWorldPos.y)
+        else if (_projectileRef.transform.position.y < bottomLeftWorldPos.y)
         {
             indicatorDirection = IndicatorDirectionEnum.SOUTH;
         }
         // north 
-        else if (_projectileRef.transform.position.y > borderSWWorldPos.y)
+        else if (_projectileRef.transform.position.y > topRightWorldPos.y)
         {
             indicatorDirection = IndicatorDirectionEnum.NORTH;
         }
@@ -107,22 +107,22 @@ public class ProjectileIndicatorControl : BaseControlContainer
         {
             case IndicatorDirectionEnum.EAST:
                 IndicatorSprite.transform.rotation = Quaternion.Euler(new Vector3(0.0f, 0.0f, 90.0f));
-                edgeOfScreenPos = new Vector2(borderSWWorldPos.x, _projectileRef.transform.position.y);
+                edgeWorldPos = new Vector2(topRightWorldPos.x, _projectileRef.transform.position.y);
                 break;
 
             case IndicatorDirectionEnum.WEST:
                 IndicatorSprite.transform.rotation = Quaternion.Euler(new Vector3(0.0f, 0.0f, -90.0f));
-                edgeOfScreenPos = new Vector2(borderNEWorldPos.x, _projectileRef.transform.position.y);
+                edgeWorldPos = new Vector2(bottomLeftWorldPos.x, _projectileRef.transform.position.y);
                 break;
 
             case IndicatorDirectionEnum.NORTH:
                 IndicatorSprite.transform.rotation = Quaternion.Euler(new Vector3(0.0f, 0.0f, 180.0f));
-                edgeOfScreenPos = new Vector2(_projectileRef.transform.position.x, borderSWWorldPos.y);
+                edgeWorldPos = new Vector2(_projectileRef.transform.position.x, topRightWorldPos.y);
                 break;
 
             case IndicatorDirectionEnum.SOUTH:
                 IndicatorSprite.transform.rotation = Quaternion.Euler(new Vector3(0.0f ,0.0f, 0.0f));
-                edgeOfScreenPos = new Vector2(_projectileRef.transform.position.x, borderNEWorldPos.y);
+                edgeWorldPos = new Vector2(_projectileRef.transform.position.x, bottomLeftWorldPos.y);
                 break;
 
         }
@@ -131,9 +131,9 @@ public class ProjectileIndicatorControl : BaseControlContainer
 
         // map world pos to control pos
 
-        worldEdgeOfScreenPos = Singleton.CameraManager.GameCamera.WorldToScreenPosition(edgeOfScreenPos);
+        edgeScreenPos = Singleton.CameraManager.GameCamera.WorldToScreenPosition(edgeWorldPos);
         
-        Usefull.SetWorldPosition(this.gameObject, Singleton.CameraManager.GUICamera.ScreenToWorldPosition(worldEdgeOfScreenPos));
+        Usefull.SetWorldPosition(this.gameObject, Singleton.CameraManager.GUICamera.ScreenToWorldPosition(edgeScreenPos));
 
 
         // shift position for centering indicator
