@@ -339,8 +339,8 @@ public class ProjectileManager
 		
 		public string GetProjectileUpgradeLabel()
 		{
-			string ammoName = "Upgrade " + Singleton.DataManager.BalconomyManager.Viewer.GetProjectileName(Singleton.ProjectileManager.GetRawProjectileID(ID)) + " to level " + (Level + 1).ToString() +(" ?");
-			return ammoName;
+			string upgradeLabel = "Upgrade " + Singleton.DataManager.BalconomyManager.Viewer.GetProjectileName(Singleton.ProjectileManager.GetRawProjectileID(ID)) + " to level " + (Level + 1).ToString() +(" ?");
+			return upgradeLabel;
 		}
 	}
 	
@@ -975,32 +975,32 @@ public class ProjectileManager
 	
 	public void DebugAddAllAmmo(int amount)
 	{
-		List<CastleDataManager.CastleData.AmmoLevelsData> listAlD = Singleton.DataManager.CastleManager.Viewer.GetAmmoLevelsList(); 
-		for (int i =0  ; i < listAlD.Count; i++)
+		List<CastleDataManager.CastleData.AmmoLevelsData> ammoLevels = Singleton.DataManager.CastleManager.Viewer.GetAmmoLevelsList(); 
+		for (int i =0  ; i < ammoLevels.Count; i++)
 		{
 			// Each unit goes through AddProjectileToStorage, so every unit pushes the profile and
 			// logs an analytics event.
 			for (int j = 0 ; j < amount ; j++)
-			AddProjectileToStorage(new BaseProjectileData(listAlD[i].ProjectileId,
+			AddProjectileToStorage(new BaseProjectileData(ammoLevels[i].ProjectileId,
 				1,
-				listAlD[i].ProjectileLevel, Singleton.DataManager.Credentials.Name));
+				ammoLevels[i].ProjectileLevel, Singleton.DataManager.Credentials.Name));
 		}
 		Singleton.DataManager.ProfileManager.PushImmediatelyProfileData();
 	}
 	
 	public void DebugAddSpecifiedAmmo(string projId, int amount)
 	{
-		List<CastleDataManager.CastleData.AmmoLevelsData> listAlD = Singleton.DataManager.CastleManager.Viewer.GetAmmoLevelsList(); 
+		List<CastleDataManager.CastleData.AmmoLevelsData> ammoLevels = Singleton.DataManager.CastleManager.Viewer.GetAmmoLevelsList(); 
 		bool ammoFound = false;
-		for (int i =0  ; i < listAlD.Count; i++)
+		for (int i =0  ; i < ammoLevels.Count; i++)
 		{
-			if (listAlD[i].ProjectileId == projId)
+			if (ammoLevels[i].ProjectileId == projId)
 			{
 				ammoFound = true;
 				for (int j = 0 ; j < amount ; j++)
 					AddProjectileToStorage(new BaseProjectileData(projId,
 				                                              1,
-				                                              listAlD[i].ProjectileLevel, Singleton.DataManager.Credentials.Name));
+				                                              ammoLevels[i].ProjectileLevel, Singleton.DataManager.Credentials.Name));
 			}
 		}
 		if (!ammoFound)
@@ -1010,13 +1010,13 @@ public class ProjectileManager
 	
 	public void DebugUpgradeAllProjectiles()
 	{
-		List<CastleDataManager.CastleData.AmmoLevelsData> listAlD = Singleton.DataManager.CastleManager.Viewer.GetAmmoLevelsList(); 
-		for (int i = 0 ; i < listAlD.Count; i++)
+		List<CastleDataManager.CastleData.AmmoLevelsData> ammoLevels = Singleton.DataManager.CastleManager.Viewer.GetAmmoLevelsList(); 
+		for (int i = 0 ; i < ammoLevels.Count; i++)
 		{
 			// Levels above the maximum are left unchanged, and downgrading stops at level 1.
-			if(listAlD[i].ProjectileLevel < Singleton.DataManager.BalconomyManager.Viewer.GetProjectileMaxLevelData(listAlD[i].ProjectileId).level)
+			if(ammoLevels[i].ProjectileLevel < Singleton.DataManager.BalconomyManager.Viewer.GetProjectileMaxLevelData(ammoLevels[i].ProjectileId).level)
 			{
-			Singleton.DataManager.CastleManager.Writer.FinishProjectileResearch(listAlD[i].ProjectileId, listAlD[i].ProjectileLevel + 1);
+			Singleton.DataManager.CastleManager.Writer.FinishProjectileResearch(ammoLevels[i].ProjectileId, ammoLevels[i].ProjectileLevel + 1);
 			}
 		}
 		Singleton.DataManager.ProfileManager.PushImmediatelyProfileData();
@@ -1024,12 +1024,12 @@ public class ProjectileManager
 	
 	public void DebugDownGradeAllProjectiles()
 	{
-		List<CastleDataManager.CastleData.AmmoLevelsData> listAlD = Singleton.DataManager.CastleManager.Viewer.GetAmmoLevelsList(); 
-		for (int i = 0 ; i < listAlD.Count; i++)
+		List<CastleDataManager.CastleData.AmmoLevelsData> ammoLevels = Singleton.DataManager.CastleManager.Viewer.GetAmmoLevelsList(); 
+		for (int i = 0 ; i < ammoLevels.Count; i++)
 		{
-			if(listAlD[i].ProjectileLevel > 1)
+			if(ammoLevels[i].ProjectileLevel > 1)
 			{
-			Singleton.DataManager.CastleManager.Writer.FinishProjectileResearch(listAlD[i].ProjectileId, listAlD[i].ProjectileLevel - 1);
+			Singleton.DataManager.CastleManager.Writer.FinishProjectileResearch(ammoLevels[i].ProjectileId, ammoLevels[i].ProjectileLevel - 1);
 			}
 		}
 		Singleton.DataManager.ProfileManager.PushImmediatelyProfileData();
