@@ -386,7 +386,7 @@ public class RenderPriorityManager
 	/// </summary>
 	public bool CheckForTroubles(GameObject gameObject, Vector3 pos, float newZValue)
 	{
-		bool byHand = false;
+		bool loggedNewWarning = false;
 		string message;
 
 		if (gameObject.transform.localScale.z > 1.0f + Mathf.Epsilon ||
@@ -397,7 +397,7 @@ public class RenderPriorityManager
 			{
 				DebugUtils.LogWarning(message + " SCALE=" + gameObject.transform.localScale);
 				troubleMessageChecker.Add(message);
-				byHand = true;
+				loggedNewWarning = true;
 			}
 		}
 
@@ -409,7 +409,7 @@ public class RenderPriorityManager
 			{
 				DebugUtils.LogWarning(message + " ROTATION=" + gameObject.transform.rotation.eulerAngles);
 				troubleMessageChecker.Add(message);
-				byHand = true;
+				loggedNewWarning = true;
 			}
 		}
 
@@ -426,7 +426,7 @@ public class RenderPriorityManager
 				{
 					DebugUtils.LogWarning(message + " EXPECTEDVALUE=" + (float)troubleChecker[gameObject.GetHashCode()] + " CURRENTVALUE=" + pos.z);
 					troubleMessageChecker.Add(message);
-					byHand = true;
+					loggedNewWarning = true;
 				}
 			}
 			troubleChecker[gameObject.GetHashCode()] = newZValue;
@@ -435,7 +435,7 @@ public class RenderPriorityManager
 		{
 			troubleChecker.Add(gameObject.GetHashCode(), newZValue);
 		}
-		return byHand;
+		return loggedNewWarning;
 	}
 
 	private void OnLevelStaticManagersDebug(ScenesManager.ESceneType sceneType, ScenesManager.LevelStatePhase phase)
