@@ -506,7 +506,7 @@ public class ReplayManager
 		return true;
 	}
 
-	public bool InitializeReplayFromByteArray(byte[] array)
+	public bool InitializeReplayFromByteArray(byte[] replayBytes)
 	{
 		System.Diagnostics.Stopwatch sw = new System.Diagnostics.Stopwatch();
 		sw.Start();
@@ -515,12 +515,12 @@ public class ReplayManager
 		this._eventsList.Clear();
 
 		// An empty array is rejected before the data manager is asked to parse it.
-		if (array.Length == 0)
+		if (replayBytes.Length == 0)
 		{
 			return false;
 		}
 
-		DataManager.ReplayDataManager.ReplayData replayData = Singleton.DataManager.ReplayData.LoadReplayDataFromByteArray(array);
+		DataManager.ReplayDataManager.ReplayData replayData = Singleton.DataManager.ReplayData.LoadReplayDataFromByteArray(replayBytes);
 
 		if (replayData == null)
 		{
@@ -1014,16 +1014,16 @@ public class ReplayManager
 		{
 			base.DeserializeInternal(eventLog);
 
-			DataManager.ReplayDataManager.ProjectileEventLog addEventLog = (DataManager.ReplayDataManager.ProjectileEventLog)eventLog;
-			this.zPosition = addEventLog.zPosition;
-			for (int i = 0; i < addEventLog.FramesList.Count; i++)
+			DataManager.ReplayDataManager.ProjectileEventLog projectileEventLog = (DataManager.ReplayDataManager.ProjectileEventLog)eventLog;
+			this.zPosition = projectileEventLog.zPosition;
+			for (int i = 0; i < projectileEventLog.FramesList.Count; i++)
 			{
 				ReplayFrameWithHealth replayFrame = new ReplayFrameWithHealth(
-					addEventLog.FramesList[i].positionX,
-					addEventLog.FramesList[i].positionY,
-					addEventLog.FramesList[i].rotationZ,
-					addEventLog.FramesList[i].frame,
-					addEventLog.FramesList[i].hp);
+					projectileEventLog.FramesList[i].positionX,
+					projectileEventLog.FramesList[i].positionY,
+					projectileEventLog.FramesList[i].rotationZ,
+					projectileEventLog.FramesList[i].frame,
+					projectileEventLog.FramesList[i].hp);
 				ReplayFrames.Add(replayFrame);
 			}
 		}
@@ -1063,10 +1063,10 @@ public class ReplayManager
 		{
 			base.DeserializeInternal(eventLog);
 
-			DataManager.ReplayDataManager.LaserProjectileEventLog addEventLog = (DataManager.ReplayDataManager.LaserProjectileEventLog)eventLog;
-			this.OriginPosition.x = addEventLog.OriginPosX;
-			this.OriginPosition.y = addEventLog.OriginPosY;
-			this.OriginPosition.z = addEventLog.OriginPosZ;
+			DataManager.ReplayDataManager.LaserProjectileEventLog laserEventLog = (DataManager.ReplayDataManager.LaserProjectileEventLog)eventLog;
+			this.OriginPosition.x = laserEventLog.OriginPosX;
+			this.OriginPosition.y = laserEventLog.OriginPosY;
+			this.OriginPosition.z = laserEventLog.OriginPosZ;
 		}
 	}
 
@@ -1155,8 +1155,8 @@ public class ReplayManager
 		{
 			base.DeserializeInternal(eventLog);
 
-			DataManager.ReplayDataManager.ScoreChangeEventLog resourceEventLog = (DataManager.ReplayDataManager.ScoreChangeEventLog)eventLog;
-			this.BattleScore = resourceEventLog.Score;
+			DataManager.ReplayDataManager.ScoreChangeEventLog scoreEventLog = (DataManager.ReplayDataManager.ScoreChangeEventLog)eventLog;
+			this.BattleScore = scoreEventLog.Score;
 		}
 	}
 
@@ -1206,9 +1206,9 @@ public class ReplayManager
 		{
 			base.DeserializeInternal(eventLog);
 
-			DataManager.ReplayDataManager.ParticleEventLog resourceEventLog = (DataManager.ReplayDataManager.ParticleEventLog)eventLog;
-			this.ParticleName = resourceEventLog.ParticleName;
-			this.ParticlePos = new Vector3(resourceEventLog.PosX, resourceEventLog.PosY, resourceEventLog.PosZ);
+			DataManager.ReplayDataManager.ParticleEventLog particleEventLog = (DataManager.ReplayDataManager.ParticleEventLog)eventLog;
+			this.ParticleName = particleEventLog.ParticleName;
+			this.ParticlePos = new Vector3(particleEventLog.PosX, particleEventLog.PosY, particleEventLog.PosZ);
 		}
 	}
 
