@@ -673,7 +673,7 @@ public class ReplayManager
 	/// </summary>
 	public int GetReplayRemainingTimeInSeconds()
 	{
-		return (int)((this.FramesCount - this._iCurrentFrame) / this.FPS);
+		return (this.FramesCount - this._iCurrentFrame) / this.FPS;
 	}
 
 	/// <summary>
