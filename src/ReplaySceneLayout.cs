@@ -90,8 +90,8 @@ public class ReplaySceneLayout : SceneGuiLayoutBase
 		// and Star_3 gets the flying star.
 		for (int i = 0; i < countOfStars - 1; i++)
 		{
-			GameObject childByName = StarsContainer.GetComponent<BaseControlContainer>().GetChildByName("Star_" + (i + 1));
-			Usefull.Sprite.ChangeSprite(childByName, "star01", string.Empty);
+			GameObject star = StarsContainer.GetComponent<BaseControlContainer>().GetChildByName("Star_" + (i + 1));
+			Usefull.Sprite.ChangeSprite(star, "star01", string.Empty);
 		}
 		// Counts above 3 fill the earlier stars but start no flying star.
 		switch (countOfStars)
@@ -112,8 +112,8 @@ public class ReplaySceneLayout : SceneGuiLayoutBase
 	{
 		// The number is right-aligned to width 5 with no decimals, e.g. 45 becomes "   45% "
 		// followed by the localized BATTLEINFO text.
-		string value = string.Format("{0,5:0}% " + Singleton.TextManager.GetText("BATTLEINFO"), damageDealt);
-		DamageResult.SetTextOnLabel(value);
+		string damageText = string.Format("{0,5:0}% " + Singleton.TextManager.GetText("BATTLEINFO"), damageDealt);
+		DamageResult.SetTextOnLabel(damageText);
 	}
 
 	private void OnLootChange(int playerGold, int playerMana, int goldToSteal, int manaToSteal, int stolenGold, int stolenMana, Vector3 roomPos)
@@ -126,26 +126,26 @@ public class ReplaySceneLayout : SceneGuiLayoutBase
 		EnemyMana.SetResourceButton(manaToSteal - playerMana, 0, false);
 		// One flying icon is created per loot event; if neither resource was stolen it is placed
 		// but never given a target.
-		FlyingResourceControl component = UnityEngine.Object.Instantiate(FlyingResourcePrefabRef.gameObject).GetComponent<FlyingResourceControl>();
-		component.transform.position = roomPos;
+		FlyingResourceControl flyingResource = UnityEngine.Object.Instantiate(FlyingResourcePrefabRef.gameObject).GetComponent<FlyingResourceControl>();
+		flyingResource.transform.position = roomPos;
 		if (stolenGold > 0 && stolenMana == 0)
 		{
 			SoundManager.PlaySFX("fxGuiGoldCollect");
-			component.Init(PlayerGold.gameObject);
+			flyingResource.Init(PlayerGold.gameObject);
 		}
 		else if (stolenMana > 0 && stolenGold == 0)
 		{
 			SoundManager.PlaySFX("fxGuiManaCollect");
-			component.Init(PlayerMana.gameObject);
+			flyingResource.Init(PlayerMana.gameObject);
 		}
 		else if (stolenGold > 0 && stolenMana > 0)
 		{
 			SoundManager.PlaySFX("fxGuiManaCollect");
 			SoundManager.PlaySFX("fxGuiGoldCollect");
-			component.Init(PlayerGold.gameObject);
-			FlyingResourceControl component2 = UnityEngine.Object.Instantiate(FlyingResourcePrefabRef.gameObject).GetComponent<FlyingResourceControl>();
-			component2.transform.position = roomPos;
-			component2.Init(PlayerMana.gameObject);
+			flyingResource.Init(PlayerGold.gameObject);
+			FlyingResourceControl flyingMana = UnityEngine.Object.Instantiate(FlyingResourcePrefabRef.gameObject).GetComponent<FlyingResourceControl>();
+			flyingMana.transform.position = roomPos;
+			flyingMana.Init(PlayerMana.gameObject);
 		}
 	}
 
