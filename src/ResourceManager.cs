@@ -195,11 +195,11 @@ public class ResourceManager
 
     private void RegisterResourceEvent(int manaStolen, int goldStolen, Vector3 roomPos)
     {
-        ReplayManager.ResourceReplayEvent re = new ReplayManager.ResourceReplayEvent();
-        re.ResourceGold = goldStolen;
-        re.ResourceMana = manaStolen;
-        re.Position = roomPos;
-        Singleton.ReplayManager.RegisterAndInitEvent(re);
+        ReplayManager.ResourceReplayEvent resourceEvent = new ReplayManager.ResourceReplayEvent();
+        resourceEvent.ResourceGold = goldStolen;
+        resourceEvent.ResourceMana = manaStolen;
+        resourceEvent.Position = roomPos;
+        Singleton.ReplayManager.RegisterAndInitEvent(resourceEvent);
     }
 
     /// <summary>
@@ -480,42 +480,42 @@ public class ResourceManager
     /// Hoare-style in-place sort by room capacity, ascending; capacity is looked up again for each
     /// comparison.
     /// </summary>
-    public static void QuickSort(List<CastleDataManager.CastleData.StorageRoomData> array, int left, int right, ResourceType resType)
+    public static void QuickSort(List<CastleDataManager.CastleData.StorageRoomData> storageRooms, int left, int right, ResourceType resType)
     {
         int i = left;
         int j = right;
 
         //Variables used to find middle item
-        CastleDataManager.CastleData.StorageRoomData middleItem = array[(left + right) / 2];
+        CastleDataManager.CastleData.StorageRoomData middleItem = storageRooms[(left + right) / 2];
         // Pivot is the capacity of the middle element, not an index, so it stays valid across
         // swaps.
-        int amountToStore = Singleton.DataManager.BalconomyManager.Viewer.GetRoomCapacity(middleItem.BalconomyId, middleItem.Level, resType.ToString());
+        int pivotCapacity = Singleton.DataManager.BalconomyManager.Viewer.GetRoomCapacity(middleItem.BalconomyId, middleItem.Level, resType.ToString());
 
         //Find pivot
         while (i < j)
         {
             //Find lower number starting from left
-            for (; Singleton.DataManager.BalconomyManager.Viewer.GetRoomCapacity(array[i].BalconomyId, array[i].Level, resType.ToString()) < amountToStore; i++) ;
+            for (; Singleton.DataManager.BalconomyManager.Viewer.GetRoomCapacity(storageRooms[i].BalconomyId, storageRooms[i].Level, resType.ToString()) < pivotCapacity; i++) ;
 
 
             //Find greater number starting from right
-            for (; Singleton.DataManager.BalconomyManager.Viewer.GetRoomCapacity(array[j].BalconomyId, array[j].Level, resType.ToString()) > amountToStore; j--) ;
+            for (; Singleton.DataManager.BalconomyManager.Viewer.GetRoomCapacity(storageRooms[j].BalconomyId, storageRooms[j].Level, resType.ToString()) > pivotCapacity; j--) ;
             
             //Swap elements if number is greater
             if (i <= j)
             {
-                CastleDataManager.CastleData.StorageRoomData temp = array[i];
-                array[i++] = array[j];
-                array[j--] = temp;
+                CastleDataManager.CastleData.StorageRoomData temp = storageRooms[i];
+                storageRooms[i++] = storageRooms[j];
+                storageRooms[j--] = temp;
             }
         }
 
         //call recurse
         if (left < j)
-            QuickSort(array, left, j ,resType);
+            QuickSort(storageRooms, left, j ,resType);
         // Both partitions may be recursed into; room lists are small so depth stays low.
         if (i < right)
-            QuickSort(array, i, right ,resType);
+            QuickSort(storageRooms, i, right ,resType);
     }
 
     /// <summary>
