@@ -320,18 +320,18 @@ public class RichTextMesh : MonoBehaviour
 
     private Vector2 ProcessSingleLine(BaseControlContainer container, string line)
     {
-        List<DeconstructedTextDesc> res = GetImageInsetPositions(line);
+        List<DeconstructedTextDesc> pieces = GetImageInsetPositions(line);
 
         // Starts at one, not zero, so an empty line still has a size of 1x1.
         Vector2 result = Vector2.one;
         List<GameObject> objects = new List<GameObject>();
 
-        for (int i = 0; i < res.Count; i++)
+        for (int i = 0; i < pieces.Count; i++)
         {
-            GameObject tmpO = CreateElement(container, res[i]);
-            objects.Add(tmpO);
+            GameObject element = CreateElement(container, pieces[i]);
+            objects.Add(element);
 
-            Vector2 size = tmpO.GetComponent<BaseControlExtension>().controlSize;
+            Vector2 size = element.GetComponent<BaseControlExtension>().controlSize;
             result.x += size.x;
             result.y = Mathf.Max(result.y, size.y);
         }
@@ -349,27 +349,27 @@ public class RichTextMesh : MonoBehaviour
         // Falls through to a text piece showing the braces when no sprite can be made.
         if (deconstructedTextDesc.isSprite)
         {
-            BaseControl tmp = CreateSpriteGameObject(deconstructedTextDesc.rawText);
-            if (tmp != null)
+            BaseControl spriteControl = CreateSpriteGameObject(deconstructedTextDesc.rawText);
+            if (spriteControl != null)
             {
-                tmp.transform.parent = container.transform;
-                tmp.transform.localScale = Vector3.one;
-                tmp.transform.localPosition = Vector3.zero;
+                spriteControl.transform.parent = container.transform;
+                spriteControl.transform.localScale = Vector3.one;
+                spriteControl.transform.localPosition = Vector3.zero;
 
                 if (deconstructedTextDesc.rawText == "{tipIcon}")
                 {
-                    tmp.GetComponent<BaseGraphicControl>().SetColor(this.Color, true, true, true);
+                    spriteControl.GetComponent<BaseGraphicControl>().SetColor(this.Color, true, true, true);
                     // This icon takes the text colour and is drawn at double size.
-                    tmp.GetComponent<tk2dBaseSprite>().scale = new Vector3(2.0f, 2.0f, 1.0f);
+                    spriteControl.GetComponent<tk2dBaseSprite>().scale = new Vector3(2.0f, 2.0f, 1.0f);
                 }
 
-                container.AddControlToParent(tmp);
-                tmp.InitControl();
+                container.AddControlToParent(spriteControl);
+                spriteControl.InitControl();
                 
                 // Sprite size comes from its bounds so alignment spaces it like text.
-                tmp.GetComponent<BaseControlExtension>().controlSize = tmp.GetComponent<tk2dBaseSprite>().GetBounds().size;
+                spriteControl.GetComponent<BaseControlExtension>().controlSize = spriteControl.GetComponent<tk2dBaseSprite>().GetBounds().size;
                 
-                result = tmp.gameObject;
+                result = spriteControl.gameObject;
                 return result;
             }
         }
