@@ -47,12 +47,12 @@ public class MessageManager : MonoBehaviour
 		
 		messInstance.transform.localScale = new Vector3(1, 1, 1);
 		
-		MessageTextControl mes = messInstance.GetComponent<MessageTextControl>();
-		mes.SetMessageText(txt, color, timerHiding);
+		MessageTextControl messageControl = messInstance.GetComponent<MessageTextControl>();
+		messageControl.SetMessageText(txt, color, timerHiding);
 
-		allMessages.Add(mes);
+		allMessages.Add(messageControl);
 
-		return mes;
+		return messageControl;
 	}
 	
 	public void RemoveMessageFromList(MessageTextControl msg)
