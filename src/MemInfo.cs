@@ -113,7 +113,7 @@ public class MemInfo : MonoBehaviour
 	public void OnGUI()
 	{
 		// Raw sizes are bytes; dividing by 1024 displays KB, which the limits are scaled to match.
-		const int mbFactor = 1024;
+		const int kbFactor = 1024;
 
 		// Refresh these only every 0.5 second (this is an expensive calculation)
 		if (Singleton.TimeMachine.totalTimeReal > _timeToRefresh)
@@ -144,14 +144,14 @@ public class MemInfo : MonoBehaviour
 		// Negative values mean the figure is unavailable, so its slot is skipped and the next
 		// meter moves right.
 		if (_memFree >= 0)
-			DrawMeter(iMeter++, "Free:", _memFree / mbFactor, 0);
+			DrawMeter(iMeter++, "Free:", _memFree / kbFactor, 0);
 		if (_memTotal >= 0)
-			DrawMeter(iMeter++, "Sum:", _memTotal / mbFactor, _limitUsed);
+			DrawMeter(iMeter++, "Sum:", _memTotal / kbFactor, _limitUsed);
 		if (_memGC >= 0 && _memHeap >= 0)
-			DrawMeter(iMeter++, "Heap:", (_memHeap + _memGC) / mbFactor, _limitHeap);
+			DrawMeter(iMeter++, "Heap:", (_memHeap + _memGC) / kbFactor, _limitHeap);
 
-		DrawMeter(iMeter++, "Tex:", _memTex / mbFactor, _limitTextures);
-		DrawMeter(iMeter++, "Snd:", _memSnd / mbFactor, _limitSound);
+		DrawMeter(iMeter++, "Tex:", _memTex / kbFactor, _limitTextures);
+		DrawMeter(iMeter++, "Snd:", _memSnd / kbFactor, _limitSound);
 		
 		DrawFPS();
 	}
