@@ -94,12 +94,12 @@ public class NotificationProviderAndroid : NotificationProviderBase
 
 		try
 		{
-			BinaryWriter netWriter = new BinaryWriter(File.Create(path));
+			BinaryWriter binWriter = new BinaryWriter(File.Create(path));
 			foreach(int id in _notificationIds)
 			{
-				netWriter.Write(id);
+				binWriter.Write(id);
 			}
-			netWriter.Close ();
+			binWriter.Close ();
 		}
 		catch (System.Exception ex)
 		{
