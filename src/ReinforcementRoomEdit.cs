@@ -32,36 +32,36 @@ public class ReinforcementRoomEdit : BaseRoomEdit
 		/// </summary>
 		public virtual void Flip()
 		{
-			string newValue = string.Empty;
+			string flippedName = string.Empty;
 			if (name.Contains("LEFT"))
 			{
-				newValue = name.Replace("LEFT", "RIGHT");
+				flippedName = name.Replace("LEFT", "RIGHT");
 			}
 			else if (name.Contains("RIGHT"))
 			{
-				newValue = name.Replace("RIGHT", "LEFT");
+				flippedName = name.Replace("RIGHT", "LEFT");
 			}
 			else
 				return;
 
-			if (newValue.Contains("(Clone)"))
+			if (flippedName.Contains("(Clone)"))
 			{
 				// Cuts the 7-character "(Clone)" suffix Unity adds to instantiated objects. This
 				// assumes the suffix is at the end, so Enum.Parse gets a bare type name.
-				newValue = newValue.Remove(newValue.Length - 7);
+				flippedName = flippedName.Remove(flippedName.Length - 7);
 			}
 			Usefull.Request.PostFlipFortification(this._roomName, null, null);
 
 			// Enum.Parse throws ArgumentException when no RoomType member matches the swapped
 			// name.
-			RoomType newRoomType = (RoomType)Enum.Parse(typeof(RoomType), newValue);
+			RoomType newRoomType = (RoomType)Enum.Parse(typeof(RoomType), flippedName);
 
 			GameObject.DestroyImmediate(this.upgradeNotificationGO);
         
 			// Read before removal because its layout ID feeds the replacement room.
-			RoomData _room = Singleton.DataManager.CastleManager.Viewer.GetRoomByName(_roomName);
-			Singleton.DataManager.CastleManager.Writer.RemoveRoom(_room);
-			Singleton.CastleManager.InstantiateReinforcementRoom(newRoomType, _roomLevel, transform.position.x, transform.position.y, _room.RoomLayoutID);
+			RoomData roomData = Singleton.DataManager.CastleManager.Viewer.GetRoomByName(_roomName);
+			Singleton.DataManager.CastleManager.Writer.RemoveRoom(roomData);
+			Singleton.CastleManager.InstantiateReinforcementRoom(newRoomType, _roomLevel, transform.position.x, transform.position.y, roomData.RoomLayoutID);
 			Singleton.CastleManager.myCastle.Rooms.Remove(gameObject);
 			Singleton.DataManager.ProfileManager.PushImmediatelyProfileData();
 			
