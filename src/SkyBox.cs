@@ -24,28 +24,28 @@ public class SkyBox : MonoBehaviour
     {
         Mesh mesh = GetComponent<MeshFilter>().mesh;
 
-        Vector3[] vectorArray = GetMeshVerticles(Origin);
-        Vector2[] vector2Array = new Vector2[4];
-        int[] numArray = new int[6];
+        Vector3[] vertices = GetMeshVerticles(Origin);
+        Vector2[] uvs = new Vector2[4];
+        int[] triangles = new int[6];
 
         // The UVs map the texture upright: vertex 0 is top-left and vertex 2 is bottom-right.
-        vector2Array[0] = new Vector2(0.0f, 1f);
-        vector2Array[1] = new Vector2(1f, 1f);
-        vector2Array[2] = new Vector2(1f, 0.0f);
-        vector2Array[3] = new Vector2(0.0f, 0.0f);
+        uvs[0] = new Vector2(0.0f, 1f);
+        uvs[1] = new Vector2(1f, 1f);
+        uvs[2] = new Vector2(1f, 0.0f);
+        uvs[3] = new Vector2(0.0f, 0.0f);
 
         // There are two triangles, 0-1-2 and 3-0-2, wound the same way so both faces point the
         // same side.
-        numArray[0] = 0;
-        numArray[1] = 1;
-        numArray[2] = 2;
-        numArray[3] = 3;
-        numArray[4] = 0;
-        numArray[5] = 2;
+        triangles[0] = 0;
+        triangles[1] = 1;
+        triangles[2] = 2;
+        triangles[3] = 3;
+        triangles[4] = 0;
+        triangles[5] = 2;
 
-        mesh.vertices = vectorArray;
-        mesh.uv = vector2Array;
-        mesh.triangles = numArray;
+        mesh.vertices = vertices;
+        mesh.uv = uvs;
+        mesh.triangles = triangles;
 
         // The oversized bounds keep the quad from being frustum-culled whatever the transform's
         // scale or position.
@@ -54,35 +54,35 @@ public class SkyBox : MonoBehaviour
 
     Vector3[] GetMeshVerticles( EMeshOrigin origin )
     {
-        Vector3[] vector3Array = new Vector3[ 4 ];
+        Vector3[] vertices = new Vector3[ 4 ];
 
         switch( origin )
         {
         case EMeshOrigin.CENTER:
         default:
-            vector3Array[ 0 ] = new Vector3( -1f,   1f, 0.0f );
-            vector3Array[ 1 ] = new Vector3(  1f,   1f, 0.0f );
-            vector3Array[ 2 ] = new Vector3(  1f,  -1f, 0.0f );
-            vector3Array[ 3 ] = new Vector3( -1f,  -1f, 0.0f );
+            vertices[ 0 ] = new Vector3( -1f,   1f, 0.0f );
+            vertices[ 1 ] = new Vector3(  1f,   1f, 0.0f );
+            vertices[ 2 ] = new Vector3(  1f,  -1f, 0.0f );
+            vertices[ 3 ] = new Vector3( -1f,  -1f, 0.0f );
             break;
 
         // With TOP the object's origin sits at the quad's top edge, and the quad extends 2 units
         // down. BOTTOM mirrors this.
         case EMeshOrigin.TOP:
-            vector3Array[ 0 ] = new Vector3( -1f,   0f, 0.0f );
-            vector3Array[ 1 ] = new Vector3(  1f,   0f, 0.0f );
-            vector3Array[ 2 ] = new Vector3(  1f,  -2f, 0.0f );
-            vector3Array[ 3 ] = new Vector3( -1f,  -2f, 0.0f );
+            vertices[ 0 ] = new Vector3( -1f,   0f, 0.0f );
+            vertices[ 1 ] = new Vector3(  1f,   0f, 0.0f );
+            vertices[ 2 ] = new Vector3(  1f,  -2f, 0.0f );
+            vertices[ 3 ] = new Vector3( -1f,  -2f, 0.0f );
             break;
 
         case EMeshOrigin.BOTTOM:
-            vector3Array[ 0 ] = new Vector3( -1f,   2f, 0.0f );
-            vector3Array[ 1 ] = new Vector3(  1f,   2f, 0.0f );
-            vector3Array[ 2 ] = new Vector3(  1f,   0f, 0.0f );
-            vector3Array[ 3 ] = new Vector3( -1f,   0f, 0.0f );
+            vertices[ 0 ] = new Vector3( -1f,   2f, 0.0f );
+            vertices[ 1 ] = new Vector3(  1f,   2f, 0.0f );
+            vertices[ 2 ] = new Vector3(  1f,   0f, 0.0f );
+            vertices[ 3 ] = new Vector3( -1f,   0f, 0.0f );
             break;
         }
 
-        return vector3Array;
+        return vertices;
     }
 }
