@@ -27,13 +27,13 @@ public class ScalableTextField : BaseControlContainer
 		fieldText.GetComponent<BaseGraphicControl>().SetColor(fieldText.GetComponent<TextFieldExtension>().baseColor, true, true, false);
 		// Height is the rendered text height in local units plus a border above and below, and
 		// never less than fieldMinHeight. Example: 60 + 2*20 = 100.
-		float single = fieldText.gameObject.GetComponent<Renderer>().bounds.size.y / fieldText.gameObject.transform.lossyScale.y + fieldBoundSize * 2f;
-		if (single < fieldMinHeight)
+		float backgroundHeight = fieldText.gameObject.GetComponent<Renderer>().bounds.size.y / fieldText.gameObject.transform.lossyScale.y + fieldBoundSize * 2f;
+		if (backgroundHeight < fieldMinHeight)
 		{
-			single = fieldMinHeight;
+			backgroundHeight = fieldMinHeight;
 		}
 		Vector2 dimensions = textFieldBackgraund.GetComponent<tk2dSlicedSprite>().dimensions;
-		dimensions.y = single;
+		dimensions.y = backgroundHeight;
 		textFieldBackgraund.GetComponent<tk2dSlicedSprite>().dimensions = dimensions;
 	}
 
