@@ -33,16 +33,15 @@ public class SceneGuiLayoutBase : BaseControlContainer
 	protected override void Start()
 	{
 		base.Start();
-		GameObject[] array = myButtons;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject button in myButtons)
 		{
 			// Buttons without a BaseButton are skipped; they stay in myButtons but get no
 			// handlers.
-			BaseButton component = gameObject.GetComponent<BaseButton>();
-			if (component != null)
+			BaseButton baseButton = button.GetComponent<BaseButton>();
+			if (baseButton != null)
 			{
-				component.OnClickAction += OnPageButtonClick;
-				component.OnGreyedOutClickAction += OnPageGreyedOutButtonClick;
+				baseButton.OnClickAction += OnPageButtonClick;
+				baseButton.OnGreyedOutClickAction += OnPageGreyedOutButtonClick;
 			}
 		}
 		// Anchors are set in local space around a centred origin, so edges lie at half the scene
@@ -85,18 +84,17 @@ public class SceneGuiLayoutBase : BaseControlContainer
 
 	protected override void OnDestroy()
 	{
-		GameObject[] array = myButtons;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject button in myButtons)
 		{
 			// Array entries may already be destroyed during scene unload, so each one is checked
 			// before unsubscribing.
-			if (gameObject != null)
+			if (button != null)
 			{
-				BaseButton component = gameObject.GetComponent<BaseButton>();
-				if (component != null)
+				BaseButton baseButton = button.GetComponent<BaseButton>();
+				if (baseButton != null)
 				{
-					component.OnClickAction -= OnPageButtonClick;
-					component.OnGreyedOutClickAction -= OnPageGreyedOutButtonClick;
+					baseButton.OnClickAction -= OnPageButtonClick;
+					baseButton.OnGreyedOutClickAction -= OnPageGreyedOutButtonClick;
 				}
 			}
 		}
