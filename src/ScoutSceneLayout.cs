@@ -120,9 +120,9 @@ public class ScoutSceneLayout : SceneGuiLayoutBase
 		// Places the label half a unit above the room's top, then maps it from the game camera
 		// through screen space into the GUI camera's world.
 		position.y += roomHeight + 0.5f;
-		Vector2 pos = Singleton.CameraManager.GameCamera.WorldToScreenPosition(position);
-		Vector2 vector = Singleton.CameraManager.GUICamera.ScreenToWorldPosition(pos);
-		InfoLabel.transform.position = new Vector3(vector.x, vector.y, InfoLabel.transform.position.z);
+		Vector2 screenPosition = Singleton.CameraManager.GameCamera.WorldToScreenPosition(position);
+		Vector2 guiWorldPosition = Singleton.CameraManager.GUICamera.ScreenToWorldPosition(screenPosition);
+		InfoLabel.transform.position = new Vector3(guiWorldPosition.x, guiWorldPosition.y, InfoLabel.transform.position.z);
 	}
 
 	/// <summary>
