@@ -108,35 +108,35 @@ public class ScalableLabel : BaseControlContainer {
 		{
 			return Vector2.zero;
 		}
-		Vector2 item = textExtension.GetMeshBoundsForString(sText);
+		Vector2 size = textExtension.GetMeshBoundsForString(sText);
 		ScalableBackgroundMargin margin = slicedBackgrounds[0].GetComponent<ScalableBackgroundMargin>();
 		if (margin != null)
 		{
-			item += margin.marginSize;
+			size += margin.marginSize;
 		}
-		if (item.x < minSize.x)
+		if (size.x < minSize.x)
 		{
-			item.x = minSize.x;
+			size.x = minSize.x;
 		}
-		if (item.y < minSize.y)
+		if (size.y < minSize.y)
 		{
-			item.y = minSize.y;
+			size.y = minSize.y;
 		}
-		return item;
+		return size;
 	}
 
 	public Vector2 GetSizeForCurrentText()
 	{
-		Vector2 item = textExtension.GetCurrentMeshBounds();
-		if (item.x < minSize.x)
+		Vector2 size = textExtension.GetCurrentMeshBounds();
+		if (size.x < minSize.x)
 		{
-			item.x = minSize.x;
+			size.x = minSize.x;
 		}
-		if (item.y < minSize.y)
+		if (size.y < minSize.y)
 		{
-			item.y = minSize.y;
+			size.y = minSize.y;
 		}
-		return item;
+		return size;
 	}
 
 	public void UpdateSizeAndPosition()
@@ -201,14 +201,14 @@ public class ScalableLabel : BaseControlContainer {
 		if (tapToContinue != null)
 		{
 			// The prompt is pinned to the lower-right corner of the computed box.
-			Vector3 vector = new Vector3(center.x + sizeForCurrentText.x / 2, center.y - sizeForCurrentText.y / 2, 0);
-			Usefull.SetLocalPosition(tapToContinue, vector);
+			Vector3 tapToContinuePosition = new Vector3(center.x + sizeForCurrentText.x / 2, center.y - sizeForCurrentText.y / 2, 0);
+			Usefull.SetLocalPosition(tapToContinue, tapToContinuePosition);
 		}
 		center.z = 0;
 		for (int i = 0; i < slicedBackgrounds.Length; i++)
 		{
-			ScalableBackgroundMargin component = slicedBackgrounds[i].GetComponent<ScalableBackgroundMargin>();
-			if (component == null)
+			ScalableBackgroundMargin margin = slicedBackgrounds[i].GetComponent<ScalableBackgroundMargin>();
+			if (margin == null)
 			{
 				slicedBackgrounds[i].GetComponent<tk2dSlicedSprite>().dimensions = sizeForCurrentText;
 				Usefull.SetLocalPosition(slicedBackgrounds[i], center);
@@ -217,8 +217,8 @@ public class ScalableLabel : BaseControlContainer {
 			{
 				// Backgrounds with a margin grow by the margin on both sides and move by their own
 				// centre offset; backgrounds without one take the exact text box.
-				slicedBackgrounds[i].GetComponent<tk2dSlicedSprite>().dimensions = sizeForCurrentText + component.marginSize * 2;
-				Usefull.SetLocalPosition(slicedBackgrounds[i], center + new Vector3(component.marginCenter.x, component.marginCenter.y, 0));
+				slicedBackgrounds[i].GetComponent<tk2dSlicedSprite>().dimensions = sizeForCurrentText + margin.marginSize * 2;
+				Usefull.SetLocalPosition(slicedBackgrounds[i], center + new Vector3(margin.marginCenter.x, margin.marginCenter.y, 0));
 			}
 		}
 		// The collider matches the text box without margins, so taps on the margin border are not
@@ -243,77 +243,77 @@ public class ScalableLabel : BaseControlContainer {
 			DebugUtils.LogWarning("Try to set speaker position without speach bubble sprite");
 			return;
 		}
-		tk2dSprite component = speakerTail.GetComponent<tk2dSprite>();
-		Vector2 vector2 = new Vector2(component.GetBounds().size.x, component.GetBounds().size.y);
-		tk2dSlicedSprite component2 = slicedBackgrounds[0].GetComponent<tk2dSlicedSprite>();
-		Vector3 localPosition = component2.transform.localPosition;
+		tk2dSprite tailSprite = speakerTail.GetComponent<tk2dSprite>();
+		Vector2 tailSize = new Vector2(tailSprite.GetBounds().size.x, tailSprite.GetBounds().size.y);
+		tk2dSlicedSprite bubbleSprite = slicedBackgrounds[0].GetComponent<tk2dSlicedSprite>();
+		Vector3 bubblePosition = bubbleSprite.transform.localPosition;
 		// This keeps the tail inside the left border plus half the tail width, so it never sits on
 		// a rounded corner.
-		float x = component2.borderLeft * component2.GetBounds().size.x + vector2.x / 2;
+		float cornerInset = bubbleSprite.borderLeft * bubbleSprite.GetBounds().size.x + tailSize.x / 2;
 		// The tail is first placed at the speaker's world position only to read that offset in
 		// local space; it is moved onto the bubble edge at the end.
 		Usefull.SetWorldPosition(speakerTail, new Vector3(tSpeaker.position.x, tSpeaker.position.y, 0f));
-		Vector3 vector3 = speakerTail.transform.localPosition;
-		Vector3 vector31 = vector3 - localPosition;
-		bool flag = false;
+		Vector3 speakerLocalPosition = speakerTail.transform.localPosition;
+		Vector3 speakerOffset = speakerLocalPosition - bubblePosition;
+		bool isOnSideEdge = false;
 		// The tail goes on a side edge when the speaker direction is flatter than the bubble's own
 		// aspect. Example: a 200x100 bubble with the speaker at offset (150, 50) gives a ratio of
 		// 3 against 2, so it uses a side.
-		if (Mathf.Abs(vector31.x / vector31.y) > Mathf.Abs(component2.dimensions.x / component2.dimensions.y))
+		if (Mathf.Abs(speakerOffset.x / speakerOffset.y) > Mathf.Abs(bubbleSprite.dimensions.x / bubbleSprite.dimensions.y))
 		{
-			flag = true;
+			isOnSideEdge = true;
 		}
-		Vector2 zero = Vector2.zero;
-		float single = fTailBaseScaleX;
+		Vector2 tailPosition = Vector2.zero;
+		float tailScaleX = fTailBaseScaleX;
 		// A negative x scale mirrors the tail so it leans toward the speaker; each branch flips it
 		// again depending on the edge it uses.
-		if (vector31.x > 0)
+		if (speakerOffset.x > 0)
 		{
-			single *= -1;
+			tailScaleX *= -1;
 		}
-		if (!flag)
+		if (!isOnSideEdge)
 		{
-			if (vector31.y > 0)
+			if (speakerOffset.y > 0)
 			{
 				speakerTail.transform.rotation = Quaternion.Euler(0f, 0f, 180f);
 				// The tail rests just outside the edge, with a one-unit overlap so no gap shows
 				// between the tail and the bubble.
-				zero.y = localPosition.y + (component2.dimensions.y / 2 + vector2.y / 2) - 1;
+				tailPosition.y = bubblePosition.y + (bubbleSprite.dimensions.y / 2 + tailSize.y / 2) - 1;
 			}
 			else
 			{
 				speakerTail.transform.rotation = Quaternion.Euler(0f, 0f, 0f);
-				zero.y = localPosition.y - (component2.dimensions.y / 2 + vector2.y / 2) + 1;
+				tailPosition.y = bubblePosition.y - (bubbleSprite.dimensions.y / 2 + tailSize.y / 2) + 1;
 			}
-			zero.x = Mathf.Clamp(vector31.x, -(component2.dimensions.x / 2) + x, component2.dimensions.x / 2 - x);
-			zero.x = localPosition.x + zero.x;
-			if (vector31.y > 0)
+			tailPosition.x = Mathf.Clamp(speakerOffset.x, -(bubbleSprite.dimensions.x / 2) + cornerInset, bubbleSprite.dimensions.x / 2 - cornerInset);
+			tailPosition.x = bubblePosition.x + tailPosition.x;
+			if (speakerOffset.y > 0)
 			{
-				single *= -1;
+				tailScaleX *= -1;
 			}
 		}
 		else
 		{
-			if (vector31.x > 0)
+			if (speakerOffset.x > 0)
 			{
 				speakerTail.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
-				// On the side edges the tail is turned 90°, so its height (vector2.y) is the
+				// On the side edges the tail is turned 90°, so its height (tailSize.y) is the
 				// distance that reaches out from the bubble.
-				zero.x = localPosition.x + (component2.dimensions.x / 2 + vector2.y / 2) - 1;
+				tailPosition.x = bubblePosition.x + (bubbleSprite.dimensions.x / 2 + tailSize.y / 2) - 1;
 			}
 			else
 			{
 				speakerTail.transform.rotation = Quaternion.Euler(0f, 0f, 270f);
-				zero.x = localPosition.x - (component2.dimensions.x / 2 + vector2.y / 2) + 1;
+				tailPosition.x = bubblePosition.x - (bubbleSprite.dimensions.x / 2 + tailSize.y / 2) + 1;
 			}
-			zero.y = Mathf.Clamp(vector31.y, -(component2.dimensions.y / 2) + x, component2.dimensions.y / 2 - x);
-			zero.y = localPosition.y + zero.y;
-			if (vector31.y < 0)
+			tailPosition.y = Mathf.Clamp(speakerOffset.y, -(bubbleSprite.dimensions.y / 2) + cornerInset, bubbleSprite.dimensions.y / 2 - cornerInset);
+			tailPosition.y = bubblePosition.y + tailPosition.y;
+			if (speakerOffset.y < 0)
 			{
-				single *= -1;
+				tailScaleX *= -1;
 			}
 		}
-		component.scale = new Vector3(single, component.scale.y, component.scale.z);
-		Usefull.SetLocalPosition(speakerTail, new Vector3(zero.x, zero.y, 0f));
+		tailSprite.scale = new Vector3(tailScaleX, tailSprite.scale.y, tailSprite.scale.z);
+		Usefull.SetLocalPosition(speakerTail, new Vector3(tailPosition.x, tailPosition.y, 0f));
 	}
 }
