@@ -130,13 +130,13 @@ public class TextParticle : BaseControlContainer
 
 	private void FlyUpdate()
 	{
-		Vector3 vector3 = MathUtils.CameraUtils.WorldPositionToGuiScreenPosition(v3StartPosWorld);
-		Vector3 vector31 = MathUtils.CameraUtils.WorldPositionToGuiScreenPosition(v3EndPosWorld);
+		Vector3 startScreenPosition = MathUtils.CameraUtils.WorldPositionToGuiScreenPosition(v3StartPosWorld);
+		Vector3 endScreenPosition = MathUtils.CameraUtils.WorldPositionToGuiScreenPosition(v3EndPosWorld);
 		// After the move ends the screen position is still updated each frame, so the text follows
 		// the camera.
 		if (_bMoveEnd)
 		{
-			base.transform.position = vector31;
+			base.transform.position = endScreenPosition;
 		}
 		switch (floatingTextState)
 		{
@@ -158,13 +158,13 @@ public class TextParticle : BaseControlContainer
 			{
 				if (_fElapsedMoveTime < moveTime)
 				{
-					base.transform.position = Vector3.Lerp(vector3, vector31, moveCurve.Evaluate(_fElapsedMoveTime / moveTime));
+					base.transform.position = Vector3.Lerp(startScreenPosition, endScreenPosition, moveCurve.Evaluate(_fElapsedMoveTime / moveTime));
 					_fElapsedMoveTime += Time.deltaTime;
 					break;
 				}
 				else
 				{
-					base.transform.position = vector31;
+					base.transform.position = endScreenPosition;
 					_bMoveEnd = true;
 					floatingTextState = TextParticle.State.WAIT;
 					break;
