@@ -20,13 +20,13 @@ public class StylusAndroidHover : IStylusDevice
 		{
 			return;
 		}
-		AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject @static = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-		using (AndroidJavaClass jclass = new AndroidJavaClass("com.valvatix.hoverplugin.HoverPluginValvatix"))
+		AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
+		using (AndroidJavaClass pluginClass = new AndroidJavaClass("com.valvatix.hoverplugin.HoverPluginValvatix"))
 		{
-			_plugin = jclass.CallStatic<AndroidJavaObject>("Initialize", new object[1]
+			_plugin = pluginClass.CallStatic<AndroidJavaObject>("Initialize", new object[1]
 			{
-				@static
+				currentActivity
 			});
 		}
 	}
@@ -89,16 +89,16 @@ public class StylusAndroidHover : IStylusDevice
 		}
 		// 9, 7 and 10 are the Android hover enter, move and exit actions; any other action counts
 		// as exit.
-		int num = javaObj.Call<int>("getAction", new object[0]);
-		if (num == 9)
+		int action = javaObj.Call<int>("getAction", new object[0]);
+		if (action == 9)
 		{
 			return StylusAction.HOVER_ENTER;
 		}
-		if (num == 7)
+		if (action == 7)
 		{
 			return StylusAction.HOVER_MOVE;
 		}
-		if (num == 10)
+		if (action == 10)
 		{
 			return StylusAction.HOVER_EXIT;
 		}
