@@ -29,7 +29,7 @@ public class ScreenshootHelper
 		// before reading.
 		RenderTexture.active = camera.targetTexture;
 		
-		imageTexture.ReadPixels(new Rect(0, 0, 256, 256), 0, 0);
+		imageTexture.ReadPixels(new Rect(0, 0, _TextureResolution, _TextureResolution), 0, 0);
 		// Restores rendering to the screen so later ReadPixels calls are unaffected.
 		RenderTexture.active = null;
 
