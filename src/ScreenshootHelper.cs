@@ -88,7 +88,7 @@ public class ScreenshootHelper
 		var sprite = tk2dSprite.CreateFromTexture(tex, spriteCollectionSize, new Rect(0, 0, tex.width, tex.height), new Vector2(_TextureResolution / 2, _TextureResolution / 2));
 		sprite.name = "_ScreenshootHelper_RuntimeSprite";
 
-		tk2dSprite tk2DSprite = sprite.GetComponent<tk2dSprite>() as tk2dSprite;
+		tk2dSprite tk2DSprite = sprite.GetComponent<tk2dSprite>();
 		// Only the temporary game object is destroyed; its sprite collection is returned for
 		// reuse.
 		UnityEngine.Object.DestroyObject(sprite);
