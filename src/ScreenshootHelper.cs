@@ -119,19 +119,19 @@ public class ScreenshootHelper
     /// True when the first two bytes form the JPEG start-of-image marker; null or shorter input
     /// returns false.
     /// </summary>
-    public static bool HasJPEGStartOfImage(byte[] array)
+    public static bool HasJPEGStartOfImage(byte[] imageBytes)
     {
-        if (array == null)
+        if (imageBytes == null)
         {
             return false;
         }
 
-        if (array.Length < 2)
+        if (imageBytes.Length < 2)
         {
             return false;
         }
 
-        if (array[0] == 0xFF && array[1] == 0xD8)
+        if (imageBytes[0] == 0xFF && imageBytes[1] == 0xD8)
         {
             return true;
         }
@@ -143,19 +143,19 @@ public class ScreenshootHelper
     /// True when the last two bytes form the JPEG end-of-image marker, which detects truncated
     /// data.
     /// </summary>
-    public static bool HasJPEGEndOfImage (byte[] array)
+    public static bool HasJPEGEndOfImage (byte[] imageBytes)
     {
-        if (array == null)
+        if (imageBytes == null)
         {
             return false;
         }
 
-        if (array.Length < 2)
+        if (imageBytes.Length < 2)
         {
             return false;
         }
 
-        if (array[array.Length - 2] == 0xFF && array[array.Length - 1] == 0xD9)
+        if (imageBytes[imageBytes.Length - 2] == 0xFF && imageBytes[imageBytes.Length - 1] == 0xD9)
         {
             return true;
         }
