@@ -102,12 +102,12 @@ public class TileJoint : MonoBehaviour
     {
         if (Joint1.connectedBody != null)
         {
-            Joint2D[] brollen = Joint1.connectedBody.GetComponents<Joint2D>();
-            for (int i = brollen.Length - 1; i >= 0; i--)
+            Joint2D[] neighbourJoints = Joint1.connectedBody.GetComponents<Joint2D>();
+            for (int i = neighbourJoints.Length - 1; i >= 0; i--)
             {
-                if (brollen[i].connectedBody != null && brollen[i].connectedBody.gameObject == gameObject)
+                if (neighbourJoints[i].connectedBody != null && neighbourJoints[i].connectedBody.gameObject == gameObject)
                 {
-                    Destroy(brollen[i]);
+                    Destroy(neighbourJoints[i]);
                 }
             }
         }
