@@ -124,33 +124,33 @@ public class TileJoint : MonoBehaviour
     /// </summary>
     private void SetConnectedTileJointsPosition(DistanceJoint2D joint1, DistanceJoint2D joint2, JointDirection direction)
     {
-        Vector2 local, remote;
-        local = new Vector2();
-        remote = new Vector2();
-        Vector2 otherLocal, otherRemote;
-        otherLocal = new Vector2();
-        otherRemote = new Vector2();
+        Vector2 joint1Anchor, joint2Anchor;
+        joint1Anchor = new Vector2();
+        joint2Anchor = new Vector2();
+        Vector2 joint1ConnectedAnchor, joint2ConnectedAnchor;
+        joint1ConnectedAnchor = new Vector2();
+        joint2ConnectedAnchor = new Vector2();
         switch (direction)
         {
             case JointDirection.NORTH:
             case JointDirection.SOUTH:
-                local = new Vector2(-1f, 0f);
-                remote = new Vector2(1f, 0f);
-                otherLocal = new Vector2(1f, 0f);
-                otherRemote = new Vector2(-1f, 0f);
+                joint1Anchor = new Vector2(-1f, 0f);
+                joint2Anchor = new Vector2(1f, 0f);
+                joint1ConnectedAnchor = new Vector2(1f, 0f);
+                joint2ConnectedAnchor = new Vector2(-1f, 0f);
                 break;
             case JointDirection.WEST:
             case JointDirection.EAST:
-                local = new Vector2(0f, -1f);
-                remote = new Vector2(0f, 1f);
-                otherLocal = new Vector2(0f, 1f);
-                otherRemote = new Vector2(0f, -1f);
+                joint1Anchor = new Vector2(0f, -1f);
+                joint2Anchor = new Vector2(0f, 1f);
+                joint1ConnectedAnchor = new Vector2(0f, 1f);
+                joint2ConnectedAnchor = new Vector2(0f, -1f);
                 break;
         }
-        joint1.anchor = local;
-        joint1.connectedAnchor = otherLocal;
-        joint2.anchor = remote;
-        joint2.connectedAnchor = otherRemote;
+        joint1.anchor = joint1Anchor;
+        joint1.connectedAnchor = joint1ConnectedAnchor;
+        joint2.anchor = joint2Anchor;
+        joint2.connectedAnchor = joint2ConnectedAnchor;
     }
 
     private void AddPhysicalJoint(BaseRoomTile tileToConnect, JointDirection direction)
