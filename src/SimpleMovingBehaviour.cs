@@ -13,13 +13,13 @@ public class SimpleMovingBehaviour : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
 	{
-		BaseControlExtension be = GetComponent<BaseControlExtension>();
-		if( be != null )
+		BaseControlExtension controlExtension = GetComponent<BaseControlExtension>();
+		if( controlExtension != null )
 		{
 			DebugUtils.Log("null");
 			// The control size from BaseControlExtension wins over the sprite bounds when both
 			// exist.
-			_v2ObjectSize = be.controlSize;
+			_v2ObjectSize = controlExtension.controlSize;
 		}
 		else
 		{
