@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class SensorsIpad : ISensors
 {
-	private Vector3 _tmp = default(Vector3);
+	private Vector3 _acceleration = default(Vector3);
 
 	public SensorsIpad()
 	{
@@ -15,11 +15,11 @@ public class SensorsIpad : ISensors
 
 	public override Vector3 GetAccelerationVector()
 	{
-		_tmp.x = Input.acceleration.x;
-		_tmp.y = Input.acceleration.y;
+		_acceleration.x = Input.acceleration.x;
+		_acceleration.y = Input.acceleration.y;
 		// Z is negated, so acceleration is not passed on in Unity's axes unchanged.
-		_tmp.z = 0f - Input.acceleration.z;
-		return _tmp;
+		_acceleration.z = 0f - Input.acceleration.z;
+		return _acceleration;
 	}
 
 	public override Vector3 GetRotationDelta()
