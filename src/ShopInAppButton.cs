@@ -35,9 +35,9 @@ public class ShopInAppButton : BaseButton
             return;
         }
 
-        string une = Singleton.InAppManager.GetInAppFormattedPrice(_pbd);
+        string formattedPrice = Singleton.InAppManager.GetInAppFormattedPrice(_pbd);
 
-        priceLabel.GetComponent<TextFieldExtension>().SetTextOnLabel(une, true);
+        priceLabel.GetComponent<TextFieldExtension>().SetTextOnLabel(formattedPrice, true);
 
         GameObject inAppLabel = GetChildByName("inAppLabel");
         inAppLabel.GetComponent<TextFieldExtension>().SetTextOnLabel(_pbd.Name, true);
