@@ -121,22 +121,22 @@ public class StoryCharacterTextPopup : BasePopup
 	
 	private void SetProperCharacterToDialog(StoryCharacter character)
 	{
-		string GameObjectName = string.Empty;
+		string spriteName = string.Empty;
 		
 		// Two characters share the "boss" sprite. A value missing from this switch leaves the
 		// sprite name empty.
 		switch (character)
 		{
-		case StoryCharacter.GRANDALF_ANDRZEJ: GameObjectName = "magik"; break;
-		case StoryCharacter.MUSTAGE_JANUSZ: GameObjectName = "boss"; break;
-		case StoryCharacter.SHIELDMAIDEN_GRAZYNKA: GameObjectName = "babeczka"; break;
-		case StoryCharacter.BUDOWNICZY_SEBA: GameObjectName = "budowlaniec"; break;
-		case StoryCharacter.KOWAL_JUZEK: GameObjectName = "blacksmith"; break;
-		case StoryCharacter.ZLY_KROL: GameObjectName = "boss"; break;
+		case StoryCharacter.GRANDALF_ANDRZEJ: spriteName = "magik"; break;
+		case StoryCharacter.MUSTAGE_JANUSZ: spriteName = "boss"; break;
+		case StoryCharacter.SHIELDMAIDEN_GRAZYNKA: spriteName = "babeczka"; break;
+		case StoryCharacter.BUDOWNICZY_SEBA: spriteName = "budowlaniec"; break;
+		case StoryCharacter.KOWAL_JUZEK: spriteName = "blacksmith"; break;
+		case StoryCharacter.ZLY_KROL: spriteName = "boss"; break;
 		}
 		
 		// Requires a child named "dialogCharacter" in both dialog boxes.
-		Usefull.Sprite.ChangeSprite(MessageVariant.transform.Find("dialogCharacter").gameObject, GameObjectName, string.Empty);
+		Usefull.Sprite.ChangeSprite(MessageVariant.transform.Find("dialogCharacter").gameObject, spriteName, string.Empty);
 	}
 	
 	
