@@ -132,28 +132,28 @@ public class TutorialDialogBox : BaseControlContainer
 	/// </summary>
 	private void SetProperCharacterToDialog(TutorialDialogCharacterType character)
 	{
-		string characterType = string.Empty;
+		string spriteName = string.Empty;
 		switch (character) 
 		{
 		case TutorialDialogCharacterType.GRANDALF_ANDRZEJ:
-			characterType = "magik";
+			spriteName = "magik";
 			break;
 		case TutorialDialogCharacterType.MUSTAGE_JANUSZ:
-			characterType = "boss";
+			spriteName = "boss";
 			break;
 		case TutorialDialogCharacterType.SHIELDMAIDEN_GRAZYNKA:
-			characterType = "babeczka";
+			spriteName = "babeczka";
 			break;
 		case TutorialDialogCharacterType.BUDOWNICZY_SEBA:
-			characterType = "budowlaniec";
+			spriteName = "budowlaniec";
 			break;
 		case TutorialDialogCharacterType.KOWAL_JUZEK:
-			characterType = "blacksmith";
+			spriteName = "blacksmith";
 			break;
 		// An unmatched character passes an empty sprite name to ChangeSprite.
 		default: 
 			break;
 		}
-		Usefull.Sprite.ChangeSprite(dialogCharacter, characterType, string.Empty);
+		Usefull.Sprite.ChangeSprite(dialogCharacter, spriteName, string.Empty);
 	}
 }
