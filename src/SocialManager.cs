@@ -95,9 +95,9 @@ public class SocialManager
 		}
 		public void SendEmailShare(string title,string shareMessage)
 		{
-			DataManager.EmailDescription em = 
+			DataManager.EmailDescription emailDescription = 
 				Singleton.DataViewer.SocialMessages.ComposeEmailShareMessage(title,shareMessage);
-			Singleton.ExternalUtillsManager.Implementation.showMailComposer(em);
+			Singleton.ExternalUtillsManager.Implementation.showMailComposer(emailDescription);
 		}
 	}
 
@@ -144,10 +144,10 @@ public class SocialManager
 		{
 			InviteMessageContentSetEnum templateId = InviteMessageContentSetEnum.MSG01;
 
-			DataManager.EmailDescription em 
+			DataManager.EmailDescription emailDescription 
 				= Singleton.DataViewer.SocialMessages.ComposeEmailInviteMessage(templateId,referalCode);
 			
-			Singleton.ExternalUtillsManager.Implementation.showMailComposer(em);
+			Singleton.ExternalUtillsManager.Implementation.showMailComposer(emailDescription);
 		}
 
 		public void SendFacebookInvitation(System.Action<bool> onFinished = null)
