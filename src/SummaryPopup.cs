@@ -159,9 +159,9 @@ public class SummaryPopup : BasePopup
 			{
 				// Linear fade: 1000 gold with 2 s to zero shows 500 after 1 s. The int cast
 				// truncates toward zero.
-				float f = (1.0f - _fDecreaseTimer / fTimeToReachZero);
-				goldLabel.SetNumber((int)(_iGoldAtStartShow * f), 100000000);
-				manaLabel.SetNumber((int)(_iManaAtStartShow * f), 100000000);
+				float remainingShare = (1.0f - _fDecreaseTimer / fTimeToReachZero);
+				goldLabel.SetNumber((int)(_iGoldAtStartShow * remainingShare), 100000000);
+				manaLabel.SetNumber((int)(_iManaAtStartShow * remainingShare), 100000000);
 			}
 			else
 			{
