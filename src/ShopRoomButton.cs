@@ -132,8 +132,8 @@ public class ShopRoomButton : BaseButton
         roomLimitLabel.GetComponent<TextFieldExtension>().SetTextOnLabel(label, true);
 
 
-		string ctLabel = GetFormattedTimeString(Singleton.DataManager.BalconomyManager.Viewer.GetRoomLevelConstructionTime(CastleDataManager.GetRoomId(roomType), 1));
-		constructionTimeLabel.GetComponent<TextFieldExtension>().SetTextOnLabel(ctLabel, true);
+		string constructionTimeText = GetFormattedTimeString(Singleton.DataManager.BalconomyManager.Viewer.GetRoomLevelConstructionTime(CastleDataManager.GetRoomId(roomType), 1));
+		constructionTimeLabel.GetComponent<TextFieldExtension>().SetTextOnLabel(constructionTimeText, true);
 
         // Build time shows only while the button can be bought; this must follow the grey-out
         // calls above.
@@ -212,24 +212,24 @@ public class ShopRoomButton : BaseButton
         Usefull.SetLocalPosition(CastleRoomInstance,new Vector3(0f,0f));
 
         // Rooms wider than 3 or at least 3 tall use scale 30 instead of 40 so they fit the button.
-        float sc = 40f;
+        float previewScale = 40f;
 
         if (CastleRoomInstance.GetComponent<GuiRoom>().RoomWidth > 3)
         {
-            sc = 30f;
+            previewScale = 30f;
         }
 
         if (CastleRoomInstance.GetComponent<GuiRoom>().RoomHeight == 3)
         {
-            sc = 30f;
+            previewScale = 30f;
         }
 
         if (CastleRoomInstance.GetComponent<GuiRoom>().RoomHeight > 3)
         {
-            sc = 30f;
+            previewScale = 30f;
         }
 
-        CastleRoomInstance.transform.localScale = new Vector3(sc, sc, 1f);
+        CastleRoomInstance.transform.localScale = new Vector3(previewScale, previewScale, 1f);
         BaseControlContainer.StaticAddControlToParent(CastleRoomInstance.GetComponent<BaseControl>());
     }
 
@@ -243,21 +243,21 @@ public class ShopRoomButton : BaseButton
 			seconds++; //for labeling
 		}
 		
-		System.TimeSpan _ts = System.TimeSpan.FromSeconds(seconds);
+		System.TimeSpan timeSpan = System.TimeSpan.FromSeconds(seconds);
 		
-		string tsReplacement = string.Empty;
-		if (_ts.Days > 0) {
-			tsReplacement += _ts.Days + "d ";
+		string formattedTime = string.Empty;
+		if (timeSpan.Days > 0) {
+			formattedTime += timeSpan.Days + "d ";
 		}
-		if (_ts.Hours > 0) {
-			tsReplacement += _ts.Hours + "h ";
+		if (timeSpan.Hours > 0) {
+			formattedTime += timeSpan.Hours + "h ";
 		}
-		if (_ts.Minutes > 0) {
-			tsReplacement += _ts.Minutes + "m ";
+		if (timeSpan.Minutes > 0) {
+			formattedTime += timeSpan.Minutes + "m ";
 		}
-		if (_ts.Seconds > 0) {
-			tsReplacement += _ts.Seconds + "s";
+		if (timeSpan.Seconds > 0) {
+			formattedTime += timeSpan.Seconds + "s";
 		}
-		return tsReplacement;
+		return formattedTime;
     }
 }
