@@ -87,9 +87,9 @@ public class SiEventManager
 			if (obj as SiEventHandlerEntry == null)
 				return false;
 
-			SiEventHandlerEntry un = (SiEventHandlerEntry)obj;
+			SiEventHandlerEntry other = (SiEventHandlerEntry)obj;
 
-			return Object.Equals(WeakRef, un.WeakRef);
+			return Object.Equals(WeakRef, other.WeakRef);
 		}
 
 		public static bool operator ==(SiEventHandlerEntry a, SiEventHandlerEntry b)
