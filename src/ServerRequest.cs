@@ -223,15 +223,15 @@ public class ServerRequest
 			{
 				jsonData += "\"" + key + "\":{";
 				
-				Hashtable inhash = ((Hashtable)fields[key]);
+				Hashtable nestedFields = ((Hashtable)fields[key]);
 				
-				foreach (string subkey in inhash.Keys)
+				foreach (string subkey in nestedFields.Keys)
 				{
-					jsonData += string.Format("\"{0}\":\"{1}\",", subkey, inhash[subkey]);
+					jsonData += string.Format("\"{0}\":\"{1}\",", subkey, nestedFields[subkey]);
 				}
 				
 				// Drops the trailing comma left by the last nested member.
-				if (inhash.Count > 0)
+				if (nestedFields.Count > 0)
 					jsonData = jsonData.Substring(0, jsonData.Length - 1);
 				jsonData += "},";
 			}
@@ -252,9 +252,9 @@ public class ServerRequest
 		// nothing. Example: {"a":1} plus field n=5 gives {"a":1,"n":5}.
 		if (stringFields.Length > 2)
 		{
-			string str = stringFields.Substring(1, stringFields.Length - 2);
+			string rawJsonMembers = stringFields.Substring(1, stringFields.Length - 2);
 			jsonData = jsonData.Length > 0 ? "," + jsonData : string.Empty;
-			jsonData = str + jsonData;
+			jsonData = rawJsonMembers + jsonData;
 		}
 		
 		jsonData = "{" + jsonData + "}";
