@@ -77,12 +77,12 @@ public static partial class Usefull
 		/// </summary>
 		private static List<PlayerJSONProfile.CastleData.StorageResorcesData> ToJSONResources(List<DataManager.CastleDataManager.CastleData.StorageResorcesData> resources)
 		{
-			List<PlayerJSONProfile.CastleData.StorageResorcesData> list = new List<PlayerJSONProfile.CastleData.StorageResorcesData>();
+			List<PlayerJSONProfile.CastleData.StorageResorcesData> jsonResources = new List<PlayerJSONProfile.CastleData.StorageResorcesData>();
 			foreach (DataManager.CastleDataManager.CastleData.StorageResorcesData resource in resources)
 			{
-				list.Add(new PlayerJSONProfile.CastleData.StorageResorcesData() { resourceType = resource.ResourceType, quantity = resource.Quantity });
+				jsonResources.Add(new PlayerJSONProfile.CastleData.StorageResorcesData() { resourceType = resource.ResourceType, quantity = resource.Quantity });
 			}
-			return list;
+			return jsonResources;
 		}
 
 		[Serializable]
