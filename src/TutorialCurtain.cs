@@ -33,7 +33,7 @@ public class TutorialCurtain : BaseCurtain
         elemText = null;
         elemText = this.CreateChildCurtainElement<TutorialCurtainText>("text1", foregorundGameObject);
         elemText.Initialize("text1", new Vector3(1f, 1.5f),
-                                 (Vector2)new Vector2(1f, 1f), TextAnchor.MiddleCenter, (Vector2)new Vector3(0.15f, 0.15f));
+                                 new Vector2(1f, 1f), TextAnchor.MiddleCenter, (Vector2)new Vector3(0.15f, 0.15f));
         base.Initialize();
     }
 
