@@ -559,7 +559,7 @@ public class Singleton : MonoBehaviour
 		_inputHandler.LateUpdate();
     }
 
-    void OnApplicationPause(bool focus)
+    void OnApplicationPause(bool pause)
     {
         if (false == IsValid)
         {
@@ -574,14 +574,14 @@ public class Singleton : MonoBehaviour
             return;
         }
 
-        _AppParameterManager.OnApplicationPause(focus);
-        _scenesManager.OnApplicationPause(focus);
-        _dataManager.OnApplicationPause(focus);
-		_timeMachine.OnApplicationPause(focus);
-		_rateThisAppManager.OnApplicationPause(focus);
-		_adsManager.OnApplicationPause(focus);
-		_resourceCacheManager.OnApplicationPause(focus);
-		_notificationManager.OnApplicationPause(focus);
+        _AppParameterManager.OnApplicationPause(pause);
+        _scenesManager.OnApplicationPause(pause);
+        _dataManager.OnApplicationPause(pause);
+		_timeMachine.OnApplicationPause(pause);
+		_rateThisAppManager.OnApplicationPause(pause);
+		_adsManager.OnApplicationPause(pause);
+		_resourceCacheManager.OnApplicationPause(pause);
+		_notificationManager.OnApplicationPause(pause);
     }
 
     void OnApplicationQuit()
