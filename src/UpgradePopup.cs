@@ -170,9 +170,9 @@ public class UpgradePopup : BasePopup
 
 		//Health
 		PrimaryStatsContainer.alignedControls[1].GetComponent<BaseControl>().Activate(true);
-		PrimaryStatControl damageControl = PrimaryStatsContainer.alignedControls[1].GetComponent<PrimaryStatControl>();
-		damageControl.SetStatDescription(Singleton.TextManager.GetText("STATSINFO_9"));
-		damageControl.SetCurrentUpgradedMaxText(level.healthPoints, newLevel.healthPoints, maxLevel.healthPoints);
+		PrimaryStatControl healthControl = PrimaryStatsContainer.alignedControls[1].GetComponent<PrimaryStatControl>();
+		healthControl.SetStatDescription(Singleton.TextManager.GetText("STATSINFO_9"));
+		healthControl.SetCurrentUpgradedMaxText(level.healthPoints, newLevel.healthPoints, maxLevel.healthPoints);
 
 		//AttackCost
 		PrimaryStatsContainer.alignedControls[2].GetComponent<BaseControl>().Activate(true);
@@ -258,9 +258,9 @@ public class UpgradePopup : BasePopup
 
 		//Health
 		PrimaryStatsContainer.alignedControls[0].GetComponent<BaseControl>().Activate(true);
-		PrimaryStatControl damageControl = PrimaryStatsContainer.alignedControls[0].GetComponent<PrimaryStatControl>();
-		damageControl.SetStatDescription(Singleton.TextManager.GetText("STATSINFO_9"));
-		damageControl.SetCurrentUpgradedMaxText(roomLevel.hitpoints, newRoomLevel.hitpoints, roomMaxLevel.hitpoints);
+		PrimaryStatControl healthControl = PrimaryStatsContainer.alignedControls[0].GetComponent<PrimaryStatControl>();
+		healthControl.SetStatDescription(Singleton.TextManager.GetText("STATSINFO_9"));
+		healthControl.SetCurrentUpgradedMaxText(roomLevel.hitpoints, newRoomLevel.hitpoints, roomMaxLevel.hitpoints);
 
 		// A zero capacity at the current level leaves slot 1 hidden. For the throne, both slot 1
 		// (gold) and slot 2 (mana) are filled from the throne capacity tables.
@@ -268,13 +268,13 @@ public class UpgradePopup : BasePopup
 		{
 			//Capacity
 			PrimaryStatsContainer.alignedControls[1].GetComponent<BaseControl>().Activate(true);
-			PrimaryStatControl attackPowerControl = PrimaryStatsContainer.alignedControls[1].GetComponent<PrimaryStatControl>();
+			PrimaryStatControl capacityControl = PrimaryStatsContainer.alignedControls[1].GetComponent<PrimaryStatControl>();
 			// The throne's capacity is looked up per resource, by level, rather than taken from
 			// roomLevel.capacity.
 			if (RoomData.Type == CastleData.RoomType.THRONE)
 			{
-				attackPowerControl.SetStatDescription(Singleton.TextManager.GetText("RESOURCENAMEGOLD"));
-				attackPowerControl.SetCurrentUpgradedMaxText(Singleton.DataManager.BalconomyManager.Viewer.GetThroneResourceCapacity(ResourceManager.ResourceType.GOLD.ToString(), RoomData.Level), 
+				capacityControl.SetStatDescription(Singleton.TextManager.GetText("RESOURCENAMEGOLD"));
+				capacityControl.SetCurrentUpgradedMaxText(Singleton.DataManager.BalconomyManager.Viewer.GetThroneResourceCapacity(ResourceManager.ResourceType.GOLD.ToString(), RoomData.Level), 
 															 Singleton.DataManager.BalconomyManager.Viewer.GetThroneResourceCapacity(ResourceManager.ResourceType.GOLD.ToString(), newRoomLevel.level), 
 															 Singleton.DataManager.BalconomyManager.Viewer.GetThroneResourceCapacity(ResourceManager.ResourceType.GOLD.ToString(), roomMaxLevel.level));
 
@@ -287,8 +287,8 @@ public class UpgradePopup : BasePopup
 			}
 			else
 			{
-				attackPowerControl.SetStatDescription(Singleton.TextManager.GetText("STATSINFO_6"));
-				attackPowerControl.SetCurrentUpgradedMaxText(roomLevel.capacity, newRoomLevel.capacity, roomMaxLevel.capacity);
+				capacityControl.SetStatDescription(Singleton.TextManager.GetText("STATSINFO_6"));
+				capacityControl.SetCurrentUpgradedMaxText(roomLevel.capacity, newRoomLevel.capacity, roomMaxLevel.capacity);
 			}
 		}
 
@@ -309,9 +309,9 @@ public class UpgradePopup : BasePopup
 		{
 			//damage
 			PrimaryStatsContainer.alignedControls[3].GetComponent<BaseControl>().Activate(true);
-			PrimaryStatControl damageControl1 = PrimaryStatsContainer.alignedControls[3].GetComponent<PrimaryStatControl>();
-			damageControl1.SetStatDescription(Singleton.TextManager.GetText("STATSINFO_8"));
-			damageControl1.SetCurrentUpgradedMaxText(roomLevel.damageValue, newRoomLevel.damageValue, roomMaxLevel.damageValue);
+			PrimaryStatControl damageControl = PrimaryStatsContainer.alignedControls[3].GetComponent<PrimaryStatControl>();
+			damageControl.SetStatDescription(Singleton.TextManager.GetText("STATSINFO_8"));
+			damageControl.SetCurrentUpgradedMaxText(roomLevel.damageValue, newRoomLevel.damageValue, roomMaxLevel.damageValue);
 		}
 
 		// Catapult health is read from the catapult stat table by room level, not from the room
@@ -324,10 +324,10 @@ public class UpgradePopup : BasePopup
 
 			//get the catapult health values
 			int currentHealth = Singleton.DataManager.BalconomyManager.Viewer.GetCatapultStatAtLevel (roomLevel.level, "HEALTH");
-			int nextLevel = Singleton.DataManager.BalconomyManager.Viewer.GetCatapultStatAtLevel (newRoomLevel.level, "HEALTH");
-			int maxLevel = Singleton.DataManager.BalconomyManager.Viewer.GetCatapultStatAtLevel (roomMaxLevel.level, "HEALTH");
+			int nextHealth = Singleton.DataManager.BalconomyManager.Viewer.GetCatapultStatAtLevel (newRoomLevel.level, "HEALTH");
+			int maxHealth = Singleton.DataManager.BalconomyManager.Viewer.GetCatapultStatAtLevel (roomMaxLevel.level, "HEALTH");
 
-			catapultHealthControl.SetCurrentUpgradedMaxText (currentHealth, nextLevel, maxLevel);
+			catapultHealthControl.SetCurrentUpgradedMaxText (currentHealth, nextHealth, maxHealth);
 		}
 
 		if (RoomData.Type == CastleData.RoomType.EXPLORER) {
@@ -338,10 +338,10 @@ public class UpgradePopup : BasePopup
 
 			// One is subtracted from every radar range value, so a table value of 4 is shown as 3.
 			int currentRange = Singleton.DataManager.BalconomyManager.Viewer.GetRadarCloudRange (roomLevel.level) - 1;
-			int nextLevel = Singleton.DataManager.BalconomyManager.Viewer.GetRadarCloudRange (newRoomLevel.level) - 1;
-			int maxLevel = Singleton.DataManager.BalconomyManager.Viewer.GetRadarCloudRange (roomMaxLevel.level) - 1;
+			int nextRange = Singleton.DataManager.BalconomyManager.Viewer.GetRadarCloudRange (newRoomLevel.level) - 1;
+			int maxRange = Singleton.DataManager.BalconomyManager.Viewer.GetRadarCloudRange (roomMaxLevel.level) - 1;
 
-			radarControl.SetCurrentUpgradedMaxText (currentRange, nextLevel, maxLevel);
+			radarControl.SetCurrentUpgradedMaxText (currentRange, nextRange, maxRange);
 		}
 
 		// Only rooms with a non-zero current effect range show this stat. It reuses secondary slot
@@ -350,11 +350,11 @@ public class UpgradePopup : BasePopup
 		{
 			//Effect range
 			SecondaryStatsContainer.alignedControls[1].GetComponent<BaseControl>().Activate(true);
-			SecondaryStatControl characterCapacityControl = SecondaryStatsContainer.alignedControls[1].GetComponent<SecondaryStatControl>();
+			SecondaryStatControl effectRangeControl = SecondaryStatsContainer.alignedControls[1].GetComponent<SecondaryStatControl>();
 			// This is shown as the current value plus the gain, so ranges of 3 and 5 produce
 			// "3+2".
-			float bonusCharCapacity = newRoomLevel.effectRange - roomLevel.effectRange;
-			characterCapacityControl.SetSecondaryStat(Singleton.TextManager.GetText("STATSINFO_2"), roomLevel.effectRange.ToString() + "+" + bonusCharCapacity.ToString());
+			float effectRangeBonus = newRoomLevel.effectRange - roomLevel.effectRange;
+			effectRangeControl.SetSecondaryStat(Singleton.TextManager.GetText("STATSINFO_2"), roomLevel.effectRange.ToString() + "+" + effectRangeBonus.ToString());
 		}
 	}
 
