@@ -518,17 +518,17 @@ public class TextFieldExtension : MonoBehaviour
 		
 		// The offset scales with the rendered font size. For example, characterSize 0.1 and
 		// fontSize 40 give 4 * 0.0075 = 0.03 local units.
-		float go = myTextMesh.GetCalculatedFontSize() * 0.0075f;
+		float outlineOffset = myTextMesh.GetCalculatedFontSize() * 0.0075f;
 		// The eight copies go clockwise from straight up, covering the four edges and four
 		// diagonals.
-		_outlineTextCopyRef[0].transform.localPosition = new Vector3(0f, go, 0f);
-		_outlineTextCopyRef[1].transform.localPosition = new Vector3(go, go, 0f);
-		_outlineTextCopyRef[2].transform.localPosition = new Vector3(go, 0f, 0f);
-		_outlineTextCopyRef[3].transform.localPosition = new Vector3(go, -go, 0);
-		_outlineTextCopyRef[4].transform.localPosition = new Vector3(0f, -go, 0);
-		_outlineTextCopyRef[5].transform.localPosition = new Vector3(-go, -go, 0);
-		_outlineTextCopyRef[6].transform.localPosition = new Vector3(-go, 0f, 0);
-		_outlineTextCopyRef[7].transform.localPosition = new Vector3(-go, go, 0);
+		_outlineTextCopyRef[0].transform.localPosition = new Vector3(0f, outlineOffset, 0f);
+		_outlineTextCopyRef[1].transform.localPosition = new Vector3(outlineOffset, outlineOffset, 0f);
+		_outlineTextCopyRef[2].transform.localPosition = new Vector3(outlineOffset, 0f, 0f);
+		_outlineTextCopyRef[3].transform.localPosition = new Vector3(outlineOffset, -outlineOffset, 0);
+		_outlineTextCopyRef[4].transform.localPosition = new Vector3(0f, -outlineOffset, 0);
+		_outlineTextCopyRef[5].transform.localPosition = new Vector3(-outlineOffset, -outlineOffset, 0);
+		_outlineTextCopyRef[6].transform.localPosition = new Vector3(-outlineOffset, 0f, 0);
+		_outlineTextCopyRef[7].transform.localPosition = new Vector3(-outlineOffset, outlineOffset, 0);
 		
 		for(int ii=0; ii<_outlineTextCopyRef.Length; ii++)
 		{
