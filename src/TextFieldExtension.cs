@@ -761,7 +761,7 @@ public class TextFieldExtension : MonoBehaviour
 				bRescaled = false;
 				allFitted = true;
 				newText = string.Empty;
-				int isetIndex = 0;
+				int wordIndex = 0;
 				int lines = 1;
 				
 				for( ;; )
@@ -777,16 +777,16 @@ public class TextFieldExtension : MonoBehaviour
 					for(;;)
 					{
 						newLine = sWord;
-						if (isetIndex >= words.Length) 
+						if (wordIndex >= words.Length) 
 						{
 							break;
 						}
 						
 						// A break token ends the current line. Leading or repeated breaks with no
 						// words yet are skipped.
-						if(words[isetIndex].Equals("niuLajn"))
+						if(words[wordIndex].Equals("niuLajn"))
 						{
-							isetIndex ++;
+							wordIndex ++;
 							if(word_count > 0)
 							{
 								break;
@@ -797,13 +797,13 @@ public class TextFieldExtension : MonoBehaviour
 							}
 						}
 						
-						sWord = sWord + words[isetIndex] ;//+ local space word
+						sWord = sWord + words[wordIndex] ;//+ local space word
 						// Each word is measured by putting the candidate line on the mesh itself.
 						unityMesh.text = sWord;
 						if (GetTextLabelWidth() <= _extension.GetMaxWidth()) 
 						{
 							sWord = sWord + " ";
-							isetIndex ++;
+							wordIndex ++;
 							word_count ++;
 						} 
 						else 
@@ -852,8 +852,8 @@ public class TextFieldExtension : MonoBehaviour
 					{
 						// No whole word fit on this line, so the word is split at the longest
 						// prefix that fits. The words are then rebuilt and wrapping resumes.
-						string s2 = words[isetIndex];
-						if(s2.Length <= 1)
+						string wordPart = words[wordIndex];
+						if(wordPart.Length <= 1)
 						{
 							// A word of one character that cannot fit cannot be split, so the
 							// result becomes only "...".
@@ -862,9 +862,9 @@ public class TextFieldExtension : MonoBehaviour
 							allFitted = false;
 							break;
 						}
-						s2 = RemoveUntilFit(s2, unityMesh, 1);
+						wordPart = RemoveUntilFit(wordPart, unityMesh, 1);
 						
-						words[isetIndex] = words[isetIndex].Insert(s2.Length, " ");
+						words[wordIndex] = words[wordIndex].Insert(wordPart.Length, " ");
 						sTextToFormat = words[0];
 						for(int ii=1; ii<words.Length; ii++)
 						{
@@ -874,7 +874,7 @@ public class TextFieldExtension : MonoBehaviour
 						continue;
 					}
 					
-					if (isetIndex >= words.Length) 
+					if (wordIndex >= words.Length) 
 					{
 						break;
 					}
