@@ -503,7 +503,7 @@ public class TextFieldExtension : MonoBehaviour
 			
 			for(int ii=0; ii<_outlineTextCopyRef.Length; ii++)
 			{
-				_outlineTextCopyRef[ii] = (GameObject)GameObject.Instantiate(gameObject);
+				_outlineTextCopyRef[ii] = GameObject.Instantiate(gameObject);
 			}
 			// Cleared again so this label keeps acting as the root text rather than as an outline
 			// copy.
@@ -587,7 +587,7 @@ public class TextFieldExtension : MonoBehaviour
 			// This works the same way as the outline flag: the clone's Awake sees bShadowInstance,
 			// copies the text and does not make its own shadow.
 			this.bShadowInstance = true;
-			_shadowTextCopyRef = (GameObject)GameObject.Instantiate(gameObject);
+			_shadowTextCopyRef = GameObject.Instantiate(gameObject);
 			this.bShadowInstance = false;
 		}
 		
