@@ -1155,11 +1155,11 @@ public class TextFieldExtension : MonoBehaviour
 
 		#endregion
 
-		public CommonTextMesh(GameObject obj)
+		public CommonTextMesh(GameObject labelObject)
 		{
-			_extension = obj.GetComponent<TextFieldExtension>();
-			unityMesh = obj.GetComponent<TextMesh>();
-			richUnityTextMesh = obj.GetComponent<RichTextMesh>();
+			_extension = labelObject.GetComponent<TextFieldExtension>();
+			unityMesh = labelObject.GetComponent<TextMesh>();
+			richUnityTextMesh = labelObject.GetComponent<RichTextMesh>();
 			
 			// A TextMesh with no material would not render, so the font's material is assigned.
 			if(unityMesh != null && unityMesh.GetComponent<Renderer>().sharedMaterial == null)
