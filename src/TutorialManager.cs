@@ -322,10 +322,10 @@ public class TutorialManager : BaseControlContainer {
 
 		// Puts the bottom anchor on the lower edge of the scene, keeping its depth. Example: a
 		// scene 20 units tall gives a local y of -10.
-		Vector2 a = Usefull.Sprite.GetSceneSize();
+		Vector2 sceneSize = Usefull.Sprite.GetSceneSize();
 		if (bottomAnchor != null) {
 			bottomAnchor.transform.localPosition =
-				new Vector3(0f, -a.y / 2f, bottomAnchor.transform.localPosition.z);
+				new Vector3(0f, -sceneSize.y / 2f, bottomAnchor.transform.localPosition.z);
 		}
 	}
 
@@ -455,9 +455,9 @@ public class TutorialManager : BaseControlContainer {
 	/// </summary>
 	private GameObject GetTutorialControl( ETutorialControlType controlType ) {
 
-		TutorialControl[] allRootObjects = Resources.FindObjectsOfTypeAll<TutorialControl> ();
+		TutorialControl[] tutorialControls = Resources.FindObjectsOfTypeAll<TutorialControl> ();
 
-		foreach( TutorialControl control in allRootObjects ) {
+		foreach( TutorialControl control in tutorialControls ) {
 			if( control.tutorialControlType == controlType ) {
 				return control.gameObject;
 			}
@@ -525,11 +525,11 @@ public class TutorialManager : BaseControlContainer {
 	/// the room itself is not hooked for clicks, room selection arrives through OnCastleRoomEvent.
 	/// </summary>
 	private void ExposeCastleRoomForPress( bool bExpose, DataManager.CastleDataManager.CastleData.RoomType roomType ) {
-		GameObject goButton = Singleton.CastleManager.TutorialGetRoomToSelect (roomType);
+		GameObject roomObject = Singleton.CastleManager.TutorialGetRoomToSelect (roomType);
 
 		if (bExpose == true) {
 			arrowIco.GetComponent<BaseControl>().Activate(true);
-			arrowIco.GetComponent<TutorialArrowControl>().FollowObjectOnScene (goButton, 250f, true);
+			arrowIco.GetComponent<TutorialArrowControl>().FollowObjectOnScene (roomObject, 250f, true);
 		} else {
 			arrowIco.GetComponent<TutorialArrowControl>().FollowObjectOnScene (null, 0f, false);
 			arrowIco.GetComponent<BaseControl>().Activate(false);
@@ -861,11 +861,11 @@ public class TutorialManager : BaseControlContainer {
 
 				Transform barracksRoom = Singleton.CastleManager.myCastle.Rooms[0].transform;
 
-				GameObject temp = GameObject.Instantiate( TutoriaEnemyFastProjectilePrefab );
-				temp.transform.parent = Singleton.CastleManager.myCastle.transform.parent;
-				temp.transform.position = ENEMY_SHOT_ORIGIN_POINT_2;
+				GameObject enemyProjectile = GameObject.Instantiate( TutoriaEnemyFastProjectilePrefab );
+				enemyProjectile.transform.parent = Singleton.CastleManager.myCastle.transform.parent;
+				enemyProjectile.transform.position = ENEMY_SHOT_ORIGIN_POINT_2;
 
-				temp.GetComponent<TutorialProjectile>().Shoot( barracksRoom, new Vector3(-barracksRoom.GetComponent<BaseRoom>().RoomWidth, 0f, 0f), Vector2.zero );
+				enemyProjectile.GetComponent<TutorialProjectile>().Shoot( barracksRoom, new Vector3(-barracksRoom.GetComponent<BaseRoom>().RoomWidth, 0f, 0f), Vector2.zero );
 			}
 			break;
 
@@ -905,13 +905,13 @@ public class TutorialManager : BaseControlContainer {
 
 				Transform enemyCatapult = _enemyCatapult.transform;
 
-				GameObject temp = GameObject.Instantiate( TutorialCrossbowBoltPrefab );
-				temp.transform.parent = Singleton.CastleManager.myCastle.transform.parent;
-				temp.transform.position = Singleton.CastleManager.TutorialGetRoomToSelect (DataManager.CastleDataManager.CastleData.RoomType.ARCHER).transform.position;
+				GameObject crossbowBolt = GameObject.Instantiate( TutorialCrossbowBoltPrefab );
+				crossbowBolt.transform.parent = Singleton.CastleManager.myCastle.transform.parent;
+				crossbowBolt.transform.position = Singleton.CastleManager.TutorialGetRoomToSelect (DataManager.CastleDataManager.CastleData.RoomType.ARCHER).transform.position;
 
 				// The bolt starts from the archer room and flies to the catapult with the given 2D
 				// offset.
-				temp.GetComponent<TutorialProjectile>().Shoot( enemyCatapult, Vector3.zero, new Vector2(-2f, 2f) );
+				crossbowBolt.GetComponent<TutorialProjectile>().Shoot( enemyCatapult, Vector3.zero, new Vector2(-2f, 2f) );
 			}
 			break;
 
