@@ -379,10 +379,9 @@ public class TutorialManager : BaseControlContainer {
 			if (	Singleton.ScenesManager.GetSceneType() == ScenesManager.ESceneType.SCENE_MAIN &&
 					Singleton.CastleManager.myCastle != null &&
 					Singleton.CastleManager.IsFullyInitialized() == true ) {
-				// A saved value of 1 is TUTORIAL_END (TUTORIAL_INIT is 0 and TUTORIAL_END follows
-				// it), so a finished tutorial is never restarted and this object is deactivated
-				// instead.
-				if ( bDebugTutorialDisable == false && ( Singleton.DataManager.ProfileManager.JSONData.currentTutorialState != 1 ) ) {
+				// A finished tutorial (saved as TUTORIAL_END) is never restarted; this object is
+				// deactivated instead.
+				if ( bDebugTutorialDisable == false && ( Singleton.DataManager.ProfileManager.JSONData.currentTutorialState != (int)ETutorialState.TUTORIAL_END ) ) {
 					StartTutorialStateMachine();
 				} else {
 					Activate(false);
