@@ -302,7 +302,7 @@ public partial class DataManager
                 Type typeToDeserialize = null;
 
                 // Results are cached by type name only; the first assemblyName seen for a type
-                // decides the cached result, and a null from Type.GetType is cached as well.
+                // decides the cached result.
                 if (!typeDict.TryGetValue(typeName, out typeToDeserialize))
                 {
                     string currentAssembly = System.Reflection.Assembly.GetExecutingAssembly().FullName;
@@ -316,12 +316,24 @@ public partial class DataManager
 
                     typeToDeserialize = Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
 
+                    // Replays come from other players too: only the replay's own types, and lists
+                    // of them, may be made from the bytes.
+                    if (!IsReplayType(typeToDeserialize))
+                        throw new SerializationException("Not a replay type: " + typeName);
+
                     typeDict.Add(typeName, typeToDeserialize);
 
                     return typeToDeserialize;
                 }
 
                 return typeToDeserialize;
+            }
+
+            private static bool IsReplayType(Type type)
+            {
+                if (type != null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                    type = type.GetGenericArguments()[0];
+                return type != null && (type.DeclaringType == typeof(ReplayDataManager) || type == typeof(Vector2Data));
             }
 
         }

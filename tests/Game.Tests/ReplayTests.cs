@@ -103,6 +103,22 @@ public class ReplayTests
 		Assert.False(System.IO.File.Exists(file));
 	}
 
+	/// <summary>A report's replay comes from another player: bytes that hold other types are refused before any is made.</summary>
+	[Fact]
+	public void ReplayBytesOfOtherTypesAreRefused()
+	{
+		GameRun.Start();
+		byte[] packed;
+		using (var memory = new System.IO.MemoryStream())
+		{
+			using (var gzip = new System.IO.Compression.GZipStream(memory, System.IO.Compression.CompressionMode.Compress))
+				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(gzip, new System.Collections.Generic.List<string> { "not a replay" });
+			packed = memory.ToArray();
+		}
+		var log = GameRun.Logged(() => Assert.ThrowsAny<Exception>(() => Singleton.ReplayManager.InitializeReplayFromByteArray(packed)));
+		Assert.Contains(log, l => l.Contains("Failed to deserialize") && l.Contains("Not a replay type: System.Collections.Generic.List`1[[System.String"));
+	}
+
 	[Fact]
 	public void TracksOfOneFramePlayWithoutError()
 	{
