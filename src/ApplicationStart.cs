@@ -271,11 +271,14 @@ public class ApplicationStart : MonoBehaviour
 
 		case ErrorDataJSON.ErrorType.VALIDATION_ERROR:			
 			Debug.LogError("Wrong Application Version");
-			
+			Singleton.GuiManager.Popups.MessagePopup.OnYesNoChoosen += ResetApplication;
+			ShortCalls.ShowCustomMessage(Singleton.TextManager.GetText("MESSAGEPOPUPTITLE_23"), Singleton.TextManager.GetText("MESSAGEPOPUPMASSAGE_13"));
 			
 			break;
 
-
+		default:
+			Singleton.ServerManager.LogoutUser(null);
+			break;
 		}
 	}
 
@@ -378,11 +381,14 @@ public class ApplicationStart : MonoBehaviour
 			
 		case ErrorDataJSON.ErrorType.VALIDATION_ERROR:			
 			Debug.LogError("Wrong Application Version");
-			
+			Singleton.GuiManager.Popups.MessagePopup.OnYesNoChoosen += ResetApplication;
+			ShortCalls.ShowCustomMessage(Singleton.TextManager.GetText("MESSAGEPOPUPTITLE_23"), Singleton.TextManager.GetText("MESSAGEPOPUPMASSAGE_13"));
 			
 			break;
 			
-			
+		default:
+			Singleton.ServerManager.LogoutUser(null);
+			break;
 		}
 	}
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>Start and sign in.</summary>
@@ -28,6 +29,30 @@ public class StartTests
 
 		Assert.False(string.IsNullOrEmpty(credentials.Password));
 		AssertSaved(credentials);
+	}
+
+	/// <summary>
+	/// A sign-in refused for a wrong version, or for a reason that no other case takes, is told to
+	/// the player, and the answer restarts the game instead of leaving the loading screen up.
+	/// </summary>
+	[Fact]
+	public void OtherSignInErrorsAreShownAndRestartTheGame()
+	{
+		GameRun.Start();
+		MessagePopup message = Singleton.GuiManager.Popups.MessagePopup;
+		// Only its error handler is used: the start scene of the running game is gone.
+		ApplicationStart start = new GameObject("ApplicationStart").AddComponent<ApplicationStart>();
+		Object.DestroyImmediate(start.gameObject);
+		foreach (string[] error in new[] { new[] { "VALIDATION_ERROR", "Update required" }, new[] { "BLOCKED_USER", Singleton.TextManager.GetText("SERVER_SYNC_PROBLEM") } })
+		{
+			start.OnInitError(JsonUtility.FromJson<ErrorDataJSON>("{\"error\":{\"type\":\"" + error[0] + "\"}}"));
+			Assert.True(GameRun.RunUntil(message.IsShow, 60), error[0] + " was not shown");
+			Assert.Equal(error[1], message.titleLabel.realText);
+			int mark = GameRun.Mark();
+			message.myButtons.First(b => b.name == "buttonOK").GetComponent<GUIWidgetInput>().OnClick();
+			Assert.True(Scenes.Loaded(ScenesManager.ESceneType.SCENE_MAIN), "no castle after the restart");
+			Assert.True(GameRun.Reached(mark, "/v4/init "), "no new sign-in");
+		}
 	}
 
 	[Fact]
