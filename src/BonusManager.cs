@@ -102,7 +102,7 @@ public class BonusManager
 
 	public bool IsDailyQuestBonusInGigtBox(int iDailyQuestBonusID)
 	{
-		string cQuestUID = string.Empty;
+		string cQuestUID = iDailyQuestBonusID.ToString();
 		// Only uncollected gifts count; a matching gift that was already collected returns false.
 		for (int igift = 0; igift < GiftBoxList.Count; igift++)
 		{
@@ -120,7 +120,7 @@ public class BonusManager
 
 	public void CollectDailyQuestBonusFromGigtBox(int iDailyQuestBonusID)
 	{
-		string cQuestUID = string.Empty;
+		string cQuestUID = iDailyQuestBonusID.ToString();
 		// Every gift with a matching UID is passed on, and CollectBaseGift ignores those already
 		// collected, so duplicates are credited once each.
 		for (int igift = 0; igift < GiftBoxList.Count; igift++)

@@ -189,12 +189,13 @@ public class ConsumableManager
 		
 		public ConsumableBase(string consumableUID, EConsumableType type) {
 			UID = consumableUID;
-			// Every new consumable starts at one; further copies raise it through AddConsumable.
+			// A new consumable starts at one; further copies raise it through AddConsumable. A shield
+			// pack holds as many uses as its shields.
 			Quantity = 1;
 			Type = type;
 		}
 		
-		public int Quantity { get; private set; }
+		public int Quantity { get; protected set; }
 		public EConsumableType Type { get; private set;}
 		
 		public virtual void Activate(){}
@@ -297,13 +298,22 @@ public class ConsumableManager
 	
 	public class ConsumableShield : ConsumableBase {
 		
+		private int _shieldVal;
+		
 		public ConsumableShield(string consumableUID, int shieldVal) : base(consumableUID, EConsumableType.USABLE) 
 		{
+			_shieldVal = shieldVal;
+			Quantity = shieldVal;
 		}
 		
 		public override void UseConsumable ()
 		{
 			base.UseConsumable ();
+		}
+		
+		public override void AddConsumable ()
+		{
+			Quantity += _shieldVal;
 		}
 		
 	}
