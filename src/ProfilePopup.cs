@@ -136,9 +136,20 @@ public class ProfilePopup : BasePopup
 		WinsStreakLabel.transform.parent.GetComponent<BaseControlContainer>().AlignControls();
 		ThreeStarsWinsLabel.transform.parent.GetComponent<BaseControlContainer>().AlignControls();
 		
-		// This list comes from the local player's projectiles, not from the profile shown, so it
-		// is the same for every profile.
-		List<ProjectileManager.BaseProjectileData>		availableProjectilesDataTab = Singleton.ProjectileManager.GetPlayersProductibleProjectiles();
+		// The projectiles the shown profile's armory can produce, by the rule of
+		// ProjectileManager.GetPlayersProductibleProjectiles for the local player.
+		List<ProjectileManager.BaseProjectileData>		availableProjectilesDataTab = new List<ProjectileManager.BaseProjectileData>();
+		int armoryLevel = -1;
+		foreach(PlayerJSONProfile.CastleData.RoomData room in profileData.castle.roomsList)
+		{
+			if(room.roomType == DataManager.CastleDataManager.CastleData.RoomType.ARMORY.ToString() && room.roomLevel > armoryLevel)
+				armoryLevel = room.roomLevel;
+		}
+		foreach(PlayerJSONProfile.CastleData.AmmoLevelsData ammoLevel in profileData.castle.ammoLevelsList)
+		{
+			if(armoryLevel > 0 && Singleton.DataManager.BalconomyManager.Viewer.IsProjectileAvaliableAtThisArmoryLevel(ammoLevel.projectileId, armoryLevel))
+				availableProjectilesDataTab.Add(new ProjectileManager.BaseProjectileData(ammoLevel.projectileId, 1, ammoLevel.projectileLevel, profileData.userId));
+		}
 		
 		// Slots beyond the list are turned off; projectiles beyond the number of slots are not
 		// shown.

@@ -19,12 +19,15 @@ public class ProfileSearchTests
 		opponent["stats"]["defencesWon"] = 5;
 		opponent["stats"]["attacksLost"] = 1;
 		opponent["stats"]["defencesLost"] = 2;
+		opponent["castle"]["ammoLevelsList"][0]["projectileLevel"] = 3;
+		ProjectileControlPrefab();
 
 		ProfilePopup popup = Asleep("ProfilePopup", typeof(ProfilePopup)).GetComponent<ProfilePopup>();
 		GameObject root = popup.gameObject;
 		Frame(popup);
 		popup.AvailableProjectilesLayoutDesc = Go(root, "Projectiles").AddComponent<ProjectileControlLayoutDesc>();
-		popup.AvailableProjectilesLayoutDesc.controlsCount = 0;
+		popup.AvailableProjectilesLayoutDesc.controlsCount = 2;
+		popup.AvailableProjectilesLayoutDesc.projectilesControlType = ProjectileControl.ProjectileControlMode.PROFILE_POPUP;
 		popup.PlayerPagon = Pagon(root);
 		PagonControl pagon = popup.PlayerPagon.GetComponent<PagonControl>();
 		Labels(popup, "UserName", "UserID", "UserTitle", "UserTrophies");
@@ -53,6 +56,9 @@ public class ProfileSearchTests
 			Assert.Equal("pagonIco02", SpriteName(pagon.ico2));
 			Assert.True(pagon.ico2.activeSelf);
 			Assert.False(pagon.ico3.activeSelf);
+			// The projectiles are the shown player's.
+			ProjectileManager.BaseProjectileData shown = root.transform.Find("ProjectileControl0").GetComponent<ProjectileControl>().GetProjectileData();
+			Assert.Equal(new object[] { opponent["userId"].GetValue<string>(), "fast", 3 }, new object[] { shown.OwnerID, shown.ID, shown.Level });
 			// The rank's first boundary, and the last rank beyond the last boundary.
 			Assert.Equal(new[] { 1, 2, (int)AchievementManager.EAchievementType.COUNT + 1 }, Array.ConvertAll(new[] { 49, 50, int.MaxValue }, Singleton.DataViewer.EconomyData.GetPlayerRankByTrophies));
 		}
@@ -123,6 +129,25 @@ public class ProfileSearchTests
 			new PageQuery<NamePhrase>(new NamePhrase { Name = "rob" }, utc, 20, 2).FilterString);
 		Assert.Equal("q=rob&per_page=10&page=1", new PageQuery<NamePhrase>(new NamePhrase { Name = "rob" }, DateTime.SpecifyKind(utc, DateTimeKind.Local), 10, 1).FilterString);
 		Assert.Equal(string.Empty, new PageQuery<NamePhrase>(new NamePhrase { Name = "" }, utc, 10, 1).FilterString);
+	}
+
+	/// <summary>The control a projectile is shown with, with the parts its modes switch.</summary>
+	static void ProjectileControlPrefab()
+	{
+		GameObject control = Prefab("ProjectileControl", typeof(GUIWidgetInput), typeof(ProjectileControl), typeof(ComponentRenderPriorityOffset));
+		ProjectileControl projectile = control.GetComponent<ProjectileControl>();
+		projectile.DestroyProjectileButton = Button(control, "destroy");
+		projectile.InfoButton = Button(control, "info");
+		projectile.BottomBannerContainer = Go(control, "banner", typeof(BaseControl));
+		projectile.ProjectileSprite = Sprite(control, "sprite").gameObject;
+		projectile.ProjectileAmountTextLabel = Label(control, "amount").gameObject;
+		projectile.ProjectileLevelTextLabel = Label(Go(control, "level", typeof(BaseControl)), "levelLabel").gameObject;
+		GameObject price = Go(control, "price", typeof(BaseControlContainer));
+		projectile.ProjectileResourcePriceTextLabel = Label(price, "priceLabel").gameObject;
+		projectile.ProjectileResourcePriceSprite = Sprite(price, "priceSprite", "mana").gameObject;
+		projectile.ProgressBarControl = Go(control, "progress", typeof(BaseControl));
+		projectile.ProjectileCooldownCurtain = Go(control, "curtain", typeof(BaseControl));
+		EngineLoop.RegisterResource("Prefabs/GUI/Controls/ProjectileControl", control);
 	}
 
 	static string Text(GameObject label)
