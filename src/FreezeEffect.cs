@@ -39,18 +39,19 @@ public class FreezeEffect : BaseRoomTileEffect
         }
 
         SoundManager.PlaySFX(SoundManager.Load("fxGameDestroRoomFreeze"));
+        // Saves the owner's multiplier so EndEffect can restore it.
+        fOldDamageMultiplier = owner.fDamageMultiplier;
         // Expects the tile's parent to carry the BaseRoomBattle. Without one, the effect ends
-        // immediately.
+        // immediately and the multiplier is left as it was.
         var roomBattle = owner.transform.parent.GetComponent<BaseRoomBattle>();
         if (roomBattle != null)
             roomBattle.DisableRoom();
         else
+        {
             EndEffect(owner);
+            return;
+        }
 
-        // Saves the owner's multiplier so EndEffect can restore it. The immediate EndEffect above
-        // runs before this save, so in that case the stored default is restored and then
-        // overwritten here.
-        fOldDamageMultiplier = owner.fDamageMultiplier;
         owner.fDamageMultiplier = fDamageMultiplier;
         _effectOwner = owner;
     }

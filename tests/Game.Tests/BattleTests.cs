@@ -150,6 +150,18 @@ public class BattleTests
 		}
 	}
 
+	/// <summary>A freeze on a tile that is not in a room in battle ends at once and leaves the tile's damage as it was.</summary>
+	[Fact]
+	public void AFreezeOutsideARoomInBattleLeavesTheTilesDamage()
+	{
+		GameRun.Start();
+		GameObject notARoom = Go(null, "notARoom");
+		BaseRoomTile tile = Go(notARoom, "tile", typeof(BaseRoomTile)).GetComponent<BaseRoomTile>();
+		tile.ApplyEffect(Go(null, "freeze", typeof(tk2dSprite), typeof(FreezeEffect)));
+		Assert.Equal(1f, tile.fDamageMultiplier);
+		UnityEngine.Object.Destroy(notARoom);
+	}
+
 	/// <summary>
 	/// Scouting an opponent of the map: its profile is fetched, its castle shown with the gold and
 	/// mana that can be looted from it, and the scout screen's battle button attacks it.
