@@ -62,7 +62,7 @@ public class TextFieldExtension : MonoBehaviour
 		if(s.Length == 0)
 		{
 			// With no initialText, the text already on the mesh is used as the key.
-			s = Singleton.TextManager.GetText(myTextMesh.GetText());
+			s = myTextMesh.GetText();
 		}
 		
 		if(s.Length > 0)
@@ -97,6 +97,7 @@ public class TextFieldExtension : MonoBehaviour
 				SetShadowText();
 				// Clones never make their own shadow or outline copies.
 				shadowEnable = false;
+				outlineEnable = false;
 			}
 			
 			//label text set elsewhere when instancing outline, set outline text then disable
@@ -104,6 +105,7 @@ public class TextFieldExtension : MonoBehaviour
 			{
 				SetOulineText();
 				outlineEnable = false;
+				shadowEnable = false;
 			}
 		}
 		

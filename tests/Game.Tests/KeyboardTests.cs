@@ -88,6 +88,25 @@ public class KeyboardTests
 		}
 	}
 
+	/// <summary>
+	/// A label with a shadow and an outline gets one shadow copy and eight outline copies, none of
+	/// which makes copies of its own (each outline copy carries a copy of the shadow beneath it, as
+	/// the label is copied with its children).
+	/// </summary>
+	[Fact]
+	public void ALabelsShadowAndOutlineCopiesMakeNoCopiesOfTheirOwn()
+	{
+		GameRun.Start();
+		GameObject container = Asleep("labelCopies", typeof(BaseControlContainer));
+		TextFieldExtension label = Label(container, "title");
+		label.gameObject.AddComponent<ComponentRenderPriorityOffset>();
+		container.GetComponent<BaseControlContainer>().AddControl(label.GetComponent<BaseControl>());
+		label.shadowEnable = label.outlineEnable = true;
+		container.SetActive(true);
+		Assert.Equal(1 + 1 + 8 * 2, container.GetComponentsInChildren<TextFieldExtension>(true).Length);
+		Object.Destroy(container);
+	}
+
 	/// <summary>A key held for one frame with the text it types; the PC keyboard is read after the frame.</summary>
 	static void Press(KeyboardPC pc, KeyCode key, string typed)
 	{
